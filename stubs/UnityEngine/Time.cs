@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine's Time: written from the game's calls, not from the engine's
+// source. Driven by the frame step (Player.Step).
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
+		public static float timeSinceLevelLoad { get { return time; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+
+		internal static void Advance(float dt)
+		{
+			frameCount++;
+			unscaledDeltaTime = dt;
+			unscaledTime += dt;
+			deltaTime = dt * timeScale;
+			time += deltaTime;
+		}
+
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+			frameCount = 0;
+			timeScale = 1f;
+		}
+	}
+}
