@@ -55,7 +55,7 @@ public class ManifestDef : BaseDef
 			if(_baseURL == null)
             {
                 switch (SingletonManagerBase<GlobalSettingsManager>.instance.bundleMode) {
-				case BundleManagerMode.NETWORK:
+				case BundleManagerMode.Network:
 					_baseURL = GlobalSettingsManager.GetNetworkAssetBundleURL();
 					break;
 				default:

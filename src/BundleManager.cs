@@ -565,7 +565,7 @@ public class BundleManager : SingletonManagerBase<BundleManager>
 		string[] lookForPostfixes = cQualityLevel == QualityLevel.Low ? _lqPostfixes : _hqPostfixes;
 
 		BundleManagerMode bundleMode = GlobalSettingsManager.instance.bundleMode;
-		if (bundleMode != BundleManagerMode.Release)
+		if (bundleMode != BundleManagerMode.Network)
 		{
 		}
 		else

@@ -47,12 +47,21 @@ public class Core : CoreBase<Core>
 			yield break;
 		}
 
-		// The managers in the order their code implies; each one's Init runs to its end before the next.
-		List<IEnumerator> inits = new List<IEnumerator>();
-		for (int i = 0; i < inits.Count; i++)
+		// The managers in the order their code implies; each one's Init runs to its end before the
+		// next, and an error shown on the splash stops the boot until Retry resets the core.
+		CreateManager<GlobalSettingsManager>();
+		CreateManager<ChartDataManager>();
+		CreateManager<BundleManager>();
+		CreateManager<LevelManager>();
+		CreateManager<WindowManager>();
+		for (int i = 1; i < _managers.Count; i++)
 		{
-			yield return StartCoroutine(inits[i]);
-			SingletonManagerBase<SplashManager>.instance.SetProgress((i + 1) / (float)inits.Count);
+			yield return StartCoroutine((IEnumerator)_managers[i].GetType().GetMethod("Init").Invoke(_managers[i], null));
+			if (UI_Splash.instance != null && UI_Splash.instance._currentError != SplashError.NONE)
+			{
+				isResetting = false;
+				yield break;
+			}
 		}
 		SingletonManagerBase<SplashManager>.instance.SetProgress(1f);
 

@@ -31,22 +31,6 @@ public enum ServerDeployState
 	RELEASE
 }
 
-public enum ServerTier
-{
-	DEV,
-	STAGE,
-	PROD,
-	ERIC,
-	COLTER,
-	SHEP,
-	BRUCE,
-	DEV_NODE1,
-	DEV_NODE2,
-	JERRY,
-	MIKE,
-	JARED
-}
-
 public class NetworkManager : SingletonManagerBase<NetworkManager>
 {
 	public class WWWResponse

@@ -53,6 +53,19 @@ public class SplashManager : SingletonManagerBase<SplashManager>
 	}
 
 	/// <summary>
+	/// Once the charts are in, the splash's text turns to a localized loading fact, as the loading
+	/// screen shows.
+	/// </summary>
+	public void OnChartsLoaded()
+	{
+		LoadingDef def = ChartDataObject<LoadingDef, LoadingChartData>.GetDefWithDefID("20594", true);
+		if (def != null && def.localizationRef.Count > 0)
+		{
+			_splash.labelProgressText.text = LocalizationChartData.GetString(def.localizationRef[SharedUtils.Randomize(0, def.localizationRef.Count - 1)]);
+		}
+	}
+
+	/// <summary>
 	/// Closes the splash: the screen and this manager go.
 	/// </summary>
 	public void Close()

@@ -139,6 +139,16 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>()) Player.CallMessage(mb, methodName, value);
 		}
 
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject g = new GameObject(type.ToString());
+			g.AddComponent<MeshFilter>();
+			g.AddComponent<MeshRenderer>();
+			if (type == PrimitiveType.Sphere) g.AddComponent<SphereCollider>();
+			else g.AddComponent<BoxCollider>();
+			return g;
+		}
+
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject g in Player.AllObjects())

@@ -190,6 +190,7 @@ namespace UnityEngine
 		{
 			MethodInfo m = arg == null ? FindMethod(b.GetType(), message, 0) : null;
 			if (m == null) m = FindMethod(b.GetType(), message, 1);
+			if (m == null && arg != null) m = FindMethod(b.GetType(), message, 0);
 			if (m == null) return false;
 			try
 			{
@@ -276,20 +277,32 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Copies a serialized value: objects inside the copied tree map to their copies; lists, arrays and serializable classes are copied deep.</summary>
 		static object Remap(object value, Dictionary<Object, Object> map)
 		{
-			if (map == null || value == null) return value;
-			if (value is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : o;
-			if (value is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
+			if (value == null) return null;
+			if (value is Object o) return map != null && map.TryGetValue(o, out Object mapped) ? mapped : o;
+			Type type = value.GetType();
+			if (type.IsPrimitive || type.IsEnum || value is string || type.IsValueType) return value;
+			if (value is Array a)
 			{
-				Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
 				for (int i = 0; i < a.Length; i++) copy.SetValue(Remap(a.GetValue(i), map), i);
 				return copy;
 			}
-			if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
+			if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
-				IList copy = (IList)Activator.CreateInstance(value.GetType());
+				IList copy = (IList)Activator.CreateInstance(type);
 				foreach (object item in list) copy.Add(Remap(item, map));
+				return copy;
+			}
+			if (type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				object copy = Activator.CreateInstance(type);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly)
+							f.SetValue(copy, Remap(f.GetValue(value), map));
 				return copy;
 			}
 			return value;

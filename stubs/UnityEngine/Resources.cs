@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's Resources and its placeholder assets: written from the game's
 // calls, not from the engine's source. No assets ship: loading a prefab named N gives a blank
 // placeholder, a GameObject named N carrying the game's MonoBehaviour class named N where one exists,
-// whose serialized component and GameObject fields hold blank child placeholders of their type.
+// whose serialized component and GameObject fields hold blank child placeholders of their type
+// (arrays and lists empty, serializable classes new, as the engine deserializes them).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -38,7 +39,9 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject prefab = Prefab(name);
-				return prefab.GetComponent(type) ?? prefab.AddComponent(type);
+				Component c = prefab.GetComponent(type);
+				if (c == null) Fill(c = prefab.AddComponent(type), Depth);
+				return c;
 			}
 			Object asset = (Object)Activator.CreateInstance(type, true);
 			asset.name = name;
@@ -77,8 +80,12 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized || f.IsInitOnly) continue;
-					if (f.GetValue(c) is Object existing && existing != null) continue;
+					object value = f.GetValue(c);
+					if (value is Object existing && existing != null) continue;
 					Type ft = f.FieldType;
+					if (value == null && ft.IsArray) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
+					if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
+					if (value == null && ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
 					GameObject child;
 					if (ft == typeof(GameObject)) child = new GameObject(f.Name);
 					else if (ft == typeof(Transform)) child = new GameObject(f.Name);

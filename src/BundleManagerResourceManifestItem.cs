@@ -1,0 +1,6 @@
+/// <summary>
+/// An entry of BundleManager's resource manifest.
+/// </summary>
+public class BundleManagerResourceManifestItem
+{
+}

@@ -1,0 +1,15 @@
+public enum ServerTier
+{
+	DEV,
+	STAGE,
+	PROD,
+	ERIC,
+	COLTER,
+	SHEP,
+	BRUCE,
+	DEV_NODE1,
+	DEV_NODE2,
+	JERRY,
+	MIKE,
+	JARED
+}
