@@ -16,6 +16,37 @@ public class BaseDef
 
 	[NonSerialized] private Dictionary<string, string> _row;
 
+	private static readonly Dictionary<string, BaseDef> _defsByID = new Dictionary<string, BaseDef>();
+
+	/// <summary>
+	/// The loaded def with inDefID, from whichever chart holds it (def IDs are unique across the
+	/// charts), typed as the def it is; null when none is loaded, logged unless inSilent.
+	/// </summary>
+	public static dynamic GetDefWithDefID(string inDefID, bool inSilent = false)
+	{
+		BaseDef def;
+		if (inDefID != null && _defsByID.TryGetValue(inDefID, out def))
+		{
+			return def;
+		}
+		if (!inSilent)
+		{
+			Dbg.LogError("No def with defID " + inDefID);
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Makes the def findable by its ID through GetDefWithDefID.
+	/// </summary>
+	public static void Register(BaseDef inDef)
+	{
+		if (inDef.defID != null)
+		{
+			_defsByID[inDef.defID] = inDef;
+		}
+	}
+
 	/// <summary>
 	/// Hands the def the row that LoadEntry reads: column name to cell text.
 	/// </summary>

@@ -84,6 +84,7 @@ public class ChartDataObject<TDef, TChart>
 			def.LoadEntry();
 			def.SetRow(null);
 			defList.Add(def);
+			BaseDef.Register(def);
 		}
 		ReinitDefIDDict(true);
 		ReinitDefNameDict(true);
@@ -151,6 +152,7 @@ public class ChartDataObject<TDef, TChart>
 	public void AddDef(TDef inDef)
 	{
 		defList.Add(inDef);
+		BaseDef.Register(inDef);
 		inDef.lowerDefName = inDef.defName == null ? null : inDef.defName.ToLower();
 		ReinitDefIDDict(true);
 		ReinitDefNameDict(true);

@@ -6,13 +6,6 @@ using System;
 [Serializable]
 public class ImageDef : BundledDef
 {
-	/// <summary>
-	/// Shorthand for ImageChartData.GetDefWithDefID.
-	/// </summary>
-	public static ImageDef GetDefWithDefID(string inDefID, bool inSilent = false)
-	{
-		return ImageChartData.GetDefWithDefID(inDefID, inSilent);
-	}
 }
 
 /// <summary>
