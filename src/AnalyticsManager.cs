@@ -11,8 +11,8 @@ public class AnalyticsManager : SingletonManagerBase<AnalyticsManager>
 		Log("Event " + inDef.AnalyticsURI + " " + inParam + " " + inParam2 + " " + inValue);
 	}
 
-	public void AJEventTimedEnd(AnalyticsDef inDef)
+	public void AJEventTimedEnd(AnalyticsDef inDef, string inParam = "")
 	{
-		Log("Timed event end " + inDef.AnalyticsURI);
+		Log("Timed event end " + inDef.AnalyticsURI + " " + inParam);
 	}
 }

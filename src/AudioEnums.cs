@@ -3,6 +3,12 @@
 /// </summary>
 public enum AudioRandomMode
 {
+	/// <summary>Any clip, each time.</summary>
+	Random,
+	/// <summary>The clips in their listed order, then round again.</summary>
+	Sequential,
+	/// <summary>Each clip once in random order before any plays again.</summary>
+	Shuffle
 }
 
 /// <summary>
@@ -10,4 +16,8 @@ public enum AudioRandomMode
 /// </summary>
 public enum AudioInstanceLimitMode
 {
+	/// <summary>At the limit, a new instance is not played.</summary>
+	IgnoreNew,
+	/// <summary>At the limit, the oldest instance stops to make room for the new one.</summary>
+	StopOldest
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameLoopEvents;
 
 /// <summary>
 /// Sends Ext messages to manipulate avatars

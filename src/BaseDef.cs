@@ -20,16 +20,16 @@ public class BaseDef
 
 	/// <summary>
 	/// The loaded def with inDefID, from whichever chart holds it (def IDs are unique across the
-	/// charts), typed as the def it is; null when none is loaded, logged unless inSilent.
+	/// charts), typed as the def it is; null when none is loaded, logged when inShowErrors.
 	/// </summary>
-	public static dynamic GetDefWithDefID(string inDefID, bool inSilent = false)
+	public static dynamic GetDefWithDefID(string inDefID, bool inShowErrors = true)
 	{
 		BaseDef def;
 		if (inDefID != null && _defsByID.TryGetValue(inDefID, out def))
 		{
 			return def;
 		}
-		if (!inSilent)
+		if (inShowErrors)
 		{
 			Dbg.LogError("No def with defID " + inDefID);
 		}

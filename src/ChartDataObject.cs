@@ -159,9 +159,9 @@ public class ChartDataObject<TDef, TChart>
 	}
 
 	/// <summary>
-	/// The def with inDefID, or null; a missing def is logged unless inSilent.
+	/// The def with inDefID, or null; a missing def is logged when inShowErrors.
 	/// </summary>
-	public static TDef GetDefWithDefID(string inDefID, bool inSilent = false)
+	public static TDef GetDefWithDefID(string inDefID, bool inShowErrors = true)
 	{
 		TDef def;
 		instance.ReinitDefIDDict(false);
@@ -169,7 +169,7 @@ public class ChartDataObject<TDef, TChart>
 		{
 			return def;
 		}
-		if (!inSilent)
+		if (inShowErrors)
 		{
 			Dbg.LogError(typeof(TChart).Name + ": no def with defID " + inDefID);
 		}
@@ -213,12 +213,12 @@ public class ChartDataObject<TDef, TChart>
 	/// <summary>
 	/// The defs of the given IDs that exist, in the given order.
 	/// </summary>
-	public static List<TDef> GetDefsWithDefIDs(List<string> inDefIDs, bool inSilent = false)
+	public static List<TDef> GetDefsWithDefIDs(List<string> inDefIDs, bool inShowErrors = true)
 	{
 		List<TDef> defs = new List<TDef>();
 		foreach (string defID in inDefIDs)
 		{
-			TDef def = GetDefWithDefID(defID, inSilent);
+			TDef def = GetDefWithDefID(defID, inShowErrors);
 			if (def != null)
 			{
 				defs.Add(def);

@@ -19,6 +19,11 @@ public class CoreBase<T> : MonoBehaviour where T : CoreBase<T>
 /// </summary>
 public class Core : CoreBase<Core>
 {
+	/// <summary>
+	/// The start scene's setting: the level the game logs in in.
+	/// </summary>
+	private const string LoginLevelID = "1000";
+
 	private readonly List<MonoBehaviour> _managers = new List<MonoBehaviour>();
 	private SplashError _errorAfterReset = SplashError.NONE;
 
@@ -49,11 +54,42 @@ public class Core : CoreBase<Core>
 
 		// The managers in the order their code implies; each one's Init runs to its end before the
 		// next, and an error shown on the splash stops the boot until Retry resets the core.
-		CreateManager<GlobalSettingsManager>();
+		GlobalSettingsManager settings = CreateManager<GlobalSettingsManager>();
+		settings.loginLevelID = LoginLevelID;
 		CreateManager<ChartDataManager>();
+		GameObject network = CreateManager<NetworkManager>().gameObject;
+		network.AddComponent<AvatarXtHandler>();
+		network.AddComponent<BuddyXtHandler>();
+		network.AddComponent<ClothingXtHandler>();
+		network.AddComponent<CreateAccountXtHandler>();
+		network.AddComponent<JagXtHandler>();
+		network.AddComponent<MinigameXtHandler>();
+		network.AddComponent<PetXtHandler>();
+		network.AddComponent<RoomXtHandler>();
+		network.AddComponent<PartyHandler>();
+		network.AddComponent<DenXtHandler>();
+		network.AddComponent<UserCommXtHandler>();
+		network.AddComponent<UserVarHandler>();
+		network.AddComponent<IAPXtHandler>();
+		network.AddComponent<GiftHandler>();
+		network.AddComponent<TradeXtHandler>();
+		CreateManager<RealServerManager>();
+		CreateManager<FakeServerManager>();
 		CreateManager<BundleManager>();
+		CreateManager<AudioManager>();
 		CreateManager<LevelManager>();
 		CreateManager<WindowManager>();
+		CreateManager<PlatformManager>();
+		CreateManager<AnalyticsManager>();
+		CreateManager<StoreManager>();
+		CreateManager<IAPManager>();
+		CreateManager<PartyManager>();
+		CreateManager<PostPVPManager>();
+		CreateManager<AccountListManager>();
+		CreateManager<BuddyManager>();
+		CreateManager<AvatarManager>();
+		CreateManager<TouchManager>();
+		CreateManager<GameUIManager>();
 		for (int i = 1; i < _managers.Count; i++)
 		{
 			yield return StartCoroutine((IEnumerator)_managers[i].GetType().GetMethod("Init").Invoke(_managers[i], null));
@@ -68,6 +104,11 @@ public class Core : CoreBase<Core>
 		isResetting = false;
 		loaded = true;
 		Dbg.Log("Core loaded");
+
+		// The login level comes in behind the splash, then the splash makes way for the login window.
+		yield return StartCoroutine(SingletonManagerBase<LevelManager>.instance.LoadLevel(settings.loginLevelID));
+		SingletonManagerBase<SplashManager>.instance.Close();
+		WindowManager.OpenWindow("UI_Window_Account_Login");
 	}
 
 	private T CreateManager<T>() where T : SingletonManagerBase<T>

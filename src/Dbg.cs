@@ -10,6 +10,11 @@ public static class Dbg
 		Debug.Log(inMessage);
 	}
 
+	public static void LogError(object inMessage, Object inContext)
+	{
+		Debug.LogError(inMessage, inContext);
+	}
+
 	public static void LogWarning(object inMessage)
 	{
 		Debug.LogWarning(inMessage);

@@ -25,7 +25,7 @@ public class DebugChartData : ChartDataObject<DebugDef, DebugChartData>
 	/// </summary>
 	public static bool GetBoolWithDefID(string inDefID, bool inDefaultValueIfDefNotFound = false)
 	{
-		DebugDef def = GetDefWithDefID(inDefID);
+		DebugDef def = GetDefWithDefID(inDefID, false);
 		if (def == null)
 		{
 			return inDefaultValueIfDefNotFound;

@@ -816,7 +816,7 @@ public class DenItem : DenItemBase
     {
         if (SingletonManagerBase<DenManager>.instance.Customizing ||
         Avatar_Local.instance == null ||
-        Avatar_Local.instance.Mover.State != AvatarMover.EState.ACTIVE)
+        Avatar_Local.instance.Mover.State != ActorMoverState.MoveInWorld)
         {
             return;
         }
@@ -833,7 +833,7 @@ public class DenItem : DenItemBase
     {
         if (SingletonManagerBase<DenManager>.instance.Customizing ||
             Avatar_Local.instance == null ||
-            Avatar_Local.instance.Mover.State != AvatarMover.EState.ACTIVE)
+            Avatar_Local.instance.Mover.State != ActorMoverState.MoveInWorld)
         {
             return;
         }

@@ -1,4 +1,3 @@
-using com.equilibrium;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -43,6 +43,7 @@ public class DenManager : SingletonManagerBase<DenManager>
 	
 	public	 bool		Customizing				{ get { return _customizing; } }
 	public   bool		upgradeable				{ get { return _upgradeable; } }
+	public   bool		loaded					{ get { return _currentTier >= 0; } }
 	public static bool	MyDen					{ get { return (NetworkManager.IsFakeServerMode) || (SingletonManagerBase<LevelManager>.instance.DenUserName == UserInfo.Me.UserName); } }
 	
 	public override void MStart()

@@ -22,7 +22,7 @@ public class EBookSplash : ManagedBehaviour
 		base.MStart();
 		// Run on another object's coroutine host, so the wait continues even if this object is
 		// deactivated.
-		SYBEVAN.instance.StartCoroutine( RegisterWithHUD() );
+		GCR.instance.StartCoroutine( RegisterWithHUD() );
 	}
 	
 	//===========================================================================================================================

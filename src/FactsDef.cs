@@ -14,3 +14,10 @@ public class FactsDef : BaseDef
 		localizedNameID = LoadString("LocalizedName");
 	}
 }
+
+/// <summary>
+/// The facts offered in offline mode.
+/// </summary>
+public class FactsChartData : ChartDataObject<FactsDef, FactsChartData>
+{
+}

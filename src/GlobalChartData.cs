@@ -29,25 +29,25 @@ public class GlobalChartData : ChartDataObject<GlobalDef, GlobalChartData>
 {
 	public static int GetIntWithDefID(string inDefID, int inDefault = 0)
 	{
-		GlobalDef def = GetDefWithDefID(inDefID, true);
+		GlobalDef def = GetDefWithDefID(inDefID, false);
 		return def == null ? inDefault : def.intValue;
 	}
 
 	public static float GetFloatWithDefID(string inDefID, float inDefault = 0f)
 	{
-		GlobalDef def = GetDefWithDefID(inDefID, true);
+		GlobalDef def = GetDefWithDefID(inDefID, false);
 		return def == null ? inDefault : def.floatValue;
 	}
 
 	public static string GetStringWithDefID(string inDefID, string inDefault = "")
 	{
-		GlobalDef def = GetDefWithDefID(inDefID, true);
+		GlobalDef def = GetDefWithDefID(inDefID, false);
 		return def == null ? inDefault : def.stringValue;
 	}
 
 	public static bool GetBoolWithDefID(string inDefID, bool inDefault = false)
 	{
-		GlobalDef def = GetDefWithDefID(inDefID, true);
+		GlobalDef def = GetDefWithDefID(inDefID, false);
 		return def == null ? inDefault : def.boolValue;
 	}
 }

@@ -14,6 +14,14 @@ public class IAPDef : BaseDef
 	public string movieRef;
 	public List<string> bundlePackRefArray = new List<string>();
 
+	/// <summary>
+	/// The billing service's item for productID; null when billing does not know it.
+	/// </summary>
+	public PurchasableItem purchaseableItem
+	{
+		get { return Unibill.Unibiller.GetPurchasableItemById(productID); }
+	}
+
 	public override void LoadEntry()
 	{
 		base.LoadEntry();

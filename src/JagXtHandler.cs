@@ -174,7 +174,7 @@ public class JagXtHandler : XtHandlerBase
 
 			// A UserInfo is created only for real user senders. Other sender types carry a name
 			// with no player behind it.
-			if (senderType == JagInfo.JagSenderType.User)
+			if (senderType == JagInfo.JagSenderType.USER)
 			{
 				UserInfo.Create(senderUserName, userNameStatus);
 			}
@@ -254,7 +254,7 @@ public class JagXtHandler : XtHandlerBase
 		UserNameStatus userNameStatus = (UserNameStatus)int.Parse(data[12]);
 		LanguageId senderLanguageId = (LanguageId)int.Parse(data[13]);
 		
-		if (senderType == JagInfo.JagSenderType.User)
+		if (senderType == JagInfo.JagSenderType.USER)
 		{
 			UserInfo.Create(senderUserName, userNameStatus);
 		}

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 /// <summary>
 /// The kinds of custom keyboard layout.
 /// </summary>
@@ -19,7 +22,22 @@ public class KeyboardManager : SingletonManagerBase<KeyboardManager>
 		get { return instance != null; }
 	}
 
+	public GameObject chatchatKeyboardBackground;
+	public UI_Keyboard_Skin activeSkin;
+	public List<KeyboardKeyInfo> specialKeys = new List<KeyboardKeyInfo>();
+
 	public bool IsOpen { get; private set; }
+
+	/// <summary>
+	/// Puts the active skin's texture for each special key's icon on that key.
+	/// </summary>
+	public void ApplyActiveSkin()
+	{
+		for (int i = 0; i < specialKeys.Count; i++)
+		{
+			specialKeys[i].icon.mainTexture = activeSkin.GetTextureForSkinID(specialKeys[i].skinIconID);
+		}
+	}
 
 	public void Close()
 	{

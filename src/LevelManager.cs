@@ -3,10 +3,11 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Loads the levels: a level is its def's bundle, brought in behind the loading screen. Posts
-/// "LevelLoaded" for every level and "FirstWorldInit" the first time a world level loads.
+/// Loads the levels: a level is its def's bundle, brought in behind the loading screen, with the HUD
+/// and the player's avatar in every level but the login one. Posts "LevelLoaded" for every level
+/// and "FirstWorldInit" the first time a world level loads.
 /// </summary>
-public class LevelManager : SingletonManagerBase<LevelManager>
+public partial class LevelManager : SingletonManagerBase<LevelManager>
 {
 	public static bool mainSceneLoaded;
 	public static bool IsLoading;
@@ -31,7 +32,7 @@ public class LevelManager : SingletonManagerBase<LevelManager>
 	/// </summary>
 	public IEnumerator LoadLevel(string inLevelID)
 	{
-		LevelDef def = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(inLevelID, true) ?? ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefName(inLevelID);
+		LevelDef def = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(inLevelID, false) ?? ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefName(inLevelID);
 		if (def == null)
 		{
 			LogError("No level " + inLevelID);
@@ -62,6 +63,16 @@ public class LevelManager : SingletonManagerBase<LevelManager>
 		mainSceneLoaded = true;
 		levelLoaded = true;
 		levelBase.loaded = true;
+		if (def.levelType == ELevelType.MENU_LOGIN)
+		{
+			WindowManager.CloseWindow("UI_HUD", true);
+		}
+		else
+		{
+			// The player's avatar comes into every level but the login one, at the level's origin.
+			WindowManager.OpenWindow("UI_HUD");
+			yield return GCR.instance.StartCoroutine(AvatarManager.CreateLocal(_level.transform.position, _level.transform.rotation));
+		}
 		IsLoading = false;
 		Log("Level loaded: " + def.defID + " " + def.defName);
 		MessageDispatcher.SendMessage("LevelLoaded", def);
@@ -96,6 +107,14 @@ public class LevelManager : SingletonManagerBase<LevelManager>
 	}
 
 	/// <summary>
+	/// Goes to the den level named inDenLevelName, behind the loading screen when inFade.
+	/// </summary>
+	public void LoadDenLevel(string inDenLevelName, bool inFade)
+	{
+		TeleportToLevel(inDenLevelName, inFade);
+	}
+
+	/// <summary>
 	/// Brings up the loading screen, then calls inOnLoadScreen.
 	/// </summary>
 	public static void FadeToLoadScreen(Action inOnLoadScreen)
@@ -114,4 +133,24 @@ public class LevelManager : SingletonManagerBase<LevelManager>
 	{
 		WindowManager.CloseWindow("UI_Window_Loading");
 	}
+
+	#region Misc
+	/// <summary>
+	/// Joins the party inPartyDefID ("sj") and goes to its level.
+	/// </summary>
+	public void LoadPartyLevel(string inPartyDefID)
+	{
+		PartyDef partyDef = ChartDataObject<PartyDef, PartyChartData>.GetDefWithDefID(inPartyDefID);
+		PartyHandler.RequestJoin(inPartyDefID);
+		TeleportToLevel(partyDef.levelRef);
+	}
+
+	/// <summary>
+	/// Loads inLevelDef again behind the loading screen, e.g. the current level after a day change.
+	/// </summary>
+	public void External_ActuallyLoadLevel(LevelDef inLevelDef)
+	{
+		TeleportToLevel(inLevelDef.defID);
+	}
+	#endregion
 }

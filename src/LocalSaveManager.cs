@@ -1,18 +1,33 @@
 using UnityEngine;
 
 /// <summary>
-/// The game's saved local values, kept in PlayerPrefs and written out on Save.
+/// The game's saved local values, kept in PlayerPrefs. A per-user value is kept under the logged-in
+/// user's name; inSaveNow writes the values out at once.
 /// </summary>
 public static class LocalSaveManager
 {
-	public static bool HasKey(string inKey) { return PlayerPrefs.HasKey(inKey); }
-	public static void DeleteKey(string inKey) { PlayerPrefs.DeleteKey(inKey); }
-	public static string GetString(string inKey, string inDefault = "") { return PlayerPrefs.GetString(inKey, inDefault); }
-	public static void SetString(string inKey, string inValue) { PlayerPrefs.SetString(inKey, inValue); }
-	public static int GetInt(string inKey, int inDefault = 0) { return PlayerPrefs.GetInt(inKey, inDefault); }
-	public static void SetInt(string inKey, int inValue) { PlayerPrefs.SetInt(inKey, inValue); }
-	public static bool GetBool(string inKey, bool inDefault = false) { return PlayerPrefs.GetInt(inKey, inDefault ? 1 : 0) != 0; }
-	public static void SetBool(string inKey, bool inValue) { PlayerPrefs.SetInt(inKey, inValue ? 1 : 0); }
+	private static string Key(string inKey, bool inPerUser)
+	{
+		return inPerUser ? UserInfo.Me.UserName + "." + inKey : inKey;
+	}
+
+	private static void Saved(bool inSaveNow)
+	{
+		if (inSaveNow)
+		{
+			Save(true);
+		}
+	}
+
+	public static bool HasKey(string inKey, bool inPerUser = false) { return PlayerPrefs.HasKey(Key(inKey, inPerUser)); }
+	public static void DeleteKey(string inKey, bool inPerUser = false) { PlayerPrefs.DeleteKey(Key(inKey, inPerUser)); }
+	public static string GetString(string inKey, bool inPerUser) { return GetString(inKey, string.Empty, inPerUser); }
+	public static string GetString(string inKey, string inDefault = "", bool inPerUser = false) { return PlayerPrefs.GetString(Key(inKey, inPerUser), inDefault); }
+	public static void SetString(string inKey, string inValue, bool inPerUser = false, bool inSaveNow = false) { PlayerPrefs.SetString(Key(inKey, inPerUser), inValue); Saved(inSaveNow); }
+	public static int GetInt(string inKey, int inDefault = 0, bool inPerUser = false) { return PlayerPrefs.GetInt(Key(inKey, inPerUser), inDefault); }
+	public static void SetInt(string inKey, int inValue, bool inPerUser = false, bool inSaveNow = false) { PlayerPrefs.SetInt(Key(inKey, inPerUser), inValue); Saved(inSaveNow); }
+	public static bool GetBool(string inKey, bool inDefault = false, bool inPerUser = false) { return PlayerPrefs.GetInt(Key(inKey, inPerUser), inDefault ? 1 : 0) != 0; }
+	public static void SetBool(string inKey, bool inValue, bool inPerUser = false, bool inSaveNow = false) { PlayerPrefs.SetInt(Key(inKey, inPerUser), inValue ? 1 : 0); Saved(inSaveNow); }
 
 	/// <summary>
 	/// Writes the values out. inForce writes even when nothing is known to have changed.

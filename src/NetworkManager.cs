@@ -28,7 +28,8 @@ public enum ServerDeployState
 	/** What eventually gets submitted to iTunes connect. */
 	SUBMISSION,
 	/** What you get on a fresh install. */
-	RELEASE
+	RELEASE,
+	LIVE = RELEASE
 }
 
 public class NetworkManager : SingletonManagerBase<NetworkManager>

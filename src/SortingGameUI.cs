@@ -1,5 +1,4 @@
 using UnityEngine;
-using Services;
 
 /// <summary>
 /// Holds NGUI references for the popups and counters; its handlers have no body.

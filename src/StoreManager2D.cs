@@ -289,7 +289,7 @@ public class StoreManager2D : ManagedBehaviour
 			for ( int i = 0; i < _infos.Count; i++ )
 			{
 				PurchasedItemInfo itemInfo = _infos[i];
-				bool available = StoreManager.AvailableInStore(itemInfo.def);
+				bool available = StoreManager.AvailableInStore((PurchasableDef)itemInfo.def);
 				
 				if( !available )
 				{

@@ -1,4 +1,3 @@
-using FENSANOR.Scripts;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
 using UnityEngine;
-using EVTARO;
 using MiniGames.BestDressed;
 using MiniGames;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameDataDefsInternal;
 
 /// <summary>
 /// Single viewer shared by name tags and spin checkers through the static instance; it is set on

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using FENSANOR.LocClient;
 
 /// <summary>
 /// A row in the debug log list; only button rows take clicks, other rows are greyed out and shown

@@ -3,8 +3,6 @@ using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
-using FENSANOR.LocClient;
-using FENSANOR.Protos;
 using System;
 
 /// <summary>
@@ -461,7 +459,7 @@ public class UI_DenCustomize : UIWindow
     public void BtnClicked_DenItem()
     {
         // Item buttons open only while the avatar is in the walk state.
-        if (Avatar_Local.instance == null || Avatar_Local.instance.Mover.State != Enums.EAvatarMoveState.Walk)
+        if (Avatar_Local.instance == null || Avatar_Local.instance.Mover.State != ActorMoverState.MoveInWorld)
             return;
 
         SharedUtils.SetActiveUI(m_groupItemEdit, true);

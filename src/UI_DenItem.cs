@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using FENSANOR.LocClient;
-using FENSANOR.Protos;
-using FENSANOR.Utils;
 
 [ManagedBehaviourManager("WindowManager")]
 public class UI_DenItem : ManagedBehaviour
@@ -33,7 +30,7 @@ public class UI_DenItem : ManagedBehaviour
         get
         {
             bool inProperState = false;
-            if (Avatar_Local.instance != null && Avatar_Local.instance.Mover != null && Avatar_Local.instance.Mover.State == Enums.EAvatarMoveState.Walk)
+            if (Avatar_Local.instance != null && Avatar_Local.instance.Mover != null && Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld)
                 inProperState = true; ;
 
             return inProperState;

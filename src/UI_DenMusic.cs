@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using FENSANOR.NGUI;
-using FENSANOR.LocClient;
 using UnityEngine;
 
 [ManagedBehaviourManager("WindowManager")]

@@ -88,7 +88,7 @@ public class UI_InteractiveButton : ManagedBehaviour{
 		// Shown only while grounded, within the activation radius, and no more than 5 units above
 		// the button; a button any distance above the avatar passes the height check.
 		bool showButton = AllowButtonTween() && 
-						  Avatar_Local.instance.Mover.State == AvatarMover.MoveState.Grounded && 
+						  Avatar_Local.instance.Mover.State == ActorMoverState.MoveInWorld && 
 						  verticalDistance <= halfSize && 
 						  distance <= activationDistance;
 

@@ -1,4 +1,3 @@
-using pw;
 using System;
 using UnityEngine;
 

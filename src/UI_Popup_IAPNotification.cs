@@ -1,4 +1,3 @@
-using pw;
 using FENSANOR;
 using FENSANOR.NGUI;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using pw;
 using FENSANOR.NGUI;
 
 public class UI_Popup_NeedSapphires : UIPopup

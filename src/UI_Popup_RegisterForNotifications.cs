@@ -1,4 +1,3 @@
-using pw;
 
 using FENSANOR.NGUI;
 using UnityEngine;

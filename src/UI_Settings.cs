@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using FENSANOR.Core;
 using FENSANOR.NGUI;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using ManagedObject;
 using UnityEngine;
 
 [ManagedBehaviourManager("WindowManager")]

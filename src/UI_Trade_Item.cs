@@ -1,4 +1,3 @@
-using ManagedObject;
 using UnityEngine;
 
 [ManagedBehaviourManager("WindowManager")]
@@ -134,7 +133,7 @@ public class UI_Trade_Item : ManagedBehaviour
 
 		if (assigned)
 		{
-			if (inTradeItem.type == TradableType.Avatar)
+			if (inTradeItem.type == TradeItemType.Avatar)
 			{
 				def = AvatarAccessoryChartData.GetDefWithDefID(inTradeItem.defId, true);
 			}

@@ -1,5 +1,4 @@
 using System.Collections;
-using ManagedObject;
 using UnityEngine;
 
 [ManagedBehaviourManager("WindowManager")]

@@ -1,4 +1,3 @@
-using ManagedObject;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ManagedObject;
 using UnityEngine;
 
 [ManagedBehaviourManager("WindowManager")]

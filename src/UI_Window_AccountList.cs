@@ -212,7 +212,7 @@ public class UI_Window_AccountList : UIWindow
 		}
 	}
 
-	public override void Close(bool inForceClose, bool inAnimate)
+	public override void Close(bool inForceClose = false, bool inAnimate = true)
 	{
 		if(inAnimate)
 		{

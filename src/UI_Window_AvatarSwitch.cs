@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using FENSANOR.Serialization;
 
 /// <summary>
 /// Lists the player's avatars as selectable buttons and handles switching, adding and recycling

@@ -1,6 +1,4 @@
 using UnityEngine;
-using FENSANOR.Curricula;
-using FENSANOR.Serialization;
 using CustomDataStructures;
 
 /// <summary>

@@ -155,7 +155,7 @@ public class UI_Window_ParentEmail : UIWindow
         instance = null;
     }
 
-	public override void Close(bool inForceClose, bool inAnimate)
+	public override void Close(bool inForceClose = false, bool inAnimate = true)
 	{
 		base.Close(inForceClose, inAnimate);
 		instance = null;

@@ -1,16 +1,7 @@
-using GooglePlayGames.BasicApi;
-using PlayFab;
 using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SBP.UI;
-using SBX.ScreenTransition;
-using SBP.Debug;
-using SBP.Euphory;
-using SBP.Util;
-using SBC.Model;
-using SBS.Misc;
 
 public class UI_Window_RecycleItem : FENSANOR.NGUI.UIWindow
 {

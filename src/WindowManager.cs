@@ -5,27 +5,40 @@ using FENSANOR.NGUI;
 using UnityEngine;
 
 /// <summary>
+/// A popup waiting its turn, or shown: the window it opens and what it shows.
+/// </summary>
+public class PopupWindow
+{
+	public string windowID;
+	public string body;
+	public string title;
+	public Action<string> callback;
+	public string yesText;
+	public string noText;
+}
+
+/// <summary>
 /// Opens, finds and closes the UI's windows by id (the window's prefab name), and shows the queued
 /// popups one at a time: a queued popup opens once the one before it has closed.
 /// </summary>
-public class WindowManager : SingletonManagerBase<WindowManager>
+public partial class WindowManager : SingletonManagerBase<WindowManager>
 {
-	private class QueuedPopup
-	{
-		public string windowID;
-		public string body;
-		public string title;
-		public Action<string> callback;
-		public string yesText;
-		public string noText;
-	}
-
 	private const string PopupOK = "UI_Popup_OK";
 	private const string PopupYesNo = "UI_Popup_YesNo";
 
+	public GameObject uiActorPrefab;
+	public GameObject uiActorLoadingPrefab;
+
 	private readonly Dictionary<string, UIWindow> _windows = new Dictionary<string, UIWindow>();
-	private readonly Queue<QueuedPopup> _popupQueue = new Queue<QueuedPopup>();
+	private readonly Queue<PopupWindow> _popupQueue = new Queue<PopupWindow>();
 	private UIWindow _queuedPopupOpen;
+
+	public override IEnumerator Init()
+	{
+		uiActorPrefab = Resources.Load<GameObject>("UI_Actor");
+		uiActorLoadingPrefab = Resources.Load<GameObject>("UI_Actor_LoadingSpiral");
+		yield break;
+	}
 
 	/// <summary>
 	/// The window with inWindowID that has been loaded, open or not; null when there is none.
@@ -150,41 +163,46 @@ public class WindowManager : SingletonManagerBase<WindowManager>
 	}
 
 	#region Popups
-	public static void QueuePopup(string inWindowID)
+	public static PopupWindow QueuePopup(string inWindowID)
 	{
-		instance.Enqueue(new QueuedPopup { windowID = inWindowID });
+		return instance.Enqueue(new PopupWindow { windowID = inWindowID });
 	}
 
-	public static void QueuePopupOK(string inBody, string inTitle, Action<string> inCallback = null, string inButtonText = null)
+	public static PopupWindow QueuePopupOK(string inBody, string inTitle, Action<string> inCallback = null, string inButtonText = null)
 	{
-		instance.Enqueue(new QueuedPopup { windowID = PopupOK, body = inBody, title = inTitle, callback = inCallback, yesText = inButtonText });
+		return instance.Enqueue(new PopupWindow { windowID = PopupOK, body = inBody, title = inTitle, callback = inCallback, yesText = inButtonText });
 	}
 
-	public static void QueuePopupYesNo(string inBody, string inTitle, Action<string> inCallback = null, string inYesText = null, string inNoText = null)
+	public static PopupWindow QueuePopupYesNo(string inBody, string inTitle, Action<string> inCallback = null, string inYesText = null, string inNoText = null)
 	{
-		instance.Enqueue(new QueuedPopup { windowID = PopupYesNo, body = inBody, title = inTitle, callback = inCallback, yesText = inYesText, noText = inNoText });
+		return instance.Enqueue(new PopupWindow { windowID = PopupYesNo, body = inBody, title = inTitle, callback = inCallback, yesText = inYesText, noText = inNoText });
 	}
 
 	/// <summary>
 	/// Shows an OK popup at once, over whatever is open, outside the queue.
 	/// </summary>
-	public static void ShowPopupNowOK(string inBody, string inTitle, Action<string> inCallback = null, string inButtonText = null)
+	public static PopupWindow ShowPopupNowOK(string inBody, string inTitle, Action<string> inCallback = null, string inButtonText = null)
 	{
-		instance.Show(new QueuedPopup { windowID = PopupOK, body = inBody, title = inTitle, callback = inCallback, yesText = inButtonText });
+		PopupWindow popup = new PopupWindow { windowID = PopupOK, body = inBody, title = inTitle, callback = inCallback, yesText = inButtonText };
+		instance.Show(popup);
+		return popup;
 	}
 
-	public static void ShowPopupNowYesNo(string inBody, string inTitle, Action<string> inCallback = null, string inYesText = null, string inNoText = null)
+	public static PopupWindow ShowPopupNowYesNo(string inBody, string inTitle, Action<string> inCallback = null, string inYesText = null, string inNoText = null)
 	{
-		instance.Show(new QueuedPopup { windowID = PopupYesNo, body = inBody, title = inTitle, callback = inCallback, yesText = inYesText, noText = inNoText });
+		PopupWindow popup = new PopupWindow { windowID = PopupYesNo, body = inBody, title = inTitle, callback = inCallback, yesText = inYesText, noText = inNoText };
+		instance.Show(popup);
+		return popup;
 	}
 
-	private void Enqueue(QueuedPopup inPopup)
+	private PopupWindow Enqueue(PopupWindow inPopup)
 	{
 		_popupQueue.Enqueue(inPopup);
 		if (_queuedPopupOpen == null)
 		{
 			ShowNextQueued();
 		}
+		return inPopup;
 	}
 
 	private void ShowNextQueued()
@@ -201,16 +219,16 @@ public class WindowManager : SingletonManagerBase<WindowManager>
 			return;
 		}
 		_queuedPopupOpen = window;
-		window.OnCloseCompleteEvent.AddListener(OnQueuedPopupClosed);
+		window.OnCloseCompleteEvent.AddListener(OnPopupWindowClosed);
 	}
 
-	private void OnQueuedPopupClosed(UIWindow inWindow)
+	private void OnPopupWindowClosed(UIWindow inWindow)
 	{
-		inWindow.OnCloseCompleteEvent.RemoveListener(OnQueuedPopupClosed);
+		inWindow.OnCloseCompleteEvent.RemoveListener(OnPopupWindowClosed);
 		ShowNextQueued();
 	}
 
-	private UIWindow Show(QueuedPopup inPopup)
+	private UIWindow Show(PopupWindow inPopup)
 	{
 		UIWindow window = OpenWindow(inPopup.windowID);
 		UIPopup popup = window as UIPopup;
@@ -231,4 +249,54 @@ public class WindowManager : SingletonManagerBase<WindowManager>
 		return window;
 	}
 	#endregion
+
+	private const string PopupSendAnim = "UI_Popup_SendAnim";
+
+	/// <summary>
+	/// Queues the envelope animation that confirms something was sent (a mail card, a buddy
+	/// request, a gift); inBody is its message, which also tells a buddy request from the rest.
+	/// inSentType names what was sent, for the log.
+	/// </summary>
+	public static PopupWindow QueuePopupSendAnim(string inBody, string inTitle, System.Action<string> inCallback, string inButtonText, string inSentType)
+	{
+		Dbg.Log("WindowManager: send animation for " + inSentType);
+		return instance.Enqueue(new PopupWindow { windowID = PopupSendAnim, body = inBody, title = inTitle, callback = inCallback, yesText = inButtonText });
+	}
+
+	private const string PopupNeedGems = "UI_Popup_NeedGems";
+	private const string PopupNeedSapphires = "UI_Popup_NeedSapphires";
+
+	private GameObject _inventoryItemPrefab;
+
+	/// <summary>
+	/// The tile that inventory, trade and recycle lists make one of per item; loaded the first time.
+	/// </summary>
+	public GameObject inventoryItemPrefab
+	{
+		get
+		{
+			if (_inventoryItemPrefab == null)
+			{
+				_inventoryItemPrefab = Resources.Load<GameObject>("UI_InventoryItem");
+			}
+			return _inventoryItemPrefab;
+		}
+	}
+
+	/// <summary>
+	/// Queues the popup that says the player needs more gems, with buttons to buy gems or play games.
+	/// </summary>
+	public static PopupWindow QueuePopupNeedGems(string inBody, string inTitle)
+	{
+		return instance.Enqueue(new PopupWindow { windowID = PopupNeedGems, body = inBody, title = inTitle });
+	}
+
+	/// <summary>
+	/// Queues the popup that says the player needs more sapphires, with buttons to buy sapphires or
+	/// go on treasure hunts.
+	/// </summary>
+	public static PopupWindow QueuePopupNeedSapphires(string inBody, string inTitle)
+	{
+		return instance.Enqueue(new PopupWindow { windowID = PopupNeedSapphires, body = inBody, title = inTitle });
+	}
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,15 +10,25 @@ public class ChartTests
 	[Fact]
 	public void TheStartLoadsTheChartsAndTheSplashReaches100()
 	{
-		TestGame.Start();
+		TestGame.ClearChartCache();
+		TestGame.Start(1);
+		List<float> progress = new List<float>();
+		string fact = null;
+		while (UI_Splash.instance != null)
+		{
+			progress.Add(UI_Splash.instance.progressBar.value);
+			fact = UI_Splash.instance.labelProgressText.text;
+			Program.Step(1);
+		}
 
-		Assert.Equal(1f, UI_Splash.instance.progressBar.value);
+		Assert.Equal(1f, progress[progress.Count - 1]);
+		Assert.Equal(progress.OrderBy(value => value), progress);
 		Assert.Equal("1.0", ChartDataObject<GlobalDef, GlobalChartData>.GetDefWithDefID("17379").stringValue);
 		Assert.Equal(4, GlobalChartData.GetIntWithDefID("2917"));
 		LevelDef world = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID("1446");
 		Assert.Equal("Levels/World", world.bundleID);
 		Assert.Equal(ELevelType.TUTORIAL, LevelChartData.GetDefWithDefName("tutorial").levelType);
-		Assert.Contains(UI_Splash.instance.labelProgressText.text, new[] { LocalizationChartData.GetString("30001"), LocalizationChartData.GetString("30002") });
+		Assert.Contains(fact, new[] { LocalizationChartData.GetString("30001"), LocalizationChartData.GetString("30002") });
 	}
 
 	[Fact]
@@ -56,7 +68,7 @@ public class ChartTests
 		string content = Path.Combine(Path.GetTempPath(), "game-tests-content");
 		CopyFolder(new Uri(Program.ContentURL).LocalPath, content);
 		File.Delete(Path.Combine(content, "Dev", "charts", "LevelChart.txt"));
-		foreach (string file in Directory.GetFiles(ManifestDef.ChartCacheFolderPath)) File.Delete(file);
+		TestGame.ClearChartCache();
 		Environment.SetEnvironmentVariable("GAME_CONTENT_URL", new Uri(content + Path.DirectorySeparatorChar).AbsoluteUri);
 		try
 		{

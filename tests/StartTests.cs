@@ -7,26 +7,38 @@ using Xunit;
 /// <summary>Starts the game as the host does: Core on a root object, frames stepped.</summary>
 public static class TestGame
 {
-	public static void Start()
+	static TestGame()
+	{
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests");
+	}
+
+	public static void Start(int inFrames = Program.SettleFrames)
 	{
 		Player.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests");
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Program.Start();
-		Program.Step(Program.SettleFrames);
+		Program.Step(inFrames);
+	}
+
+	public static void ClearChartCache()
+	{
+		foreach (string file in Directory.GetFiles(ManifestDef.ChartCacheFolderPath)) File.Delete(file);
 	}
 }
 
 public class StartTests
 {
 	[Fact]
-	public void TheGameBootsToItsSplashScreen()
+	public void TheGameGoesFromItsSplashScreenToTheLoginWindow()
 	{
-		TestGame.Start();
+		TestGame.Start(1);
+		Assert.Contains("[UI_Splash]", Program.Screen());
 
+		Program.Step(Program.SettleFrames);
 		Assert.True(Core.loaded);
-		Assert.NotNull(UI_Splash.instance);
-		Assert.Contains("[UI_Splash]\n  labelPercentage: 100%", Program.Screen());
+		Assert.Null(UI_Splash.instance);
+		Assert.Equal("1000", SingletonManagerBase<LevelManager>.instance.currentLevelID);
+		Assert.True(WindowManager.GetWindow("UI_Window_Account_Login").IsOpen);
 	}
 
 	[Fact]
@@ -48,7 +60,7 @@ public class StartTests
 	[Fact]
 	public void OfflineAnyErrorBecomesNoInternet()
 	{
-		TestGame.Start();
+		TestGame.Start(1);
 		Application.internetReachability = NetworkReachability.NotReachable;
 
 		UI_Splash.instance.ShowErrorPopup(SplashError.TIMEOUT);

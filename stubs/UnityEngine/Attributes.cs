@@ -13,7 +13,12 @@ namespace UnityEngine
 	public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
 	public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
+	public class RequireComponent : Attribute
+	{
+		public readonly Type[] types;
+		public RequireComponent(Type type) { types = new[] { type }; }
+		public RequireComponent(Type a, Type b) { types = new[] { a, b }; }
+	}
 	public class ExecuteInEditMode : Attribute { }
 	public class DisallowMultipleComponent : Attribute { }
 	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }

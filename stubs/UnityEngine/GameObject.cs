@@ -30,6 +30,8 @@ namespace UnityEngine
 
 		public Transform transform { get { return _transform; } }
 		public GameObject gameObject { get { return this; } }
+		/// <summary>The Camera on this object, or null (the engine's old shortcut).</summary>
+		public Camera camera { get { return GetComponent<Camera>(); } }
 		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy
 		{
@@ -54,6 +56,9 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type required in r.types)
+					if (GetComponent(required) == null) AddComponent(required);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c._gameObject = this;
 			_components.Add(c);

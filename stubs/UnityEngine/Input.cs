@@ -65,5 +65,5 @@ namespace UnityEngine
 	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 
 	/// <summary>The keys the game reads (a letter key's value is its lower-case character).</summary>
-	public enum KeyCode { None = 0, X = 'x', Z = 'z' }
+	public enum KeyCode { None = 0, Return = 13, X = 'x', Z = 'z' }
 }

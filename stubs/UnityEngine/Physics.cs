@@ -129,5 +129,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 }

@@ -40,7 +40,11 @@ namespace UnityEngine
 			{
 				GameObject prefab = Prefab(name);
 				Component c = prefab.GetComponent(type);
-				if (c == null) Fill(c = prefab.AddComponent(type), Depth);
+				if (c == null)
+				{
+					c = prefab.AddComponent(type);
+					foreach (Component added in prefab._components.ToArray()) if (added is MonoBehaviour) Fill(added, Depth);
+				}
 				return c;
 			}
 			Object asset = (Object)Activator.CreateInstance(type, true);
@@ -54,7 +58,8 @@ namespace UnityEngine
 			GameObject g = new GameObject(name);
 			g._isAsset = true;
 			Type behaviour = FindBehaviour(name);
-			if (behaviour != null) Fill(g.AddComponent(behaviour), Depth);
+			if (behaviour != null) g.AddComponent(behaviour);
+			foreach (Component c in g._components.ToArray()) if (c is MonoBehaviour) Fill(c, Depth);
 			return g;
 		}
 
@@ -71,6 +76,12 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>Whether the engine serializes values of this type: primitives, strings, enums, engine objects, value types and [Serializable] classes.</summary>
+		static bool Serializable(Type t)
+		{
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsSerializable;
+		}
+
 		/// <summary>Gives each empty serialized component or GameObject field a blank child of its type.</summary>
 		static void Fill(Component c, int depth)
 		{
@@ -83,8 +94,8 @@ namespace UnityEngine
 					object value = f.GetValue(c);
 					if (value is Object existing && existing != null) continue;
 					Type ft = f.FieldType;
-					if (value == null && ft.IsArray) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
-					if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
+					if (value == null && ft.IsArray && Serializable(ft.GetElementType())) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
+					if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && Serializable(ft.GetGenericArguments()[0])) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
 					if (value == null && ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
 					GameObject child;
 					if (ft == typeof(GameObject)) child = new GameObject(f.Name);

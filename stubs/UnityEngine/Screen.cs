@@ -7,6 +7,7 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1024;
 		public static int height { get; set; } = 768;
+		public static float dpi { get; set; }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 	}
 

@@ -6,6 +6,14 @@ namespace FENSANOR.UI
     public static class UIUtils
     {
         /// <summary>
+        /// Tween group numbers that the buttons share.
+        /// </summary>
+        public enum TweenType
+        {
+            ScaleIn
+        }
+
+        /// <summary>
         /// Plays every tween under the given tween's object that shares its group number.
         /// </summary>
         public static void PlayTweenGroup(UITweener tween, bool forward = true, bool startOver = true,

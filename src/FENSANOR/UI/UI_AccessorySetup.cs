@@ -1,4 +1,3 @@
-using Game.Avatar;
 using UnityEngine;
 
 namespace FENSANOR.UI

@@ -1,5 +1,4 @@
 using System.Collections;
-using Game.Avatar;
 using UnityEngine;
 
 namespace FENSANOR.UI

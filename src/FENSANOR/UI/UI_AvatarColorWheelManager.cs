@@ -1,4 +1,3 @@
-using Game.Avatar;
 using FENSANOR.NGUI;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using MiniGames.HorseRace;
 using UnityEngine;
-using GameHelpers;
 
 namespace MiniGames.HorseRace
 {

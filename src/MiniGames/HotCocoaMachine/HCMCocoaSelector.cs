@@ -20,7 +20,7 @@ namespace MiniGames.HotCocoaMachine
 			if (IsShowing == false)
 				return;
 			
-			HCMGameManager gameManager = MiniGames.HotCocoaMachine.MiniGameBase<HCMGameManager>.instance;
+			HCMGameManager gameManager = MiniGames.MiniGameBase<HCMGameManager>.instance;
 			if (gameManager){
 				gameManager.CocoaSelected(inType);
 			}

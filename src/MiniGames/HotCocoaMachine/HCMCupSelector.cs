@@ -1,5 +1,4 @@
 using UnityEngine;
-using MileNix;
 
 namespace MiniGames.HotCocoaMachine
 {
@@ -103,7 +102,7 @@ namespace MiniGames.HotCocoaMachine
 			{
 				_selectedCupColorIndex = inColorIndex;
 				 
-				HCMGameManager gameManager = MiniGames.HotCocoaMachine.MiniGameBase<HCMGameManager>.instance;
+				HCMGameManager gameManager = MiniGames.MiniGameBase<HCMGameManager>.instance;
 				if (gameManager)
 				{
 					gameManager.CupSelected(_selectedCupIndex, _selectedCupColorIndex);

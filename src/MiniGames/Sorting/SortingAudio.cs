@@ -1,5 +1,4 @@
 using UnityEngine;
-using Services;
 
 namespace MiniGames.Sorting
 {

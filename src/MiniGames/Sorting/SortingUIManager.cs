@@ -71,8 +71,8 @@ namespace MiniGames.Sorting
 			if (_game && _game.poolManager)
 			{
 				// Pool sizes cap how many flashups of each kind are expected on screen at once.
-				_game.poolManager.CreatePool(matchFlashupPrefab.gameObject, 4);
-				_game.poolManager.CreatePool(missFlashupPrefab.gameObject, 3);
+				_game.poolManager.CreatePool(matchFlashupPrefab.gameObject, 4, false);
+				_game.poolManager.CreatePool(missFlashupPrefab.gameObject, 3, false);
 			}			
 		}
 		
@@ -253,7 +253,7 @@ namespace MiniGames.Sorting
 		
 			if (howToPlayScreen)
 			{
-				UIUtils.StopTweenGroup(howToPlayScreen, howToPlayTweenGroupIn);
+				UIUtils.StopTweenGroup(howToPlayScreen, howToPlayTweenGroupIn, false);
 				UIUtils.PlayTweenGroup(howToPlayScreen, howToPlayTweenGroupOut);
 			}
 		}
@@ -302,7 +302,7 @@ namespace MiniGames.Sorting
 			
 			if (waveResultsScreen)
 			{
-				UIUtils.StopTweenGroup(waveResultsScreen, waveResultsTweenGroupIn);
+				UIUtils.StopTweenGroup(waveResultsScreen, waveResultsTweenGroupIn, false);
 				UIUtils.PlayTweenGroup(waveResultsScreen, waveResultsTweenGroupOut);
 			}
 		}
@@ -356,7 +356,7 @@ namespace MiniGames.Sorting
 			
 			if (endGameScreen)
 			{
-				UIUtils.StopTweenGroup(endGameScreen, endGameTweenGroupIn);
+				UIUtils.StopTweenGroup(endGameScreen, endGameTweenGroupIn, false);
 				UIUtils.PlayTweenGroup(endGameScreen, endGameTweenGroupOut);
 			}
 		}

@@ -1,0 +1,432 @@
+// Stands in for the game's account store, which its web API and game server share: the users
+// with their avatars and user vars, the tokens that the web login hands out, the redemption codes
+// and the developer logins. Read from the data file (users.json) at the start; every change is
+// kept in memory only.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using LitJson;
+
+/// <summary>
+/// One avatar of a user: its inventory id, def, name and look (the def ids of its colours, pattern
+/// and eyes).
+/// </summary>
+public class Avatar
+{
+	public int invId;
+	public string defID;
+	public string name;
+	public string colorBody1;
+	public string colorBody2;
+	public string colorPattern;
+	public string colorEye;
+	public string pattern;
+	public string eye;
+	public bool eyelashes;
+
+	/// <summary>
+	/// The def and the look in the order the client's avatar messages carry them: def, body colour
+	/// 1 and 2, pattern colour, eye colour, pattern, eyes, eyelashes ("1" or "0").
+	/// </summary>
+	public string[] Look()
+	{
+		return new string[] { defID, colorBody1, colorBody2, colorPattern, colorEye, pattern, eye, eyelashes ? "1" : "0" };
+	}
+}
+
+/// <summary>
+/// One game account.
+/// </summary>
+public class User
+{
+	public int id;
+	public string name;
+	/// <summary>
+	/// The plain password from the data file; null for an account registered through the game
+	/// server, which keeps the hash key and the hash the client sent instead.
+	/// </summary>
+	public string password;
+	public string passwordKey;
+	public string passwordHash;
+	/// <summary>
+	/// The parent's e-mail address; empty when none is known.
+	/// </summary>
+	public string email = string.Empty;
+	public bool guest;
+	public bool suspended;
+	public bool disabled;
+	/// <summary>
+	/// Days until the account expires (hasExpiry): positive while expiring, negative once expired.
+	/// </summary>
+	public bool hasExpiry;
+	public int expiryInDays;
+	public int nameStatus = 2;
+	public int language;
+	public int gems;
+	public int sapphires;
+	public bool canTypeChat = true;
+	public bool denPrivate;
+	public int numLogins;
+	public List<Avatar> avatars = new List<Avatar>();
+	public int avatarInvId;
+	public Dictionary<string, int> userVars = new Dictionary<string, int>();
+	/// <summary>
+	/// The token a saved login uses on the web API (game_auth_token); kept across logins.
+	/// </summary>
+	public string webToken;
+	/// <summary>
+	/// The token the game-server login takes as its password; a new one at every web login.
+	/// </summary>
+	public string gameToken;
+	/// <summary>
+	/// The game-server connection the user is logged in on; null while offline.
+	/// </summary>
+	public GameServer.Session session;
+
+	/// <summary>
+	/// The avatar with avatarInvId, else the first; null for a user without avatars.
+	/// </summary>
+	public Avatar CurrentAvatar
+	{
+		get
+		{
+			Avatar avatar = GetAvatar(avatarInvId);
+			return (avatar != null || avatars.Count == 0) ? avatar : avatars[0];
+		}
+	}
+
+	public Avatar GetAvatar(int inInvId)
+	{
+		return avatars.Find(avatar => avatar.invId == inInvId);
+	}
+
+	public bool CheckPassword(string inPassword)
+	{
+		if (password != null)
+		{
+			return password == inPassword;
+		}
+		return passwordHash != null && Accounts.Md5Hex(passwordKey + inPassword) == passwordHash;
+	}
+}
+
+/// <summary>
+/// A code that can be redeemed once, for gems.
+/// </summary>
+public class Code
+{
+	public string code;
+	public int gems;
+	public bool redeemed;
+}
+
+/// <summary>
+/// The server's state: the settings, users, codes and developers of the data file, as changed
+/// since the start. Callers hold sync while they read or change it.
+/// </summary>
+public class Accounts
+{
+	public readonly object sync = new object();
+
+	/// <summary>
+	/// The client version the server accepts; empty accepts any.
+	/// </summary>
+	public string clientVersion = string.Empty;
+	/// <summary>
+	/// While set, the web API answers that no game server is available.
+	/// </summary>
+	public bool maintenance;
+	public int chartVersion;
+	public int shard = 1;
+	public int maxRoomUsers = 20;
+	/// <summary>
+	/// The levels that have rooms: level def name to level def id.
+	/// </summary>
+	public readonly Dictionary<string, string> levels = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+	/// <summary>
+	/// How a user var changes (0 any value, 1 counter, 2 bit field, 3 highest score); a var not
+	/// listed takes any value.
+	/// </summary>
+	public readonly Dictionary<string, int> userVarTypes = new Dictionary<string, int>();
+
+	private readonly Dictionary<string, User> _usersByName = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
+	private readonly Dictionary<string, Code> _codes = new Dictionary<string, Code>(StringComparer.OrdinalIgnoreCase);
+	private readonly Dictionary<string, string> _developers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+	private int _nextUserId = 1;
+
+	#region Data file
+
+	public static Accounts Load(string inPath)
+	{
+		JsonData data = JsonMapper.ToObject(File.ReadAllText(inPath));
+		Accounts accounts = new Accounts();
+		accounts.clientVersion = ReadString(data, "clientVersion", accounts.clientVersion);
+		accounts.maintenance = ReadBool(data, "maintenance", false);
+		accounts.chartVersion = ReadInt(data, "chartVersion", 0);
+		accounts.shard = ReadInt(data, "shard", accounts.shard);
+		accounts.maxRoomUsers = ReadInt(data, "maxRoomUsers", accounts.maxRoomUsers);
+		foreach (string key in Keys(data, "levels"))
+		{
+			accounts.levels[key] = (string)data["levels"][key];
+		}
+		foreach (string key in Keys(data, "userVarTypes"))
+		{
+			accounts.userVarTypes[key] = (int)data["userVarTypes"][key];
+		}
+		foreach (JsonData entry in Items(data, "users"))
+		{
+			accounts.Add(ReadUser(entry));
+		}
+		foreach (JsonData entry in Items(data, "codes"))
+		{
+			Code code = new Code();
+			code.code = (string)entry["code"];
+			code.gems = ReadInt(entry, "gems", 0);
+			code.redeemed = ReadBool(entry, "redeemed", false);
+			accounts._codes[code.code] = code;
+		}
+		foreach (JsonData entry in Items(data, "developers"))
+		{
+			accounts._developers[(string)entry["name"]] = (string)entry["password"];
+		}
+		return accounts;
+	}
+
+	private static User ReadUser(JsonData inEntry)
+	{
+		User user = new User();
+		user.id = ReadInt(inEntry, "id", 0);
+		user.name = (string)inEntry["name"];
+		user.password = ReadString(inEntry, "password", null);
+		user.email = ReadString(inEntry, "email", user.email);
+		user.guest = ReadBool(inEntry, "guest", false);
+		user.suspended = ReadBool(inEntry, "suspended", false);
+		user.disabled = ReadBool(inEntry, "disabled", false);
+		user.hasExpiry = inEntry.ContainsKey("expiryInDays");
+		user.expiryInDays = ReadInt(inEntry, "expiryInDays", 0);
+		user.nameStatus = ReadInt(inEntry, "nameStatus", user.nameStatus);
+		user.language = ReadInt(inEntry, "language", 0);
+		user.gems = ReadInt(inEntry, "gems", 0);
+		user.sapphires = ReadInt(inEntry, "sapphires", 0);
+		user.canTypeChat = ReadBool(inEntry, "canTypeChat", true);
+		user.webToken = ReadString(inEntry, "token", null);
+		foreach (JsonData entry in Items(inEntry, "avatars"))
+		{
+			Avatar avatar = new Avatar();
+			avatar.invId = ReadInt(entry, "invId", user.avatars.Count + 1);
+			avatar.defID = ReadString(entry, "defID", string.Empty);
+			avatar.name = ReadString(entry, "name", string.Empty);
+			avatar.colorBody1 = ReadString(entry, "colorBody1", string.Empty);
+			avatar.colorBody2 = ReadString(entry, "colorBody2", string.Empty);
+			avatar.colorPattern = ReadString(entry, "colorPattern", string.Empty);
+			avatar.colorEye = ReadString(entry, "colorEye", string.Empty);
+			avatar.pattern = ReadString(entry, "pattern", string.Empty);
+			avatar.eye = ReadString(entry, "eye", string.Empty);
+			avatar.eyelashes = ReadBool(entry, "eyelashes", false);
+			user.avatars.Add(avatar);
+		}
+		user.avatarInvId = ReadInt(inEntry, "avatarInvId", user.avatars.Count > 0 ? user.avatars[0].invId : 0);
+		foreach (string key in Keys(inEntry, "userVars"))
+		{
+			user.userVars[key] = (int)inEntry["userVars"][key];
+		}
+		return user;
+	}
+
+	private static IEnumerable<string> Keys(JsonData inData, string inKey)
+	{
+		return inData.ContainsKey(inKey) ? inData[inKey].Keys : new string[0];
+	}
+
+	private static IEnumerable<JsonData> Items(JsonData inData, string inKey)
+	{
+		List<JsonData> items = new List<JsonData>();
+		if (inData.ContainsKey(inKey))
+		{
+			for (int i = 0; i < inData[inKey].Count; i++)
+			{
+				items.Add(inData[inKey][i]);
+			}
+		}
+		return items;
+	}
+
+	private static string ReadString(JsonData inData, string inKey, string inDefault)
+	{
+		return inData.ContainsKey(inKey) ? (string)inData[inKey] : inDefault;
+	}
+
+	private static int ReadInt(JsonData inData, string inKey, int inDefault)
+	{
+		return inData.ContainsKey(inKey) ? (int)inData[inKey] : inDefault;
+	}
+
+	private static bool ReadBool(JsonData inData, string inKey, bool inDefault)
+	{
+		return inData.ContainsKey(inKey) ? (bool)inData[inKey] : inDefault;
+	}
+
+	#endregion
+
+	#region Users
+
+	public User GetUser(string inName)
+	{
+		User user;
+		return (inName != null && _usersByName.TryGetValue(inName, out user)) ? user : null;
+	}
+
+	public User GetUserById(int inId)
+	{
+		foreach (User user in _usersByName.Values)
+		{
+			if (user.id == inId)
+			{
+				return user;
+			}
+		}
+		return null;
+	}
+
+	private void Add(User inUser)
+	{
+		if (inUser.id <= 0)
+		{
+			inUser.id = _nextUserId;
+		}
+		_nextUserId = Math.Max(_nextUserId, inUser.id + 1);
+		_usersByName[inUser.name] = inUser;
+	}
+
+	/// <summary>
+	/// A new guest account, named "guest-" and its id (guest names hold a '-', which registered
+	/// names never do), with one avatar of the def and the three name parts, and a web token.
+	/// </summary>
+	public User CreateGuest(string inAvatarDefID, string inName1, string inName2, string inName3)
+	{
+		User user = new User();
+		user.id = _nextUserId;
+		user.name = "guest-" + user.id;
+		user.guest = true;
+		Avatar avatar = new Avatar();
+		avatar.invId = 1;
+		avatar.defID = inAvatarDefID;
+		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
+		avatar.colorBody1 = avatar.colorBody2 = avatar.colorPattern = avatar.colorEye = avatar.pattern = avatar.eye = string.Empty;
+		user.avatars.Add(avatar);
+		user.avatarInvId = avatar.invId;
+		user.webToken = NewToken();
+		Add(user);
+		return user;
+	}
+
+	public void Rename(User inUser, string inNewName)
+	{
+		_usersByName.Remove(inUser.name);
+		inUser.name = inNewName;
+		_usersByName[inNewName] = inUser;
+	}
+
+	/// <summary>
+	/// A name a player may register: 3 to 20 letters, digits or '_'.
+	/// </summary>
+	public static bool IsNameValid(string inName)
+	{
+		if (inName == null || inName.Length < 3 || inName.Length > 20)
+		{
+			return false;
+		}
+		foreach (char c in inName)
+		{
+			if (!char.IsLetterOrDigit(c) && c != '_')
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Three free names made from inName and a number.
+	/// </summary>
+	public List<string> SuggestNames(string inName)
+	{
+		List<string> names = new List<string>();
+		for (int n = 1; names.Count < 3; n++)
+		{
+			if (GetUser(inName + n) == null)
+			{
+				names.Add(inName + n);
+			}
+		}
+		return names;
+	}
+
+	/// <summary>
+	/// The var's value after a change of inValue, by its type: any value replaces, a counter adds,
+	/// a bit field sets bit inValue, a highest score keeps the higher.
+	/// </summary>
+	public int ApplyUserVar(string inDefID, int inCurrent, int inValue)
+	{
+		int type;
+		userVarTypes.TryGetValue(inDefID, out type);
+		switch (type)
+		{
+			case 1:
+				return inCurrent + inValue;
+			case 2:
+				return inCurrent | (1 << inValue);
+			case 3:
+				return Math.Max(inCurrent, inValue);
+			default:
+				return inValue;
+		}
+	}
+
+	#endregion
+
+	#region Codes and developers
+
+	public Code GetCode(string inCode)
+	{
+		Code code;
+		return _codes.TryGetValue(inCode, out code) ? code : null;
+	}
+
+	/// <summary>
+	/// Whether inPasswordHash is the lowercase hex SHA-1 of the developer's password.
+	/// </summary>
+	public bool CheckDeveloper(string inName, string inPasswordHash)
+	{
+		string password;
+		if (inName == null || !_developers.TryGetValue(inName, out password))
+		{
+			return false;
+		}
+		return Hex(SHA1.HashData(Encoding.UTF8.GetBytes(password))) == inPasswordHash;
+	}
+
+	#endregion
+
+	public static string NewToken()
+	{
+		return Guid.NewGuid().ToString("N");
+	}
+
+	public static string Md5Hex(string inText)
+	{
+		return Hex(MD5.HashData(Encoding.UTF8.GetBytes(inText)));
+	}
+
+	private static string Hex(byte[] inBytes)
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (byte b in inBytes)
+		{
+			sb.Append(b.ToString("x2"));
+		}
+		return sb.ToString();
+	}
+}

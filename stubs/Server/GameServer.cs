@@ -1,0 +1,823 @@
+// Stands in for the game's game server: TCP on 127.0.0.1, one UTF-8 text message per line, in the
+// protocol that the client's RealServerManager speaks (its header comment gives it). It sends the
+// connection's hash key, takes the login (the game zone with the user name and the game auth token
+// that the web login handed out, or the account zone with empty ones), then answers the extension
+// requests from the request's own values and the state in memory, in the field layout that the
+// client's handlers (the *XtHandler classes) read. Players in the same room see each other appear,
+// move, talk and leave.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using LitJson;
+
+public class GameServer
+{
+	public const string GAME_ZONE = "fensanorLogin";
+	public const string ACCOUNT_ZONE = "fensanorAccountZone";
+
+	// The client's LoginStatus values that the login reply uses.
+	private const int LOGIN_SUCCESS = 0;
+	private const int LOGIN_USER_NAME_INVALID = 3;
+	private const int LOGIN_SUSPENDED = 6;
+	private const int LOGIN_ACCOUNT_DISABLED = 7;
+	private const int LOGIN_TOKEN_EXPIRED = 11;
+
+	// The client's RegisterAccountStatus values.
+	private const int REGISTER_SUCCESS = 0;
+	private const int REGISTER_EMAIL_INVALID = -2;
+	private const int REGISTER_PASSWORD_INVALID = -4;
+	private const int REGISTER_USER_NAME_INVALID = -5;
+	private const int REGISTER_SERVER_ERROR = -6;
+
+	/// <summary>
+	/// One client connection: its hash key, zone, logged-in user, room, and where its avatar stands.
+	/// </summary>
+	public class Session
+	{
+		public TcpClient client;
+		public StreamWriter writer;
+		public string hashKey;
+		public string zone;
+		public User user;
+		public int sfsUserId;
+		public Room room;
+		public string x = "0";
+		public string y = "0";
+		public string z = "0";
+		public string rotation = "0";
+		public string actionDefID = "0";
+		public bool ended;
+	}
+
+	/// <summary>
+	/// A room of a level, named as the client names it ("World#1", "Tutorial|ffmName"); it lasts
+	/// while someone is in it.
+	/// </summary>
+	public class Room
+	{
+		public string name;
+		public string levelName;
+		public string levelDefID;
+		public int id;
+		public bool isPrivate;
+		public int shard;
+		public readonly List<Session> members = new List<Session>();
+	}
+
+	private readonly Accounts _accounts;
+	private readonly TcpListener _listener;
+	private readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>(StringComparer.OrdinalIgnoreCase);
+	private int _nextSfsUserId = 1;
+	private int _nextRoomId = 1;
+	private int _gemSerial = 1;
+
+	public int Port { get { return ((IPEndPoint)_listener.LocalEndpoint).Port; } }
+
+	public GameServer(Accounts inAccounts, int inPort)
+	{
+		_accounts = inAccounts;
+		_listener = new TcpListener(IPAddress.Loopback, inPort);
+	}
+
+	#region Connections
+
+	public void Start()
+	{
+		_listener.Start();
+		Thread thread = new Thread(AcceptClients);
+		thread.IsBackground = true;
+		thread.Start();
+	}
+
+	public void Stop()
+	{
+		_listener.Stop();
+	}
+
+	private void AcceptClients()
+	{
+		while (true)
+		{
+			TcpClient client;
+			try
+			{
+				client = _listener.AcceptTcpClient();
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			Session session = new Session();
+			session.client = client;
+			Thread thread = new Thread(() => Run(session));
+			thread.IsBackground = true;
+			thread.Start();
+		}
+	}
+
+	/// <summary>
+	/// Runs on the connection's own thread: sends the hash key, then handles each line until the
+	/// connection ends.
+	/// </summary>
+	private void Run(Session inSession)
+	{
+		try
+		{
+			NetworkStream stream = inSession.client.GetStream();
+			StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+			lock (_accounts.sync)
+			{
+				inSession.writer = new StreamWriter(stream, new UTF8Encoding(false));
+				inSession.writer.NewLine = "\n";
+				inSession.writer.AutoFlush = true;
+				inSession.hashKey = Accounts.NewToken().Substring(0, 16);
+				Write(inSession, "%sys%key%" + inSession.hashKey + "%");
+			}
+			string line;
+			while ((line = reader.ReadLine()) != null)
+			{
+				lock (_accounts.sync)
+				{
+					if (inSession.ended)
+					{
+						break;
+					}
+					try
+					{
+						Receive(inSession, line);
+					}
+					catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+					{
+						// A request with missing or malformed fields gets no answer.
+						Log("bad message " + line + ": " + e.Message);
+					}
+				}
+			}
+		}
+		catch (Exception e)
+		{
+			if (!(e is IOException || e is ObjectDisposedException))
+			{
+				Log("connection error: " + e);
+			}
+		}
+		lock (_accounts.sync)
+		{
+			End(inSession);
+		}
+	}
+
+	/// <summary>
+	/// Ends the connection once: the user leaves its room and goes offline.
+	/// </summary>
+	private void End(Session inSession)
+	{
+		if (inSession.ended)
+		{
+			return;
+		}
+		inSession.ended = true;
+		LeaveRoom(inSession);
+		if (inSession.user != null && inSession.user.session == inSession)
+		{
+			inSession.user.session = null;
+			Log(inSession.user.name + " logged out");
+		}
+		inSession.client.Close();
+	}
+
+	private void Write(Session inSession, string inLine)
+	{
+		if (inSession.ended)
+		{
+			return;
+		}
+		try
+		{
+			inSession.writer.WriteLine(inLine);
+		}
+		catch (Exception)
+		{
+			End(inSession);
+		}
+	}
+
+	/// <summary>
+	/// Sends an extension message, "%xt%cmd%roomId%field%...%", with the id of the receiver's room
+	/// (-1 outside a room).
+	/// </summary>
+	private void Send(Session inSession, string inCmd, params string[] inFields)
+	{
+		StringBuilder sb = new StringBuilder("%xt%");
+		sb.Append(inCmd).Append('%').Append(inSession.room != null ? inSession.room.id : -1).Append('%');
+		foreach (string field in inFields)
+		{
+			sb.Append(field).Append('%');
+		}
+		Write(inSession, sb.ToString());
+	}
+
+	/// <summary>
+	/// Sends to everyone in the sender's room, the sender included unless inOthersOnly.
+	/// </summary>
+	private void SendToRoom(Session inSender, bool inOthersOnly, string inCmd, params string[] inFields)
+	{
+		if (inSender.room == null)
+		{
+			if (!inOthersOnly)
+			{
+				Send(inSender, inCmd, inFields);
+			}
+			return;
+		}
+		foreach (Session member in inSender.room.members.ToArray())
+		{
+			if (!inOthersOnly || member != inSender)
+			{
+				Send(member, inCmd, inFields);
+			}
+		}
+	}
+
+	/// <summary>
+	/// "a%b%%c%" gives a, b, an empty field and c: one closing '%' ends the message.
+	/// </summary>
+	private static string[] SplitFields(string inText)
+	{
+		if (inText.EndsWith("%"))
+		{
+			inText = inText.Substring(0, inText.Length - 1);
+		}
+		return inText.Split('%');
+	}
+
+	private static void Log(string inText)
+	{
+		Console.Error.WriteLine("[game] " + inText);
+	}
+
+	#endregion
+
+	#region Messages
+
+	private void Receive(Session inSession, string inLine)
+	{
+		if (inLine.StartsWith("%sys%login%"))
+		{
+			string[] fields = SplitFields(inLine.Substring(11));
+			Login(inSession, fields[0], fields.Length > 1 ? fields[1] : string.Empty, fields.Length > 2 ? fields[2] : string.Empty);
+		}
+		else if (inLine.StartsWith("%xt%"))
+		{
+			// ext, cmd, roomId, then the parameters.
+			string[] fields = SplitFields(inLine.Substring(4));
+			if (fields.Length >= 3)
+			{
+				string[] parameters = new string[fields.Length - 3];
+				Array.Copy(fields, 3, parameters, 0, parameters.Length);
+				Request(inSession, fields[1], parameters);
+			}
+		}
+		// "%sys%ka%" (keep-alive) needs no answer; raw "%pub%" messages have no reader in the
+		// client, so nothing is passed on.
+	}
+
+	/// <summary>
+	/// The game zone takes the user name and the game auth token of the user's last web login and
+	/// answers with the login params (as UserInfo.Load reads them); a connection the user had
+	/// before is closed. The account zone takes empty ones, for creating an account.
+	/// </summary>
+	private void Login(Session inSession, string inZone, string inUserName, string inPassword)
+	{
+		inSession.zone = inZone;
+		JsonData reply = new JsonData();
+		reply["_cmd"] = "login";
+		if (inZone == ACCOUNT_ZONE)
+		{
+			reply["status"] = LOGIN_SUCCESS;
+			Write(inSession, reply.ToJson());
+			return;
+		}
+		User user = _accounts.GetUser(inUserName);
+		int status = LOGIN_SUCCESS;
+		if (user == null)
+		{
+			status = LOGIN_USER_NAME_INVALID;
+		}
+		else if (user.gameToken == null || user.gameToken != inPassword)
+		{
+			status = LOGIN_TOKEN_EXPIRED;
+		}
+		else if (user.suspended)
+		{
+			status = LOGIN_SUSPENDED;
+		}
+		else if (user.disabled)
+		{
+			status = LOGIN_ACCOUNT_DISABLED;
+		}
+		reply["status"] = status;
+		if (status != LOGIN_SUCCESS)
+		{
+			Log("login refused for " + inUserName + ": status " + status);
+			Write(inSession, reply.ToJson());
+			return;
+		}
+		if (user.session != null && user.session != inSession)
+		{
+			End(user.session);
+		}
+		inSession.user = user;
+		inSession.sfsUserId = _nextSfsUserId++;
+		user.session = inSession;
+		user.numLogins++;
+		reply["params"] = LoginParams(user, inSession);
+		Write(inSession, reply.ToJson());
+		Log(user.name + " logged in as sfs user " + inSession.sfsUserId);
+	}
+
+	private JsonData LoginParams(User inUser, Session inSession)
+	{
+		JsonData data = new JsonData();
+		data["jamaaTime"] = (long)(DateTime.UtcNow - new DateTime(2015, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+		data["userName"] = inUser.name;
+		data["sfsUserId"] = inSession.sfsUserId;
+		data["dbUserId"] = inUser.id;
+		data["isGuest"] = inUser.guest;
+		data["needsFastPass"] = inUser.avatars.Count == 0;
+		data["accountType"] = 0;
+		data["userNameStatus"] = inUser.nameStatus;
+		data["accountLanguageId"] = inUser.language;
+		data["gems"] = inUser.gems;
+		data["sapphires"] = inUser.sapphires;
+		data["numLogins"] = inUser.numLogins;
+		data["numUnreadJags"] = 0;
+		data["shard"] = _accounts.shard;
+		data["avatarInvId"] = inUser.CurrentAvatar != null ? inUser.CurrentAvatar.invId : 0;
+		data["activeDenRoomInvId"] = 0;
+		data["denPrivate"] = inUser.denPrivate;
+		data["tradeAndGiftingSuspended"] = false;
+		data["canTypeChat"] = inUser.canTypeChat;
+		data["maxAvatars"] = 10;
+		data["maxDenRooms"] = 10;
+		data["maxDenItems"] = 100;
+		data["maxClothingItems"] = 100;
+		JsonData vars = new JsonData();
+		vars.SetJsonType(JsonType.Object);
+		foreach (KeyValuePair<string, int> userVar in inUser.userVars)
+		{
+			vars[userVar.Key] = userVar.Value;
+		}
+		data["userVars"] = vars;
+		foreach (string key in new string[] { "unlockedAvatarDefIds", "unlockedDenRoomDefIds", "purchasedIAPDefIds", "redeemedDailyGiftDefIds", "gifts" })
+		{
+			JsonData empty = new JsonData();
+			empty.SetJsonType(JsonType.Array);
+			data[key] = empty;
+		}
+		return data;
+	}
+
+	/// <summary>
+	/// An extension request. Before a game-zone login only the account requests are answered.
+	/// </summary>
+	private void Request(Session inSession, string inCmd, string[] inParams)
+	{
+		if (inSession.user == null && inCmd != "lcg" && inCmd != "uua")
+		{
+			Log("ignored " + inCmd + " before login");
+			return;
+		}
+		User user = inSession.user;
+		switch (inCmd)
+		{
+			case "al":
+				AnswerAvatarList(inSession, inParams[1]);
+				break;
+			case "ad":
+				AnswerAvatarData(inSession, inParams[0], int.Parse(inParams[1]));
+				break;
+			case "ag":
+				AnswerAvatarGet(inSession, inParams[0]);
+				break;
+			case "ap":
+				Paint(inSession, inParams);
+				break;
+			case "as":
+				SwitchAvatar(inSession, int.Parse(inParams[0]));
+				break;
+			case "iu":
+				Send(inSession, "iu", "1");
+				string[] changed = new string[inParams.Length + 2];
+				changed[0] = user.CurrentAvatar != null ? user.CurrentAvatar.invId.ToString() : "0";
+				changed[1] = user.name;
+				inParams.CopyTo(changed, 2);
+				SendToRoom(inSession, false, "ilc", changed);
+				break;
+			case "zg":
+				List<string> fields = new List<string>();
+				fields.Add(user.userVars.Count.ToString());
+				foreach (KeyValuePair<string, int> userVar in user.userVars)
+				{
+					fields.Add(userVar.Key);
+					fields.Add(userVar.Value.ToString());
+				}
+				Send(inSession, "zg", fields.ToArray());
+				break;
+			case "zs":
+				int current;
+				user.userVars.TryGetValue(inParams[0], out current);
+				user.userVars[inParams[0]] = _accounts.ApplyUserVar(inParams[0], current, int.Parse(inParams[1]));
+				Send(inSession, "zs", inParams[0], user.userVars[inParams[0]].ToString());
+				break;
+			case "rf":
+				Send(inSession, "rf", "1");
+				break;
+			case "rj":
+				JoinRoom(inSession, inParams[0]);
+				break;
+			case "au":
+				Move(inSession, inParams);
+				break;
+			case "aur":
+				inSession.rotation = inParams[0];
+				SendToRoom(inSession, true, "aur", "1", inSession.sfsUserId.ToString(), inParams[0]);
+				break;
+			case "uc":
+				SendToRoom(inSession, false, "uc", inSession.sfsUserId.ToString(), inParams[0], "0");
+				break;
+			case "ua":
+				inSession.actionDefID = inParams[0];
+				SendToRoom(inSession, false, "ua", inSession.sfsUserId.ToString(), inParams[0]);
+				break;
+			case "ue":
+				SendToRoom(inSession, false, "ue", inSession.sfsUserId.ToString(), inParams[0], inParams[1]);
+				break;
+			case "us":
+			case "ucpvp":
+				SendToRoom(inSession, false, inCmd, inSession.sfsUserId.ToString(), inParams[0]);
+				break;
+			case "bl":
+				Send(inSession, "bl", "0", "0", "0");
+				break;
+			case "el":
+				Send(inSession, "el", "0");
+				break;
+			case "sl":
+				Send(inSession, "sl");
+				break;
+			case "dl":
+				user.denPrivate = inParams[0] == "1";
+				Send(inSession, "dl", "1", inParams[0]);
+				break;
+			case "mj":
+				Send(inSession, "mj", "1");
+				Send(inSession, "mg", (_gemSerial++).ToString());
+				break;
+			case "ml":
+				Send(inSession, "ml");
+				break;
+			case "mg":
+				Send(inSession, "mg", (_gemSerial++).ToString());
+				break;
+			case "uua":
+				AnswerUserNameAvailable(inSession, inParams[1]);
+				break;
+			case "uar":
+				RegisterAccount(inSession, inParams);
+				break;
+			case "lcg":
+				CreateGuestAccount(inSession, inParams);
+				break;
+			default:
+				Log("no answer for " + inCmd);
+				break;
+		}
+	}
+
+	#endregion
+
+	#region Avatars
+
+	/// <summary>
+	/// "al": the user name, the avatar count, then inventory id and name of each avatar.
+	/// </summary>
+	private void AnswerAvatarList(Session inSession, string inUserName)
+	{
+		User user = _accounts.GetUser(inUserName);
+		List<string> fields = new List<string>();
+		fields.Add(user != null ? user.name : inUserName);
+		fields.Add(user != null ? user.avatars.Count.ToString() : "0");
+		if (user != null)
+		{
+			foreach (Avatar avatar in user.avatars)
+			{
+				fields.Add(avatar.invId.ToString());
+				fields.Add(avatar.name);
+			}
+		}
+		Send(inSession, "al", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "ad": user name, name bar data, environment, name status, inventory id, the look, the
+	/// avatar's name and an unread field. An unknown avatar gets no answer.
+	/// </summary>
+	private void AnswerAvatarData(Session inSession, string inUserName, int inInvId)
+	{
+		User user = _accounts.GetUser(inUserName);
+		Avatar avatar = (user != null) ? user.GetAvatar(inInvId) : null;
+		if (avatar == null)
+		{
+			Log("ad: no avatar " + inInvId + " of " + inUserName);
+			return;
+		}
+		List<string> fields = new List<string>() { user.name, "0", "0", user.nameStatus.ToString(), avatar.invId.ToString() };
+		fields.AddRange(avatar.Look());
+		fields.Add(avatar.name);
+		fields.Add(string.Empty);
+		Send(inSession, "ad", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "ag": the user name and found (1) or not (0); when found, account type, guide flag, name
+	/// status, the current avatar's inventory id and name, its look, and no accessories.
+	/// </summary>
+	private void AnswerAvatarGet(Session inSession, string inUserName)
+	{
+		User user = _accounts.GetUser(inUserName);
+		Avatar avatar = (user != null) ? user.CurrentAvatar : null;
+		if (avatar == null)
+		{
+			Send(inSession, "ag", inUserName, "0");
+			return;
+		}
+		List<string> fields = new List<string>() { user.name, "1", "0", "0", user.nameStatus.ToString(), avatar.invId.ToString(), avatar.name };
+		fields.AddRange(avatar.Look());
+		fields.Add("0");
+		Send(inSession, "ag", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "ap": the current avatar takes the colours, pattern, eyes and eyelashes sent.
+	/// </summary>
+	private void Paint(Session inSession, string[] inParams)
+	{
+		Avatar avatar = inSession.user.CurrentAvatar;
+		if (avatar == null)
+		{
+			Send(inSession, "ap", "0");
+			return;
+		}
+		avatar.colorBody1 = inParams[0];
+		avatar.colorBody2 = inParams[1];
+		avatar.colorPattern = inParams[2];
+		avatar.colorEye = inParams[3];
+		avatar.pattern = inParams[4];
+		avatar.eye = inParams[5];
+		avatar.eyelashes = inParams[6] == "1";
+		Send(inSession, "ap", "1");
+	}
+
+	/// <summary>
+	/// "as": the user switches to another of its avatars; everyone in the room hears it with the
+	/// new avatar's look and name.
+	/// </summary>
+	private void SwitchAvatar(Session inSession, int inInvId)
+	{
+		Avatar avatar = inSession.user.GetAvatar(inInvId);
+		if (avatar == null)
+		{
+			Send(inSession, "as", "0");
+			return;
+		}
+		inSession.user.avatarInvId = inInvId;
+		List<string> fields = new List<string>() { "1", inSession.sfsUserId.ToString(), avatar.invId.ToString() };
+		fields.AddRange(avatar.Look());
+		fields.Add(avatar.name);
+		SendToRoom(inSession, false, "as", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "ac", a player appearing: sfs user id, position, rotation, current action, user name,
+	/// avatar inventory id and name, the look, an unread field, name status, and an empty mask
+	/// (no optional fields).
+	/// </summary>
+	private string[] AvatarCreateFields(Session inSession)
+	{
+		User user = inSession.user;
+		Avatar avatar = user.CurrentAvatar;
+		List<string> fields = new List<string>() { inSession.sfsUserId.ToString(), inSession.x, inSession.y, inSession.z, inSession.rotation, inSession.actionDefID, user.name };
+		if (avatar != null)
+		{
+			fields.Add(avatar.invId.ToString());
+			fields.Add(avatar.name);
+			fields.AddRange(avatar.Look());
+		}
+		else
+		{
+			fields.AddRange(new string[] { "0", string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "0" });
+		}
+		fields.Add(string.Empty);
+		fields.Add(user.nameStatus.ToString());
+		fields.Add("0");
+		return fields.ToArray();
+	}
+
+	/// <summary>
+	/// "au": the path (node count, then x, y, z of each node), rotation and teleport flag; the last
+	/// node is where the avatar stands. Everyone in the room hears it, the sender too: the client
+	/// skips its own.
+	/// </summary>
+	private void Move(Session inSession, string[] inParams)
+	{
+		int numNodes = int.Parse(inParams[0]);
+		if (numNodes > 0)
+		{
+			inSession.x = inParams[3 * numNodes - 2];
+			inSession.y = inParams[3 * numNodes - 1];
+			inSession.z = inParams[3 * numNodes];
+		}
+		inSession.rotation = inParams[3 * numNodes + 1];
+		string[] fields = new string[inParams.Length + 2];
+		fields[0] = "1";
+		fields[1] = inSession.sfsUserId.ToString();
+		inParams.CopyTo(fields, 2);
+		SendToRoom(inSession, false, "au", fields);
+	}
+
+	#endregion
+
+	#region Rooms
+
+	/// <summary>
+	/// "rj": joins the room named inRoomName, of the level named before its '#' or '|' ('.' for
+	/// '/'). The joiner gets the room ("rj") and then the players already there ("ac"); they get
+	/// the joiner ("ac"). A name after '|' makes a private room, a number after '#' the shard.
+	/// </summary>
+	private void JoinRoom(Session inSession, string inRoomName)
+	{
+		string levelName = inRoomName.Split('#', '|')[0].Replace('.', '/');
+		string levelDefID;
+		if (!_accounts.levels.TryGetValue(levelName, out levelDefID))
+		{
+			Send(inSession, "rj", "0", "No room " + inRoomName);
+			return;
+		}
+		Room room;
+		if (!_rooms.TryGetValue(inRoomName, out room))
+		{
+			room = new Room();
+			room.name = inRoomName;
+			room.levelName = levelName;
+			room.levelDefID = levelDefID;
+			room.id = _nextRoomId++;
+			room.isPrivate = inRoomName.Contains("|");
+			int hash = inRoomName.IndexOf('#');
+			if (hash < 0 || !int.TryParse(inRoomName.Substring(hash + 1), out room.shard))
+			{
+				room.shard = _accounts.shard;
+			}
+		}
+		if (room.members.Count >= _accounts.maxRoomUsers && !room.members.Contains(inSession))
+		{
+			Send(inSession, "rj", "0", "This room is currently full");
+			return;
+		}
+		LeaveRoom(inSession);
+		_rooms[room.name] = room;
+		room.members.Add(inSession);
+		inSession.room = room;
+		inSession.x = inSession.y = inSession.z = inSession.rotation = "0";
+		inSession.actionDefID = "0";
+
+		Avatar avatar = inSession.user.CurrentAvatar;
+		string userCount = room.members.Count.ToString();
+		Send(inSession, "rj", "1", _accounts.chartVersion.ToString(), room.name, room.levelDefID, room.id.ToString(),
+			userCount, _accounts.maxRoomUsers.ToString(), "0", "0",
+			room.isPrivate ? "1" : "0", "0", "0", "0",
+			room.levelName, string.Empty,
+			avatar != null ? avatar.invId.ToString() : "0", userCount, "0", room.shard.ToString());
+		string[] joiner = AvatarCreateFields(inSession);
+		foreach (Session member in room.members.ToArray())
+		{
+			if (member != inSession)
+			{
+				Send(inSession, "ac", AvatarCreateFields(member));
+				Send(member, "ac", joiner);
+			}
+		}
+		Log(inSession.user.name + " joined " + room.name + " (room " + room.id + ", " + userCount + " in it)");
+	}
+
+	/// <summary>
+	/// The others in the room hear the player leave ("ar" with its sfs user id); an empty room
+	/// goes.
+	/// </summary>
+	private void LeaveRoom(Session inSession)
+	{
+		Room room = inSession.room;
+		if (room == null)
+		{
+			return;
+		}
+		room.members.Remove(inSession);
+		inSession.room = null;
+		foreach (Session member in room.members.ToArray())
+		{
+			Send(member, "ar", inSession.sfsUserId.ToString());
+		}
+		if (room.members.Count == 0)
+		{
+			_rooms.Remove(room.name);
+		}
+	}
+
+	#endregion
+
+	#region Accounts
+
+	/// <summary>
+	/// "uua": 1 when the name is free to register; else 0 and three free names made from it, or
+	/// -1 when the name is not valid at all.
+	/// </summary>
+	private void AnswerUserNameAvailable(Session inSession, string inUserName)
+	{
+		if (!Accounts.IsNameValid(inUserName))
+		{
+			Send(inSession, "uua", "-1");
+		}
+		else if (_accounts.GetUser(inUserName) == null)
+		{
+			Send(inSession, "uua", "1");
+		}
+		else
+		{
+			List<string> fields = new List<string>() { "0" };
+			fields.AddRange(_accounts.SuggestNames(inUserName));
+			Send(inSession, "uua", fields.ToArray());
+		}
+	}
+
+	/// <summary>
+	/// "uar": the logged-in guest becomes a registered account with the name, parent e-mail and
+	/// password sent (its hash under this connection's key). On success the answer carries the
+	/// account's new web token, and the connection is closed, so the client logs in again.
+	/// </summary>
+	private void RegisterAccount(Session inSession, string[] inParams)
+	{
+		User user = inSession.user;
+		string userName = inParams[0];
+		string email = inParams[1];
+		string passwordHash = inParams[2];
+		int status = REGISTER_SUCCESS;
+		if (!user.guest)
+		{
+			status = REGISTER_SERVER_ERROR;
+		}
+		else if (!Accounts.IsNameValid(userName) || _accounts.GetUser(userName) != null)
+		{
+			status = REGISTER_USER_NAME_INVALID;
+		}
+		else if (!email.Contains("@"))
+		{
+			status = REGISTER_EMAIL_INVALID;
+		}
+		else if (passwordHash.Length == 0)
+		{
+			status = REGISTER_PASSWORD_INVALID;
+		}
+		if (status != REGISTER_SUCCESS)
+		{
+			Send(inSession, "uar", status.ToString());
+			return;
+		}
+		Log(user.name + " registered as " + userName);
+		_accounts.Rename(user, userName);
+		user.guest = false;
+		user.email = email;
+		user.password = null;
+		user.passwordKey = inSession.hashKey;
+		user.passwordHash = passwordHash;
+		user.webToken = Accounts.NewToken();
+		Send(inSession, "uar", REGISTER_SUCCESS.ToString(), user.webToken);
+		End(inSession);
+	}
+
+	/// <summary>
+	/// "lcg": a new guest account with an avatar of the def and name parts sent. The answer: status
+	/// 0, the account's id, its user name and its web token (for the game_auth_token login).
+	/// </summary>
+	private void CreateGuestAccount(Session inSession, string[] inParams)
+	{
+		User user = _accounts.CreateGuest(inParams[2], inParams[3], inParams[4], inParams[5]);
+		Log("guest account " + user.name + " created");
+		Send(inSession, "lcg", "0", user.id.ToString(), user.name, user.webToken);
+	}
+
+	#endregion
+}
