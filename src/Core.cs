@@ -31,6 +31,23 @@ public class Core : CoreBase<Core>
 	{
 		instance = this;
 		DontDestroyOnLoad(gameObject);
+		CreatePlayerCamera();
+	}
+
+	/// <summary>
+	/// The main scene's camera: the player camera, with its Camera, on a rig of its own.
+	/// </summary>
+	private void CreatePlayerCamera()
+	{
+		GameObject prefab = Resources.Load<GameObject>("PlayerCamera");
+		if (prefab.GetComponent<Camera>() == null)
+		{
+			prefab.AddComponent<Camera>();
+		}
+		GameObject rig = new GameObject("PlayerCameraRig");
+		rig.transform.parent = transform;
+		GameObject playerCamera = Instantiate(prefab, rig.transform);
+		playerCamera.tag = "MainCamera";
 	}
 
 	void Start()

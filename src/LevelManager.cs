@@ -72,38 +72,39 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 			// The player's avatar comes into every level but the login one, at the level's origin.
 			WindowManager.OpenWindow("UI_HUD");
 			yield return GCR.instance.StartCoroutine(AvatarManager.CreateLocal(_level.transform.position, _level.transform.rotation));
+			Log("Local avatar: " + (Avatar_Local.instance != null ? Avatar_Local.instance.name : "none"));
 		}
 		IsLoading = false;
 		Log("Level loaded: " + def.defID + " " + def.defName);
+		if (def.levelType != ELevelType.MENU_LOGIN)
+		{
+			FadeInFromLoadScreen();
+		}
 		MessageDispatcher.SendMessage("LevelLoaded", def);
 		if (def.levelType == ELevelType.WORLD && !firstLevelBaseWorldInited)
 		{
 			firstLevelBaseWorldInited = true;
+			Log("FirstWorldInit");
 			MessageDispatcher.SendMessage("FirstWorldInit");
 		}
 	}
 
 	/// <summary>
-	/// Goes to the level with inLevelID: behind the loading screen when inFade, and the loading screen
-	/// lifts once the level is in unless inStayOnLoadScreen.
+	/// Goes to the level with inLevelID (a def ID or name), behind the loading screen when inFade;
+	/// the current level is loaded again only when inReload.
 	/// </summary>
-	public void TeleportToLevel(string inLevelID, bool inFade = true, bool inStayOnLoadScreen = false)
+	public void TeleportToLevel(string inLevelID, bool inFade = true, bool inReload = false)
 	{
+		if (!inReload && currentLevelDef != null && (currentLevelDef.defID == inLevelID || currentLevelDef.defName == inLevelID))
+		{
+			return;
+		}
 		if (!inFade)
 		{
 			GCR.instance.StartCoroutine(LoadLevel(inLevelID));
 			return;
 		}
-		FadeToLoadScreen(() => GCR.instance.StartCoroutine(TeleportBehindLoadScreen(inLevelID, inStayOnLoadScreen)));
-	}
-
-	private IEnumerator TeleportBehindLoadScreen(string inLevelID, bool inStayOnLoadScreen)
-	{
-		yield return GCR.instance.StartCoroutine(LoadLevel(inLevelID));
-		if (!inStayOnLoadScreen)
-		{
-			FadeInFromLoadScreen();
-		}
+		FadeToLoadScreen(() => GCR.instance.StartCoroutine(LoadLevel(inLevelID)));
 	}
 
 	/// <summary>

@@ -37,6 +37,8 @@ public partial class WindowManager : SingletonManagerBase<WindowManager>
 	{
 		uiActorPrefab = Resources.Load<GameObject>("UI_Actor");
 		uiActorLoadingPrefab = Resources.Load<GameObject>("UI_Actor_LoadingSpiral");
+		// The HUD is part of the UI from the start, hidden until a level other than the login one.
+		OpenWindow("UI_HUD").Close(true);
 		yield break;
 	}
 

@@ -82,7 +82,8 @@ namespace UnityEngine
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsSerializable;
 		}
 
-		/// <summary>Gives each empty serialized component or GameObject field a blank child of its type.</summary>
+		/// <summary>Gives each empty serialized component or GameObject field a blank child of its type, or the
+		/// placeholder's own component of that type where it or a parent has one, as a prefab refers to itself.</summary>
 		static void Fill(Component c, int depth)
 		{
 			if (depth <= 0) return;
@@ -97,6 +98,10 @@ namespace UnityEngine
 					if (value == null && ft.IsArray && Serializable(ft.GetElementType())) { f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); continue; }
 					if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && Serializable(ft.GetGenericArguments()[0])) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
 					if (value == null && ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
+					Component ancestor = null;
+					if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Transform))
+						for (Transform up = c.transform; up != null && ancestor == null; up = up.parent) ancestor = up.gameObject.GetComponent(ft);
+					if (ancestor != null) { f.SetValue(c, ancestor); continue; }
 					GameObject child;
 					if (ft == typeof(GameObject)) child = new GameObject(f.Name);
 					else if (ft == typeof(Transform)) child = new GameObject(f.Name);
