@@ -158,6 +158,11 @@ public partial class UI_HUD : UIWindow
 	/// <summary>
 	/// The chat button: opens the typed chat, or closes it when it is open.
 	/// </summary>
+	public void BtnClicked_Settings()
+	{
+		WindowManager.OpenWindow("UI_Settings");
+	}
+
 	public void BtnClicked_Chat()
 	{
 		ToggleWindow(ChatWindowID);

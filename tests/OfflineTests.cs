@@ -14,7 +14,7 @@ public class OfflineTests
 		try
 		{
 			Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-			Program.Step(Program.SettleFrames);
+			for (int i = 0; i < 600 && Avatar_Local.instance == null; i++) Program.Step(1);
 		}
 		finally
 		{

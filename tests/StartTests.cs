@@ -12,12 +12,26 @@ public static class TestGame
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests");
 	}
 
-	public static void Start(int inFrames = Program.SettleFrames)
+	/// <summary>Starts the game; a new device unless inKeepSaves.</summary>
+	public static void Start(int inFrames = Program.SettleFrames, bool inKeepSaves = false)
 	{
 		Player.Reset();
+		// A new process starts with no listeners and no actor prefabs; the destroyed game's go with the reset.
+		ClearStatic(typeof(MessageDispatcher), "_listeners");
+		ClearStatic(typeof(AvatarManager), "_actorToBundleIDDefIDPrefabDict");
+		UserInfo.Clear();
+		if (!inKeepSaves)
+		{
+			PlayerPrefs.DeleteAll();
+		}
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Program.Start();
 		Program.Step(inFrames);
+	}
+
+	static void ClearStatic(System.Type inType, string inField)
+	{
+		((System.Collections.IDictionary)inType.GetField(inField, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 	}
 
 	public static void ClearChartCache()

@@ -21,7 +21,7 @@ public class WindowTests
 
 		Program.Run("click UIPopup.BtnClicked_OK");
 		UIPopup yesNo = (UIPopup)WindowManager.GetWindow("UI_Popup_YesNo");
-		Assert.False(ok.IsOpen);
+		Assert.False(ok.IsOpen, ok._message.text);
 		Assert.True(yesNo.IsOpen);
 		Assert.Equal("second", yesNo._message.text);
 
