@@ -37,6 +37,8 @@ public class SplashManager : SingletonManagerBase<SplashManager>
 	{
 		currentUnityVersion = Application.unityVersion;
 		currentVersion = Application.version;
+		// The version the content server asks for, from the charts of the run before a reset.
+		storeVersion = GlobalChartData.GetStringWithDefID("17379", string.Empty);
 		GameObject prefab = Resources.Load<GameObject>("UI_Splash");
 		_splash = Instantiate(prefab).GetComponent<UI_Splash>();
 		_splash.transform.parent = transform;

@@ -103,34 +103,48 @@ public class ServerTests : IClassFixture<ServerFixture>
 /// <summary>The web login's error answers, from a listener that answers every request with one status.</summary>
 public class LoginErrorTests
 {
+	static HttpListener _listener;
+	static int _status;
+
+	/// <summary>Answers every request on a free port of this machine with _status, and points the game at it.</summary>
+	static void Listen()
+	{
+		for (int port = 19400; port < 19500 && _listener == null; port++)
+		{
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			try { listener.Start(); _listener = listener; Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/"); }
+			catch (HttpListenerException) { }
+		}
+		HttpListener answering = _listener;
+		new Thread(() =>
+		{
+			while (answering.IsListening)
+			{
+				try { HttpListenerContext context = answering.GetContext(); context.Response.StatusCode = _status; context.Response.Close(); }
+				catch (HttpListenerException) { return; }
+			}
+		}) { IsBackground = true }.Start();
+	}
+
+	static void StopListening()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		_listener.Stop();
+		_listener = null;
+	}
+
 	[Fact]
 	public void EachErrorStatusOfTheWebLoginBecomesItsLoginStatus()
 	{
-		HttpListener listener = new HttpListener();
-		int port = 0;
-		for (int p = 19400; p < 19500 && port == 0; p++)
-		{
-			try { listener = new HttpListener(); listener.Prefixes.Add("http://127.0.0.1:" + p + "/"); listener.Start(); port = p; }
-			catch (HttpListenerException) { }
-		}
-		int status = 0;
-		Thread answer = new Thread(() =>
-		{
-			while (listener.IsListening)
-			{
-				try { HttpListenerContext context = listener.GetContext(); context.Response.StatusCode = status; context.Response.Close(); }
-				catch (HttpListenerException) { return; }
-			}
-		}) { IsBackground = true };
-		answer.Start();
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/");
+		Listen();
 		try
 		{
 			TestGame.Start();
 			var expected = new[] { (401, LoginStatus.Error_Suspended), (406, LoginStatus.Error_InUse), (412, LoginStatus.Error_ServerMaintenance), (418, LoginStatus.Error_AccountExpired) };
 			foreach (var (code, loginStatus) in expected)
 			{
-				status = code;
+				_status = code;
 				LoginStatus? received = null;
 				MessageHandler onLogin = message => received = (LoginStatus)((DictionaryMessage)message)["status"];
 				MessageDispatcher.AddListener("OnLogin", onLogin);
@@ -142,8 +156,31 @@ public class LoginErrorTests
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			listener.Stop();
+			StopListening();
+		}
+	}
+
+	[Fact]
+	public void AClientOfAnotherVersionIsSentToTheSplashToUpdate()
+	{
+		Listen();
+		try
+		{
+			TestGame.Start();
+			_status = 412;
+			SingletonManagerBase<GlobalSettingsManager>.instance.version = "0.9";
+			Program.Run("type UI_Window_Account_Login.UserNameInputAJ alice");
+			Program.Run("type UI_Window_Account_Login.PasswordInputAJ alice123");
+			Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+			for (int i = 0; i < 300 && UI_Splash.instance == null; i++) { Program.Step(1); Thread.Sleep(2); }
+			Program.Step(2);
+
+			Assert.Equal(SplashError.WRONG_VERSION, UI_Splash.instance._currentError);
+			Assert.Equal(string.Format(SingletonManagerBase<SplashManager>.instance.errorWrongVersion, Application.version, "1.0"), UI_Splash.instance.labelErrorMessage.text);
+		}
+		finally
+		{
+			StopListening();
 		}
 	}
 }
