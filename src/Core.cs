@@ -20,7 +20,7 @@ public class CoreBase<T> : MonoBehaviour where T : CoreBase<T>
 public class Core : CoreBase<Core>
 {
 	/// <summary>
-	/// The start scene's setting: the level the game logs in in.
+	/// The start scene's setting: the level behind the login window.
 	/// </summary>
 	private const string LoginLevelID = "1000";
 

@@ -1212,7 +1212,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
                     // InGame
                     if(LevelManager.instance)
                     {
-                        SharedUtils.PopupErrorAndResetCore("2659", "17637");
+                        SharedUtils.PopupErrorAndResetCore(LocalizationChartData.GetString("2659"), LocalizationChartData.GetString("17637"));
                     }
                     else
                     {
@@ -1225,7 +1225,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
             		Dbg.Log("Do nothing");
             		break;
             	default:
-                    SharedUtils.PopupErrorAndResetCore("17093", "17637");
+                    SharedUtils.PopupErrorAndResetCore(LocalizationChartData.GetString("17093"), LocalizationChartData.GetString("17637"));
             		break;
             }
 
