@@ -178,7 +178,7 @@ public static partial class SharedUtils
 	/// </summary>
 	public static List<Renderer> GetAllChildRenderers(this Transform inTransform)
 	{
-		return new List<Renderer>(inTransform.GetComponentsInChildren<Renderer>(true));
+		return GetRenderers(inTransform, true);
 	}
 
 	/// <summary>

@@ -31,17 +31,20 @@ public class UIGrid : MonoBehaviour
 	}
 
 	/// <summary>The active children in the order the grid places them.</summary>
-	public List<Transform> GetChildList()
+	public List<Transform> GetChildList() { return SortedActiveChildren(transform, sorting, onCustomSort); }
+
+	/// <summary>The active children of inParent, ordered as the sorting says (UITable shares it).</summary>
+	internal static List<Transform> SortedActiveChildren(Transform inParent, Sorting inSorting, Comparison<Transform> inCustom)
 	{
 		List<Transform> list = new List<Transform>();
-		foreach (Transform child in transform) if (child.gameObject.activeSelf) list.Add(child);
+		foreach (Transform child in inParent) if (child.gameObject.activeSelf) list.Add(child);
 		Comparison<Transform> compare = null;
-		switch (sorting)
+		switch (inSorting)
 		{
 			case Sorting.Alphabetic: compare = (a, b) => string.CompareOrdinal(a.name, b.name); break;
 			case Sorting.Horizontal: compare = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x); break;
 			case Sorting.Vertical: compare = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
-			case Sorting.Custom: compare = onCustomSort; break;
+			case Sorting.Custom: compare = inCustom; break;
 		}
 		if (compare != null) StableSort(list, compare);
 		return list;

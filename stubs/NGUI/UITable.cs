@@ -28,22 +28,8 @@ public class UITable : MonoBehaviour
 		Reposition();
 	}
 
-	/// <summary>The active children in the order the table places them.</summary>
-	public List<Transform> GetChildList()
-	{
-		List<Transform> list = new List<Transform>();
-		foreach (Transform child in transform) if (child.gameObject.activeSelf) list.Add(child);
-		Comparison<Transform> compare = null;
-		switch (sorting)
-		{
-			case Sorting.Alphabetic: compare = (a, b) => string.CompareOrdinal(a.name, b.name); break;
-			case Sorting.Horizontal: compare = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x); break;
-			case Sorting.Vertical: compare = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
-			case Sorting.Custom: compare = onCustomSort; break;
-		}
-		if (compare != null) UIGrid.StableSort(list, compare);
-		return list;
-	}
+	/// <summary>The active children in the order the table places them; its Sorting has the grid's values.</summary>
+	public List<Transform> GetChildList() { return UIGrid.SortedActiveChildren(transform, (UIGrid.Sorting)sorting, onCustomSort); }
 
 	public void Reposition()
 	{
