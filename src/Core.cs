@@ -32,6 +32,38 @@ public class Core : CoreBase<Core>
 		instance = this;
 		DontDestroyOnLoad(gameObject);
 		CreatePlayerCamera();
+		CreateSceneObjects();
+	}
+
+	/// <summary>
+	/// The main scene's objects that other code reaches through their class's instance.
+	/// </summary>
+	private static readonly string[] SceneObjects = { "UI_AvatarViewer", "UI_BuddyViewer", "JagManager", "TutorialManager", "UI_ChatHistory" };
+
+	/// <summary>
+	/// The main scene's objects: each made once, under the core, from its placeholder; the level's
+	/// 3D camera with its Camera.
+	/// </summary>
+	private void CreateSceneObjects()
+	{
+		foreach (string name in SceneObjects)
+		{
+			Instantiate(Resources.Load<GameObject>(name), transform);
+		}
+		Instantiate(LoadCameraPrefab("Camera3D"), transform);
+	}
+
+	/// <summary>
+	/// The placeholder of a camera's prefab, given the Camera it carries.
+	/// </summary>
+	private static GameObject LoadCameraPrefab(string inName)
+	{
+		GameObject prefab = Resources.Load<GameObject>(inName);
+		if (prefab.GetComponent<Camera>() == null)
+		{
+			prefab.AddComponent<Camera>();
+		}
+		return prefab;
 	}
 
 	/// <summary>
@@ -39,11 +71,7 @@ public class Core : CoreBase<Core>
 	/// </summary>
 	private void CreatePlayerCamera()
 	{
-		GameObject prefab = Resources.Load<GameObject>("PlayerCamera");
-		if (prefab.GetComponent<Camera>() == null)
-		{
-			prefab.AddComponent<Camera>();
-		}
+		GameObject prefab = LoadCameraPrefab("PlayerCamera");
 		GameObject rig = new GameObject("PlayerCameraRig");
 		rig.transform.parent = transform;
 		GameObject playerCamera = Instantiate(prefab, rig.transform);
