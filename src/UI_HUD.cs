@@ -155,14 +155,14 @@ public partial class UI_HUD : UIWindow
 	}
 
 	#region Chat windows
-	/// <summary>
-	/// The chat button: opens the typed chat, or closes it when it is open.
-	/// </summary>
 	public void BtnClicked_Settings()
 	{
 		WindowManager.OpenWindow("UI_Settings");
 	}
 
+	/// <summary>
+	/// The chat button: opens the typed chat, or closes it when it is open.
+	/// </summary>
 	public void BtnClicked_Chat()
 	{
 		ToggleWindow(ChatWindowID);
@@ -182,6 +182,14 @@ public partial class UI_HUD : UIWindow
 	public void BtnClicked_Mail()
 	{
 		WindowManager.OpenWindow("UI_Inbox");
+	}
+
+	/// <summary>
+	/// The emote button: opens the actions menu, or closes it when it is open.
+	/// </summary>
+	public void BtnClicked_Actions()
+	{
+		ToggleWindow(EmoteWindowID);
 	}
 
 	private void ToggleWindow(string inWindowID)
@@ -283,4 +291,57 @@ public partial class UI_HUD : UIWindow
 	{
 		WindowManager.OpenWindow("UI_Window_TreasureHuntMap");
 	}
+
+	#region Window buttons
+	public void BtnClicked_Map()
+	{
+		WindowManager.OpenWindow("UI_Map");
+	}
+
+	public void BtnClicked_DenMap()
+	{
+		WindowManager.OpenWindow("UI_Map_Dens");
+	}
+
+	public void BtnClicked_Parties()
+	{
+		WindowManager.OpenWindow("UI_Window_Parties");
+	}
+
+	public void BtnClicked_AvatarSwitch()
+	{
+		WindowManager.OpenWindow("UI_Window_AvatarSwitch");
+	}
+
+	/// <summary>
+	/// The clothing inventory button: opens the avatar customizer.
+	/// </summary>
+	public void BtnClicked_InventoryClothing()
+	{
+		WindowManager.OpenWindow("UI_Window_AvatarCustomize");
+	}
+
+	public void BtnClicked_DenCustomize()
+	{
+		WindowManager.OpenWindow("UI_Window_DenCustomize");
+	}
+
+	public void BtnClicked_Buddies()
+	{
+		WindowManager.OpenWindow("UI_BuddyList");
+	}
+
+	/// <summary>
+	/// The new mail button: opens the buddy list that picks whom to write to.
+	/// </summary>
+	public void BtnClicked_NewMail()
+	{
+		WindowManager.OpenWindow("UI_Window_BuddySelect");
+	}
+
+	public void BtnClicked_JamCam()
+	{
+		WindowManager.OpenWindow("UI_Window_JamCam");
+	}
+	#endregion
 }
