@@ -45,14 +45,15 @@ public partial class GiftHandler : XtHandlerBase
 	}
 
 	/// <summary>
-	/// Layout from index 2: one gift's fields, as GiftInfo.Create reads them. It is kept and shown.
+	/// Layout from index 2: one gift's fields, as GiftInfo.Create reads them. It is kept and pushed
+	/// to the login queue ("Nework.gp"), which shows it in its turn.
 	/// </summary>
 	private void HandleNewGift(string[] inData)
 	{
 		int index = 2;
 		GiftInfo gift = GiftInfo.Create(inData, ref index);
 		UserInfo.Me.gifts[gift.id] = gift;
-		UI_Popup_Gift.Open(gift);
+		MessageDispatcher.SendMessage("Nework.gp", new GiftInfo[] { gift });
 	}
 	#endregion
 }

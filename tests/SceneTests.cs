@@ -1,7 +1,9 @@
+using System.Diagnostics;
+using System.Threading;
 using FENSANOR.NGUI;
 using Xunit;
 
-public class SceneTests
+public class SceneTests : IClassFixture<ServerFixture>
 {
 	static bool IsOpen(string inWindowID)
 	{
@@ -26,5 +28,31 @@ public class SceneTests
 		Assert.True(IsOpen("UI_Window_BuddySelect"));
 		Program.Run("click UI_HUD.BtnClicked_Mail");
 		Assert.True(IsOpen("UI_Inbox"));
+	}
+
+	[Fact]
+	public void ARegisteredAccountsJournalHoldsAPushedGiftUntilItCloses()
+	{
+		TestGame.Start();
+		Program.Run("type UI_Window_Account_Login.UserNameInputAJ bob");
+		Program.Run("type UI_Window_Account_Login.PasswordInputAJ bob123");
+		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!IsOpen("UI_Window_WebView") && clock.Elapsed.TotalSeconds < 20)
+		{
+			Program.Step(1);
+			Thread.Sleep(2);
+		}
+		Assert.True(IsOpen("UI_Window_WebView"));
+
+		// A currency gift of 25 gems, pushed during play.
+		SingletonManagerBase<NetworkManager>.instance.OnStrMessageReceived(new[] { "gn", "-1", "4", "0", "77", "0", "0", "0", "25" });
+		Program.Step(Program.SettleFrames);
+		Assert.True(UserInfo.Me.gifts.ContainsKey(77));
+		Assert.False(IsOpen("UI_Popup_Gift"));
+
+		Program.Run("click UI_Window_WebView.BtnClicked_Close");
+		Assert.False(IsOpen("UI_Window_WebView"));
+		Assert.True(IsOpen("UI_Popup_Gift"));
 	}
 }
