@@ -57,8 +57,6 @@ public class UI_Window_OfflineMode : UIWindow
 	/// </summary>
 	public void ShowMenu(OfflineModeMenu inMenu)
 	{
-		// The item in the window is the template that the buttons are copied from.
-		itemPrefab.gameObject.SetActive(false);
 		foreach (UI_Btn_OfflineModeItem item in _items)
 		{
 			Destroy(item.gameObject);

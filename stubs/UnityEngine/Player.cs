@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -277,13 +278,14 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Copies a serialized value: objects inside the copied tree map to their copies; lists, arrays and serializable classes are copied deep.</summary>
+		/// <summary>Copies a serialized value: objects inside the copied tree map to their copies; lists, arrays and serializable classes and structs are copied deep.</summary>
 		static object Remap(object value, Dictionary<Object, Object> map)
 		{
 			if (value == null) return null;
 			if (value is Object o) return map != null && map.TryGetValue(o, out Object mapped) ? mapped : o;
 			Type type = value.GetType();
-			if (type.IsPrimitive || type.IsEnum || value is string || type.IsValueType) return value;
+			bool serialized = Placeholder.SerializedClass(type);
+			if (type.IsPrimitive || type.IsEnum || value is string || type.IsValueType && !serialized) return value;
 			if (value is Array a)
 			{
 				Array copy = Array.CreateInstance(type.GetElementType(), a.Length);
@@ -296,13 +298,13 @@ namespace UnityEngine
 				foreach (object item in list) copy.Add(Remap(item, map));
 				return copy;
 			}
-			if (type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null)
+			if (serialized || type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null)
 			{
-				object copy = Activator.CreateInstance(type);
+				// A struct is copied whole, then its serialized fields remapped; a class is made as the engine makes one.
+				object copy = type.IsValueType ? RuntimeHelpers.GetObjectValue(value) : Placeholder.New(type);
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly)
-							f.SetValue(copy, Remap(f.GetValue(value), map));
+						if (Placeholder.Serialized(f)) f.SetValue(copy, Remap(f.GetValue(value), map));
 				return copy;
 			}
 			return value;
