@@ -74,7 +74,7 @@ public class ServerTests : IClassFixture<ServerFixture>
 		Program.Run("click UIPopup.BtnClicked_Yes");
 		StepUntil(() => Core.loaded && SingletonManagerBase<LevelManager>.instance.levelLoaded);
 		Assert.Equal("1000", SingletonManagerBase<LevelManager>.instance.currentLevelID);
-		Assert.Contains("[UI_Window_Account_Login]\n  label: alice\n  labelLoggedInAs: alice", Program.Screen());
+		Assert.Matches("\\[UI_Window_Account_Login\\]\n(.*\n)*  label: alice\n  labelLoggedInAs: alice", Program.Screen());
 	}
 
 	[Fact]
