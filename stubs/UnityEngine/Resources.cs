@@ -19,6 +19,7 @@
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID
+//                                  (the last name may be a settable property, e.g. a label's text)
 //   field[] = N                    list/array length N, each item a filled placeholder
 //   field[2].sub = value           an item's (or a nested serializable's / a component field's) field
 //   field : ConcreteType           an abstract or base-typed field holds a child of this concrete type
@@ -352,8 +353,10 @@ namespace UnityEngine
 				string name = bracket < 0 ? seg : seg.Substring(0, bracket);
 				FieldInfo f = null;
 				for (Type t = obj.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(name, Declared);
-				if (f == null || !Serialized(f)) throw new FormatException(obj.GetType().Name + " has no serialized field " + name);
 				bool last = i == segs.Length - 1;
+				PropertyInfo p = f == null && last && op == "=" ? obj.GetType().GetProperty(name) : null;
+				if (p != null && p.CanWrite) { p.SetValue(obj, Assign(p.PropertyType, op, value, owner, prefix + name, name, false)); return; }
+				if (f == null || !Serialized(f)) throw new FormatException(obj.GetType().Name + " has no serialized field " + name);
 				if (bracket < 0)
 				{
 					f.SetValue(obj, last ? Assign(f.FieldType, op, value, owner, prefix + name, name, false) : Into(f.GetValue(obj), f.FieldType, owner, prefix + name, name, false, segs, i, op, value));
