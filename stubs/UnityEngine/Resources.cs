@@ -31,7 +31,9 @@
 //   child/path:Type.field = value  the same on component Type of a named child
 //   # comment
 // Child paths go from the asset down, '/' between names; a filled field's child is named as above (a
-// list item's field[i]), so data reaches it by that name. Types are found by simple name.
+// list item's field[i]), so data reaches it by that name. A named child is made if missing, and so is
+// its component of the type needed (a window added on a child is closed). Types are found by simple
+// name. A line naming no such field or type throws a FormatException that quotes it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
