@@ -1,6 +1,7 @@
 // Stand-in for the Unity player's main loop: not an engine API the game calls, but the one frame
-// step that the host and the tests call. It runs the messages found by reflection, the coroutines,
-// the invokes and the end-of-frame destroys, and advances Time.
+// step that the host and the tests call. It runs the messages found by reflection (one FixedUpdate
+// a frame, OnPostRender to the behaviours of each camera after the frame), the coroutines, the
+// invokes and the end-of-frame destroys, and advances Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,13 +27,15 @@ namespace UnityEngine
 		internal static void Register(GameObject g) { _objects.Add(g); }
 		internal static List<GameObject> AllObjects() { return _objects.FindAll(g => !g._destroyed && !g.transform.root.gameObject._isAsset); }
 
-		/// <summary>Runs one frame: Start, Update, invokes, coroutines, LateUpdate, the end of the frame, the destroys.</summary>
+		/// <summary>Runs one frame: Start, FixedUpdate, Update, invokes, coroutines, LateUpdate, OnPostRender, the end of the frame, the destroys.</summary>
 		public static void Step(float deltaTime = FrameTime)
 		{
 			Time.Advance(deltaTime);
 			List<MonoBehaviour> live = Behaviours();
 			foreach (MonoBehaviour b in live)
 				if (!b._started && b.isActiveAndEnabled && !b._destroyed) { b._started = true; Call(b, "Start"); }
+			foreach (MonoBehaviour b in live)
+				if (b._started && b.isActiveAndEnabled && !b._destroyed) Call(b, "FixedUpdate");
 			foreach (MonoBehaviour b in live)
 				if (b._started && b.isActiveAndEnabled && !b._destroyed) Call(b, "Update");
 			foreach (MonoBehaviour b in live)
@@ -48,6 +51,12 @@ namespace UnityEngine
 			RunCoroutines(live, false);
 			foreach (MonoBehaviour b in live)
 				if (b._started && b.isActiveAndEnabled && !b._destroyed) Call(b, "LateUpdate");
+			foreach (MonoBehaviour b in live)
+			{
+				if (!b.isActiveAndEnabled || b._destroyed || FindMethod(b.GetType(), "OnPostRender", 0) == null) continue;
+				Camera camera = b.GetComponent<Camera>();
+				if (camera != null && camera.enabled) Call(b, "OnPostRender");
+			}
 			RunCoroutines(live, true);
 			foreach (KeyValuePair<Object, float> d in _destroys.ToArray())
 			{

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Transform: written from the game's calls, not from the engine's
-// source. Parents and children, local and world position, rotation and scale.
+// source. Parents and children (a parent that would make a cycle is refused), local and world
+// position, rotation and scale.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -23,6 +24,11 @@ namespace UnityEngine
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == _parent) return;
+			if (p != null && p.IsChildOf(this))
+			{
+				Debug.LogError("Can't make " + name + " a child of its own child " + p.name);
+				return;
+			}
 			Vector3 pos = position; Quaternion rot = rotation;
 			bool wasActive = gameObject.activeInHierarchy;
 			if (_parent != null) _parent._children.Remove(this);
