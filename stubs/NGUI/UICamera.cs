@@ -66,8 +66,8 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Delivers a tap on the object, as a touch on its collider would: it becomes the selected and
-	/// hovered object and gets OnClick (a UIButton on it runs its onClick). A switched-off button or
+	/// Delivers a tap on the object, as a touch on its collider would: it becomes the selected
+	/// object, is the hovered object while it gets OnClick (a UIButton on it runs its onClick). A switched-off button or
 	/// an inactive object takes no tap; then false is returned.
 	/// </summary>
 	public static bool Click(GameObject go)
@@ -87,6 +87,8 @@ public class UICamera : MonoBehaviour
 		}
 		finally
 		{
+			// The finger is lifted: nothing stays under it.
+			hoveredObject = null;
 			touchCount = 0;
 			currentTouch = previousTouch;
 			current = previousCamera;

@@ -2,7 +2,8 @@
 // written from the game's calls, not from the engine's source. Inert: there is no device. Its state
 // is set from outside, by the host's input lines or by a test, through the setters and the Set*
 // methods, and the game reads it as the engine's Input. A press or release set between two frames
-// is "Down" or "Up" during the next frame only, as the engine reports it.
+// is "Down" or "Up" during the next frame only, as the engine reports it. A finger on the screen is
+// the first touch and, as a device also reports it, the mouse: its position and button 0.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,14 +14,44 @@ namespace UnityEngine
 		static readonly Dictionary<int, int> _buttonDown = new Dictionary<int, int>(), _buttonUp = new Dictionary<int, int>();
 		static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
 		static readonly Dictionary<KeyCode, int> _keyDown = new Dictionary<KeyCode, int>();
-		static Touch[] _touches = new Touch[0];
+		static bool _finger;
+		static Vector2 _fingerPos, _fingerDelta;
+		static int _fingerBegan = -1, _fingerMoved = -1, _fingerEnded = -1;
 
 		public static Vector3 mousePosition { get; set; }
 		public static Vector3 acceleration { get; set; } = new Vector3(0f, 0f, -1f);
 		public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.LandscapeLeft;
-		public static Touch[] touches { get { return (Touch[])_touches.Clone(); } set { _touches = value == null ? new Touch[0] : (Touch[])value.Clone(); } }
-		public static int touchCount { get { return _touches.Length; } }
-		public static Touch GetTouch(int index) { return _touches[index]; }
+		/// <summary>The finger while it is down, and in the frame that it is lifted (Ended).</summary>
+		public static Touch[] touches
+		{
+			get
+			{
+				int f = Time.frameCount;
+				if (!_finger && _fingerEnded != f) return new Touch[0];
+				TouchPhase phase = !_finger ? TouchPhase.Ended : _fingerBegan == f ? TouchPhase.Began : _fingerMoved == f ? TouchPhase.Moved : TouchPhase.Stationary;
+				return new[] { new Touch { position = _fingerPos, deltaPosition = phase == TouchPhase.Moved ? _fingerDelta : Vector2.zero, phase = phase } };
+			}
+		}
+		public static int touchCount { get { return touches.Length; } }
+		public static Touch GetTouch(int index) { return touches[index]; }
+
+		/// <summary>Puts the finger down at pos, or moves it there while it is down, from outside.</summary>
+		public static void SetFinger(Vector2 pos)
+		{
+			if (!_finger) { _finger = true; _fingerBegan = NextFrame; }
+			else { _fingerDelta = pos - _fingerPos; _fingerMoved = NextFrame; }
+			_fingerPos = pos;
+			mousePosition = pos;
+			SetMouseButton(0, true);
+		}
+		/// <summary>Lifts the finger, from outside.</summary>
+		public static void LiftFinger()
+		{
+			if (!_finger) return;
+			_finger = false;
+			_fingerEnded = NextFrame;
+			SetMouseButton(0, false);
+		}
 
 		// The frame that the next step runs: Time.frameCount is counted up at the start of a step.
 		static int NextFrame { get { return Time.frameCount + 1; } }
@@ -50,7 +81,7 @@ namespace UnityEngine
 		{
 			_buttons.Clear(); _buttonDown.Clear(); _buttonUp.Clear();
 			_keys.Clear(); _keyDown.Clear();
-			_touches = new Touch[0];
+			_finger = false; _fingerEnded = -1;
 		}
 	}
 

@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine's physics (Physics, RaycastHit, LayerMask, Rigidbody, the colliders,
 // CharacterController, the joints, Collision): written from the game's calls, not from the engine's
-// source. Inert: no simulation runs and no ray hits anything; the components hold the values set on
-// them.
+// source. Inert: no simulation runs and the components hold the values set on them. Only what the
+// host reports happens: during the tap of its `touch` line, every ray that reaches the touched
+// collider (and whose layer mask holds its layer) hits it, and the mouse messages reach it; its
+// `contact` line sends the enter messages of a contact.
 using System;
 using System.Collections.Generic;
 
@@ -11,12 +13,48 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-		// There is no physics scene: nothing is ever hit.
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+		/// <summary>The collider under the finger during a tap that the host reports (null otherwise).</summary>
+		public static Collider touched;
+
+		// There is no physics scene: a ray hits only the touched collider, at the point of the ray nearest to it.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			if (touched == null || !touched.enabled || !touched.gameObject.activeInHierarchy || (layerMask & (1 << touched.gameObject.layer)) == 0) return false;
+			Vector3 d = direction.normalized;
+			float distance = Vector3.Dot(touched.bounds.center - origin, d);
+			if (distance < 0f || distance > maxDistance) return false;
+			hitInfo = new RaycastHit { collider = touched, point = origin + d * distance, normal = -d, distance = distance };
+			return true;
+		}
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask); }
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+		{
+			return Raycast(origin, direction, out RaycastHit hit, maxDistance, layerMask) ? new[] { hit } : new RaycastHit[0];
+		}
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = new RaycastHit(); return false; }
+
+		/// <summary>The mouse messages of the frame: the button pressed on the touched collider, then let go.</summary>
+		internal static void SendMouseEvents()
+		{
+			if (touched == null) return;
+			if (Input.GetMouseButtonDown(0)) touched.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			if (!Input.GetMouseButtonUp(0)) return;
+			touched.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+			touched.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+		}
+
+		/// <summary>
+		/// A contact between two colliders, reported from outside: each gets the enter message with
+		/// the other's collider, OnTriggerEnter when either is a trigger, else OnCollisionEnter.
+		/// </summary>
+		public static void Contact(Collider a, Collider b)
+		{
+			bool trigger = a.isTrigger || b.isTrigger;
+			a.SendMessage(trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? (object)b : new Collision { collider = b }, SendMessageOptions.DontRequireReceiver);
+			b.SendMessage(trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? (object)a : new Collision { collider = a }, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	public struct RaycastHit
@@ -124,7 +162,7 @@ namespace UnityEngine
 	/// <summary>No simulation pulls the bodies together.</summary>
 	public class SpringJoint : Joint { }
 
-	/// <summary>The argument of the OnCollisionEnter message: never sent, since nothing collides.</summary>
+	/// <summary>The argument of the OnCollisionEnter message.</summary>
 	public class Collision
 	{
 		public Collider collider { get; set; }

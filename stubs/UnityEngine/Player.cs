@@ -1,7 +1,7 @@
 // Stand-in for the Unity player's main loop: not an engine API the game calls, but the one frame
 // step that the host and the tests call. It runs the messages found by reflection (one FixedUpdate
-// a frame, OnPostRender to the behaviours of each camera after the frame), the coroutines, the
-// invokes and the end-of-frame destroys, and advances Time.
+// a frame, the mouse messages of a host's tap, OnPostRender to the behaviours of each camera after
+// the frame), the coroutines, the invokes and the end-of-frame destroys, and advances Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,7 +27,7 @@ namespace UnityEngine
 		internal static void Register(GameObject g) { _objects.Add(g); }
 		internal static List<GameObject> AllObjects() { return _objects.FindAll(g => !g._destroyed && !g.transform.root.gameObject._isAsset); }
 
-		/// <summary>Runs one frame: Start, FixedUpdate, Update, invokes, coroutines, LateUpdate, OnPostRender, the end of the frame, the destroys.</summary>
+		/// <summary>Runs one frame: Start, FixedUpdate, the mouse messages, Update, invokes, coroutines, LateUpdate, OnPostRender, the end of the frame, the destroys.</summary>
 		public static void Step(float deltaTime = FrameTime)
 		{
 			Time.Advance(deltaTime);
@@ -36,6 +36,7 @@ namespace UnityEngine
 				if (!b._started && b.isActiveAndEnabled && !b._destroyed) { b._started = true; Call(b, "Start"); }
 			foreach (MonoBehaviour b in live)
 				if (b._started && b.isActiveAndEnabled && !b._destroyed) Call(b, "FixedUpdate");
+			Physics.SendMouseEvents();
 			foreach (MonoBehaviour b in live)
 				if (b._started && b.isActiveAndEnabled && !b._destroyed) Call(b, "Update");
 			foreach (MonoBehaviour b in live)
@@ -80,6 +81,8 @@ namespace UnityEngine
 			_objects.Clear();
 			_destroys.Clear();
 			Time.Reset();
+			Input.ResetInputAxes();
+			Physics.touched = null;
 		}
 
 		static List<MonoBehaviour> Behaviours()
