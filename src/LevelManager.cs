@@ -4,8 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// Loads the levels: a level is its def's bundle, brought in behind the loading screen, with the HUD
-/// and the player's avatar in every level but the login one. Posts "LevelLoaded" for every level
-/// and "FirstWorldInit" the first time a world level loads.
+/// and the player's avatar in every level but the login one. Every level but the login one is a
+/// room: it is built once the server lets the player in ("Network.rj"), whether this manager asked
+/// or not. Posts "LevelLoaded" for every level and "FirstWorldInit" the first time a world level
+/// loads.
 /// </summary>
 public partial class LevelManager : SingletonManagerBase<LevelManager>
 {
@@ -24,11 +26,21 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 	{
 		mainSceneLoaded = false;
 		IsLoading = false;
+		MessageDispatcher.AddListener("Network.rj", OnJoinRoom);
+		MessageDispatcher.AddListener("Network.rj.error", OnJoinRoomError);
 		yield break;
 	}
 
+	public override void MOnDestroy()
+	{
+		MessageDispatcher.RemoveListener("Network.rj", OnJoinRoom);
+		MessageDispatcher.RemoveListener("Network.rj.error", OnJoinRoomError);
+	}
+
 	/// <summary>
-	/// Loads the level with inLevelID (a def ID or name) in place of the current one.
+	/// Loads the level with inLevelID (a def ID or name) in place of the current one: the login
+	/// level at once, any other once its room is joined. Ends when the level is in, or the join
+	/// failed.
 	/// </summary>
 	public IEnumerator LoadLevel(string inLevelID)
 	{
@@ -38,8 +50,51 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 			LogError("No level " + inLevelID);
 			yield break;
 		}
+		if (def.levelType == ELevelType.MENU_LOGIN)
+		{
+			yield return GCR.instance.StartCoroutine(BuildLevel(def));
+			yield break;
+		}
+		// Server messages are held from the request on, so none reaches the level that is left.
+		FadeToLoadScreen(null);
+		IsLoading = true;
+		RoomXtHandler.RequestJoinRoom(def);
+		while (IsLoading)
+		{
+			yield return null;
+		}
+	}
+
+	private void OnJoinRoom(IMessage inMsg)
+	{
+		string defID = (string)((DictionaryMessage)inMsg)["defID"];
+		GCR.instance.StartCoroutine(BuildLevel(ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(defID, true)));
+	}
+
+	/// <summary>
+	/// The join failed: the player stays where it was, and is told why.
+	/// </summary>
+	private void OnJoinRoomError(IMessage inMsg)
+	{
+		DictionaryMessage msg = (DictionaryMessage)inMsg;
+		string defID = (string)msg["defID"];
+		IsLoading = false;
+		FadeInFromLoadScreen();
+		WindowManager.QueuePopupOK(string.IsNullOrEmpty(defID) ? (string)msg["message"] : LocalizationChartData.GetString(defID), string.Empty);
+	}
+
+	/// <summary>
+	/// Builds inDef's level in place of the current one, then the HUD and the player's avatar, or
+	/// the login window in the login level.
+	/// </summary>
+	private IEnumerator BuildLevel(LevelDef def)
+	{
 		IsLoading = true;
 		levelLoaded = false;
+		if (def.levelType != ELevelType.MENU_LOGIN)
+		{
+			FadeToLoadScreen(null);
+		}
 		if (_level != null)
 		{
 			Destroy(_level);
@@ -61,20 +116,21 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 		currentLevelID = def.defID;
 		currentLevelDef = def;
 		mainSceneLoaded = true;
-		levelLoaded = true;
-		levelBase.loaded = true;
 		if (def.levelType == ELevelType.MENU_LOGIN)
 		{
 			WindowManager.CloseWindow("UI_HUD", true);
 		}
 		else
 		{
-			// The player's avatar comes into every level but the login one, at the level's origin.
+			// The player's avatar comes into every level but the login one, at the level's origin,
+			// after the join has cleared the room's actors.
 			WindowManager.OpenWindow("UI_HUD");
 			yield return GCR.instance.StartCoroutine(AvatarManager.CreateLocal(_level.transform.position, _level.transform.rotation));
 			Log("Local avatar: " + (Avatar_Local.instance != null ? Avatar_Local.instance.name : "none"));
 		}
 		IsLoading = false;
+		levelLoaded = true;
+		levelBase.loaded = true;
 		Log("Level loaded: " + def.defID + " " + def.defName);
 		if (def.levelType != ELevelType.MENU_LOGIN)
 		{
@@ -86,6 +142,10 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 			firstLevelBaseWorldInited = true;
 			Log("FirstWorldInit");
 			MessageDispatcher.SendMessage("FirstWorldInit");
+		}
+		if (def.levelType == ELevelType.MENU_LOGIN)
+		{
+			WindowManager.OpenWindow("UI_Window_Account_Login");
 		}
 	}
 
