@@ -262,13 +262,13 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	/// <summary>
 	/// Joins the room of the level named in inRoomName ("a.b#shard" or "a.b|ffmName" for level
 	/// "a/b"): a private room with the player alone in it. A den is named after its owner, the
-	/// player.
+	/// player. Every level of the chart but the login one has a room.
 	/// </summary>
 	private void AnswerJoinRoom(string inRoomName)
 	{
 		string levelName = inRoomName.Split('#', '|')[0].Replace('.', '/');
 		LevelDef levelDef = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefName(levelName);
-		if (levelDef == null)
+		if (levelDef == null || levelDef.levelType == ELevelType.MENU_LOGIN)
 		{
 			Reply("rj", "0", "No room " + inRoomName);
 			return;
