@@ -1,11 +1,9 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -13,17 +11,6 @@ using Xunit;
 /// <summary>Levels are rooms: the game as alice meets bob, a raw client of the stand-in's line protocol.</summary>
 public class RoomTests : IClassFixture<ServerFixture>
 {
-	/// <summary>Steps frames until inDone, for at most 20 seconds.</summary>
-	internal static void StepUntil(Func<bool> inDone)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!inDone() && clock.Elapsed.TotalSeconds < 20)
-		{
-			Program.Step(1);
-			Thread.Sleep(2);
-		}
-	}
-
 	/// <summary>Reads lines until one starts with inStart, and returns it.</summary>
 	static string ReadUntil(StreamReader inReader, string inStart)
 	{
@@ -39,7 +26,7 @@ public class RoomTests : IClassFixture<ServerFixture>
 		Program.Run("type UI_Window_Account_Login.UserNameInputAJ alice");
 		Program.Run("type UI_Window_Account_Login.PasswordInputAJ alice123");
 		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
-		StepUntil(() => SingletonManagerBase<LevelManager>.instance.levelLoaded && Avatar_Local.instance != null);
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.levelLoaded && Avatar_Local.instance != null);
 
 		// Bob logs in on the web, then on the game server, and joins the world's room.
 		string login = new HttpClient().PostAsync(Program.ServerURL + "login", new StringContent("screen_name=bob&password=bob123", Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
@@ -57,9 +44,9 @@ public class RoomTests : IClassFixture<ServerFixture>
 		Assert.Contains("%alice%", ReadUntil(reader, "%xt%ac%"));
 
 		Func<ActorBase> bobsAvatar = () => AvatarManager.instance.Avatars.FirstOrDefault(actor => actor != null && actor.info.userInfo.UserName == "bob");
-		StepUntil(() => bobsAvatar() != null);
+		ServerTests.StepUntil(() => bobsAvatar() != null);
 		writer.WriteLine("%xt%world%au%" + roomId + "%1%4%0%6%90%1%");
-		StepUntil(() => bobsAvatar().transform.position == new Vector3(4, 0, 6));
+		ServerTests.StepUntil(() => bobsAvatar().transform.position == new Vector3(4, 0, 6));
 		Assert.Equal(new Vector3(4, 0, 6), bobsAvatar().transform.position);
 	}
 }
@@ -73,7 +60,7 @@ public class OfflineRoomTests
 	{
 		TestGame.Start();
 		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		RoomTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
 	}
 
 	[Fact]
@@ -83,7 +70,7 @@ public class OfflineRoomTests
 		foreach (string levelID in new[] { "18713", "1446" })
 		{
 			Levels.TeleportToLevel(levelID);
-			RoomTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == levelID);
+			ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == levelID);
 
 			Assert.True(Levels.levelLoaded && LevelBase.instance.loaded);
 			Assert.Equal(levelID, Levels.currentLevelID);
@@ -96,7 +83,7 @@ public class OfflineRoomTests
 	{
 		Skip();
 		LevelManager.FadeToLoadScreen(() => RoomXtHandler.RequestJoinBuddyRoom("Login#1"));
-		RoomTests.StepUntil(() => WindowManager.GetWindow("UI_Popup_OK") != null && WindowManager.GetWindow("UI_Popup_OK").IsOpen);
+		ServerTests.StepUntil(() => WindowManager.GetWindow("UI_Popup_OK") != null && WindowManager.GetWindow("UI_Popup_OK").IsOpen);
 
 		Assert.Equal(LocalizationChartData.GetString("17102"), ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
 		Assert.False(WindowManager.GetWindow("UI_Window_Loading").IsOpen || WindowManager.GetWindow("UI_Window_Loading").IsOpening);

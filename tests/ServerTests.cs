@@ -36,7 +36,7 @@ public sealed class ServerFixture : IDisposable
 public class ServerTests : IClassFixture<ServerFixture>
 {
 	/// <summary>Steps frames until inDone, for at most 20 seconds, while the server answers.</summary>
-	static void StepUntil(Func<bool> inDone)
+	internal static void StepUntil(Func<bool> inDone)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!inDone() && clock.Elapsed.TotalSeconds < 20)
