@@ -84,7 +84,7 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 	}
 
 	/// <summary>
-	/// Builds inDef's level in place of the current one, then the HUD and the player's avatar, or
+	/// Builds the level of def in place of the current one, then the HUD and the player's avatar, or
 	/// the login window in the login level.
 	/// </summary>
 	private IEnumerator BuildLevel(LevelDef def)
