@@ -9,6 +9,8 @@ public class HostTests
 	public void AClickPicksTheButtonOfTheNamedObjectAndPassesItsArgs()
 	{
 		TestGame.Start();
+		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
+		for (int i = 0; i < 600 && Avatar_Local.instance == null; i++) Program.Step(1);
 		UIWindow map = WindowManager.OpenWindow("UI_Map");
 		Program.Step(2);
 
