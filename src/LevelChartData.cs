@@ -47,6 +47,7 @@ public class LevelDef : BundledDef
 /// <summary>
 /// The levels of the game.
 /// </summary>
+[BundleRootPath("Levels/")]
 public class LevelChartData : ChartDataObject<LevelDef, LevelChartData>
 {
 }

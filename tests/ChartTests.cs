@@ -26,7 +26,7 @@ public class ChartTests
 		Assert.Equal("1.0", ChartDataObject<GlobalDef, GlobalChartData>.GetDefWithDefID("17379").stringValue);
 		Assert.Equal(4, GlobalChartData.GetIntWithDefID("2917"));
 		LevelDef world = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID("1446");
-		Assert.Equal("Levels/World", world.bundleID);
+		Assert.Equal("Levels/World", world.fullBundleID);
 		Assert.Equal(ELevelType.TUTORIAL, LevelChartData.GetDefWithDefName("tutorial").levelType);
 		Assert.Contains(fact, new[] { LocalizationChartData.GetString("30001"), LocalizationChartData.GetString("30002") });
 	}
