@@ -1,18 +1,20 @@
 // Replacement for the NGUI library's EventDelegate: written from the game's calls, not from the
 // library's source. A delegate names a target behaviour and a method without parameters (called by
-// name through reflection), or holds a callback; lists of them are executed in order.
+// name through reflection), or holds a callback; lists of them are executed in order. A prefab keeps
+// the target and method name (a tween's onFinished), not the callback.
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	MonoBehaviour _target;
-	string _methodName;
-	Callback _callback;
+	[SerializeField] MonoBehaviour _target;
+	[SerializeField] string _methodName;
+	[System.NonSerialized] Callback _callback;
 	public bool oneShot;
 
 	public EventDelegate() { }

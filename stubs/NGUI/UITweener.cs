@@ -22,8 +22,7 @@ public abstract class UITweener : MonoBehaviour
 	public int tweenGroup;
 	/// <summary>A message sent to the tween's own object when it finishes.</summary>
 	public string callWhenFinished;
-	// Not copied by Instantiate, so a copy never shares its delegate list with the original.
-	[System.NonSerialized] public List<EventDelegate> onFinished = new List<EventDelegate>();
+	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	float _factor;
 	float _direction = 1f;

@@ -19,11 +19,13 @@
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID
-//                                  (the last name may be a settable property, e.g. a label's text)
+//                                  (the last name may be a settable property, e.g. a label's text);
+//                                  "none" leaves an object field empty (None in the prefab: no blank fills it)
 //   field[] = N                    list/array length N, each item a filled placeholder
 //   field[2].sub = value           an item's (or a nested serializable's / a component field's) field
 //   field : ConcreteType           an abstract or base-typed field holds a child of this concrete type
-//   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type)
+//   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type);
+//                                  "." is the asset itself (e.g. a tween's onFinished[0]._target)
 //   field => AssetName             refers to a separate prefab asset (a template), with its own data: under
 //                                  AssetName in the same bundle, else in src/Resources/AssetName.txt
 //   Type:field... = value          the same on another component Type of the asset (default: the asset's main
@@ -219,6 +221,7 @@ namespace UnityEngine
 			readonly Func<string, List<string>> _dataOf;
 			readonly HashSet<Component> _filled = new HashSet<Component>();
 			readonly List<Type> _nesting = new List<Type>();
+			readonly List<KeyValuePair<object, FieldInfo>> _none = new List<KeyValuePair<object, FieldInfo>>();
 			Component _main;
 
 			public Build(GameObject asset, bool full, Func<string, List<string>> dataOf)
@@ -248,7 +251,7 @@ namespace UnityEngine
 				for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Declared))
 					{
-						if (!Serialized(f)) continue;
+						if (!Serialized(f) || _none.Exists(n => n.Key == obj && n.Value == f)) continue;
 						object value = f.GetValue(obj);
 						object filled = Value(value, f.FieldType, owner, prefix + f.Name, f.Name, false, depth);
 						if (filled != value || f.FieldType.IsValueType) f.SetValue(obj, filled);
@@ -359,6 +362,12 @@ namespace UnityEngine
 				PropertyInfo p = f == null && last && op == "=" ? obj.GetType().GetProperty(name) : null;
 				if (p != null && p.CanWrite) { p.SetValue(obj, Assign(p.PropertyType, op, value, owner, prefix + name, name, false)); return; }
 				if (f == null || !Serialized(f)) throw new FormatException(obj.GetType().Name + " has no serialized field " + name);
+				if (last && bracket < 0 && op == "=" && value == "none" && typeof(Object).IsAssignableFrom(f.FieldType))
+				{
+					f.SetValue(obj, null);
+					_none.Add(new KeyValuePair<object, FieldInfo>(obj, f));
+					return;
+				}
 				if (bracket < 0)
 				{
 					f.SetValue(obj, last ? Assign(f.FieldType, op, value, owner, prefix + name, name, false) : Into(f.GetValue(obj), f.FieldType, owner, prefix + name, name, false, segs, i, op, value));
@@ -401,7 +410,7 @@ namespace UnityEngine
 						if (type.IsEnum) return Enum.Parse(type, value);
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));
-					case "->": return Of(Child(_asset.transform, value), type);
+					case "->": return Of(value == "." ? _asset : Child(_asset.transform, value), type);
 					case "=>": return Of(Template(value, _dataOf), type);
 				}
 				throw new FormatException("no operator " + op);
