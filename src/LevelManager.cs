@@ -58,6 +58,13 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 		// Server messages are held from the request on, so none reaches the level that is left.
 		FadeToLoadScreen(null);
 		IsLoading = true;
+		// Not logged in (a game of the offline menu): the room is the offline server's, as the
+		// local avatar's user is.
+		if (UserInfo.Me.User == null)
+		{
+			NetworkManager.SetServerMode(ServerMode.FakeServer);
+			NetworkManager.Connect();
+		}
 		RoomXtHandler.RequestJoinRoom(def);
 		while (IsLoading)
 		{
