@@ -282,6 +282,7 @@ namespace MiniGames.Painting {
             this._paintQueue.AddLast(newAction);
             // A new stroke drops all redo history.
             this._paintRedos.Clear();
+            Dbg.Log("Painting: stroke queued, " + this._paintQueue.Count + " to undo");
         }
 
         public void Undo() {
@@ -296,6 +297,7 @@ namespace MiniGames.Painting {
                 if (this._currentActionId < 0) {
                     this._currentActionId += this.paintActionBufferSize;
                 }
+                Dbg.Log("Painting: stroke undone, " + this._paintQueue.Count + " to undo");
             }
         }
 
@@ -305,6 +307,7 @@ namespace MiniGames.Painting {
                 PaintAction valueToRedo = this._paintRedos.Pop();
                 valueToRedo.SetActive(true);
                 this._paintQueue.AddLast(valueToRedo);
+                Dbg.Log("Painting: stroke redone, " + this._paintQueue.Count + " to undo");
             }
         }
 
