@@ -10,10 +10,10 @@ using LitJson;
 /// <remarks>
 /// Answered: the login, the avatar list and data ("al", "ad"), the user vars ("zg", "zs"), room
 /// joins ("rf", "rj"), painting and switching avatars ("ap", "as"), wearing items ("iu"), the
-/// buddy, jag and party lists ("bl", "el", "sl"), mini-game joins and gem serials ("mj", "ml",
-/// "mg"), the den lock ("dl"), and the player's own chat and emotes ("uc", "ue"), which come back
-/// to the player as to a room. Anything else gets no answer; no other player is there to hear what
-/// the player does.
+/// buddy, jag and party lists ("bl", "el", "sl"), mini-game joins, gem serials and awards ("mj",
+/// "ml", "mg"), the den lock ("dl"), and the player's own chat and emotes ("uc", "ue"), which come
+/// back to the player as to a room. Anything else gets no answer; no other player is there to hear
+/// what the player does.
 /// </remarks>
 public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 {
@@ -32,6 +32,11 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	/// </summary>
 	private readonly Dictionary<string, int> _userVars = new Dictionary<string, int>() { { "19813", 1 } };
 	private int _gemSerial = 1;
+	/// <summary>
+	/// The gem serial last issued (-1: none) and the gems the offline player has won.
+	/// </summary>
+	private int _issuedGemSerial = -1;
+	private int _gems;
 
 	#region Connection
 
@@ -119,6 +124,7 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		data["userNameStatus"] = (int)UserNameStatus.Moderated;
 		data["accountLanguageId"] = (int)LocalizationChartData.SystemLanguageToLanguageId(SingletonManagerBase<GlobalSettingsManager>.instance.language);
 		data["shard"] = 1;
+		data["gems"] = _gems;
 		data["avatarInvId"] = LOCAL_AVATAR_INV_ID;
 		data["canTypeChat"] = true;
 		data["maxAvatars"] = 10;
@@ -197,13 +203,14 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 				break;
 			case "mj":
 				Reply("mj", "1");
-				Reply("mg", (_gemSerial++).ToString());
+				IssueGemSerial();
 				break;
 			case "ml":
 				Reply("ml");
 				break;
 			case "mg":
-				Reply("mg", (_gemSerial++).ToString());
+				CreditGems(inParams);
+				IssueGemSerial();
 				break;
 			case "dl":
 				Reply("dl", "1", inParams[0]);
@@ -280,6 +287,38 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			"1", (levelDef.levelType == ELevelType.MINIGAME) ? "1" : "0", "0", "0",
 			localizedName, string.Empty,
 			me.CurrentAvInfo.invId.ToString(), "1", "0", me.Shard.ToString());
+	}
+
+	/// <summary>
+	/// The serial that the player's next gem award is hidden with ("mg").
+	/// </summary>
+	private void IssueGemSerial()
+	{
+		_issuedGemSerial = _gemSerial++;
+		Reply("mg", _issuedGemSerial.ToString());
+	}
+
+	/// <summary>
+	/// "mg": gem count, game id and check, hidden with the serial last issued and the user id as
+	/// MinigameXtHandler.GiveGems makes them; a whole, positive amount whose check holds is the
+	/// offline player's.
+	/// </summary>
+	private void CreditGems(string[] inParams)
+	{
+		int serial = _issuedGemSerial;
+		int userId = NetworkManager.UserID;
+		int gems = int.Parse(inParams[0]) - (userId + 99) * 3 - (serial + 49) * 5;
+		int game = int.Parse(inParams[1]) - (serial + 83) * 5;
+		int amount = gems / 7 - 29;
+		if (serial >= 0 && gems % 7 == 0 && game % 3 == 0 && amount > 0 && int.Parse(inParams[2]) == (serial + userId + amount) * 3 + amount * 3)
+		{
+			_gems += amount;
+			Log("Offline player won " + amount + " gems in mini-game " + (game / 3 - 49) + ", has " + _gems);
+		}
+		else
+		{
+			LogError("Gem award refused: " + string.Join(" ", inParams));
+		}
 	}
 
 	/// <summary>

@@ -51,6 +51,12 @@ public class GameServer
 		public string rotation = "0";
 		public string actionDefID = "0";
 		public bool ended;
+		/// <summary>
+		/// The mini-game joined ("mj"), the gem serial last issued (-1: none) and the race ridden.
+		/// </summary>
+		public string miniGameID;
+		public int gemSerial = -1;
+		public Race race;
 	}
 
 	/// <summary>
@@ -182,6 +188,7 @@ public class GameServer
 		}
 		inSession.ended = true;
 		LeaveRoom(inSession);
+		LeaveMiniGame(inSession);
 		if (inSession.user != null && inSession.user.session == inSession)
 		{
 			inSession.user.session = null;
@@ -475,14 +482,20 @@ public class GameServer
 				Send(inSession, "dl", "1", inParams[0]);
 				break;
 			case "mj":
-				Send(inSession, "mj", "1");
-				Send(inSession, "mg", (_gemSerial++).ToString());
+				JoinMiniGame(inSession, inParams[0]);
 				break;
 			case "ml":
 				Send(inSession, "ml");
+				LeaveMiniGame(inSession);
 				break;
 			case "mg":
-				Send(inSession, "mg", (_gemSerial++).ToString());
+				CreditGems(inSession, inParams);
+				break;
+			case "mm":
+				if (inSession.race != null)
+				{
+					RaceMessage(inSession, inParams);
+				}
 				break;
 			case "uua":
 				AnswerUserNameAvailable(inSession, inParams[1]);
@@ -817,6 +830,295 @@ public class GameServer
 		User user = _accounts.CreateGuest(inParams[2], inParams[3], inParams[4], inParams[5]);
 		Log("guest account " + user.name + " created");
 		Send(inSession, "lcg", "0", user.id.ToString(), user.name, user.webToken);
+	}
+
+	#endregion
+
+	#region Mini-games
+
+	/// <summary>
+	/// The horse race's mini-game: its riders race together after a lobby wait.
+	/// </summary>
+	private const string HORSE_RACE_ID = "29512";
+	private const int RACE_LOBBY_MS = 1000;
+	private const int RACE_MAX_RIDERS = 6;
+	private const int RACE_AIS = 6;
+	private const int RACE_START_X = 100;
+	private const int RACE_RESULT_SECS = 5;
+
+	/// <summary>
+	/// One horse race: its riders by pid (their slot), the seed, the step each rider has reached
+	/// ("ready", "intro"), the order they crossed the line in, and who has stopped.
+	/// </summary>
+	public class Race
+	{
+		public readonly Dictionary<Session, int> pids = new Dictionary<Session, int>();
+		public readonly Dictionary<Session, string> steps = new Dictionary<Session, string>();
+		public readonly List<int> crossed = new List<int>();
+		public readonly HashSet<Session> stopped = new HashSet<Session>();
+		public int seed;
+		public bool started;
+		public string sent = string.Empty;
+		public Timer lobbyTimer;
+	}
+
+	private Race _raceLobby;
+	private readonly Random _random = new Random();
+
+	/// <summary>
+	/// "mj": the player is in the mini-game; it gets a gem serial, and a horse race rider waits in
+	/// the race's lobby.
+	/// </summary>
+	private void JoinMiniGame(Session inSession, string inMiniGameID)
+	{
+		LeaveMiniGame(inSession);
+		inSession.miniGameID = inMiniGameID;
+		Send(inSession, "mj", "1");
+		IssueGemSerial(inSession);
+		Log(inSession.user.name + " joined mini-game " + inMiniGameID);
+		if (inMiniGameID == HORSE_RACE_ID)
+		{
+			if (_raceLobby == null)
+			{
+				Race race = new Race();
+				race.seed = _random.Next(1, 1000000);
+				race.lobbyTimer = new Timer(state => { lock (_accounts.sync) { StartRace(race); } }, null, RACE_LOBBY_MS, Timeout.Infinite);
+				_raceLobby = race;
+			}
+			_raceLobby.pids[inSession] = _raceLobby.pids.Count;
+			inSession.race = _raceLobby;
+			if (_raceLobby.pids.Count == RACE_MAX_RIDERS)
+			{
+				StartRace(_raceLobby);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The player leaves its mini-game; a rider's race goes on without it, and the others hear
+	/// its pid ("ml").
+	/// </summary>
+	private void LeaveMiniGame(Session inSession)
+	{
+		Race race = inSession.race;
+		inSession.miniGameID = null;
+		inSession.race = null;
+		if (race == null)
+		{
+			return;
+		}
+		int pid = race.pids[inSession];
+		race.pids.Remove(inSession);
+		race.steps.Remove(inSession);
+		race.stopped.Remove(inSession);
+		if (race.started)
+		{
+			foreach (Session rider in race.pids.Keys)
+			{
+				Send(rider, "ml", pid.ToString());
+			}
+			AdvanceRace(race);
+		}
+	}
+
+	/// <summary>
+	/// The lobby wait is over: each rider gets the race ("ms"): the rider count, pro mode, seed and
+	/// start line, pid, sfs user id and name of each rider, then the AI count.
+	/// </summary>
+	private void StartRace(Race inRace)
+	{
+		if (inRace.started)
+		{
+			return;
+		}
+		inRace.started = true;
+		inRace.lobbyTimer.Dispose();
+		if (_raceLobby == inRace)
+		{
+			_raceLobby = null;
+		}
+		List<string> fields = new List<string>() { inRace.pids.Count.ToString(), "0", inRace.seed.ToString(), RACE_START_X.ToString() };
+		foreach (KeyValuePair<Session, int> rider in inRace.pids)
+		{
+			fields.AddRange(new string[] { rider.Value.ToString(), rider.Key.sfsUserId.ToString(), rider.Key.user.name });
+		}
+		fields.Add(RACE_AIS.ToString());
+		foreach (Session rider in inRace.pids.Keys)
+		{
+			Send(rider, "ms", fields.ToArray());
+		}
+		Log("race " + inRace.seed + ": ms to " + inRace.pids.Count + " riders");
+	}
+
+	/// <summary>
+	/// "mm" from a rider: "ready" and "intro" mark its step; "pos" (one-based pid, x, speed, state)
+	/// goes on to the others with the pid, and state 3 (crossed the line) or 4 (stopped) counts.
+	/// </summary>
+	private void RaceMessage(Session inSession, string[] inParams)
+	{
+		Race race = inSession.race;
+		switch (inParams[1])
+		{
+			case "ready":
+			case "intro":
+				race.steps[inSession] = inParams[1];
+				break;
+			case "pos":
+				int pid = int.Parse(inParams[2]) - 1;
+				if (pid < 0 || pid >= RACE_MAX_RIDERS)
+				{
+					return;
+				}
+				int state = int.Parse(inParams[5]);
+				foreach (Session rider in race.pids.Keys)
+				{
+					if (rider != inSession)
+					{
+						Send(rider, "mm", "pos", pid.ToString(), inParams[3], inParams[4], inParams[5]);
+					}
+				}
+				if (state >= 3 && !race.crossed.Contains(pid))
+				{
+					race.crossed.Add(pid);
+				}
+				if (state >= 3)
+				{
+					Log("race " + race.seed + ": " + inSession.user.name + " pos " + string.Join(" ", inParams, 2, 4));
+				}
+				if (state == 4)
+				{
+					race.stopped.Add(inSession);
+				}
+				break;
+		}
+		AdvanceRace(race);
+	}
+
+	/// <summary>
+	/// Moves the race on once every rider is there: all ready gives the intro ("ri": seed, rider
+	/// count, pids); all through the intro gives the countdown and the start ("cs", "rs"); all
+	/// stopped gives the results ("rr": seconds to the next race, rider count, then pid and place
+	/// of the six AIs and of each rider).
+	/// </summary>
+	private void AdvanceRace(Race inRace)
+	{
+		if (inRace.pids.Count == 0)
+		{
+			return;
+		}
+		string next = null;
+		List<string> fields = new List<string>();
+		if (inRace.sent == string.Empty && AllRiders(inRace, rider => inRace.steps.ContainsKey(rider)))
+		{
+			next = "ri";
+			fields.AddRange(new string[] { "ri", inRace.seed.ToString(), inRace.pids.Count.ToString() });
+			foreach (int pid in inRace.pids.Values)
+			{
+				fields.Add(pid.ToString());
+			}
+		}
+		else if (inRace.sent == "ri" && AllRiders(inRace, rider => inRace.steps[rider] == "intro"))
+		{
+			next = "rs";
+			Broadcast(inRace, "mm", "cs");
+			fields.Add("rs");
+		}
+		else if (inRace.sent == "rs" && AllRiders(inRace, rider => inRace.stopped.Contains(rider)))
+		{
+			next = "rr";
+			fields.AddRange(RaceResults(inRace));
+		}
+		if (next != null)
+		{
+			inRace.sent = next;
+			Broadcast(inRace, "mm", fields.ToArray());
+			Log("race " + inRace.seed + ": " + string.Join(" ", fields));
+		}
+	}
+
+	/// <summary>
+	/// The places: the riders in the order they crossed the line, then the AIs that raced (those
+	/// of the slots no rider takes) in an order drawn from the seed; an AI whose slot a rider takes
+	/// did not race and is last.
+	/// </summary>
+	private static List<string> RaceResults(Race inRace)
+	{
+		List<int> places = new List<int>(inRace.crossed);
+		places.RemoveAll(pid => !inRace.pids.ContainsValue(pid));
+		List<int> ais = new List<int>();
+		for (int pid = 0; pid < RACE_AIS; pid++)
+		{
+			if (!inRace.pids.ContainsValue(pid))
+			{
+				ais.Add(pid);
+			}
+		}
+		Random order = new Random(inRace.seed);
+		List<string> fields = new List<string>() { "rr", RACE_RESULT_SECS.ToString(), inRace.pids.Count.ToString() };
+		for (int pid = 0; pid < RACE_AIS; pid++)
+		{
+			fields.Add(pid.ToString());
+			fields.Add(ais.Contains(pid) ? (places.Count + 1 + ais.IndexOf(pid)).ToString() : RACE_AIS.ToString());
+		}
+		foreach (int pid in inRace.pids.Values)
+		{
+			fields.Add(pid.ToString());
+			fields.Add((places.IndexOf(pid) + 1).ToString());
+		}
+		return fields;
+	}
+
+	private static bool AllRiders(Race inRace, Predicate<Session> inTest)
+	{
+		foreach (Session rider in inRace.pids.Keys)
+		{
+			if (!inTest(rider))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	private void Broadcast(Race inRace, string inCmd, params string[] inFields)
+	{
+		foreach (Session rider in inRace.pids.Keys)
+		{
+			Send(rider, inCmd, inFields);
+		}
+	}
+
+	/// <summary>
+	/// "mg": an award of gems, hidden with the serial last issued and the user's id (as
+	/// MinigameXtHandler.GiveGems makes it): gem count, game id and check. A whole, positive
+	/// amount whose check holds is credited to the user; either way a new serial follows.
+	/// </summary>
+	private void CreditGems(Session inSession, string[] inParams)
+	{
+		int serial = inSession.gemSerial;
+		int userId = inSession.user.id;
+		int gems = int.Parse(inParams[0]) - (userId + 99) * 3 - (serial + 49) * 5;
+		int game = int.Parse(inParams[1]) - (serial + 83) * 5;
+		int amount = gems / 7 - 29;
+		if (serial >= 0 && gems % 7 == 0 && game % 3 == 0 && amount > 0 && int.Parse(inParams[2]) == (serial + userId + amount) * 3 + amount * 3)
+		{
+			inSession.user.gems += amount;
+			Log(inSession.user.name + " won " + amount + " gems in mini-game " + (game / 3 - 49) + ", has " + inSession.user.gems);
+		}
+		else
+		{
+			Log("mg refused for " + inSession.user.name + ": " + string.Join(" ", inParams));
+		}
+		IssueGemSerial(inSession);
+	}
+
+	/// <summary>
+	/// "mg": the serial that the player's next gem award is hidden with.
+	/// </summary>
+	private void IssueGemSerial(Session inSession)
+	{
+		inSession.gemSerial = _gemSerial++;
+		Send(inSession, "mg", inSession.gemSerial.ToString());
 	}
 
 	#endregion

@@ -67,6 +67,10 @@ namespace MiniGames.HorseRace
 		public List<GameObject> _theHurdles;
 		public List<GameObject> _hurdleClones;
 		public HorseRaceTileManager _trackTiles;
+		/// <summary>
+		/// The lane scenery that _trackTiles lays along the track.
+		/// </summary>
+		public GameObject laneTexturePrefab;
 		public HorseRaceAIProfile[] _aiProfiles;
 		public int _trackLength;
 
@@ -100,6 +104,7 @@ namespace MiniGames.HorseRace
             ExitGameIfFocusChange = true;
 			input.enabled = false;
 			_horseRaceData = new HorseRaceData();
+			_trackTiles = new HorseRaceTileManager(laneTexturePrefab, 0, 8, 150, 100);
 			
 			StartCoroutine(GameFlow());		
 		}
@@ -574,6 +579,11 @@ namespace MiniGames.HorseRace
                 list = _horseRaceData.beginnerTracks;
             }
 
+            // Before the first race intro ("ri") there is no seed: the track is drawn then.
+            if (_raceRandomizer == null)
+            {
+                return;
+            }
             // The draw count must match on every client; adding or removing a Next call here or in
             // the loop changes every later draw from _raceRandomizer.
             int trackIndex = _raceRandomizer.Next(list.Length);

@@ -172,6 +172,11 @@ namespace MiniGames.HorseRace
 			_jumpingTimer = 0;
 			_updatePositionTimer = 0;
 			_trackLane = trackLane;		
+			if (_trackLayer == null) {
+				// The rider's lane, on the track's player layer, which scrolls with the track.
+				_trackLayer = new GameObject("Lane" + trackLane);
+				_trackLayer.transform.parent = _theGame._layerPlayer.transform;
+			}
 			_avatar.x = _serverPositionX;
 			_avatar.avatar = AvatarManager.CreateAvatarNow("22089", AvatarInfo.CreateDefault("28527"), 
 				Vector3.zero, Quaternion.identity, 

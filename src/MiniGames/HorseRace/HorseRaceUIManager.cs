@@ -76,6 +76,7 @@ namespace MiniGames.HorseRace
 		
 		public void exitTheGame()
 		{
+			HorseRaceGameManager.instance.ExitGame();
 		}
 
 		void Start () {
