@@ -19,6 +19,11 @@ public static class TestGame
 		// A new process starts with no listeners and no actor prefabs; the destroyed game's go with the reset.
 		ClearStatic(typeof(MessageDispatcher), "_listeners");
 		ClearStatic(typeof(AvatarManager), "_actorToBundleIDDefIDPrefabDict");
+		// Nor a gem serial, a queued award or a launched mini-game.
+		ClearStatic(typeof(MinigameXtHandler), "_gemQueue");
+		typeof(MinigameXtHandler).GetField("_serialGems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
+		MiniGames.MiniGameBase.launchedMiniGameDef = null;
+		MiniGames.MiniGameBase.returnLevelID = null;
 		UserInfo.Clear();
 		if (!inKeepSaves)
 		{
@@ -31,7 +36,8 @@ public static class TestGame
 
 	static void ClearStatic(System.Type inType, string inField)
 	{
-		((System.Collections.IDictionary)inType.GetField(inField, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+		object collection = inType.GetField(inField, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		collection.GetType().GetMethod("Clear").Invoke(collection, null);
 	}
 
 	public static void ClearChartCache()
