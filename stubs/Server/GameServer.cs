@@ -901,6 +901,10 @@ public class GameServer
 	private void LeaveMiniGame(Session inSession)
 	{
 		Race race = inSession.race;
+		if (inSession.miniGameID != null)
+		{
+			Log(inSession.user.name + " left mini-game " + inSession.miniGameID);
+		}
 		inSession.miniGameID = null;
 		inSession.race = null;
 		if (race == null)
