@@ -885,7 +885,12 @@ public class GameServer
 				race.lobbyTimer = new Timer(state => { lock (_accounts.sync) { StartRace(race); } }, null, RACE_LOBBY_MS, Timeout.Infinite);
 				_raceLobby = race;
 			}
-			_raceLobby.pids[inSession] = _raceLobby.pids.Count;
+			int pid = 0;
+			while (_raceLobby.pids.ContainsValue(pid))
+			{
+				pid++;
+			}
+			_raceLobby.pids[inSession] = pid;
 			inSession.race = _raceLobby;
 			if (_raceLobby.pids.Count == RACE_MAX_RIDERS)
 			{
@@ -1006,7 +1011,7 @@ public class GameServer
 	/// </summary>
 	private void AdvanceRace(Race inRace)
 	{
-		if (inRace.pids.Count == 0)
+		if (inRace.pids.Count == 0 || !inRace.started)
 		{
 			return;
 		}
