@@ -1047,8 +1047,8 @@ public class GameServer
 
 	/// <summary>
 	/// The places: the riders in the order they crossed the line, then the AIs that raced (those
-	/// of the slots no rider takes) in an order drawn from the seed; an AI whose slot a rider takes
-	/// did not race and is last.
+	/// of the slots no rider takes) in slot order; an AI whose slot a rider takes did not race and
+	/// is last.
 	/// </summary>
 	private static List<string> RaceResults(Race inRace)
 	{
@@ -1062,7 +1062,6 @@ public class GameServer
 				ais.Add(pid);
 			}
 		}
-		Random order = new Random(inRace.seed);
 		List<string> fields = new List<string>() { "rr", RACE_RESULT_SECS.ToString(), inRace.pids.Count.ToString() };
 		for (int pid = 0; pid < RACE_AIS; pid++)
 		{
