@@ -472,7 +472,7 @@ public class UI_Window_Account_Login : UIWindow
     public void Wait(string inMessage) { Loading(true); WaitLabel.text = inMessage; }
     public void StopWaiting() { Loading(false); }
 
-    private void OnNetworkLogin(IMessage inMsg)
+    public void OnNetworkLogin(IMessage inMsg)
     {
         var      msg    = (DictionaryMessage)inMsg;
         // The loginObj entry is only read on success, so error messages do not need to include it.

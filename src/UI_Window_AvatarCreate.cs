@@ -38,11 +38,13 @@ public partial class UI_Window_AvatarCreate : UIWindow
 	}
 
 	/// <summary>
-	/// Picks the avatar of a new guest account.
+	/// Picks the avatar of a new guest account, from every unlocked avatar.
 	/// </summary>
 	public void SetCreateAccountMode()
 	{
 		selectionMode.mode = SelectionMode.Mode.AccountCreation;
+		ApplyModeBasedSettings();
+		BuildButtons();
 	}
 
 	/// <summary>
@@ -215,7 +217,8 @@ public partial class UI_Window_AvatarCreate : UIWindow
 	}
 
 	/// <summary>
-	/// The guest account exists: logs in to it with the token the server gave.
+	/// The guest account exists: logs in to it with the token the server gave; the login window
+	/// takes the answer as its own login's (saves the account, then on to the world).
 	/// </summary>
 	private void OnCreateGuestAccount(IMessage inMsg)
 	{
@@ -228,6 +231,7 @@ public partial class UI_Window_AvatarCreate : UIWindow
 			return;
 		}
 		Close();
+		MessageDispatcher.AddListener("OnLogin", ((UI_Window_Account_Login)WindowManager.GetWindow("UI_Window_Account_Login")).OnNetworkLogin);
 		NetworkManager.LoginWithGameAuthToken((string)msg["userName"], (string)msg["token"]);
 	}
 }

@@ -16,14 +16,14 @@ using LitJson;
 public class Avatar
 {
 	public int invId;
-	public string defID;
-	public string name;
-	public string colorBody1;
-	public string colorBody2;
-	public string colorPattern;
-	public string colorEye;
-	public string pattern;
-	public string eye;
+	public string defID = string.Empty;
+	public string name = string.Empty;
+	public string colorBody1 = string.Empty;
+	public string colorBody2 = string.Empty;
+	public string colorPattern = string.Empty;
+	public string colorEye = string.Empty;
+	public string pattern = string.Empty;
+	public string eye = string.Empty;
 	public bool eyelashes;
 
 	/// <summary>
@@ -150,6 +150,11 @@ public class Accounts
 	/// listed takes any value.
 	/// </summary>
 	public readonly Dictionary<string, int> userVarTypes = new Dictionary<string, int>();
+	/// <summary>
+	/// The default look of each avatar def, by def id: a new avatar's look, and what an avatar of
+	/// the data file leaves out.
+	/// </summary>
+	public readonly Dictionary<string, Avatar> avatarDefs = new Dictionary<string, Avatar>();
 
 	private readonly Dictionary<string, User> _usersByName = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
 	private readonly Dictionary<string, Code> _codes = new Dictionary<string, Code>(StringComparer.OrdinalIgnoreCase);
@@ -175,9 +180,13 @@ public class Accounts
 		{
 			accounts.userVarTypes[key] = (int)data["userVarTypes"][key];
 		}
+		foreach (string key in Keys(data, "avatarDefs"))
+		{
+			accounts.avatarDefs[key] = ReadAvatar(data["avatarDefs"][key], new Avatar() { defID = key });
+		}
 		foreach (JsonData entry in Items(data, "users"))
 		{
-			accounts.Add(ReadUser(entry));
+			accounts.Add(accounts.ReadUser(entry));
 		}
 		foreach (JsonData entry in Items(data, "codes"))
 		{
@@ -194,7 +203,7 @@ public class Accounts
 		return accounts;
 	}
 
-	private static User ReadUser(JsonData inEntry)
+	private User ReadUser(JsonData inEntry)
 	{
 		User user = new User();
 		user.id = ReadInt(inEntry, "id", 0);
@@ -214,17 +223,9 @@ public class Accounts
 		user.webToken = ReadString(inEntry, "token", null);
 		foreach (JsonData entry in Items(inEntry, "avatars"))
 		{
-			Avatar avatar = new Avatar();
+			Avatar avatar = ReadAvatar(entry, DefaultAvatar(ReadString(entry, "defID", string.Empty)));
 			avatar.invId = ReadInt(entry, "invId", user.avatars.Count + 1);
-			avatar.defID = ReadString(entry, "defID", string.Empty);
 			avatar.name = ReadString(entry, "name", string.Empty);
-			avatar.colorBody1 = ReadString(entry, "colorBody1", string.Empty);
-			avatar.colorBody2 = ReadString(entry, "colorBody2", string.Empty);
-			avatar.colorPattern = ReadString(entry, "colorPattern", string.Empty);
-			avatar.colorEye = ReadString(entry, "colorEye", string.Empty);
-			avatar.pattern = ReadString(entry, "pattern", string.Empty);
-			avatar.eye = ReadString(entry, "eye", string.Empty);
-			avatar.eyelashes = ReadBool(entry, "eyelashes", false);
 			user.avatars.Add(avatar);
 		}
 		user.avatarInvId = ReadInt(inEntry, "avatarInvId", user.avatars.Count > 0 ? user.avatars[0].invId : 0);
@@ -233,6 +234,32 @@ public class Accounts
 			user.userVars[key] = (int)inEntry["userVars"][key];
 		}
 		return user;
+	}
+
+	/// <summary>
+	/// The def and the look of inEntry; what it leaves out is inDefault's.
+	/// </summary>
+	private static Avatar ReadAvatar(JsonData inEntry, Avatar inDefault)
+	{
+		Avatar avatar = new Avatar();
+		avatar.defID = ReadString(inEntry, "defID", inDefault.defID);
+		avatar.colorBody1 = ReadString(inEntry, "colorBody1", inDefault.colorBody1);
+		avatar.colorBody2 = ReadString(inEntry, "colorBody2", inDefault.colorBody2);
+		avatar.colorPattern = ReadString(inEntry, "colorPattern", inDefault.colorPattern);
+		avatar.colorEye = ReadString(inEntry, "colorEye", inDefault.colorEye);
+		avatar.pattern = ReadString(inEntry, "pattern", inDefault.pattern);
+		avatar.eye = ReadString(inEntry, "eye", inDefault.eye);
+		avatar.eyelashes = ReadBool(inEntry, "eyelashes", inDefault.eyelashes);
+		return avatar;
+	}
+
+	/// <summary>
+	/// A new avatar of the def, in the def's default look (an unknown def: an empty look).
+	/// </summary>
+	private Avatar DefaultAvatar(string inDefID)
+	{
+		Avatar look;
+		return avatarDefs.TryGetValue(inDefID, out look) ? ReadAvatar(JsonMapper.ToObject("{}"), look) : new Avatar() { defID = inDefID };
 	}
 
 	private static IEnumerable<string> Keys(JsonData inData, string inKey)
@@ -302,7 +329,8 @@ public class Accounts
 
 	/// <summary>
 	/// A new guest account, named "guest-" and its id (guest names hold a '-', which registered
-	/// names never do), with one avatar of the def and the three name parts, and a web token.
+	/// names never do), with one avatar of the def, in its default look, and the three name parts,
+	/// and a web token.
 	/// </summary>
 	public User CreateGuest(string inAvatarDefID, string inName1, string inName2, string inName3)
 	{
@@ -310,11 +338,9 @@ public class Accounts
 		user.id = _nextUserId;
 		user.name = "guest-" + user.id;
 		user.guest = true;
-		Avatar avatar = new Avatar();
+		Avatar avatar = DefaultAvatar(inAvatarDefID);
 		avatar.invId = 1;
-		avatar.defID = inAvatarDefID;
 		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
-		avatar.colorBody1 = avatar.colorBody2 = avatar.colorPattern = avatar.colorEye = avatar.pattern = avatar.eye = string.Empty;
 		user.avatars.Add(avatar);
 		user.avatarInvId = avatar.invId;
 		user.webToken = NewToken();

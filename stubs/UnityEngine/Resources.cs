@@ -19,7 +19,8 @@
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID
-//                                  (the last name may be a settable property, e.g. a label's text)
+//                                  (the last name may be a settable property, e.g. a label's text);
+//                                  null leaves an object field empty, as a prefab's None
 //   field[] = N                    list/array length N, each item a filled placeholder
 //   field[2].sub = value           an item's (or a nested serializable's / a component field's) field
 //   field : ConcreteType           an abstract or base-typed field holds a child of this concrete type
@@ -219,6 +220,7 @@ namespace UnityEngine
 			readonly Func<string, List<string>> _dataOf;
 			readonly HashSet<Component> _filled = new HashSet<Component>();
 			readonly List<Type> _nesting = new List<Type>();
+			readonly HashSet<(object, string)> _none = new HashSet<(object, string)>();
 			Component _main;
 
 			public Build(GameObject asset, bool full, Func<string, List<string>> dataOf)
@@ -248,7 +250,7 @@ namespace UnityEngine
 				for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Declared))
 					{
-						if (!Serialized(f)) continue;
+						if (!Serialized(f) || _none.Contains((obj, f.Name))) continue;
 						object value = f.GetValue(obj);
 						object filled = Value(value, f.FieldType, owner, prefix + f.Name, f.Name, false, depth);
 						if (filled != value || f.FieldType.IsValueType) f.SetValue(obj, filled);
@@ -359,6 +361,12 @@ namespace UnityEngine
 				PropertyInfo p = f == null && last && op == "=" ? obj.GetType().GetProperty(name) : null;
 				if (p != null && p.CanWrite) { p.SetValue(obj, Assign(p.PropertyType, op, value, owner, prefix + name, name, false)); return; }
 				if (f == null || !Serialized(f)) throw new FormatException(obj.GetType().Name + " has no serialized field " + name);
+				if (bracket < 0 && last && op == "=" && value == "null" && typeof(Object).IsAssignableFrom(f.FieldType))
+				{
+					_none.Add((obj, name));
+					f.SetValue(obj, null);
+					return;
+				}
 				if (bracket < 0)
 				{
 					f.SetValue(obj, last ? Assign(f.FieldType, op, value, owner, prefix + name, name, false) : Into(f.GetValue(obj), f.FieldType, owner, prefix + name, name, false, segs, i, op, value));
