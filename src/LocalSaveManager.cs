@@ -2,13 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// The game's saved local values, kept in PlayerPrefs. A per-user value is kept under the logged-in
-/// user's name; inSaveNow writes the values out at once.
+/// user's name, and with no user under the plain key; inSaveNow writes the values out at once.
 /// </summary>
 public static class LocalSaveManager
 {
 	private static string Key(string inKey, bool inPerUser)
 	{
-		return inPerUser ? UserInfo.Me.UserName + "." + inKey : inKey;
+		return inPerUser && !string.IsNullOrEmpty(UserInfo.Me.UserName) ? UserInfo.Me.UserName + "." + inKey : inKey;
 	}
 
 	private static void Saved(bool inSaveNow)

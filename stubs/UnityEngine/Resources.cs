@@ -22,7 +22,8 @@
 //                                  (the last name may be a settable property, e.g. a label's text);
 //                                  null leaves an object field empty, as a prefab's None
 //   field[] = N                    list/array length N, each item a filled placeholder
-//   field[2].sub = value           an item's (or a nested serializable's / a component field's) field
+//   field[2].sub = value           an item's (or a nested serializable's / a component field's) field, or
+//                                  property on the way (a sub-window left open: sub.gameObject.active = true)
 //   field : ConcreteType           an abstract or base-typed field holds a child of this concrete type
 //   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type)
 //   field => AssetName             refers to a separate prefab asset (a template), with its own data: under
@@ -358,7 +359,8 @@ namespace UnityEngine
 				FieldInfo f = null;
 				for (Type t = obj.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(name, Declared);
 				bool last = i == segs.Length - 1;
-				PropertyInfo p = f == null && last && op == "=" ? obj.GetType().GetProperty(name) : null;
+				PropertyInfo p = f == null && (!last || op == "=") ? obj.GetType().GetProperty(name) : null;
+				if (p != null && !last) { Set(p.GetValue(obj), owner, prefix + name + ".", segs, i + 1, op, value); return; }
 				if (p != null && p.CanWrite) { p.SetValue(obj, Assign(p.PropertyType, op, value, owner, prefix + name, name, false)); return; }
 				if (f == null || !Serialized(f)) throw new FormatException(obj.GetType().Name + " has no serialized field " + name);
 				if (bracket < 0 && last && op == "=" && value == "null" && typeof(Object).IsAssignableFrom(f.FieldType))
