@@ -53,6 +53,8 @@ public class SceneTests : IClassFixture<ServerFixture>
 
 		Program.Run("click UI_Window_WebView.BtnClicked_Close");
 		Assert.False(IsOpen("UI_Window_WebView"));
+		// The first login's rate popup was queued before the gift.
+		Program.Run("click UI_Popup_RatePlayWild.BtnClicked_Close");
 		Assert.True(IsOpen("UI_Popup_Gift"));
 	}
 }
