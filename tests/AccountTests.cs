@@ -167,19 +167,26 @@ public class AccountRuleTests
 	{
 		TestGame.Start();
 		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		ServerTests.StepUntil(() => Avatar_Local.instance != null);
-		LoginPopups(user => { });
+		ServerTests.StepUntil(() => Avatar_Local.instance != null && (UI_Window_Loading.instance == null || !UI_Window_Loading.instance.IsOpen));
+		LoginPopups(null);
 	}
 
-	/// <summary>The popups of a first world load for the player inSetup makes, in the order they open, each closed once open.</summary>
+	/// <summary>
+	/// The popups of a first world load for the player inSetup makes (null: of the load under way),
+	/// in the order they open, each closed once open, until none has opened for three seconds.
+	/// </summary>
 	static List<string> LoginPopups(Action<UserInfo> inSetup)
 	{
-		inSetup(UserInfo.Me);
-		MessageDispatcher.SendMessage("FirstWorldInit");
+		if (inSetup != null)
+		{
+			inSetup(UserInfo.Me);
+			MessageDispatcher.SendMessage("FirstWorldInit");
+		}
 		List<string> shown = new List<string>();
-		for (int i = 0; i < 120; i++)
+		for (int quiet = 0; quiet < 90; quiet++)
 		{
 			Program.Step(1);
+			System.Threading.Thread.Sleep(2);
 			foreach (string id in LoginWindows)
 			{
 				UIWindow window = WindowManager.GetWindow(id);
@@ -187,6 +194,7 @@ public class AccountRuleTests
 				{
 					shown.Add(id);
 					window.Close();
+					quiet = 0;
 				}
 			}
 		}
@@ -325,6 +333,17 @@ public class AccountRuleTests
 		PlayerPrefs.SetInt("ExpirationPopupDate", DateTime.Today.Day % 28 + 1);
 		PlayerPrefs.SetInt("JustRegistered", 1);
 		Assert.Equal(new[] { "UI_Window_Upsell" }, LoginPopups(user => { user.IsGuest = true; user.AccountExpirationDaysLeft = 5; user.NumLogins = 2; }));
+	}
+
+	[Fact]
+	public void AWindowOfANewStartKeepsNoListenerOfTheLast()
+	{
+		TestGame.Start(1);
+		int heard = 0;
+		WindowManager.OpenWindow("UI_Popup_WhatNext").OnCloseCompleteEvent.AddListener(window => heard++);
+		TestGame.Start(1);
+		WindowManager.OpenWindow("UI_Popup_WhatNext").Close(true);
+		Assert.Equal(0, heard);
 	}
 
 	[Fact]

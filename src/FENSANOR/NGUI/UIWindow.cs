@@ -5,8 +5,9 @@ using UnityEngine.Events;
 namespace FENSANOR.NGUI
 {
 	/// <summary>
-	/// The events a window raises about itself.
+	/// The events a window raises about itself; serialized, so each copy of a window has its own.
 	/// </summary>
+	[System.Serializable]
 	public class UIWindowEvent : UnityEvent<UIWindow>
 	{
 	}
