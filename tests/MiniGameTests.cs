@@ -24,7 +24,7 @@ public class MiniGameTests
 	}
 
 	/// <summary>The offline menu's game of that name, loaded.</summary>
-	static void PlayOffline(string inGame, string inLevelID)
+	internal static void PlayOffline(string inGame, string inLevelID)
 	{
 		TestGame.Start();
 		Program.Run("click UI_Window_Account_Login.BtnClicked_OfflineMode");
@@ -35,7 +35,7 @@ public class MiniGameTests
 	}
 
 	/// <summary>The lines logged while the host's input lines run, those starting with inPrefix.</summary>
-	static List<string> Logged(string inPrefix, params string[] inLines)
+	internal static List<string> Logged(string inPrefix, params string[] inLines)
 	{
 		return Logged(inPrefix, () => { foreach (string line in inLines) Program.Run(line); });
 	}

@@ -28,7 +28,8 @@
 //   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type);
 //                                  "." is the asset itself (e.g. a tween's onFinished[0]._target)
 //   field => AssetName             refers to a separate prefab asset (a template), with its own data: under
-//                                  AssetName in the same bundle, else in src/Resources/AssetName.txt
+//                                  AssetName in the same bundle, else in src/Resources/AssetName.txt; for a field of
+//                                  another asset type (a material), a blank asset of that type named AssetName
 //   Type:field... = value          the same on another component Type of the asset (default: the asset's main
 //                                  component, the class named like the asset, else the first one added by +)
 //   child/path:Type.field = value  the same on component Type of a named child
@@ -413,7 +414,7 @@ namespace UnityEngine
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));
 					case "->": return Of(value == "." ? _asset : Child(_asset.transform, value), type);
-					case "=>": return Of(Template(value, _dataOf), type);
+					case "=>": return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? Of(Template(value, _dataOf), type) : Asset(value, type, null, null);
 				}
 				throw new FormatException("no operator " + op);
 			}

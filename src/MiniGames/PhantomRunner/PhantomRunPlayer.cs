@@ -3,7 +3,7 @@ using UnityEngine;
 namespace MiniGames.PhantomRunner
 {
 	/// <summary>
-	/// The runner: its health, and the effect played at a checkpoint.
+	/// The runner: its health, the effect played at a checkpoint, and the checkpoints it runs into.
 	/// </summary>
 	public partial class PhantomRunPlayer : MonoBehaviour
 	{
@@ -15,6 +15,18 @@ namespace MiniGames.PhantomRunner
 			if (checkpointFX)
 			{
 				checkpointFX.Play();
+			}
+		}
+
+		/// <summary>
+		/// Running into a checkpoint's balloons pays its reward.
+		/// </summary>
+		void OnTriggerEnter(Collider inOther)
+		{
+			BonusObstacle checkpoint = inOther.GetComponentInParent<BonusObstacle>();
+			if (checkpoint)
+			{
+				checkpoint.OnPlayerEnter();
 			}
 		}
 	}
