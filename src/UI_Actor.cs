@@ -139,6 +139,17 @@ public class UI_Actor : ManagedBehaviour
 	}
 
 	/// <summary>
+	/// The PVP bubble's button: asks the actor's player to play the game it hosts.
+	/// </summary>
+	public void BtnClicked_JoinHostPVP()
+	{
+		if (_actor.info.hostPvpDef != null && _actor.userInfo != null)
+		{
+			MinigameXtHandler.JoinHostedPVP(_actor.userInfo.UserName, _actor.info.hostPvpDef.defID);
+		}
+	}
+
+	/// <summary>
 	/// Ends the PVP game the actor hosts.
 	/// </summary>
 	public void CloseHostPVP()

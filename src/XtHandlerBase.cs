@@ -9,7 +9,8 @@ using UnityEngine;
 /// </summary>
 /// <remarks>
 /// While QueueIncomingMessages is true (by default, while a level loads) messages are held and
-/// handed on in their order once it turns false, so they never reach a level that is half built.
+/// handed on in their order once it turns false, so they never reach a level that is half built;
+/// a level's loading ends with them handed on ("LevelLoaded"), before its own code goes on.
 /// </remarks>
 public class XtHandlerBase : MonoBehaviour
 {
@@ -32,6 +33,7 @@ public class XtHandlerBase : MonoBehaviour
 			if (!_releasing)
 			{
 				_releasing = true;
+				MessageDispatcher.AddListener("LevelLoaded", OnLevelLoaded);
 				StartCoroutine(ReleaseQueuedMessages());
 			}
 		}
@@ -50,6 +52,20 @@ public class XtHandlerBase : MonoBehaviour
 		{
 			yield return null;
 		}
+		Release();
+	}
+
+	private void OnLevelLoaded(IMessage inMessage)
+	{
+		if (!QueueIncomingMessages)
+		{
+			Release();
+		}
+	}
+
+	private void Release()
+	{
+		MessageDispatcher.RemoveListener("LevelLoaded", OnLevelLoaded);
 		while (_queuedMessages.Count > 0)
 		{
 			HandleMessage(_queuedMessages.Dequeue());

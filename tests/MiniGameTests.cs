@@ -18,7 +18,7 @@ public class MiniGameTests
 		return levels.currentLevelID == inLevelID && levels.levelLoaded;
 	}
 
-	static void Until(Func<bool> inDone)
+	internal static void Until(Func<bool> inDone)
 	{
 		for (int i = 0; i < 900 && !inDone(); i++) Program.Step(1);
 	}
@@ -50,7 +50,7 @@ public class MiniGameTests
 		return lines;
 	}
 
-	static void Server(params string[] inMessage)
+	internal static void Server(params string[] inMessage)
 	{
 		SingletonManagerBase<NetworkManager>.instance.OnStrMessageReceived(inMessage);
 	}

@@ -19,9 +19,10 @@ public static class TestGame
 		// A new process starts with no listeners and no actor prefabs; the destroyed game's go with the reset.
 		ClearStatic(typeof(MessageDispatcher), "_listeners");
 		ClearStatic(typeof(AvatarManager), "_actorToBundleIDDefIDPrefabDict");
-		// Nor a gem serial, a queued award or a launched mini-game.
+		// Nor a gem serial, a queued award, a pending invite or a launched mini-game.
 		ClearStatic(typeof(MinigameXtHandler), "_gemQueue");
 		typeof(MinigameXtHandler).GetField("_serialGems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
+		typeof(MinigameXtHandler).GetField("_waitingForMp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		MiniGames.MiniGameBase.launchedMiniGameDef = null;
 		MiniGames.MiniGameBase.returnLevelID = null;
 		UserInfo.Clear();

@@ -496,6 +496,16 @@ public class GameServer
 				{
 					RaceMessage(inSession, inParams);
 				}
+				else
+				{
+					PvpMessage(inSession, inParams);
+				}
+				break;
+			case "mcp":
+				InvitePvp(inSession, inParams[0], inParams[2]);
+				break;
+			case "mp":
+				AnswerPvp(inSession, inParams[0], inParams[1]);
 				break;
 			case "uua":
 				AnswerUserNameAvailable(inSession, inParams[1]);
@@ -905,6 +915,7 @@ public class GameServer
 	/// </summary>
 	private void LeaveMiniGame(Session inSession)
 	{
+		LeavePvp(inSession);
 		Race race = inSession.race;
 		if (inSession.miniGameID != null)
 		{
@@ -1127,6 +1138,223 @@ public class GameServer
 	{
 		inSession.gemSerial = _gemSerial++;
 		Send(inSession, "mg", inSession.gemSerial.ToString());
+	}
+
+	#endregion
+
+	#region PVP games
+
+	/// <summary>
+	/// The player-against-player games, each played in a room of its level named after the host.
+	/// </summary>
+	private const string POPN_ID = "29516";
+	private const string SCOOPED_ID = "29517";
+	private const string BEST_DRESSED_ID = "21903";
+	private static readonly Dictionary<string, string> PVP_LEVELS = new Dictionary<string, string>() { { POPN_ID, "PopN" }, { SCOOPED_ID, "Scooped" } };
+
+	/// <summary>
+	/// One match: the game, its players (the host in slot 0), the one who asked to play, whether it
+	/// has started, the seed, each slot's score and who is ready or at the end of the round.
+	/// </summary>
+	public class Pvp
+	{
+		public string defID;
+		public Session[] players;
+		public Session inviter;
+		public bool started;
+		public int seed;
+		public readonly int[] scores = new int[2];
+		public readonly HashSet<Session> ready = new HashSet<Session>();
+		public readonly HashSet<Session> over = new HashSet<Session>();
+	}
+
+	private readonly Dictionary<Session, Pvp> _pvps = new Dictionary<Session, Pvp>();
+
+	/// <summary>
+	/// Each player's best dressed entry: the outfit fields of its last "pi".
+	/// </summary>
+	private readonly Dictionary<string, string> _bestDressedEntries = new Dictionary<string, string>();
+
+	/// <summary>
+	/// "mcp": the player asks the host of a PVP game to play it; the host is invited ("mp" 0 with
+	/// the asker's name and name status).
+	/// </summary>
+	private void InvitePvp(Session inSession, string inDefID, string inHostName)
+	{
+		User host = _accounts.GetUser(inHostName);
+		if (!PVP_LEVELS.ContainsKey(inDefID) || host == null || host.session == null || host.session == inSession)
+		{
+			Log("no PVP " + inDefID + " with " + inHostName);
+			return;
+		}
+		LeavePvp(inSession);
+		LeavePvp(host.session);
+		Pvp pvp = new Pvp();
+		pvp.defID = inDefID;
+		pvp.players = new Session[] { host.session, inSession };
+		pvp.inviter = inSession;
+		_pvps[host.session] = _pvps[inSession] = pvp;
+		Send(host.session, "mp", inDefID, "0", inSession.user.name, inSession.user.nameStatus.ToString());
+		Log(inSession.user.name + " asks " + inHostName + " to play " + inDefID);
+	}
+
+	/// <summary>
+	/// "mp" on an invite: 0 from the invited player accepts and starts the match; 1 from it declines
+	/// (the asker gets "mp" 3), from the asker cancels (the invited player gets "mp" 1).
+	/// </summary>
+	private void AnswerPvp(Session inSession, string inDefID, string inAnswer)
+	{
+		Pvp pvp;
+		if (!_pvps.TryGetValue(inSession, out pvp) || pvp.started || pvp.defID != inDefID)
+		{
+			Log("no invite to answer for " + inSession.user.name);
+			return;
+		}
+		Session other = Other(pvp, inSession);
+		if (inAnswer == "0" && inSession != pvp.inviter)
+		{
+			StartPvp(pvp);
+			return;
+		}
+		if (inAnswer == "1")
+		{
+			_pvps.Remove(inSession);
+			_pvps.Remove(other);
+			Send(other, "mp", inDefID, inSession == pvp.inviter ? "1" : "3");
+		}
+	}
+
+	/// <summary>
+	/// Both players go to the game's room (named after the host) and get a gem serial; Scooped's
+	/// players then get the match ("ms": both ids, each slot's avatar and name, the seed).
+	/// </summary>
+	private void StartPvp(Pvp inPvp)
+	{
+		inPvp.started = true;
+		inPvp.seed = _random.Next(1, 1000000);
+		Session host = inPvp.players[0], joiner = inPvp.players[1];
+		foreach (Session player in inPvp.players)
+		{
+			JoinRoom(player, PVP_LEVELS[inPvp.defID] + "|" + host.user.name);
+			player.miniGameID = inPvp.defID;
+			IssueGemSerial(player);
+		}
+		if (inPvp.defID == SCOOPED_ID)
+		{
+			foreach (Session player in inPvp.players)
+			{
+				Send(player, "ms", inPvp.defID, host.sfsUserId.ToString(), joiner.sfsUserId.ToString(),
+					InvId(host), host.user.name, InvId(joiner), joiner.user.name, inPvp.seed.ToString());
+			}
+		}
+		Log("PVP " + inPvp.defID + ": " + host.user.name + " against " + joiner.user.name + ", seed " + inPvp.seed);
+	}
+
+	/// <summary>
+	/// "mm" in a match. Pop'n: "init" gets both slots (id, name, avatar); all "ready" starts the
+	/// round with the seed; "score" (kind, value, balloon) counts (kinds 1 and 3 add, -1 takes
+	/// away down to 0) and both hear the scorer's id and total and the other's total, the other
+	/// also the balloon to remove; all "gameover" names the winning slot, or 2 for a tie. Scooped:
+	/// all "ready" starts the race; "sc_click" and "sc_done" go on to the other player. Best
+	/// dressed: "pi" is the player's entry.
+	/// </summary>
+	private void PvpMessage(Session inSession, string[] inParams)
+	{
+		Pvp pvp;
+		if (inParams[0] == BEST_DRESSED_ID && inParams[1] == "pi")
+		{
+			_bestDressedEntries[inSession.user.name] = string.Join(" ", inParams, 2, inParams.Length - 2);
+			Log("best dressed entry of " + inSession.user.name + ": " + _bestDressedEntries[inSession.user.name]);
+			return;
+		}
+		if (!_pvps.TryGetValue(inSession, out pvp) || !pvp.started)
+		{
+			return;
+		}
+		int slot = Array.IndexOf(pvp.players, inSession);
+		Session other = Other(pvp, inSession);
+		switch (inParams[1])
+		{
+			case "init":
+				Session host = pvp.players[0], joiner = pvp.players[1];
+				Send(inSession, "mm", "init", host.sfsUserId.ToString(), host.user.name, InvId(host), joiner.sfsUserId.ToString(), joiner.user.name, InvId(joiner));
+				break;
+			case "ready":
+				pvp.ready.Add(inSession);
+				if (pvp.ready.Count == 2)
+				{
+					foreach (Session player in pvp.players)
+					{
+						Send(player, "mm", pvp.defID == POPN_ID ? new string[] { "start", pvp.seed.ToString() } : new string[] { "start" });
+					}
+				}
+				break;
+			case "score":
+				int value = int.Parse(inParams[3]);
+				if (inParams[2] == "1" || inParams[2] == "3")
+				{
+					pvp.scores[slot] += value;
+				}
+				else if (inParams[2] == "-1")
+				{
+					pvp.scores[slot] = Math.Max(0, pvp.scores[slot] - value);
+				}
+				string[] score = { "score", inSession.sfsUserId.ToString(), pvp.scores[slot].ToString(), "0", pvp.scores[1 - slot].ToString(), "-1" };
+				Send(inSession, "mm", score);
+				score[5] = inParams[4];
+				Send(other, "mm", score);
+				break;
+			case "gameover":
+				pvp.over.Add(inSession);
+				if (pvp.over.Count == 2)
+				{
+					int winner = pvp.scores[0] > pvp.scores[1] ? 0 : pvp.scores[1] > pvp.scores[0] ? 1 : 2;
+					foreach (Session player in pvp.players)
+					{
+						Send(player, "mm", "gameover", winner.ToString());
+					}
+					Log("PVP " + pvp.defID + ": scores " + pvp.scores[0] + " to " + pvp.scores[1]);
+				}
+				break;
+			case "sc_click":
+				Send(other, "mm", "sc_click", inParams[2]);
+				break;
+			case "sc_done":
+				Send(other, "mm", "sc_done", inSession.sfsUserId.ToString());
+				break;
+		}
+	}
+
+	/// <summary>
+	/// The player leaves its match or invite; once started, the other player hears it ("ml").
+	/// </summary>
+	private void LeavePvp(Session inSession)
+	{
+		Pvp pvp;
+		if (!_pvps.TryGetValue(inSession, out pvp))
+		{
+			return;
+		}
+		_pvps.Remove(inSession);
+		Session other = Other(pvp, inSession);
+		if (!pvp.started)
+		{
+			_pvps.Remove(other);
+		}
+		else if (_pvps.ContainsKey(other))
+		{
+			Send(other, "ml", inSession.sfsUserId.ToString());
+		}
+	}
+
+	private static Session Other(Pvp inPvp, Session inSession)
+	{
+		return inPvp.players[0] == inSession ? inPvp.players[1] : inPvp.players[0];
+	}
+
+	private static string InvId(Session inSession)
+	{
+		return inSession.user.CurrentAvatar != null ? inSession.user.CurrentAvatar.invId.ToString() : "0";
 	}
 
 	#endregion

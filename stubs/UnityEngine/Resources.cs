@@ -18,7 +18,8 @@
 // src/Resources/<path>.txt, copied beside the game's assembly. The lines, applied in order:
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
-//   field = value                  a value: number, string (rest of the line), bool, enum name, content ID
+//   field = value                  a value: number, string (rest of the line), bool, enum name, content ID, layer name,
+//                                  vector ("x y z")
 //                                  (the last name may be a settable property, e.g. a label's text);
 //                                  "none" leaves an object field empty (None in the prefab: no blank fills it)
 //   field[] = N                    list/array length N, each item a filled placeholder
@@ -410,6 +411,12 @@ namespace UnityEngine
 				{
 					case "=":
 						if (type == typeof(string)) return value;
+						if (field == "layer" && !int.TryParse(value, out int number)) return LayerMask.NameToLayer(value);
+						if (type == typeof(Vector3))
+						{
+							float[] xyz = Array.ConvertAll(value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), n => float.Parse(n, CultureInfo.InvariantCulture));
+							return new Vector3(xyz[0], xyz[1], xyz[2]);
+						}
 						if (type.IsEnum) return Enum.Parse(type, value);
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));

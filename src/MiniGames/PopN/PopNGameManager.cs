@@ -491,10 +491,6 @@ namespace MiniGames.PopN
 					}
 					StartCoroutine(HandleEndGamePopup(inSecondsToDelay, gemsWon));
 				}
-				
-				// Gems are awarded here and again after the popup delay in HandleEndGamePopup.
-				if ( gemsWon != 0 )
-					GiveGems(gemsWon);
 			
 			}
 		}
