@@ -11,7 +11,8 @@
 // - a template, a GameObject or component field whose name holds "prefab" or "template" (any case),
 //   holds a separate prefab asset, never a live child: the placeholder named like the field's class
 //   (like the field, for a GameObject), one asset for each name.
-// A blank placeholder is filled three levels deep; one with data is filled fully.
+// A blank placeholder is filled three levels deep; one with data is filled fully. A data asset (a
+// ScriptableObject) is made blank, then given the values of its data's field lines.
 //
 // Prefab data: what a real prefab holds that a blank lacks. A bundled asset's data is its lines
 // indented (tab) under its name in its bundle file in content/; a Resources prefab's data is the file
@@ -95,6 +96,8 @@ namespace UnityEngine
 			}
 			Object asset = (Object)Activator.CreateInstance(type, true);
 			asset.name = name;
+			// A data asset (a ScriptableObject) takes the values, list lengths and items of its data.
+			if (data != null) new Build(null, true, dataOf) { _dataAsset = asset }.Apply(data);
 			return asset;
 		}
 
@@ -220,13 +223,14 @@ namespace UnityEngine
 			readonly HashSet<Component> _filled = new HashSet<Component>();
 			readonly List<Type> _nesting = new List<Type>();
 			Component _main;
+			internal Object _dataAsset;
 
 			public Build(GameObject asset, bool full, Func<string, List<string>> dataOf)
 			{
 				_asset = asset;
 				_full = full;
 				_dataOf = dataOf ?? ResourceData;
-				_main = asset._components.Find(c => c is MonoBehaviour && c.GetType().Name == asset.name);
+				_main = asset?._components.Find(c => c is MonoBehaviour && c.GetType().Name == asset.name);
 			}
 
 			public void FillTree()
@@ -304,7 +308,7 @@ namespace UnityEngine
 					string line = raw.Trim();
 					if (line.Length == 0 || line[0] == '#') continue;
 					try { Line(line); }
-					catch (Exception e) { throw new FormatException("Prefab data of " + _asset.name + ", line \"" + line + "\": " + (e.InnerException ?? e).Message, e); }
+					catch (Exception e) { throw new FormatException("Prefab data of " + ((Object)_asset ?? _dataAsset).name + ", line \"" + line + "\": " + (e.InnerException ?? e).Message, e); }
 				}
 			}
 
@@ -318,6 +322,7 @@ namespace UnityEngine
 					return;
 				}
 				string lhs = Word(ref line), op = Word(ref line);
+				if (_dataAsset != null) { Set(_dataAsset, null, "", lhs.Split('.'), 0, op, line.Trim()); return; }
 				Component target = _main;
 				int colon = lhs.IndexOf(':');
 				if (colon >= 0)
