@@ -9,7 +9,8 @@ using LitJson;
 /// </summary>
 /// <remarks>
 /// Answered: the login, the avatar list and data ("al", "ad"), the user vars ("zg", "zs"), room
-/// joins ("rf", "rj"), painting and switching avatars ("ap", "as"), wearing items ("iu"), the
+/// joins ("rf", "rj") and the player's own den ("dj", with its items where "ds" placed them),
+/// painting and switching avatars ("ap", "as"), wearing items ("iu"), the
 /// buddy, jag and party lists ("bl", "el", "sl"), mini-game joins and gem serials ("mj", "ml",
 /// "mg"), the den lock ("dl"), and the player's own chat and emotes ("uc", "ue"), which come back
 /// to the player as to a room. Anything else gets no answer; no other player is there to hear what
@@ -32,6 +33,10 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	/// </summary>
 	private readonly Dictionary<string, int> _userVars = new Dictionary<string, int>() { { "19813", 1 } };
 	private int _gemSerial = 1;
+	/// <summary>
+	/// Where the player's den items stand: inventory id to the packed x, y, z and rotation.
+	/// </summary>
+	private readonly Dictionary<int, string[]> _denPlaces = new Dictionary<int, string[]>();
 
 	#region Connection
 
@@ -102,6 +107,16 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 		}
 		UserInfo.Me.avatarAccessories = accessories;
 		UserInfo.Me.CurrentAvInfo = avatar;
+		// The player owns the first den of the chart, which its den shows.
+		List<DenDef> dens = ChartDataObject<DenDef, DenChartData>.instance.defList;
+		if (dens.Count > 0)
+		{
+			DenRoomItemInfo den = new DenRoomItemInfo();
+			den.def = dens[0];
+			den.invId = 1;
+			UserInfo.Me.denRooms = new List<DenRoomItemInfo>() { den };
+			UserInfo.Me.ActiveDenRoomInvId = den.invId;
+		}
 	}
 
 	/// <summary>
@@ -208,6 +223,12 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			case "dl":
 				Reply("dl", "1", inParams[0]);
 				break;
+			case "dj":
+				AnswerJoinDen(inParams[0]);
+				break;
+			case "ds":
+				SetDenPlaces(inParams);
+				break;
 			case "uc":
 				Reply("uc", me.sfsUserId.ToString(), inParams[0], ((int)ChatSeverity.None).ToString());
 				break;
@@ -264,10 +285,10 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 	/// "a/b"): a private room with the player alone in it. A den is named after its owner, the
 	/// player. Every level of the chart but the login one has a room.
 	/// </summary>
-	private void AnswerJoinRoom(string inRoomName)
+	private void AnswerJoinRoom(string inRoomName, LevelDef inLevelDef = null)
 	{
 		string levelName = inRoomName.Split('#', '|')[0].Replace('.', '/');
-		LevelDef levelDef = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefName(levelName);
+		LevelDef levelDef = inLevelDef ?? ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefName(levelName);
 		if (levelDef == null || levelDef.levelType == ELevelType.MENU_LOGIN)
 		{
 			Reply("rj", "0", "No room " + inRoomName);
@@ -280,6 +301,51 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			"1", (levelDef.levelType == ELevelType.MINIGAME) ? "1" : "0", "0", "0",
 			localizedName, string.Empty,
 			me.CurrentAvInfo.invId.ToString(), "1", "0", me.Shard.ToString());
+	}
+
+	/// <summary>
+	/// Joins the player's own den ("den" + the player's name): the level of its active den room,
+	/// then the items placed in it ("ds"). Any other den: refused with "DJE".
+	/// </summary>
+	private void AnswerJoinDen(string inDenName)
+	{
+		UserInfo me = UserInfo.Me;
+		DenRoomItemInfo den = me.denRooms.Find(room => room.invId == me.ActiveDenRoomInvId);
+		if (den == null || !inDenName.Equals("den" + me.UserName, StringComparison.OrdinalIgnoreCase))
+		{
+			Reply("rj", "0", "DJE");
+			return;
+		}
+		AnswerJoinRoom(inDenName, ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(((DenDef)den.def).levelRef, true));
+		List<string> fields = new List<string>() { _denPlaces.Count.ToString() };
+		foreach (KeyValuePair<int, string[]> place in _denPlaces)
+		{
+			DenAccessoryInfo item = me.GetDenAccessoryByInvId(place.Key);
+			fields.AddRange(new string[] { place.Key.ToString(), "1", item.def.defID, item.color1DefID, item.color2DefID, item.color3DefID, item.color4DefID });
+			fields.AddRange(place.Value);
+		}
+		Reply("ds", fields.ToArray());
+	}
+
+	/// <summary>
+	/// Keeps where the den items sent ("ds": the count, then "0", inventory id, in use and, when in
+	/// use, x, y, z, rotation and a spare field of each) stand; an item put away leaves.
+	/// </summary>
+	private void SetDenPlaces(string[] inParams)
+	{
+		int n = 1;
+		for (int i = int.Parse(inParams[0]); i > 0; i--)
+		{
+			int invId = int.Parse(inParams[n + 1]);
+			bool inUse = inParams[n + 2] == "1";
+			n += 3;
+			_denPlaces.Remove(invId);
+			if (inUse && UserInfo.Me.GetDenAccessoryByInvId(invId) != null)
+			{
+				_denPlaces[invId] = new string[] { inParams[n], inParams[n + 1], inParams[n + 2], inParams[n + 3] };
+			}
+			n += inUse ? 5 : 0;
+		}
 	}
 
 	/// <summary>

@@ -57,7 +57,7 @@ public partial class UI_Btn_SortItem : ManagedBehaviour
 	}
 
 	/// <summary>
-	/// Selects this tab (only this one) and filters the items by it.
+	/// Selects this tab (only this one) and filters the items by it, in the den's list too.
 	/// </summary>
 	public void OnClick()
 	{
@@ -69,6 +69,10 @@ public partial class UI_Btn_SortItem : ManagedBehaviour
 		if (UI_AvatarCustomizer.instance != null)
 		{
 			UI_AvatarCustomizer.instance.UpdateCurrentSortCategory(gameObject.name);
+		}
+		if (UI_DenCustomize.instance != null)
+		{
+			UI_DenCustomize.instance.On_SortItems();
 		}
 	}
 }

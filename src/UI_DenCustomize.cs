@@ -225,7 +225,7 @@ public class UI_DenCustomize : UIWindow
     }
 
     //---------------------------------------------------
-    void On_SortItems()
+    public void On_SortItems()
     {
         bool loaded =
             DenManager.instance != null &&

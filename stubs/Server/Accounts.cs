@@ -37,6 +37,35 @@ public class Avatar
 }
 
 /// <summary>
+/// An item a user owns: its inventory id, def and four colour ids; a den item also keeps whether it
+/// is placed in the den and where (the packed x, y, z and rotation the client sends).
+/// </summary>
+public class Item
+{
+	public int invId;
+	public string defID;
+	public string[] colors = { "0", "0", "0", "0" };
+	public bool inUse;
+	public string[] place = { "0", "0", "0", "0" };
+}
+
+/// <summary>
+/// A gift waiting for a user: its id, the inventory type of what it gives (as the client numbers
+/// it), the def and colours of an item or the amount of gems, where it came from, and the gems that
+/// declining it gives.
+/// </summary>
+public class Gift
+{
+	public int id;
+	public int type;
+	public string defID = "0";
+	public string[] colors = { "0", "0", "0", "0" };
+	public int amount;
+	public int fromType;
+	public int recycleValue;
+}
+
+/// <summary>
 /// One game account.
 /// </summary>
 public class User
@@ -72,6 +101,15 @@ public class User
 	public List<Avatar> avatars = new List<Avatar>();
 	public int avatarInvId;
 	public Dictionary<string, int> userVars = new Dictionary<string, int>();
+	public int maxDenItems = 100;
+	/// <summary>
+	/// The user's den rooms: inventory id to den def id; activeDenRoomInvId is the one the den shows.
+	/// </summary>
+	public Dictionary<int, string> denRooms = new Dictionary<int, string>();
+	public int activeDenRoomInvId;
+	public List<Item> denItems = new List<Item>();
+	public List<Item> avatarItems = new List<Item>();
+	public List<Gift> gifts = new List<Gift>();
 	/// <summary>
 	/// The token a saved login uses on the web API (game_auth_token); kept across logins.
 	/// </summary>
@@ -146,6 +184,10 @@ public class Accounts
 	/// </summary>
 	public readonly Dictionary<string, string> levels = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 	/// <summary>
+	/// The level each den is played in: den def id to level def id.
+	/// </summary>
+	public readonly Dictionary<string, string> dens = new Dictionary<string, string>();
+	/// <summary>
 	/// How a user var changes (0 any value, 1 counter, 2 bit field, 3 highest score); a var not
 	/// listed takes any value.
 	/// </summary>
@@ -170,6 +212,10 @@ public class Accounts
 		foreach (string key in Keys(data, "levels"))
 		{
 			accounts.levels[key] = (string)data["levels"][key];
+		}
+		foreach (string key in Keys(data, "dens"))
+		{
+			accounts.dens[key] = (string)data["dens"][key];
 		}
 		foreach (string key in Keys(data, "userVarTypes"))
 		{
@@ -232,7 +278,58 @@ public class Accounts
 		{
 			user.userVars[key] = (int)inEntry["userVars"][key];
 		}
+		user.maxDenItems = ReadInt(inEntry, "maxDenItems", user.maxDenItems);
+		foreach (string key in Keys(inEntry, "denRooms"))
+		{
+			user.denRooms[int.Parse(key)] = (string)inEntry["denRooms"][key];
+		}
+		user.activeDenRoomInvId = ReadInt(inEntry, "activeDenRoomInvId", 0);
+		user.denItems = ReadItems(inEntry, "denItems");
+		user.avatarItems = ReadItems(inEntry, "avatarItems");
+		foreach (JsonData entry in Items(inEntry, "gifts"))
+		{
+			Gift gift = new Gift();
+			gift.id = ReadInt(entry, "id", 0);
+			gift.type = ReadInt(entry, "type", 0);
+			gift.defID = ReadString(entry, "defID", gift.defID);
+			gift.colors = ReadColors(entry, gift.colors);
+			gift.amount = ReadInt(entry, "amount", 0);
+			gift.fromType = ReadInt(entry, "fromType", 0);
+			gift.recycleValue = ReadInt(entry, "recycleValue", 0);
+			user.gifts.Add(gift);
+		}
 		return user;
+	}
+
+	/// <summary>
+	/// The items listed under inKey: "invId", "defID" and "colors" (four colour def ids) each.
+	/// </summary>
+	private static List<Item> ReadItems(JsonData inData, string inKey)
+	{
+		List<Item> items = new List<Item>();
+		foreach (JsonData entry in Items(inData, inKey))
+		{
+			Item item = new Item();
+			item.invId = ReadInt(entry, "invId", items.Count + 1);
+			item.defID = ReadString(entry, "defID", string.Empty);
+			item.colors = ReadColors(entry, item.colors);
+			items.Add(item);
+		}
+		return items;
+	}
+
+	private static string[] ReadColors(JsonData inData, string[] inDefault)
+	{
+		if (!inData.ContainsKey("colors"))
+		{
+			return inDefault;
+		}
+		string[] colors = new string[4];
+		for (int i = 0; i < 4; i++)
+		{
+			colors[i] = (string)inData["colors"][i];
+		}
+		return colors;
 	}
 
 	private static IEnumerable<string> Keys(JsonData inData, string inKey)

@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -32,6 +33,11 @@ public class GameServer
 	private const int REGISTER_PASSWORD_INVALID = -4;
 	private const int REGISTER_USER_NAME_INVALID = -5;
 	private const int REGISTER_SERVER_ERROR = -6;
+
+	// The client's InventoryType values that gifts carry.
+	private const int GIFT_AVATAR_ITEM = 1;
+	private const int GIFT_DEN_ITEM = 2;
+	private const int GIFT_CURRENCY = 4;
 
 	/// <summary>
 	/// One client connection: its hash key, zone, logged-in user, room, and where its avatar stands.
@@ -338,6 +344,7 @@ public class GameServer
 		reply["params"] = LoginParams(user, inSession);
 		Write(inSession, reply.ToJson());
 		Log(user.name + " logged in as sfs user " + inSession.sfsUserId);
+		SendDenInventory(inSession);
 	}
 
 	private JsonData LoginParams(User inUser, Session inSession)
@@ -358,13 +365,13 @@ public class GameServer
 		data["numUnreadJags"] = 0;
 		data["shard"] = _accounts.shard;
 		data["avatarInvId"] = inUser.CurrentAvatar != null ? inUser.CurrentAvatar.invId : 0;
-		data["activeDenRoomInvId"] = 0;
+		data["activeDenRoomInvId"] = inUser.activeDenRoomInvId;
 		data["denPrivate"] = inUser.denPrivate;
 		data["tradeAndGiftingSuspended"] = false;
 		data["canTypeChat"] = inUser.canTypeChat;
 		data["maxAvatars"] = 10;
 		data["maxDenRooms"] = 10;
-		data["maxDenItems"] = 100;
+		data["maxDenItems"] = inUser.maxDenItems;
 		data["maxClothingItems"] = 100;
 		JsonData vars = new JsonData();
 		vars.SetJsonType(JsonType.Object);
@@ -373,12 +380,22 @@ public class GameServer
 			vars[userVar.Key] = userVar.Value;
 		}
 		data["userVars"] = vars;
-		foreach (string key in new string[] { "unlockedAvatarDefIds", "unlockedDenRoomDefIds", "purchasedIAPDefIds", "redeemedDailyGiftDefIds", "gifts" })
+		foreach (string key in new string[] { "unlockedAvatarDefIds", "unlockedDenRoomDefIds", "purchasedIAPDefIds", "redeemedDailyGiftDefIds" })
 		{
 			JsonData empty = new JsonData();
 			empty.SetJsonType(JsonType.Array);
 			data[key] = empty;
 		}
+		JsonData gifts = new JsonData();
+		gifts.SetJsonType(JsonType.Array);
+		foreach (Gift gift in inUser.gifts)
+		{
+			foreach (string field in GiftFields(gift))
+			{
+				gifts.Add(field);
+			}
+		}
+		data["gifts"] = gifts;
 		return data;
 	}
 
@@ -469,6 +486,15 @@ public class GameServer
 				break;
 			case "sl":
 				Send(inSession, "sl");
+				break;
+			case "dj":
+				JoinDen(inSession, inParams[0]);
+				break;
+			case "ds":
+				SetDenState(inSession, inParams);
+				break;
+			case "gr":
+				RedeemGift(inSession, int.Parse(inParams[0]), inParams[1] == "1");
 				break;
 			case "dl":
 				user.denPrivate = inParams[0] == "1";
@@ -668,13 +694,22 @@ public class GameServer
 			Send(inSession, "rj", "0", "No room " + inRoomName);
 			return;
 		}
+		EnterRoom(inSession, inRoomName, levelName, levelDefID);
+	}
+
+	/// <summary>
+	/// Puts the player in the room inRoomName of the level inLevelDefID, made when missing; the
+	/// room's name for the player's screen is inLevelName. False when the room is full.
+	/// </summary>
+	private bool EnterRoom(Session inSession, string inRoomName, string inLevelName, string inLevelDefID)
+	{
 		Room room;
 		if (!_rooms.TryGetValue(inRoomName, out room))
 		{
 			room = new Room();
 			room.name = inRoomName;
-			room.levelName = levelName;
-			room.levelDefID = levelDefID;
+			room.levelName = inLevelName;
+			room.levelDefID = inLevelDefID;
 			room.id = _nextRoomId++;
 			room.isPrivate = inRoomName.Contains("|");
 			int hash = inRoomName.IndexOf('#');
@@ -686,7 +721,7 @@ public class GameServer
 		if (room.members.Count >= _accounts.maxRoomUsers && !room.members.Contains(inSession))
 		{
 			Send(inSession, "rj", "0", "This room is currently full");
-			return;
+			return false;
 		}
 		LeaveRoom(inSession);
 		_rooms[room.name] = room;
@@ -712,6 +747,7 @@ public class GameServer
 			}
 		}
 		Log(inSession.user.name + " joined " + room.name + " (room " + room.id + ", " + userCount + " in it)");
+		return true;
 	}
 
 	/// <summary>
@@ -735,6 +771,197 @@ public class GameServer
 		{
 			_rooms.Remove(room.name);
 		}
+	}
+
+	#endregion
+
+	#region Dens and gifts
+
+	/// <summary>
+	/// "di", the user's den inventory: the den item count, then def id, inventory id and the four
+	/// colours of each; the den count, then def id and inventory id of each.
+	/// </summary>
+	private void SendDenInventory(Session inSession)
+	{
+		User user = inSession.user;
+		List<string> fields = new List<string>() { user.denItems.Count.ToString() };
+		foreach (Item item in user.denItems)
+		{
+			fields.Add(item.defID);
+			fields.Add(item.invId.ToString());
+			fields.AddRange(item.colors);
+		}
+		fields.Add(user.denRooms.Count.ToString());
+		foreach (KeyValuePair<int, string> den in user.denRooms)
+		{
+			fields.Add(den.Value);
+			fields.Add(den.Key.ToString());
+		}
+		Send(inSession, "di", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "dj": joins the den of the user named after "den": the room "den" + owner, of the level of
+	/// the owner's active den, shown under the owner's name; then the items placed in it ("ds").
+	/// No such user or den: "rj" refused with "DJE".
+	/// </summary>
+	private void JoinDen(Session inSession, string inDenName)
+	{
+		User owner = inDenName.StartsWith("den", StringComparison.OrdinalIgnoreCase) ? _accounts.GetUser(inDenName.Substring(3)) : null;
+		string denDefID = null;
+		string levelDefID = null;
+		if (owner == null || !owner.denRooms.TryGetValue(owner.activeDenRoomInvId, out denDefID) || !_accounts.dens.TryGetValue(denDefID, out levelDefID))
+		{
+			Send(inSession, "rj", "0", "DJE");
+			return;
+		}
+		if (EnterRoom(inSession, "den" + owner.name, owner.name, levelDefID))
+		{
+			SendDenState(inSession, false, owner.denItems.FindAll(item => item.inUse));
+		}
+	}
+
+	/// <summary>
+	/// "ds": the count, then for each of the user's den items "0" (the den), its inventory id, in
+	/// use, and when in use its packed x, y, z, rotation and a spare field. The changed items go to
+	/// the others in the user's den.
+	/// </summary>
+	private void SetDenState(Session inSession, string[] inParams)
+	{
+		User user = inSession.user;
+		List<Item> changed = new List<Item>();
+		int n = 1;
+		for (int i = int.Parse(inParams[0]); i > 0; i--)
+		{
+			n++;
+			Item item = user.denItems.Find(denItem => denItem.invId == int.Parse(inParams[n]));
+			bool inUse = inParams[n + 1] == "1";
+			n += 2;
+			if (item != null)
+			{
+				item.inUse = inUse;
+				if (inUse)
+				{
+					Array.Copy(inParams, n, item.place, 0, 4);
+				}
+				changed.Add(item);
+			}
+			n += inUse ? 5 : 0;
+		}
+		Log(user.name + " den state: " + string.Join(" ", changed.ConvertAll(item => item.invId + (item.inUse ? "@" + string.Join(",", item.place) : " put away"))));
+		if (inSession.room != null && inSession.room.name.Equals("den" + user.name, StringComparison.OrdinalIgnoreCase))
+		{
+			SendDenState(inSession, true, changed);
+		}
+	}
+
+	/// <summary>
+	/// "ds" as the client reads it: the count, then inventory id, in use, def id, the four colours
+	/// and, when in use, the packed x, y, z and rotation of each item. To the session itself, or to
+	/// the others in its room when inToOthers.
+	/// </summary>
+	private void SendDenState(Session inSession, bool inToOthers, List<Item> inItems)
+	{
+		List<string> fields = new List<string>() { inItems.Count.ToString() };
+		foreach (Item item in inItems)
+		{
+			fields.Add(item.invId.ToString());
+			fields.Add(item.inUse ? "1" : "0");
+			fields.Add(item.defID);
+			fields.AddRange(item.colors);
+			if (item.inUse)
+			{
+				fields.AddRange(item.place);
+			}
+		}
+		if (inToOthers)
+		{
+			SendToRoom(inSession, true, "ds", fields.ToArray());
+		}
+		else
+		{
+			Send(inSession, "ds", fields.ToArray());
+		}
+	}
+
+	/// <summary>
+	/// A gift's fields as the client's GiftInfo.Create reads them: inventory type, def id, gift id,
+	/// from type, from id, the item's inventory id (0: not yet taken), then the four colours of a
+	/// clothing or den item, or the amount of gems.
+	/// </summary>
+	private static List<string> GiftFields(Gift inGift)
+	{
+		List<string> fields = new List<string>() { inGift.type.ToString(), inGift.defID, inGift.id.ToString(), inGift.fromType.ToString(), "0", "0" };
+		if (inGift.type == GIFT_AVATAR_ITEM || inGift.type == GIFT_DEN_ITEM)
+		{
+			fields.AddRange(inGift.colors);
+		}
+		else if (inGift.type == GIFT_CURRENCY)
+		{
+			fields.Add(inGift.amount.ToString());
+		}
+		return fields;
+	}
+
+	/// <summary>
+	/// "gr": the gift id and "1" to take it or "0" to decline it for its recycle value in gems.
+	/// Taken gems add to the balance, a taken item joins the inventory, which is sent again ("di"
+	/// or "ii"). The answer: success, the gift id and the gem balance; an unknown gift fails.
+	/// </summary>
+	private void RedeemGift(Session inSession, int inGiftId, bool inAccept)
+	{
+		User user = inSession.user;
+		Gift gift = user.gifts.Find(waiting => waiting.id == inGiftId);
+		if (gift == null)
+		{
+			Send(inSession, "gr", "0", inGiftId.ToString());
+			return;
+		}
+		user.gifts.Remove(gift);
+		List<Item> items = gift.type == GIFT_DEN_ITEM ? user.denItems : gift.type == GIFT_AVATAR_ITEM ? user.avatarItems : null;
+		if (!inAccept)
+		{
+			user.gems += gift.recycleValue;
+		}
+		else if (gift.type == GIFT_CURRENCY)
+		{
+			user.gems += gift.amount;
+		}
+		else if (items != null)
+		{
+			Item item = new Item();
+			item.invId = items.Count == 0 ? 1 : items.Max(owned => owned.invId) + 1;
+			item.defID = gift.defID;
+			item.colors = gift.colors;
+			items.Add(item);
+		}
+		Send(inSession, "gr", "1", inGiftId.ToString(), user.gems.ToString());
+		if (inAccept && items == user.denItems)
+		{
+			SendDenInventory(inSession);
+		}
+		else if (inAccept && items == user.avatarItems)
+		{
+			SendAvatarItems(inSession);
+		}
+	}
+
+	/// <summary>
+	/// "ii", the user's clothing: the count, then def id, inventory id, the four colours and the
+	/// avatars wearing it on land and in the ocean ('|'-separated inventory ids; none here) of each.
+	/// </summary>
+	private void SendAvatarItems(Session inSession)
+	{
+		List<string> fields = new List<string>() { inSession.user.avatarItems.Count.ToString() };
+		foreach (Item item in inSession.user.avatarItems)
+		{
+			fields.Add(item.defID);
+			fields.Add(item.invId.ToString());
+			fields.AddRange(item.colors);
+			fields.Add(string.Empty);
+			fields.Add(string.Empty);
+		}
+		Send(inSession, "ii", fields.ToArray());
 	}
 
 	#endregion

@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The den: alice furnishes hers on the server stand-in; the den messages and the placement's packing.</summary>
+public class DenTests : IClassFixture<ServerFixture>
+{
+	static LevelManager Levels { get { return SingletonManagerBase<LevelManager>.instance; } }
+
+	static void LogIn(string inName)
+	{
+		TestGame.Start();
+		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inName);
+		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inName + "123");
+		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+	}
+
+	static void StepUntilInDen()
+	{
+		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "35000" && DenManager.instance.loaded);
+	}
+
+	[Fact]
+	public void AnItemPlacedAndTurnedInTheDenIsBackThereOnTheNextVisit()
+	{
+		LogIn("alice");
+		ServerTests.StepUntil(() => WindowManager.GetWindow("UI_Window_WebView") != null);
+		Program.Run("click UI_Window_WebView.BtnClicked_Close");
+		Program.Run("click UI_Btn_WhatNext.BtnClicked");
+		StepUntilInDen();
+		Assert.Contains("labelRoomName: " + LocalizationChartData.GetString("21145"), Program.Screen());
+
+		Program.Run("click UI_HUD.BtnClicked_DenCustomize");
+		Program.Run("click UI_DenCustomize.BtnClicked_Mode_Customize");
+		Program.Run("click UI_DenItem[Cozy Chair].BtnClicked_Select");
+		ServerTests.StepUntil(() => DenItemManager.instance.DenItem != null);
+		Program.Run("click UI_DenCustomize.BtnClicked_RotateItem");
+		Program.Run("click UI_DenCustomize.BtnClicked_Mode_CustomizeClose");
+
+		// Back in the world, then in the den again: the server sends the chair where it was left.
+		Levels.TeleportToLevel("1446");
+		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		DenXtHandler.RequestJoinDen("denalice", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+		StepUntilInDen();
+		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count > 0 && DenItemManager.instance.denItems[0].touchable != null);
+		DenItem chair = DenItemManager.instance.denItems.Single();
+		Assert.Equal(35011.ToString(), chair.denAccessoryInfo.def.defID);
+		Assert.Equal(135f, chair.transform.eulerAngles.y, 2);
+
+		// A den that nobody owns is refused, and the player stays.
+		DenXtHandler.RequestJoinDen("dennobody", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+		ServerTests.StepUntil(() => WindowManager.GetWindow("UI_Popup_OK") != null && WindowManager.GetWindow("UI_Popup_OK").IsOpen);
+		Assert.Equal("DJE", ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
+		Assert.Equal("35000", Levels.currentLevelID);
+	}
+
+	[Fact]
+	public void TheDenMessagesFillTheInventoryAndPlaceAnotherPlayersItems()
+	{
+		TestGame.Start();
+		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
+		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		NetworkManager network = SingletonManagerBase<NetworkManager>.instance;
+		// Items whose def is not in the chart are left out.
+		network.OnStrMessageReceived(new[] { "di", "-1", "2", "35011", "7", "3001", "3002", "3003", "3004", "99999", "8", "0", "0", "0", "0", "1", "35001", "4" });
+		Assert.Equal(7, UserInfo.Me.denAccessories.Single().invId);
+		Assert.Equal("3002", UserInfo.Me.denAccessories[0].color2DefID);
+		Assert.Equal("35001", UserInfo.Me.denRooms.Single().def.defID);
+
+		UserInfo.Me.ActiveDenRoomInvId = 4;
+		DenXtHandler.RequestJoinDen("denOffline", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+		StepUntilInDen();
+		// In use: x 1.5, y -0.25, z 2 and the rotation (0, 90, 0); another item put away.
+		network.OnStrMessageReceived(new[] { "ds", "-1", "2", "7", "1", "35011", "3001", "3002", "3003", "3004", "150", "-25", "200", "46080", "9", "0", "35011", "0", "0", "0", "0" });
+		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count > 0 && DenItemManager.instance.denItems[0].touchable != null);
+		DenItem placed = DenItemManager.instance.denItems.Single();
+		Assert.Equal(new Vector3(1.5f, -0.25f, 2f), placed.transform.position);
+		Assert.Equal(90f, placed.transform.eulerAngles.y, 2);
+	}
+
+	[Fact]
+	public void APlacementPacksToHundredthsAndNineBitAngles()
+	{
+		DenItemState state = new DenItemState(5, true, "35011", "1", "2", "3", "4", new Vector3(1.237f, -2.567f, 0f), new Vector3(-90f, 135f, 400f));
+		List<string> fields = new List<string>();
+		state.AddToServerResponse(ref fields);
+		// Positions truncate to hundredths toward zero; angles clamp to 0-359 (no wrap).
+		Assert.Equal(new[] { "0", "5", "1", "123", "-256", "0", (135 << 9 | 359 << 18).ToString(), "off" }, fields);
+		Assert.Equal(new Vector3(0, 135, 359), DenItemState.UnpackRotation(135 << 9 | 359 << 18));
+		Assert.Equal(new Vector3(359, 0, 0), DenItemState.UnpackRotation(511));
+
+		List<string> putAway = new List<string>();
+		new DenItemState(6).AddToServerResponse(ref putAway);
+		Assert.Equal(new[] { "0", "6", "0" }, putAway);
+		Assert.False(DenItemState.IsDifferent(state, new DenItemState(5, true, "", "", "", "", "", state.position + new Vector3(0.05f, 0, 0), state.rotation)));
+		Assert.True(DenItemState.IsDifferent(state, new DenItemState(5, true, "", "", "", "", "", state.position, new Vector3(0, 136, 0))));
+	}
+}
