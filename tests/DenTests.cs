@@ -97,4 +97,61 @@ public class DenTests : IClassFixture<ServerFixture>
 		Assert.False(DenItemState.IsDifferent(state, new DenItemState(5, true, "", "", "", "", "", state.position + new Vector3(0.05f, 0, 0), state.rotation)));
 		Assert.True(DenItemState.IsDifferent(state, new DenItemState(5, true, "", "", "", "", "", state.position, new Vector3(0, 136, 0))));
 	}
+
+	[Fact]
+	public void TheLockIsAskedForOnlyWhenItChangesAndTheDensLockWindowsSetIt()
+	{
+		TestGame.Start();
+		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
+		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		List<string> sent = new List<string>();
+		System.Action<string, LogType> onLog = (text, type) => { if (text.Contains(" cmd=dl ")) sent.Add(text.Substring(text.IndexOf("params=") + 7)); };
+		SingletonManagerBase<NetworkManager>.instance.debugVerbose = true;
+		Debug.logMessageReceived += onLog;
+		try
+		{
+			Program.Run("click UI_HUD.BtnClicked_Settings");
+			Program.Run("click UI_Settings.BtnClicked_ToggleDenLockOn");
+			Program.Run("click UI_Settings.BtnClicked_ToggleDenLockOff");
+			Program.Run("click UI_Settings.BtnClicked_Close");
+			Assert.Empty(sent);
+			Program.Run("click UI_HUD.BtnClicked_Settings");
+			Program.Run("click UI_Settings.BtnClicked_ToggleDenLockOn");
+			Program.Run("click UI_Settings.BtnClicked_Close");
+			Assert.True(UserInfo.Me.IsMyDenPrivate);
+
+			DenXtHandler.RequestJoinDen("denOffline", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+			StepUntilInDen();
+			Program.Run("click UI_HUD.BtnClicked_DenCustomize");
+			Program.Run("click UI_DenCustomize.BtnClicked_DenLockToggle");
+			Program.Run("click UI_Window_LockDen[UI_Window_UnlockDen].BtnClickedUnlockDen");
+			Assert.False(UserInfo.Me.IsMyDenPrivate);
+			Program.Run("click UI_DenCustomize.BtnClicked_DenLockToggle");
+			Program.Run("click UI_Window_LockDen[UI_Window_LockDen].BtnClickedToggleRemoveNonBuddiesOff");
+			Program.Run("click UI_Window_LockDen[UI_Window_LockDen].BtnClickedLockDen");
+			Assert.True(UserInfo.Me.IsMyDenPrivate);
+			Assert.Equal(new[] { "1,1", "0,0", "1,0" }, sent);
+		}
+		finally
+		{
+			Debug.logMessageReceived -= onLog;
+		}
+	}
+
+	[Fact]
+	public void OnlyTheLastClickedDenMusicIsHighlighted()
+	{
+		TestGame.Start(1);
+		Object.Instantiate(Resources.Load<GameObject>("UI_DenMusic"));
+		UI_DenMusicItem first = Object.Instantiate(Resources.Load<UI_DenMusicItem>("UI_DenMusicItem"));
+		UI_DenMusicItem second = Object.Instantiate(first);
+		first.OnClick();
+		Program.Step(1);
+		Assert.True(first.highlight.activeSelf);
+		Assert.False(second.highlight.activeSelf);
+		second.OnClick();
+		Program.Step(1);
+		Assert.False(first.highlight.activeSelf);
+		Assert.Same(second, UI_DenMusic.instance.CurrentItemSelected);
+	}
 }

@@ -498,6 +498,7 @@ public class GameServer
 				break;
 			case "dl":
 				user.denPrivate = inParams[0] == "1";
+				Log(user.name + "'s den " + (user.denPrivate ? "locked" : "unlocked"));
 				Send(inSession, "dl", "1", inParams[0]);
 				break;
 			case "mj":
