@@ -4,7 +4,8 @@
 // that the web login handed out, or the account zone with empty ones), then answers the extension
 // requests from the request's own values and the state in memory, in the field layout that the
 // client's handlers (the *XtHandler classes) read. Players in the same room see each other appear,
-// move, talk and leave.
+// move, talk and leave. A user's den is a room of its own, furnished with the user's den items; the
+// gifts waiting for a user come with the login and are taken or declined for their gems.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -936,6 +937,7 @@ public class GameServer
 			item.colors = gift.colors;
 			items.Add(item);
 		}
+		Log(user.name + (inAccept ? " took" : " declined") + " gift " + inGiftId + ", " + user.gems + " gems");
 		Send(inSession, "gr", "1", inGiftId.ToString(), user.gems.ToString());
 		if (inAccept && items == user.denItems)
 		{
