@@ -256,8 +256,8 @@ public partial class UserInfo
 	}
 
 	/// <summary>
-	/// In fake server mode a user without pets gets one random pet to try, once; nothing happens
-	/// when the chart holds no pet.
+	/// In fake server mode a user without pets gets one random pet to try, once, as the current
+	/// avatar's pet; nothing happens when the chart holds no pet.
 	/// </summary>
 	public void CreateTestPetsIfNeeded()
 	{
@@ -268,7 +268,9 @@ public partial class UserInfo
 		_testPetsCreated = true;
 		if (ChartDataObject<AvatarDef, AvatarChartData>.instance.AvailablePetDefs.Count > 0)
 		{
-			AddPet(PetInfo.CreateRandom());
+			PetInfo pet = PetInfo.CreateRandom();
+			AddPet(pet);
+			CurrentAvInfo.SetCurrentPetWithID(pet.invId);
 		}
 	}
 
