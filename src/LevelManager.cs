@@ -111,6 +111,12 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 		}
 		_level = Instantiate(prefab);
 		_level.name = def.defName;
+		if (def.levelType == ELevelType.DEN)
+		{
+			// The den's customize window comes with the den, closed: the den lists the player's den
+			// items in it before it first opens.
+			WindowManager.LoadWindowClosed("UI_Window_DenCustomize");
+		}
 		LevelBase levelBase = _level.GetComponent<LevelBase>() ?? _level.AddComponent<LevelBase>();
 
 		currentLevelID = def.defID;

@@ -39,9 +39,6 @@ public partial class WindowManager : SingletonManagerBase<WindowManager>
 		uiActorLoadingPrefab = Resources.Load<GameObject>("UI_Actor_LoadingSpiral");
 		// The HUD is part of the UI from the start, hidden until a level other than the login one.
 		OpenWindow("UI_HUD").Close(true);
-		// So is the den's customize window, closed: a den that loads lists the player's den items in
-		// it before it first opens.
-		instance.AddWindow("UI_Window_DenCustomize", LoadWindowPrefab("UI_Window_DenCustomize")).gameObject.SetActive(false);
 		yield break;
 	}
 
@@ -75,6 +72,17 @@ public partial class WindowManager : SingletonManagerBase<WindowManager>
 			inCallback(window);
 		}
 		return window;
+	}
+
+	/// <summary>
+	/// Loads the window with inWindowID closed, without opening it, the first time.
+	/// </summary>
+	public static void LoadWindowClosed(string inWindowID)
+	{
+		if (GetWindow(inWindowID) == null)
+		{
+			instance.AddWindow(inWindowID, LoadWindowPrefab(inWindowID)).gameObject.SetActive(false);
+		}
 	}
 
 	/// <summary>
