@@ -37,16 +37,24 @@ public class DenTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_DenItem[Cozy Chair].BtnClicked_Select");
 		ServerTests.StepUntil(() => DenItemManager.instance.DenItem != null);
 		Program.Run("click UI_DenCustomize.BtnClicked_RotateItem");
+		Program.Run("click UI_DenItem[Claw Machine].BtnClicked_Select");
+		Program.Run("click UI_DenItem[Story Book].BtnClicked_Select");
 		Program.Run("click UI_DenCustomize.BtnClicked_Mode_CustomizeClose");
+
+		// The book's prop is the HUD's e-book; the claw's prop opens its mini game's splash.
+		Assert.NotNull(UI_HUD.instance.eBookSplash);
+		Program.Run("click UI_MiniGame.BtnClicked_MiniGame");
+		ServerTests.StepUntil(() => UI_MiniGameSplash.instance != null);
+		Assert.True(WindowManager.GetWindow("UI_Window_MiniGameSplash").IsOpen);
+		WindowManager.CloseWindow("UI_Window_MiniGameSplash", true);
 
 		// Back in the world, then in the den again: the server sends the chair where it was left.
 		Levels.TeleportToLevel("1446");
 		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
 		DenXtHandler.RequestJoinDen("denalice", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
 		StepUntilInDen();
-		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count > 0 && DenItemManager.instance.denItems[0].touchable != null);
-		DenItem chair = DenItemManager.instance.denItems.Single();
-		Assert.Equal(35011.ToString(), chair.denAccessoryInfo.def.defID);
+		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count == 3 && DenItemManager.instance.denItems.All(item => item.touchable != null));
+		DenItem chair = DenItemManager.instance.denItems.Single(item => item.denAccessoryInfo.def.defID == "35011");
 		Assert.Equal(135f, chair.transform.eulerAngles.y, 2);
 
 		// A den that nobody owns is refused, and the player stays.
