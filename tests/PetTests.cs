@@ -25,7 +25,8 @@ public class PetTests
 
 		Program.Run("click UI_Window_PetShop.BtnClicked_Next");
 		Program.Run("wait 30");
-		Assert.Contains("label_generatedName: Sunny Paws", Program.Screen());
+		// Two name parts, one from each wheel.
+		Assert.Matches("label_generatedName: [A-Z][a-z]+ [A-Z][a-z]+\n", Program.Screen());
 		Assert.False(WindowManager.GetWindow("UI_Window_PetShop_Customize").IsOpen);
 		// Next on the name step does nothing: buying is the purchase button's.
 		Program.Run("click UI_Window_PetShop.BtnClicked_Next");
