@@ -5,7 +5,7 @@ namespace MiniGames.BestDressed
 {
 	/// <summary>
 	/// The best dressed contest: the player dresses a contest model of their avatar in the
-	/// customizer; once the outfit is sent, the model is rebuilt with it as soon as its mesh is
+	/// customizer, opened once the model is there; once the outfit is sent, the model is rebuilt with it as soon as its mesh is
 	/// ready.
 	/// </summary>
 	public partial class BestDressedGameManager : MiniGameBase<BestDressedGameManager>
@@ -15,8 +15,9 @@ namespace MiniGames.BestDressed
 
 		/// <summary>
 		/// The contest model and its info: a copy of the player's avatar without accessories, so the
-		/// contest outfit does not touch the player's own.
+		/// contest outfit does not touch the player's own. The model is spawned, never the level's own.
 		/// </summary>
+		[System.NonSerialized]
 		public ActorBase bestDressedAvatar;
 		public AvatarInfo bestDressedAvatarInfo;
 
@@ -41,6 +42,8 @@ namespace MiniGames.BestDressed
 			{
 				bestDressedAvatar = inAvatar;
 			}));
+			// The model is dressed in the customizer.
+			WindowManager.OpenWindow("UI_Window_AvatarCustomize");
 		}
 
 		public override void MUpdate()
