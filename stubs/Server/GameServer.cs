@@ -1451,6 +1451,7 @@ public class GameServer
 			_pvps.Remove(inSession);
 			_pvps.Remove(other);
 			Send(other, "mp", inDefID, inSession == pvp.inviter ? "1" : "3");
+			Log(inSession.user.name + (inSession == pvp.inviter ? " cancels" : " declines") + " the invite to " + inDefID);
 		}
 	}
 
