@@ -19,8 +19,8 @@
 // src/Resources/<path>.txt, copied beside the game's assembly. The lines, applied in order:
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
-//   field = value                  a value: number, string (rest of the line), bool, enum name, content ID, layer name,
-//                                  vector ("x y z")
+//   field = value                  a value: number, string (rest of the line), bool, enum name, content ID,
+//                                  layer name, vector ("x y z")
 //                                  (the last name may be a settable property, e.g. a label's text);
 //                                  "none" leaves an object field empty (None in the prefab: no blank fills it)
 //   field[] = N                    list/array length N, each item a filled placeholder
@@ -31,7 +31,7 @@
 //                                  "." is the asset itself (e.g. a tween's onFinished[0]._target)
 //   field => AssetName             refers to a separate prefab asset (a template), with its own data: under
 //                                  AssetName in the same bundle, else in src/Resources/AssetName.txt; for a field of
-//                                  another asset type (a material), a blank asset of that type named AssetName
+//                                  another asset type (a material, a data asset), that asset named AssetName
 //   Type:field... = value          the same on another component Type of the asset (default: the asset's main
 //                                  component, the class named like the asset, else the first one added by +)
 //   child/path:Type.field = value  the same on component Type of a named child
@@ -426,7 +426,7 @@ namespace UnityEngine
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));
 					case "->": return Of(value == "." ? _asset : Child(_asset.transform, value), type);
-					case "=>": return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? Of(Template(value, _dataOf), type) : Asset(value, type, null, null);
+					case "=>": return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? Of(Template(value, _dataOf), type) : Asset(value, type, _dataOf(value), _dataOf);
 				}
 				throw new FormatException("no operator " + op);
 			}

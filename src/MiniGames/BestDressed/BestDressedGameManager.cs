@@ -5,8 +5,8 @@ namespace MiniGames.BestDressed
 {
 	/// <summary>
 	/// The best dressed contest: the player dresses a contest model of their avatar in the
-	/// customizer, opened once the model is there; once the outfit is sent, the model is rebuilt with it as soon as its mesh is
-	/// ready.
+	/// customizer, opened once the model is there; once the outfit is sent, the model is rebuilt
+	/// with it as soon as its mesh is ready.
 	/// </summary>
 	public partial class BestDressedGameManager : MiniGameBase<BestDressedGameManager>
 	{
@@ -15,7 +15,8 @@ namespace MiniGames.BestDressed
 
 		/// <summary>
 		/// The contest model and its info: a copy of the player's avatar without accessories, so the
-		/// contest outfit does not touch the player's own. The model is spawned, never the level's own.
+		/// contest outfit does not touch the player's own. The model is spawned here, so the level holds
+		/// none of its own.
 		/// </summary>
 		[System.NonSerialized]
 		public ActorBase bestDressedAvatar;
