@@ -11,8 +11,8 @@ using LitJson;
 /// Answered: the login, the avatar list and data ("al", "ad"), the user vars ("zg", "zs"), room
 /// joins ("rf", "rj"), painting and switching avatars ("ap", "as"), wearing items ("iu"), the
 /// buddy, jag and party lists ("bl", "el", "sl"), mini-game joins and gem serials ("mj", "ml",
-/// "mg"), the den lock ("dl"), and the player's own chat and emotes ("uc", "ue"), which come back
-/// to the player as to a room. Anything else gets no answer; no other player is there to hear what
+/// "mg"), the den lock ("dl"), the player's own chat and emotes ("uc", "ue"), which come back
+/// to the player as to a room, and buying and recycling avatars ("ab", "ak"). Anything else gets no answer; no other player is there to hear what
 /// the player does.
 /// </remarks>
 public class FakeServerManager : SingletonManagerBase<FakeServerManager>
@@ -214,6 +214,12 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			case "ue":
 				Reply("ue", me.sfsUserId.ToString(), inParams[0], inParams[1]);
 				break;
+			case "ab":
+				AnswerAvatarBuy(inParams);
+				break;
+			case "ak":
+				AnswerAvatarRecycle(int.Parse(inParams[0]));
+				break;
 			default:
 				if (debugVerbose) { Log("No answer for " + inCmd); }
 				break;
@@ -280,6 +286,46 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			"1", (levelDef.levelType == ELevelType.MINIGAME) ? "1" : "0", "0", "0",
 			localizedName, string.Empty,
 			me.CurrentAvInfo.invId.ToString(), "1", "0", me.Shard.ToString());
+	}
+
+	/// <summary>
+	/// "ab" [name part 1, 2, 3, avatar def id]: an unlocked avatar that the player owns none of,
+	/// with room for one more and the gems for it, gets the next inventory id and is named from its
+	/// parts ("n1|n2|n3"); else 0.
+	/// </summary>
+	private void AnswerAvatarBuy(string[] inParams)
+	{
+		UserInfo me = UserInfo.Me;
+		AvatarDef def = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(inParams[3]);
+		if (def == null || !def.isUnlocked || me.AvatarList.Exists(owned => owned.defID == def.defID)
+			|| !me.CanFitInInventory(def) || !me.CanAfford(def))
+		{
+			Reply("ab", "0");
+			return;
+		}
+		int invId = 0;
+		foreach (AvatarInfo owned in me.AvatarList)
+		{
+			invId = Math.Max(invId, owned.invId);
+		}
+		Reply("ab", "1", (invId + 1).ToString(), def.defID, inParams[0] + "|" + inParams[1] + "|" + inParams[2]);
+	}
+
+	/// <summary>
+	/// "ak" [inventory id]: an avatar of the player's, not the current one, is recycled for its
+	/// def's recycle value: 1, the gems after it and the inventory id; else 0.
+	/// </summary>
+	private void AnswerAvatarRecycle(int inInvId)
+	{
+		UserInfo me = UserInfo.Me;
+		AvatarInfo avatar = me.GetAvatarByInvId(inInvId);
+		if (avatar == null || avatar == me.CurrentAvInfo)
+		{
+			Reply("ak", "0");
+			return;
+		}
+		AvatarDef def = ChartDataObject<AvatarDef, AvatarChartData>.GetDefWithDefID(avatar.defID);
+		Reply("ak", "1", (me.Gems + (def != null ? def.storeRecycleValue : 0)).ToString(), inInvId.ToString());
 	}
 
 	/// <summary>

@@ -1,7 +1,8 @@
 /// <summary>
 /// What a player's avatar does that the others in the room see: chat ("uc"), actions ("ua"),
 /// emotes ("ue"), slides ("us") and the PVP game it hosts ("ucpvp"). The server passes each on to
-/// everyone in the room, the sender included, with the sender's sfs user id.
+/// everyone in the room, the sender included (a slide to the others only, as the rider has slid),
+/// with the sender's sfs user id.
 /// </summary>
 public class UserCommXtHandler : XtHandlerBase
 {

@@ -37,6 +37,15 @@ public class Avatar
 }
 
 /// <summary>
+/// What an avatar on sale costs, and the gems its recycling gives back.
+/// </summary>
+public class AvatarPrice
+{
+	public int cost;
+	public int recycleValue;
+}
+
+/// <summary>
 /// One game account.
 /// </summary>
 public class User
@@ -102,6 +111,25 @@ public class User
 		return avatars.Find(avatar => avatar.invId == inInvId);
 	}
 
+	/// <summary>
+	/// A new avatar of the def, named from its three name parts ("n1|n2|n3"), with the next free
+	/// inventory id and an empty look.
+	/// </summary>
+	public Avatar AddAvatar(string inDefID, string inName1, string inName2, string inName3)
+	{
+		Avatar avatar = new Avatar();
+		foreach (Avatar owned in avatars)
+		{
+			avatar.invId = Math.Max(avatar.invId, owned.invId);
+		}
+		avatar.invId++;
+		avatar.defID = inDefID;
+		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
+		avatar.colorBody1 = avatar.colorBody2 = avatar.colorPattern = avatar.colorEye = avatar.pattern = avatar.eye = string.Empty;
+		avatars.Add(avatar);
+		return avatar;
+	}
+
 	public bool CheckPassword(string inPassword)
 	{
 		if (password != null)
@@ -150,6 +178,11 @@ public class Accounts
 	/// listed takes any value.
 	/// </summary>
 	public readonly Dictionary<string, int> userVarTypes = new Dictionary<string, int>();
+	/// <summary>
+	/// The avatars on sale: avatar def id to its store cost and recycle value in gems; a def not
+	/// listed cannot be bought.
+	/// </summary>
+	public readonly Dictionary<string, AvatarPrice> avatarDefs = new Dictionary<string, AvatarPrice>();
 
 	private readonly Dictionary<string, User> _usersByName = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
 	private readonly Dictionary<string, Code> _codes = new Dictionary<string, Code>(StringComparer.OrdinalIgnoreCase);
@@ -174,6 +207,13 @@ public class Accounts
 		foreach (string key in Keys(data, "userVarTypes"))
 		{
 			accounts.userVarTypes[key] = (int)data["userVarTypes"][key];
+		}
+		foreach (string key in Keys(data, "avatarDefs"))
+		{
+			AvatarPrice price = new AvatarPrice();
+			price.cost = ReadInt(data["avatarDefs"][key], "cost", 0);
+			price.recycleValue = ReadInt(data["avatarDefs"][key], "recycleValue", 0);
+			accounts.avatarDefs[key] = price;
 		}
 		foreach (JsonData entry in Items(data, "users"))
 		{
@@ -310,13 +350,7 @@ public class Accounts
 		user.id = _nextUserId;
 		user.name = "guest-" + user.id;
 		user.guest = true;
-		Avatar avatar = new Avatar();
-		avatar.invId = 1;
-		avatar.defID = inAvatarDefID;
-		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
-		avatar.colorBody1 = avatar.colorBody2 = avatar.colorPattern = avatar.colorEye = avatar.pattern = avatar.eye = string.Empty;
-		user.avatars.Add(avatar);
-		user.avatarInvId = avatar.invId;
+		user.avatarInvId = user.AddAvatar(inAvatarDefID, inName1, inName2, inName3).invId;
 		user.webToken = NewToken();
 		Add(user);
 		return user;

@@ -26,6 +26,9 @@ public class GameServer
 	private const int LOGIN_ACCOUNT_DISABLED = 7;
 	private const int LOGIN_TOKEN_EXPIRED = 11;
 
+	// The most avatars a user may own, as the login params tell the client.
+	private const int MAX_AVATARS = 10;
+
 	// The client's RegisterAccountStatus values.
 	private const int REGISTER_SUCCESS = 0;
 	private const int REGISTER_EMAIL_INVALID = -2;
@@ -362,7 +365,7 @@ public class GameServer
 		data["denPrivate"] = inUser.denPrivate;
 		data["tradeAndGiftingSuspended"] = false;
 		data["canTypeChat"] = inUser.canTypeChat;
-		data["maxAvatars"] = 10;
+		data["maxAvatars"] = MAX_AVATARS;
 		data["maxDenRooms"] = 10;
 		data["maxDenItems"] = 100;
 		data["maxClothingItems"] = 100;
@@ -458,6 +461,9 @@ public class GameServer
 				SendToRoom(inSession, false, "ue", inSession.sfsUserId.ToString(), inParams[0], inParams[1]);
 				break;
 			case "us":
+				// The rider slid before it told the room: only the others start the slide.
+				SendToRoom(inSession, true, "us", inSession.sfsUserId.ToString(), inParams[0]);
+				break;
 			case "ucpvp":
 				SendToRoom(inSession, false, inCmd, inSession.sfsUserId.ToString(), inParams[0]);
 				break;
@@ -492,6 +498,15 @@ public class GameServer
 				break;
 			case "lcg":
 				CreateGuestAccount(inSession, inParams);
+				break;
+			case "ab":
+				BuyAvatar(inSession, inParams);
+				break;
+			case "ak":
+				RecycleAvatar(inSession, int.Parse(inParams[0]));
+				break;
+			case "sj":
+				// A party join needs no answer: the party level's room join ("rj") follows.
 				break;
 			default:
 				Log("no answer for " + inCmd);
@@ -817,6 +832,55 @@ public class GameServer
 		User user = _accounts.CreateGuest(inParams[2], inParams[3], inParams[4], inParams[5]);
 		Log("guest account " + user.name + " created");
 		Send(inSession, "lcg", "0", user.id.ToString(), user.name, user.webToken);
+	}
+
+	#endregion
+
+	#region Avatars bought and recycled
+
+	/// <summary>
+	/// "ab" [name part 1, 2, 3, avatar def id]: the user buys an avatar of a def on sale that it
+	/// owns none of, with room for one more and the gems for it; the avatar is named as a guest's
+	/// first one is. The answer: 1, its inventory id, def id and name; else 0.
+	/// </summary>
+	private void BuyAvatar(Session inSession, string[] inParams)
+	{
+		User user = inSession.user;
+		string defID = inParams[3];
+		AvatarPrice price;
+		if (!_accounts.avatarDefs.TryGetValue(defID, out price) || user.avatars.Exists(owned => owned.defID == defID)
+			|| user.avatars.Count >= MAX_AVATARS || user.gems < price.cost)
+		{
+			Send(inSession, "ab", "0");
+			return;
+		}
+		user.gems -= price.cost;
+		Avatar avatar = user.AddAvatar(defID, inParams[0], inParams[1], inParams[2]);
+		Log(user.name + " bought avatar " + avatar.invId + " (" + defID + ")");
+		Send(inSession, "ab", "1", avatar.invId.ToString(), defID, avatar.name);
+	}
+
+	/// <summary>
+	/// "ak" [inventory id]: the user recycles one of its avatars, not the current one, for the
+	/// def's recycle value. The answer: 1, the user's gems after it and the inventory id; else 0.
+	/// </summary>
+	private void RecycleAvatar(Session inSession, int inInvId)
+	{
+		User user = inSession.user;
+		Avatar avatar = user.GetAvatar(inInvId);
+		if (avatar == null || avatar == user.CurrentAvatar)
+		{
+			Send(inSession, "ak", "0");
+			return;
+		}
+		AvatarPrice price;
+		if (_accounts.avatarDefs.TryGetValue(avatar.defID, out price))
+		{
+			user.gems += price.recycleValue;
+		}
+		user.avatars.Remove(avatar);
+		Log(user.name + " recycled avatar " + inInvId);
+		Send(inSession, "ak", "1", user.gems.ToString(), inInvId.ToString());
 	}
 
 	#endregion
