@@ -19,7 +19,8 @@
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID
-//                                  (the last name may be a settable property, e.g. a label's text)
+//                                  (the last name may be a settable property, e.g. a label's text); for an
+//                                  engine object field, a blank asset named value (a clip), or none: left empty
 //   field[] = N                    list/array length N, each item a filled placeholder
 //   field[2].sub = value           an item's (or a nested serializable's / a component field's) field
 //   field : ConcreteType           an abstract or base-typed field holds a child of this concrete type
@@ -218,6 +219,7 @@ namespace UnityEngine
 			readonly bool _full;
 			readonly Func<string, List<string>> _dataOf;
 			readonly HashSet<Component> _filled = new HashSet<Component>();
+			readonly HashSet<(Component, string)> _none = new HashSet<(Component, string)>();
 			readonly List<Type> _nesting = new List<Type>();
 			Component _main;
 
@@ -248,7 +250,7 @@ namespace UnityEngine
 				for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Declared))
 					{
-						if (!Serialized(f)) continue;
+						if (!Serialized(f) || _none.Contains((owner, prefix + f.Name))) continue;
 						object value = f.GetValue(obj);
 						object filled = Value(value, f.FieldType, owner, prefix + f.Name, f.Name, false, depth);
 						if (filled != value || f.FieldType.IsValueType) f.SetValue(obj, filled);
@@ -398,6 +400,8 @@ namespace UnityEngine
 				{
 					case "=":
 						if (type == typeof(string)) return value;
+						if (value == "none" && typeof(Object).IsAssignableFrom(type)) { _none.Add((owner, name)); return null; }
+						if (typeof(Object).IsAssignableFrom(type)) return Asset(value, type, null, _dataOf);
 						if (type.IsEnum) return Enum.Parse(type, value);
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));
