@@ -17,7 +17,9 @@ public class UI_Map : ManagedBehaviour
 	{
 		base.MOnEnable();
 		
-		
+		// The buttons of the last open go, so that each level has one button.
+		SharedUtils.DestroyChildren(gridMapItems.transform);
+		_buttonOpenTweens.Clear();
 		
 		// Builds one button for every level except login, mini-game and den levels.
 		for (int i=0; i<ChartDataObject<LevelDef, LevelChartData>.instance.defList.Count; i++)
@@ -28,8 +30,6 @@ public class UI_Map : ManagedBehaviour
 				&& lvlDef.levelType != ELevelType.DEN
 				)
 			{
-				// Buttons are added on each enable, and this class never destroys them or clears
-				// _buttonOpenTweens.
 				UI_Btn_MapItem mapItem = SharedUtils.Instance( mapItemPrefab ) as UI_Btn_MapItem;
 				mapItem.transform.parent = gridMapItems.transform;
 				mapItem.transform.localScale = SharedUtils.One;

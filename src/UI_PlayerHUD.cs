@@ -66,7 +66,7 @@ public class UI_PlayerHUD : ManagedBehaviour
             if (m_emoteTimer <= 0)
             {
                 // The tween-out calls back by method name when it finishes.
-                m_emoteTweenOut.callWhenFinished = "DisableEmote";
+                m_emoteTweenOut.callWhenFinished = "DisabelEmote";
                 m_emoteTweenOut.Play(true);
                 m_emoteTimer = m_emoteTime;
             }
