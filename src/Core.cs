@@ -38,7 +38,7 @@ public class Core : CoreBase<Core>
 	/// <summary>
 	/// The main scene's objects that other code reaches through their class's instance.
 	/// </summary>
-	private static readonly string[] SceneObjects = { "UI_AvatarViewer", "UI_BuddyViewer", "JagManager", "TutorialManager", "UI_ChatHistory" };
+	private static readonly string[] SceneObjects = { "UI_AvatarViewer", "UI_BuddyViewer", "JagManager", "TutorialManager", "UI_ChatHistory", "ChatManager" };
 
 	/// <summary>
 	/// The main scene's objects: each made once, under the core, from its placeholder; the level's

@@ -77,10 +77,12 @@ public partial class UI_Window_NameBadge : UIWindow
 	}
 
 	/// <summary>
-	/// Shows the name of the avatar being customized.
+	/// Shows the name of the avatar being customized; the customizer calls it as it opens, and the
+	/// badge shows with it.
 	/// </summary>
 	public void SetAvatarName()
 	{
+		Open();
 		labelAvatarName.text = UserInfo.Me.User.CurrentAvInfo.LocalizedName;
 	}
 
