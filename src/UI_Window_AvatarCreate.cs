@@ -182,8 +182,8 @@ public partial class UI_Window_AvatarCreate : UIWindow
 		AvatarDef def = _avatarDefs[_avatarIndex];
 		if (selectionMode.mode == SelectionMode.Mode.Purchase)
 		{
+			MessageDispatcher.AddListener("Network.aa", OnAvatarBought);
 			AvatarXtHandler.RequestAvatarAdd(def.defID, inNameDefID1, inNameDefID2, inNameDefID3);
-			Close();
 			return;
 		}
 		_createAccountInfo = new CreateAccountInfo();
@@ -194,6 +194,20 @@ public partial class UI_Window_AvatarCreate : UIWindow
 		MessageDispatcher.AddListener("Network.OnSfsLogin", OnAccountZoneLogin);
 		MessageDispatcher.AddListener("Network.lcg", OnCreateGuestAccount);
 		NetworkManager.LoginToCreateAccount();
+	}
+
+	/// <summary>
+	/// The server's answer to the buy ("ab"): the picker goes, back to the avatar switch window when
+	/// it came from there, which lists the new avatar; a refused buy is told.
+	/// </summary>
+	private void OnAvatarBought(IMessage inMsg)
+	{
+		MessageDispatcher.RemoveListener("Network.aa", OnAvatarBought);
+		if (!(bool)((DictionaryMessage)inMsg)["success"])
+		{
+			WindowManager.QueuePopupOK(LocalizationChartData.GetString("17093"), string.Empty);
+		}
+		BtnClicked_Back();
 	}
 
 	/// <summary>
