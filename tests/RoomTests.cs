@@ -1,24 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Levels are rooms: the game as alice meets bob, a raw client of the stand-in's line protocol.</summary>
 public class RoomTests : IClassFixture<ServerFixture>
 {
-	/// <summary>Reads lines until one starts with inStart, and returns it.</summary>
-	static string ReadUntil(StreamReader inReader, string inStart)
-	{
-		string line;
-		while (!(line = inReader.ReadLine()).StartsWith(inStart)) { }
-		return line;
-	}
-
 	[Fact]
 	public void TwoPlayersMeetInARoomAndOnesMoveReachesTheOther()
 	{
@@ -29,23 +16,12 @@ public class RoomTests : IClassFixture<ServerFixture>
 		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.levelLoaded && Avatar_Local.instance != null);
 
 		// Bob logs in on the web, then on the game server, and joins the world's room.
-		string login = new HttpClient().PostAsync(Program.ServerURL + "login", new StringContent("screen_name=bob&password=bob123", Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-		JsonData web = JsonMapper.ToObject(login);
-		string[] address = ((string)web["game_server"]["smartfoxServer"]).Split(':');
-		using TcpClient bob = new TcpClient(address[0], int.Parse(address[1]));
-		bob.ReceiveTimeout = 10000;
-		StreamReader reader = new StreamReader(bob.GetStream());
-		StreamWriter writer = new StreamWriter(bob.GetStream()) { AutoFlush = true, NewLine = "\n" };
-		ReadUntil(reader, "%sys%key%");
-		writer.WriteLine("%sys%login%fensanorLogin%bob%" + (string)web["game_auth_token"] + "%");
-		ReadUntil(reader, "{");
-		writer.WriteLine("%xt%world%rj%-1%World#1%0%");
-		string roomId = ReadUntil(reader, "%xt%rj%").Split('%')[3];
-		Assert.Contains("%alice%", ReadUntil(reader, "%xt%ac%"));
+		using RawPlayer bob = new RawPlayer("bob");
+		Assert.Contains("%alice%", bob.ReadUntil("%xt%ac%"));
 
 		Func<ActorBase> bobsAvatar = () => AvatarManager.instance.Avatars.FirstOrDefault(actor => actor != null && actor.info.userInfo.UserName == "bob");
 		ServerTests.StepUntil(() => bobsAvatar() != null);
-		writer.WriteLine("%xt%world%au%" + roomId + "%1%4%0%6%90%1%");
+		bob.Send("au", "1", "4", "0", "6", "90", "1");
 		ServerTests.StepUntil(() => bobsAvatar().transform.position == new Vector3(4, 0, 6));
 		Assert.Equal(new Vector3(4, 0, 6), bobsAvatar().transform.position);
 	}
