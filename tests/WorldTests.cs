@@ -181,7 +181,7 @@ public class WorldTests : IClassFixture<ServerFixture>
 		AvatarXtHandler.RequestAvatarAdd("1001", "1", "2", "3");
 		Program.Step(5);
 		Program.Run("click UI_InteractiveButtonSecretArea.BtnClicked");
-		Assert.Equal(LocalizationChartData.GetString("19922").Replace("{0}", "Bunny"), World.Popup("UI_Popup_YesNo")._title.text);
+		Assert.Equal(LocalizationChartData.Format("19922", "Bunny"), World.Popup("UI_Popup_YesNo")._title.text);
 		Program.Run("click UIPopup.BtnClicked_No");
 		Assert.Equal("1446", World.Levels.currentLevelID);
 
