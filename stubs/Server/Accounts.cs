@@ -16,14 +16,14 @@ using LitJson;
 public class Avatar
 {
 	public int invId;
-	public string defID;
-	public string name;
-	public string colorBody1;
-	public string colorBody2;
-	public string colorPattern;
-	public string colorEye;
-	public string pattern;
-	public string eye;
+	public string defID = string.Empty;
+	public string name = string.Empty;
+	public string colorBody1 = string.Empty;
+	public string colorBody2 = string.Empty;
+	public string colorPattern = string.Empty;
+	public string colorEye = string.Empty;
+	public string pattern = string.Empty;
+	public string eye = string.Empty;
 	public bool eyelashes;
 
 	/// <summary>
@@ -42,6 +42,35 @@ public class Avatar
 public class AvatarPrice
 {
 	public int cost;
+	public int recycleValue;
+}
+
+/// <summary>
+/// An item a user owns: its inventory id, def and four colour ids; a den item also keeps whether it
+/// is placed in the den and where (the packed x, y, z and rotation the client sends).
+/// </summary>
+public class Item
+{
+	public int invId;
+	public string defID;
+	public string[] colors = { "0", "0", "0", "0" };
+	public bool inUse;
+	public string[] place = { "0", "0", "0", "0" };
+}
+
+/// <summary>
+/// A gift waiting for a user: its id, the inventory type of what it gives (as the client numbers
+/// it), the def and colours of an item or the amount of gems, where it came from, and the gems that
+/// declining it gives.
+/// </summary>
+public class Gift
+{
+	public int id;
+	public int type;
+	public string defID = "0";
+	public string[] colors = { "0", "0", "0", "0" };
+	public int amount;
+	public int fromType;
 	public int recycleValue;
 }
 
@@ -81,6 +110,15 @@ public class User
 	public List<Avatar> avatars = new List<Avatar>();
 	public int avatarInvId;
 	public Dictionary<string, int> userVars = new Dictionary<string, int>();
+	public int maxDenItems = 100;
+	/// <summary>
+	/// The user's den rooms: inventory id to den def id; activeDenRoomInvId is the one the den shows.
+	/// </summary>
+	public Dictionary<int, string> denRooms = new Dictionary<int, string>();
+	public int activeDenRoomInvId;
+	public List<Item> denItems = new List<Item>();
+	public List<Item> avatarItems = new List<Item>();
+	public List<Gift> gifts = new List<Gift>();
 	/// <summary>
 	/// The token a saved login uses on the web API (game_auth_token); kept across logins.
 	/// </summary>
@@ -109,25 +147,6 @@ public class User
 	public Avatar GetAvatar(int inInvId)
 	{
 		return avatars.Find(avatar => avatar.invId == inInvId);
-	}
-
-	/// <summary>
-	/// A new avatar of the def, named from its three name parts ("n1|n2|n3"), with the next free
-	/// inventory id and an empty look.
-	/// </summary>
-	public Avatar AddAvatar(string inDefID, string inName1, string inName2, string inName3)
-	{
-		Avatar avatar = new Avatar();
-		foreach (Avatar owned in avatars)
-		{
-			avatar.invId = Math.Max(avatar.invId, owned.invId);
-		}
-		avatar.invId++;
-		avatar.defID = inDefID;
-		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
-		avatar.colorBody1 = avatar.colorBody2 = avatar.colorPattern = avatar.colorEye = avatar.pattern = avatar.eye = string.Empty;
-		avatars.Add(avatar);
-		return avatar;
 	}
 
 	public bool CheckPassword(string inPassword)
@@ -174,15 +193,24 @@ public class Accounts
 	/// </summary>
 	public readonly Dictionary<string, string> levels = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 	/// <summary>
+	/// The level each den is played in: den def id to level def id.
+	/// </summary>
+	public readonly Dictionary<string, string> dens = new Dictionary<string, string>();
+	/// <summary>
 	/// How a user var changes (0 any value, 1 counter, 2 bit field, 3 highest score); a var not
 	/// listed takes any value.
 	/// </summary>
 	public readonly Dictionary<string, int> userVarTypes = new Dictionary<string, int>();
 	/// <summary>
-	/// The avatars on sale: avatar def id to its store cost and recycle value in gems; a def not
-	/// listed cannot be bought.
+	/// The default look of each avatar def, by def id: a new avatar's look, and what an avatar of
+	/// the data file leaves out.
 	/// </summary>
-	public readonly Dictionary<string, AvatarPrice> avatarDefs = new Dictionary<string, AvatarPrice>();
+	public readonly Dictionary<string, Avatar> avatarDefs = new Dictionary<string, Avatar>();
+	/// <summary>
+	/// The avatars on sale, the defs of avatarDefs: their store cost and recycle value in gems
+	/// ("cost", "recycleValue"; 0 when left out).
+	/// </summary>
+	public readonly Dictionary<string, AvatarPrice> avatarPrices = new Dictionary<string, AvatarPrice>();
 
 	private readonly Dictionary<string, User> _usersByName = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
 	private readonly Dictionary<string, Code> _codes = new Dictionary<string, Code>(StringComparer.OrdinalIgnoreCase);
@@ -204,20 +232,25 @@ public class Accounts
 		{
 			accounts.levels[key] = (string)data["levels"][key];
 		}
+		foreach (string key in Keys(data, "dens"))
+		{
+			accounts.dens[key] = (string)data["dens"][key];
+		}
 		foreach (string key in Keys(data, "userVarTypes"))
 		{
 			accounts.userVarTypes[key] = (int)data["userVarTypes"][key];
 		}
 		foreach (string key in Keys(data, "avatarDefs"))
 		{
+			accounts.avatarDefs[key] = ReadAvatar(data["avatarDefs"][key], new Avatar() { defID = key });
 			AvatarPrice price = new AvatarPrice();
 			price.cost = ReadInt(data["avatarDefs"][key], "cost", 0);
 			price.recycleValue = ReadInt(data["avatarDefs"][key], "recycleValue", 0);
-			accounts.avatarDefs[key] = price;
+			accounts.avatarPrices[key] = price;
 		}
 		foreach (JsonData entry in Items(data, "users"))
 		{
-			accounts.Add(ReadUser(entry));
+			accounts.Add(accounts.ReadUser(entry));
 		}
 		foreach (JsonData entry in Items(data, "codes"))
 		{
@@ -234,7 +267,7 @@ public class Accounts
 		return accounts;
 	}
 
-	private static User ReadUser(JsonData inEntry)
+	private User ReadUser(JsonData inEntry)
 	{
 		User user = new User();
 		user.id = ReadInt(inEntry, "id", 0);
@@ -254,17 +287,9 @@ public class Accounts
 		user.webToken = ReadString(inEntry, "token", null);
 		foreach (JsonData entry in Items(inEntry, "avatars"))
 		{
-			Avatar avatar = new Avatar();
+			Avatar avatar = ReadAvatar(entry, DefaultAvatar(ReadString(entry, "defID", string.Empty)));
 			avatar.invId = ReadInt(entry, "invId", user.avatars.Count + 1);
-			avatar.defID = ReadString(entry, "defID", string.Empty);
 			avatar.name = ReadString(entry, "name", string.Empty);
-			avatar.colorBody1 = ReadString(entry, "colorBody1", string.Empty);
-			avatar.colorBody2 = ReadString(entry, "colorBody2", string.Empty);
-			avatar.colorPattern = ReadString(entry, "colorPattern", string.Empty);
-			avatar.colorEye = ReadString(entry, "colorEye", string.Empty);
-			avatar.pattern = ReadString(entry, "pattern", string.Empty);
-			avatar.eye = ReadString(entry, "eye", string.Empty);
-			avatar.eyelashes = ReadBool(entry, "eyelashes", false);
 			user.avatars.Add(avatar);
 		}
 		user.avatarInvId = ReadInt(inEntry, "avatarInvId", user.avatars.Count > 0 ? user.avatars[0].invId : 0);
@@ -272,7 +297,84 @@ public class Accounts
 		{
 			user.userVars[key] = (int)inEntry["userVars"][key];
 		}
+		user.maxDenItems = ReadInt(inEntry, "maxDenItems", user.maxDenItems);
+		foreach (string key in Keys(inEntry, "denRooms"))
+		{
+			user.denRooms[int.Parse(key)] = (string)inEntry["denRooms"][key];
+		}
+		user.activeDenRoomInvId = ReadInt(inEntry, "activeDenRoomInvId", 0);
+		user.denItems = ReadItems(inEntry, "denItems");
+		user.avatarItems = ReadItems(inEntry, "avatarItems");
+		foreach (JsonData entry in Items(inEntry, "gifts"))
+		{
+			Gift gift = new Gift();
+			gift.id = ReadInt(entry, "id", 0);
+			gift.type = ReadInt(entry, "type", 0);
+			gift.defID = ReadString(entry, "defID", gift.defID);
+			gift.colors = ReadColors(entry, gift.colors);
+			gift.amount = ReadInt(entry, "amount", 0);
+			gift.fromType = ReadInt(entry, "fromType", 0);
+			gift.recycleValue = ReadInt(entry, "recycleValue", 0);
+			user.gifts.Add(gift);
+		}
 		return user;
+	}
+
+	/// <summary>
+	/// The items listed under inKey: "invId", "defID" and "colors" (four colour def ids) each.
+	/// </summary>
+	private static List<Item> ReadItems(JsonData inData, string inKey)
+	{
+		List<Item> items = new List<Item>();
+		foreach (JsonData entry in Items(inData, inKey))
+		{
+			Item item = new Item();
+			item.invId = ReadInt(entry, "invId", items.Count + 1);
+			item.defID = ReadString(entry, "defID", string.Empty);
+			item.colors = ReadColors(entry, item.colors);
+			items.Add(item);
+		}
+		return items;
+	}
+
+	private static string[] ReadColors(JsonData inData, string[] inDefault)
+	{
+		if (!inData.ContainsKey("colors"))
+		{
+			return inDefault;
+		}
+		string[] colors = new string[4];
+		for (int i = 0; i < 4; i++)
+		{
+			colors[i] = (string)inData["colors"][i];
+		}
+		return colors;
+	}
+
+	/// <summary>
+	/// The def and the look of inEntry; what it leaves out is inDefault's.
+	/// </summary>
+	private static Avatar ReadAvatar(JsonData inEntry, Avatar inDefault)
+	{
+		Avatar avatar = new Avatar();
+		avatar.defID = ReadString(inEntry, "defID", inDefault.defID);
+		avatar.colorBody1 = ReadString(inEntry, "colorBody1", inDefault.colorBody1);
+		avatar.colorBody2 = ReadString(inEntry, "colorBody2", inDefault.colorBody2);
+		avatar.colorPattern = ReadString(inEntry, "colorPattern", inDefault.colorPattern);
+		avatar.colorEye = ReadString(inEntry, "colorEye", inDefault.colorEye);
+		avatar.pattern = ReadString(inEntry, "pattern", inDefault.pattern);
+		avatar.eye = ReadString(inEntry, "eye", inDefault.eye);
+		avatar.eyelashes = ReadBool(inEntry, "eyelashes", inDefault.eyelashes);
+		return avatar;
+	}
+
+	/// <summary>
+	/// A new avatar of the def, in the def's default look (an unknown def: an empty look).
+	/// </summary>
+	private Avatar DefaultAvatar(string inDefID)
+	{
+		Avatar look;
+		return avatarDefs.TryGetValue(inDefID, out look) ? ReadAvatar(JsonMapper.ToObject("{}"), look) : new Avatar() { defID = inDefID };
 	}
 
 	private static IEnumerable<string> Keys(JsonData inData, string inKey)
@@ -342,7 +444,8 @@ public class Accounts
 
 	/// <summary>
 	/// A new guest account, named "guest-" and its id (guest names hold a '-', which registered
-	/// names never do), with one avatar of the def and the three name parts, and a web token.
+	/// names never do), with one avatar of the def, in its default look, and the three name parts,
+	/// and a web token.
 	/// </summary>
 	public User CreateGuest(string inAvatarDefID, string inName1, string inName2, string inName3)
 	{
@@ -350,10 +453,27 @@ public class Accounts
 		user.id = _nextUserId;
 		user.name = "guest-" + user.id;
 		user.guest = true;
-		user.avatarInvId = user.AddAvatar(inAvatarDefID, inName1, inName2, inName3).invId;
+		user.avatarInvId = AddAvatar(user, inAvatarDefID, inName1, inName2, inName3).invId;
 		user.webToken = NewToken();
 		Add(user);
 		return user;
+	}
+
+	/// <summary>
+	/// A new avatar of the user's, of the def in its default look, named from its three name parts
+	/// ("n1|n2|n3"), with the next free inventory id.
+	/// </summary>
+	public Avatar AddAvatar(User inUser, string inDefID, string inName1, string inName2, string inName3)
+	{
+		Avatar avatar = DefaultAvatar(inDefID);
+		foreach (Avatar owned in inUser.avatars)
+		{
+			avatar.invId = Math.Max(avatar.invId, owned.invId);
+		}
+		avatar.invId++;
+		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
+		inUser.avatars.Add(avatar);
+		return avatar;
 	}
 
 	public void Rename(User inUser, string inNewName)

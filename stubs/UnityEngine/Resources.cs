@@ -11,7 +11,8 @@
 // - a template, a GameObject or component field whose name holds "prefab" or "template" (any case),
 //   holds a separate prefab asset, never a live child: the placeholder named like the field's class
 //   (like the field, for a GameObject), one asset for each name.
-// A blank placeholder is filled three levels deep; one with data is filled fully.
+// A blank placeholder is filled three levels deep; one with data is filled fully. A data asset (a
+// ScriptableObject) is made blank, then given the values of its data's field lines.
 //
 // Prefab data: what a real prefab holds that a blank lacks. A bundled asset's data is its lines
 // indented (tab) under its name in its bundle file in content/; a Resources prefab's data is the file
@@ -23,7 +24,8 @@
 //                                  "none" leaves an object field empty (None in the prefab: no blank fills it);
 //                                  another name gives an engine object field (a clip) a blank asset of that name
 //   field[] = N                    list/array length N, each item a filled placeholder
-//   field[2].sub = value           an item's (or a nested serializable's / a component field's) field
+//   field[2].sub = value           an item's (or a nested serializable's / a component field's) field, or
+//                                  property on the way (a sub-window left open: sub.gameObject.active = true)
 //   field : ConcreteType           an abstract or base-typed field holds a child of this concrete type
 //   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type);
 //                                  "." is the asset itself (e.g. a tween's onFinished[0]._target)
@@ -98,6 +100,8 @@ namespace UnityEngine
 			}
 			Object asset = (Object)Activator.CreateInstance(type, true);
 			asset.name = name;
+			// A data asset (a ScriptableObject) takes the values, list lengths and items of its data.
+			if (data != null) new Build(null, true, dataOf) { _dataAsset = asset }.Apply(data);
 			return asset;
 		}
 
@@ -224,13 +228,14 @@ namespace UnityEngine
 			readonly List<Type> _nesting = new List<Type>();
 			readonly List<KeyValuePair<object, FieldInfo>> _none = new List<KeyValuePair<object, FieldInfo>>();
 			Component _main;
+			internal Object _dataAsset;
 
 			public Build(GameObject asset, bool full, Func<string, List<string>> dataOf)
 			{
 				_asset = asset;
 				_full = full;
 				_dataOf = dataOf ?? ResourceData;
-				_main = asset._components.Find(c => c is MonoBehaviour && c.GetType().Name == asset.name);
+				_main = asset?._components.Find(c => c is MonoBehaviour && c.GetType().Name == asset.name);
 			}
 
 			public void FillTree()
@@ -308,7 +313,7 @@ namespace UnityEngine
 					string line = raw.Trim();
 					if (line.Length == 0 || line[0] == '#') continue;
 					try { Line(line); }
-					catch (Exception e) { throw new FormatException("Prefab data of " + _asset.name + ", line \"" + line + "\": " + (e.InnerException ?? e).Message, e); }
+					catch (Exception e) { throw new FormatException("Prefab data of " + ((Object)_asset ?? _dataAsset).name + ", line \"" + line + "\": " + (e.InnerException ?? e).Message, e); }
 				}
 			}
 
@@ -322,6 +327,7 @@ namespace UnityEngine
 					return;
 				}
 				string lhs = Word(ref line), op = Word(ref line);
+				if (_dataAsset != null) { Set(_dataAsset, null, "", lhs.Split('.'), 0, op, line.Trim()); return; }
 				Component target = _main;
 				int colon = lhs.IndexOf(':');
 				if (colon >= 0)
@@ -360,7 +366,8 @@ namespace UnityEngine
 				FieldInfo f = null;
 				for (Type t = obj.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(name, Declared);
 				bool last = i == segs.Length - 1;
-				PropertyInfo p = f == null && last && op == "=" ? obj.GetType().GetProperty(name) : null;
+				PropertyInfo p = f == null && (!last || op == "=") ? obj.GetType().GetProperty(name) : null;
+				if (p != null && !last) { Set(p.GetValue(obj), owner, prefix + name + ".", segs, i + 1, op, value); return; }
 				if (p != null && p.CanWrite) { p.SetValue(obj, Assign(p.PropertyType, op, value, owner, prefix + name, name, false)); return; }
 				if (f == null || !Serialized(f)) throw new FormatException(obj.GetType().Name + " has no serialized field " + name);
 				if (last && bracket < 0 && op == "=" && value == "none" && typeof(Object).IsAssignableFrom(f.FieldType))
