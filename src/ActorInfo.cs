@@ -44,9 +44,24 @@ public class ActorInfo : PurchasedItemInfo
 		}
 	}
 
+	/// <summary>
+	/// The actor's name. A made-up name is kept as its three name parts' ids joined by '|'
+	/// (AvatarXtHandler's rename): it reads as the name window writes it, the third part in the
+	/// second's gender.
+	/// </summary>
 	public string LocalizedName
 	{
-		get { return _localizedName; }
+		get
+		{
+			string[] parts = _localizedName == null ? null : _localizedName.Split('|');
+			LocalizationDef second = parts != null && parts.Length == 3 ? ChartDataObject<LocalizationDef, LocalizationChartData>.GetDefWithDefID(parts[1], false) : null;
+			LocalizationDef third = second != null ? ChartDataObject<LocalizationDef, LocalizationChartData>.GetDefWithDefID(parts[2], false) : null;
+			if (third == null)
+			{
+				return _localizedName;
+			}
+			return LocalizationChartData.GetString(parts[0]) + " " + LocalizationChartData.GetString(second.defID) + third.GetAsMaleOrFemale(second.IsFemale);
+		}
 		set { _localizedName = value; }
 	}
 

@@ -51,6 +51,7 @@ public class AccountTests : IClassFixture<ServerFixture>
 		Assert.StartsWith("guest-", guest);
 		Assert.Equal(guest, UserInfo.Me.UserName);
 		Assert.Equal("1002", UserInfo.Me.User.CurrentAvInfo.defID);
+		Assert.Equal(UI_Window_CreateAName.instance.generatedName, UserInfo.Me.User.CurrentAvInfo.LocalizedName);
 	}
 
 	[Fact]
