@@ -37,6 +37,15 @@ public class Avatar
 }
 
 /// <summary>
+/// What an avatar on sale costs, and the gems its recycling gives back.
+/// </summary>
+public class AvatarPrice
+{
+	public int cost;
+	public int recycleValue;
+}
+
+/// <summary>
 /// An item a user owns: its inventory id, def and four colour ids; a den item also keeps whether it
 /// is placed in the den and where (the packed x, y, z and rotation the client sends).
 /// </summary>
@@ -197,6 +206,11 @@ public class Accounts
 	/// the data file leaves out.
 	/// </summary>
 	public readonly Dictionary<string, Avatar> avatarDefs = new Dictionary<string, Avatar>();
+	/// <summary>
+	/// The avatars on sale, the defs of avatarDefs: their store cost and recycle value in gems
+	/// ("cost", "recycleValue"; 0 when left out).
+	/// </summary>
+	public readonly Dictionary<string, AvatarPrice> avatarPrices = new Dictionary<string, AvatarPrice>();
 
 	private readonly Dictionary<string, User> _usersByName = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
 	private readonly Dictionary<string, Code> _codes = new Dictionary<string, Code>(StringComparer.OrdinalIgnoreCase);
@@ -229,6 +243,10 @@ public class Accounts
 		foreach (string key in Keys(data, "avatarDefs"))
 		{
 			accounts.avatarDefs[key] = ReadAvatar(data["avatarDefs"][key], new Avatar() { defID = key });
+			AvatarPrice price = new AvatarPrice();
+			price.cost = ReadInt(data["avatarDefs"][key], "cost", 0);
+			price.recycleValue = ReadInt(data["avatarDefs"][key], "recycleValue", 0);
+			accounts.avatarPrices[key] = price;
 		}
 		foreach (JsonData entry in Items(data, "users"))
 		{
@@ -435,14 +453,27 @@ public class Accounts
 		user.id = _nextUserId;
 		user.name = "guest-" + user.id;
 		user.guest = true;
-		Avatar avatar = DefaultAvatar(inAvatarDefID);
-		avatar.invId = 1;
-		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
-		user.avatars.Add(avatar);
-		user.avatarInvId = avatar.invId;
+		user.avatarInvId = AddAvatar(user, inAvatarDefID, inName1, inName2, inName3).invId;
 		user.webToken = NewToken();
 		Add(user);
 		return user;
+	}
+
+	/// <summary>
+	/// A new avatar of the user's, of the def in its default look, named from its three name parts
+	/// ("n1|n2|n3"), with the next free inventory id.
+	/// </summary>
+	public Avatar AddAvatar(User inUser, string inDefID, string inName1, string inName2, string inName3)
+	{
+		Avatar avatar = DefaultAvatar(inDefID);
+		foreach (Avatar owned in inUser.avatars)
+		{
+			avatar.invId = Math.Max(avatar.invId, owned.invId);
+		}
+		avatar.invId++;
+		avatar.name = inName1 + "|" + inName2 + "|" + inName3;
+		inUser.avatars.Add(avatar);
+		return avatar;
 	}
 
 	public void Rename(User inUser, string inNewName)

@@ -22,7 +22,8 @@
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID,
 //                                  layer name, vector ("x y z")
 //                                  (the last name may be a settable property, e.g. a label's text);
-//                                  "none" leaves an object field empty (None in the prefab: no blank fills it)
+//                                  "none" leaves an object field empty (None in the prefab: no blank fills it);
+//                                  another name gives an engine object field (a clip) a blank asset of that name
 //   field[] = N                    list/array length N, each item a filled placeholder
 //   field[2].sub = value           an item's (or a nested serializable's / a component field's) field, or
 //                                  property on the way (a sub-window left open: sub.gameObject.active = true)
@@ -30,8 +31,7 @@
 //   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type);
 //                                  "." is the asset itself (e.g. a tween's onFinished[0]._target)
 //   field => AssetName             refers to a separate prefab asset (a template), with its own data: under
-//                                  AssetName in the same bundle, else in src/Resources/AssetName.txt; for a field of
-//                                  another asset type (a material, a data asset), that asset named AssetName
+//                                  AssetName in the same bundle, else in src/Resources/AssetName.txt
 //   Type:field... = value          the same on another component Type of the asset (default: the asset's main
 //                                  component, the class named like the asset, else the first one added by +)
 //   child/path:Type.field = value  the same on component Type of a named child
@@ -422,11 +422,12 @@ namespace UnityEngine
 							float[] xyz = Array.ConvertAll(value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), n => float.Parse(n, CultureInfo.InvariantCulture));
 							return new Vector3(xyz[0], xyz[1], xyz[2]);
 						}
+						if (typeof(Object).IsAssignableFrom(type)) return Asset(value, type, null, _dataOf);
 						if (type.IsEnum) return Enum.Parse(type, value);
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));
 					case "->": return Of(value == "." ? _asset : Child(_asset.transform, value), type);
-					case "=>": return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? Of(Template(value, _dataOf), type) : Asset(value, type, _dataOf(value), _dataOf);
+					case "=>": return Of(Template(value, _dataOf), type);
 				}
 				throw new FormatException("no operator " + op);
 			}
