@@ -414,7 +414,8 @@ public class ActorMesh : ManagedBehaviour
 		}
 
 		GameObject prefab = null;
-		string path = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.instance.BundleRoot + def.bundleID + "/Model";
+		string path = string.Empty;
+		yield return GCR.instance.StartCoroutine(SharedUtils.GetAvatarAccessoryModelPath(def.defID, inPath => path = inPath));
 		yield return GCR.instance.StartCoroutine(SingletonManagerBase<BundleManager>.instance.LoadBundledAssetAtPath<GameObject>(path, delegate(GameObject inLoaded)
 		{
 			prefab = inLoaded;

@@ -9,11 +9,11 @@ using LitJson;
 /// </summary>
 /// <remarks>
 /// Answered: the login, the avatar list and data ("al", "ad"), the user vars ("zg", "zs"), room
-/// joins ("rf", "rj"), painting and switching avatars ("ap", "as"), wearing items ("iu"), the
-/// buddy, jag and party lists ("bl", "el", "sl"), mini-game joins and gem serials ("mj", "ml",
-/// "mg"), the den lock ("dl"), and the player's own chat and emotes ("uc", "ue"), which come back
-/// to the player as to a room. Anything else gets no answer; no other player is there to hear what
-/// the player does.
+/// joins ("rf", "rj"), painting and switching avatars ("ap", "as"), wearing, buying and recycling
+/// items ("iu", "ib", "ir"), the buddy, jag and party lists ("bl", "el", "sl"), mini-game joins
+/// and gem serials ("mj", "ml", "mg"), the den lock ("dl"), and the player's own chat and emotes
+/// ("uc", "ue"), which come back to the player as to a room. Anything else gets no answer; no other
+/// player is there to hear what the player does.
 /// </remarks>
 public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 {
@@ -186,6 +186,12 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 				inParams.CopyTo(changed, 2);
 				Reply("ilc", changed);
 				break;
+			case "ib":
+				AnswerBuy(ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(inParams[1], false));
+				break;
+			case "ir":
+				AnswerRecycle(string.Join("%", inParams, 1, inParams.Length - 1).Split('%'));
+				break;
 			case "bl":
 				Reply("bl", "0", "0", "0");
 				break;
@@ -280,6 +286,43 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			"1", (levelDef.levelType == ELevelType.MINIGAME) ? "1" : "0", "0", "0",
 			localizedName, string.Empty,
 			me.CurrentAvInfo.invId.ToString(), "1", "0", me.Shard.ToString());
+	}
+
+	/// <summary>
+	/// A buy is paid from the player's balance in the def's currency: the new balance and the new
+	/// item's inventory id (the game adds the item itself); a def it can't pay gets a refusal.
+	/// </summary>
+	private void AnswerBuy(PurchasableDef inDef)
+	{
+		UserInfo me = UserInfo.Me;
+		if (inDef == null || !me.CanAfford(inDef))
+		{
+			Reply("ib", "0");
+			return;
+		}
+		int invId = 0;
+		me.avatarAccessories.ForEach(item => invId = Math.Max(invId, item.invId));
+		int balance = (inDef.storeCurrencyType == CurrencyType.Sapphires ? me.Sapphires : me.Gems) - inDef.storeCost;
+		Reply("ib", "1", balance.ToString(), ((int)inDef.storeCurrencyType).ToString(), (invId + 1).ToString());
+	}
+
+	/// <summary>
+	/// The recycle values of the player's items with those inventory ids that may be recycled are
+	/// added to the gems (the game removes the items itself): the new gem balance.
+	/// </summary>
+	private void AnswerRecycle(string[] inInvIds)
+	{
+		int gems = UserInfo.Me.Gems;
+		foreach (string invId in inInvIds)
+		{
+			AvatarAccessoryInfo item = UserInfo.Me.GetAvatarAccessoryByInvId(int.Parse(invId));
+			PurchasableDef def = item != null ? item.def as PurchasableDef : null;
+			if (def != null && def.canRecycle)
+			{
+				gems += def.storeRecycleValue;
+			}
+		}
+		Reply("ir", gems.ToString());
 	}
 
 	/// <summary>

@@ -72,6 +72,11 @@ public class User
 	public List<Avatar> avatars = new List<Avatar>();
 	public int avatarInvId;
 	public Dictionary<string, int> userVars = new Dictionary<string, int>();
+	public List<Item> items = new List<Item>();
+	/// <summary>
+	/// Trading and gifting are suspended for this user.
+	/// </summary>
+	public bool tradeSuspended;
 	/// <summary>
 	/// The token a saved login uses on the web API (game_auth_token); kept across logins.
 	/// </summary>
@@ -232,6 +237,11 @@ public class Accounts
 		{
 			user.userVars[key] = (int)inEntry["userVars"][key];
 		}
+		foreach (JsonData entry in Items(inEntry, "items"))
+		{
+			user.items.Add(Item.Read(entry));
+		}
+		user.tradeSuspended = ReadBool(inEntry, "tradeSuspended", false);
 		return user;
 	}
 

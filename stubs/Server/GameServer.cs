@@ -338,6 +338,7 @@ public class GameServer
 		reply["params"] = LoginParams(user, inSession);
 		Write(inSession, reply.ToJson());
 		Log(user.name + " logged in as sfs user " + inSession.sfsUserId);
+		SendInventory(inSession);
 	}
 
 	private JsonData LoginParams(User inUser, Session inSession)
@@ -360,7 +361,7 @@ public class GameServer
 		data["avatarInvId"] = inUser.CurrentAvatar != null ? inUser.CurrentAvatar.invId : 0;
 		data["activeDenRoomInvId"] = 0;
 		data["denPrivate"] = inUser.denPrivate;
-		data["tradeAndGiftingSuspended"] = false;
+		data["tradeAndGiftingSuspended"] = inUser.tradeSuspended;
 		data["canTypeChat"] = inUser.canTypeChat;
 		data["maxAvatars"] = 10;
 		data["maxDenRooms"] = 10;
@@ -411,12 +412,22 @@ public class GameServer
 				SwitchAvatar(inSession, int.Parse(inParams[0]));
 				break;
 			case "iu":
+				UseItems(user, inParams);
 				Send(inSession, "iu", "1");
 				string[] changed = new string[inParams.Length + 2];
 				changed[0] = user.CurrentAvatar != null ? user.CurrentAvatar.invId.ToString() : "0";
 				changed[1] = user.name;
 				inParams.CopyTo(changed, 2);
 				SendToRoom(inSession, false, "ilc", changed);
+				break;
+			case "ib":
+				Buy(inSession, inCmd, "AvatarAccessoryChart", inParams);
+				break;
+			case "ir":
+				Recycle(inSession, inParams);
+				break;
+			case "yiv":
+				VerifyReceipt(inSession, inParams);
 				break;
 			case "zg":
 				List<string> fields = new List<string>();
@@ -580,6 +591,7 @@ public class GameServer
 		avatar.pattern = inParams[4];
 		avatar.eye = inParams[5];
 		avatar.eyelashes = inParams[6] == "1";
+		Log(inSession.user.name + " painted avatar " + avatar.invId + ": " + string.Join(",", avatar.Look()));
 		Send(inSession, "ap", "1");
 	}
 
@@ -817,6 +829,137 @@ public class GameServer
 		User user = _accounts.CreateGuest(inParams[2], inParams[3], inParams[4], inParams[5]);
 		Log("guest account " + user.name + " created");
 		Send(inSession, "lcg", "0", user.id.ToString(), user.name, user.webToken);
+	}
+
+	#endregion
+
+	#region Clothing and store
+
+	/// <summary>
+	/// "ii", the user's clothing: the count, then for each item its def, inventory id, four
+	/// colours, and the avatars that wear it on land and in the ocean ('|'-separated).
+	/// </summary>
+	private void SendInventory(Session inSession)
+	{
+		List<string> fields = new List<string>() { inSession.user.items.Count.ToString() };
+		foreach (Item item in inSession.user.items)
+		{
+			fields.Add(item.defID);
+			fields.Add(item.invId.ToString());
+			fields.AddRange(item.colors);
+			fields.Add(string.Join("|", item.wornOnLand));
+			fields.Add(string.Join("|", item.wornInOcean));
+		}
+		Send(inSession, "ii", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "iu": the on count, the off count, then the items to put on and to take off the current
+	/// avatar (on land).
+	/// </summary>
+	private void UseItems(User inUser, string[] inParams)
+	{
+		int on = int.Parse(inParams[0]);
+		int off = int.Parse(inParams[1]);
+		int avatarInvId = inUser.CurrentAvatar != null ? inUser.CurrentAvatar.invId : 0;
+		for (int i = 0; i < on + off; i++)
+		{
+			Item item = inUser.items.Find(found => found.invId == int.Parse(inParams[2 + i]));
+			if (item != null && i < on)
+			{
+				item.wornOnLand.Add(avatarInvId);
+			}
+			else if (item != null)
+			{
+				item.wornOnLand.Remove(avatarInvId);
+			}
+		}
+		Log(inUser.name + "'s avatar " + avatarInvId + " wears items " + string.Join(",", inUser.items.FindAll(item => item.wornOnLand.Contains(avatarInvId)).ConvertAll(item => item.invId)));
+	}
+
+	/// <summary>
+	/// "ib" (and the den buys): store, def and colour index. The def's price is charged in its
+	/// currency and the item, in the colours of that index (the first when none), is the user's
+	/// under a new inventory id: [1, balance, currency type, inventory id]; a def not in inChart or
+	/// a price the user can't pay gets [0].
+	/// </summary>
+	private void Buy(Session inSession, string inCmd, string inChart, string[] inParams)
+	{
+		User user = inSession.user;
+		Dictionary<string, string> row = Charts.Row(inChart, inParams[1]);
+		int cost = row != null ? Charts.Int(row, "StoreCost") : 0;
+		bool sapphires = row != null && Charts.Int(row, "StoreCurrencyType") == 1;
+		if (row == null || cost > (sapphires ? user.sapphires : user.gems))
+		{
+			Log(user.name + " can't buy " + inParams[1]);
+			Send(inSession, inCmd, "0");
+			return;
+		}
+		int balance = sapphires ? (user.sapphires -= cost) : (user.gems -= cost);
+		Item item = new Item();
+		item.defID = inParams[1];
+		foreach (Item owned in user.items)
+		{
+			item.invId = Math.Max(item.invId, owned.invId);
+		}
+		item.invId++;
+		string[] groups = row.ContainsKey("ColorList") ? row["ColorList"].Split('|') : new string[0];
+		int colorIndex = Math.Max(0, int.Parse(inParams[2]));
+		if (colorIndex < groups.Length && groups[colorIndex].Length > 0)
+		{
+			groups[colorIndex].Split('&').CopyTo(item.colors, 0);
+		}
+		user.items.Add(item);
+		Log(user.name + " bought " + item.defID + " as item " + item.invId + " for " + cost + (sapphires ? " sapphires, " : " gems, ") + balance + " left");
+		Send(inSession, inCmd, "1", balance.ToString(), sapphires ? "1" : "0", item.invId.ToString());
+	}
+
+	/// <summary>
+	/// "ir": the count, then the inventory ids. Each item the user owns and may recycle goes, and
+	/// its recycle value is added to the gems: [gems].
+	/// </summary>
+	private void Recycle(Session inSession, string[] inParams)
+	{
+		User user = inSession.user;
+		for (int i = 1; i <= int.Parse(inParams[0]); i++)
+		{
+			Item item = user.items.Find(found => found.invId == int.Parse(inParams[i]));
+			Dictionary<string, string> row = item != null ? Charts.Row("AvatarAccessoryChart", item.defID) : null;
+			if (row != null && Charts.Int(row, "CantRecycle") == 0)
+			{
+				user.items.Remove(item);
+				user.gems += Charts.Int(row, "StoreRecycleValue");
+				Log(user.name + " recycled item " + item.invId + " (" + item.defID + "), gems now " + user.gems);
+			}
+		}
+		Send(inSession, "ir", user.gems.ToString());
+	}
+
+	/// <summary>
+	/// "yiv": product, price, currency, receipt, restore flag. A receipt for a product of the
+	/// IAP chart grants the gems and sapphires of its bundle packs: [1, product, IAP def, gems,
+	/// sapphires]; anything else gets [0, product, ""].
+	/// </summary>
+	private void VerifyReceipt(Session inSession, string[] inParams)
+	{
+		User user = inSession.user;
+		foreach (Dictionary<string, string> iap in Charts.Rows("IAPChart").Values)
+		{
+			if (iap["ProductID"] == inParams[0] && inParams[3].Length > 0)
+			{
+				foreach (string pack in iap["BundlePackRefArray"].Split('&'))
+				{
+					Dictionary<string, string> row = Charts.Row("BundlePackChart", pack);
+					user.gems += row != null ? Charts.Int(row, "Gems") : 0;
+					user.sapphires += row != null ? Charts.Int(row, "Sapphires") : 0;
+				}
+				Log(user.name + " bought " + inParams[0] + ": gems now " + user.gems + ", sapphires " + user.sapphires);
+				Send(inSession, "yiv", "1", inParams[0], iap["DefID"], user.gems.ToString(), user.sapphires.ToString());
+				return;
+			}
+		}
+		Log(user.name + " sent no valid receipt for " + inParams[0]);
+		Send(inSession, "yiv", "0", inParams[0], string.Empty);
 	}
 
 	#endregion

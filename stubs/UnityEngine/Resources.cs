@@ -19,11 +19,13 @@
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID
-//                                  (the last name may be a settable property, e.g. a label's text)
+//                                  (the last name may be a settable property, e.g. a label's text);
+//                                  "null" leaves a reference empty, as a prefab leaves one unset
 //   field[] = N                    list/array length N, each item a filled placeholder
 //   field[2].sub = value           an item's (or a nested serializable's / a component field's) field
 //   field : ConcreteType           an abstract or base-typed field holds a child of this concrete type
-//   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type)
+//   field -> child/path            refers to the object of this prefab at child/path (its component of the field's type;
+//                                  "." is the asset itself)
 //   field => AssetName             refers to a separate prefab asset (a template), with its own data: under
 //                                  AssetName in the same bundle, else in src/Resources/AssetName.txt
 //   Type:field... = value          the same on another component Type of the asset (default: the asset's main
@@ -190,6 +192,7 @@ namespace UnityEngine
 		{
 			foreach (string name in path.Split('/'))
 			{
+				if (name == ".") continue;
 				Transform next = parent._children.Find(c => c.name == name);
 				if (next == null)
 				{
@@ -219,6 +222,7 @@ namespace UnityEngine
 			readonly Func<string, List<string>> _dataOf;
 			readonly HashSet<Component> _filled = new HashSet<Component>();
 			readonly List<Type> _nesting = new List<Type>();
+			readonly HashSet<(Component, string)> _empty = new HashSet<(Component, string)>();
 			Component _main;
 
 			public Build(GameObject asset, bool full, Func<string, List<string>> dataOf)
@@ -269,7 +273,7 @@ namespace UnityEngine
 				}
 				if (typeof(Object).IsAssignableFrom(type))
 				{
-					if (value is Object existing && existing != null) return value;
+					if (value is Object existing && existing != null || _empty.Contains((owner, name))) return value;
 					object made = Make(type, owner, name, field, item);
 					if (made is Component added && added.transform.root == _asset.transform) Fill(added, depth - 1);
 					return made ?? value;
@@ -398,6 +402,7 @@ namespace UnityEngine
 				{
 					case "=":
 						if (type == typeof(string)) return value;
+						if (value == "null" && typeof(Object).IsAssignableFrom(type)) { _empty.Add((owner, name)); return null; }
 						if (type.IsEnum) return Enum.Parse(type, value);
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));
