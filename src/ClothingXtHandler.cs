@@ -96,7 +96,7 @@ public class ClothingXtHandler : XtHandlerBase
 			this.HandleInventory(inData);
 			break;
 		case "ib":
-			this.HandleClothingBuy(inData);
+			HandleClothingBuy(inData);
 			break;
 		case "ir":
 			this.HandleClothingRecycle(inData);
@@ -231,14 +231,15 @@ public class ClothingXtHandler : XtHandlerBase
 
 	/// <summary>
 	/// The order of the success payload is balance at 3, currency type at 4 and new inv id at 5. A
-	/// failure reply is read only up to index 2.
+	/// failure reply is read only up to index 2. The den buys ("dib", "drb") reply in this layout
+	/// too; each is posted under its own command.
 	/// </summary>
-	private void HandleClothingBuy(string[] inData)
+	internal static void HandleClothingBuy(string[] inData)
 	{
 		bool flag = inData[2] == "1";
 		if (flag)
 		{
-			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.ib", new object[]
+			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network." + inData[0], new object[]
 			{
 				"success",
 				flag,
@@ -255,7 +256,7 @@ public class ClothingXtHandler : XtHandlerBase
 		}
 		else
 		{
-			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.ib", new object[]
+			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network." + inData[0], new object[]
 			{
 				"success",
 				flag

@@ -70,6 +70,10 @@ public class DenXtHandler : XtHandlerBase
 			case "dl":
 				HandleDenLock(inData);
 				break;
+			case "dib":
+			case "drb":
+				ClothingXtHandler.HandleClothingBuy(inData);
+				break;
 			case "dir":
 			case "drr":
 				HandleRecycle(inData);
