@@ -322,7 +322,7 @@ public class UI_Popup_StoreItem : ManagedBehaviour
         UI_Window_FittingRoom.instance.SetupFittingRoomInfo(_info);
 
         UI_AvatarViewer.instance.theme = UI_AvatarViewer.ThemeSelection.dressingRoom;
-        UI_AvatarViewer.instance.Refresh(null, false, QualityLevel.High, QualityLevel.High);
+        UI_AvatarViewer.instance.Refresh(UserInfo.Me.User.CurrentAvInfo, false, QualityLevel.High, QualityLevel.High);
         UI_AvatarViewer.instance.SetOn();
     }
 
