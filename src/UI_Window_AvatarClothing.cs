@@ -540,7 +540,7 @@ public class UI_Window_AvatarClothing : UIWindow {
             LocalSaveManager.SetString("savedOutfit." + (i).ToString("000"), data, true, true);
         }
         // Deletes the slot one past the new count, the old last slot before the shift.
-        LocalSaveManager.DeleteKey("savedOutfit." + (savedOutfitCount+1).ToString("000"), true);
+        LocalSaveManager.DeleteKey("savedOutfit." + savedOutfitCount.ToString("000"), true);
         // destroy the button, remove it from the list, and update the indexes on the rest
         GameObject buttonToRecycle = outfits._outfitButtonList[inIndex].gameObject;
         outfits._outfitButtonList.RemoveAt(inIndex);
