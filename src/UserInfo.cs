@@ -322,8 +322,8 @@ public partial class UserInfo
 
 	/// <summary>
 	/// Adds a bought clothing item, den item or den with the server's inventory id, coloured with
-	/// the def's colour set at inColorIndex (the first set when out of range). Other defs add
-	/// nothing and give null.
+	/// the def's colour set at inColorIndex (the first set when out of range), and tells the
+	/// listeners ("OnInventoryUpdate"). Other defs add nothing and give null.
 	/// </summary>
 	public PurchasedItemInfo AddItemToInventory(PurchasableDef inDef, int inColorIndex, int inInvId)
 	{
@@ -366,6 +366,7 @@ public partial class UserInfo
 		inInfo.invId = inInvId;
 		inInfo.currency = inDef.storeCurrencyType;
 		inInfo.cost = inDef.storeCost;
+		MessageDispatcher.SendMessage("OnInventoryUpdate");
 		return inInfo;
 	}
 
