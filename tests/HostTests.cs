@@ -15,7 +15,7 @@ public class HostTests
 		Program.Step(2);
 
 		InvalidOperationException unknown = Assert.Throws<InvalidOperationException>(() => Program.Run("click UI_Btn_MapItem[Jamaa].BtnClicked_Travel"));
-		Assert.EndsWith("World, Tutorial", unknown.Message);
+		Assert.EndsWith("World, Tutorial, Jamaa/Interior_Store", unknown.Message);
 		Assert.Throws<InvalidOperationException>(() => Program.Run("click UI_Btn_MapItem[World].BtnClicked_Travel now"));
 
 		Program.Run("click UIWindow[UI_Map].Close true");
