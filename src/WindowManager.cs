@@ -153,11 +153,15 @@ public partial class WindowManager : SingletonManagerBase<WindowManager>
 		}
 	}
 
+	/// <summary>
+	/// Closes every open window but the HUD, which the level shows or hides (its callers go on to
+	/// use the HUD's loading sign).
+	/// </summary>
 	public static void CloseAll()
 	{
 		foreach (UIWindow window in new List<UIWindow>(instance._windows.Values))
 		{
-			if (window != null && (window.IsOpen || window.IsOpening))
+			if (window != null && window.name != "UI_HUD" && (window.IsOpen || window.IsOpening))
 			{
 				window.Close();
 			}
