@@ -154,16 +154,20 @@ public class StoreTests : IClassFixture<ServerFixture>
 		Assert.True(bought().IsEquipped(1, EnvironmentType.Land));
 		Program.Step(60);
 
-		// Too few gems or sapphires: the popup that says how many more.
+		// Too few sapphires or gems: the popup that says how many more; buying more gems opens the
+		// offer, over the HUD.
+		Program.Run("click UI_ShopItem[Gem Crown].BtnClicked_Item");
+		Program.Run("click UI_Popup_StoreItem.BtnClicked_Buy");
+		Assert.NotNull(Wardrobe.PopupText("UI_Popup_NeedSapphires"));
+		Program.Run("click UI_Popup_NeedSapphires.BtnClicked_OK");
 		Program.Run("click UI_ShopItem[Golden Wings].BtnClicked_Item");
 		Program.Run("click UI_Popup_StoreItem.BtnClicked_Buy");
 		string needed = string.Format(LocalizationChartData.GetString("17393"), "Golden Wings", SharedUtils.FormatNumber(2000 - UserInfo.Me.Gems), LocalizationChartData.GetString("20462"));
 		Assert.Equal(needed, Wardrobe.PopupText("UI_Popup_NeedGems"));
-		Program.Run("click UI_Popup_NeedGems.BtnClicked_OK");
-		Program.Run("click UI_ShopItem[Gem Crown].BtnClicked_Item");
-		Program.Run("click UI_Popup_StoreItem.BtnClicked_Buy");
-		Assert.NotNull(Wardrobe.PopupText("UI_Popup_NeedSapphires"));
 		Assert.Equal(gems - 100, UserInfo.Me.Gems);
+		Program.Run("click UI_Popup_NeedGems.BtnClicked_BuyMore");
+		ServerTests.StepUntil(() => UI_Window_IAP.instance != null && UI_Window_IAP.instance.windowIAPDetails != null);
+		Assert.True(WindowManager.GetWindow("UI_HUD").IsOpen);
 	}
 }
 
