@@ -72,7 +72,7 @@ public class User
 	public List<Avatar> avatars = new List<Avatar>();
 	public int avatarInvId;
 	public Dictionary<string, int> userVars = new Dictionary<string, int>();
-	public List<Item> items = new List<Item>();
+	public List<ClothingItem> items = new List<ClothingItem>();
 	/// <summary>
 	/// Trading and gifting are suspended for this user.
 	/// </summary>
@@ -239,7 +239,7 @@ public class Accounts
 		}
 		foreach (JsonData entry in Items(inEntry, "items"))
 		{
-			user.items.Add(Item.Read(entry));
+			user.items.Add(ClothingItem.Read(entry));
 		}
 		user.tradeSuspended = ReadBool(inEntry, "tradeSuspended", false);
 		return user;

@@ -842,7 +842,7 @@ public class GameServer
 	private void SendInventory(Session inSession)
 	{
 		List<string> fields = new List<string>() { inSession.user.items.Count.ToString() };
-		foreach (Item item in inSession.user.items)
+		foreach (ClothingItem item in inSession.user.items)
 		{
 			fields.Add(item.defID);
 			fields.Add(item.invId.ToString());
@@ -864,7 +864,7 @@ public class GameServer
 		int avatarInvId = inUser.CurrentAvatar != null ? inUser.CurrentAvatar.invId : 0;
 		for (int i = 0; i < on + off; i++)
 		{
-			Item item = inUser.items.Find(found => found.invId == int.Parse(inParams[2 + i]));
+			ClothingItem item = inUser.items.Find(found => found.invId == int.Parse(inParams[2 + i]));
 			if (item != null && i < on)
 			{
 				item.wornOnLand.Add(avatarInvId);
@@ -896,9 +896,9 @@ public class GameServer
 			return;
 		}
 		int balance = sapphires ? (user.sapphires -= cost) : (user.gems -= cost);
-		Item item = new Item();
+		ClothingItem item = new ClothingItem();
 		item.defID = inParams[1];
-		foreach (Item owned in user.items)
+		foreach (ClothingItem owned in user.items)
 		{
 			item.invId = Math.Max(item.invId, owned.invId);
 		}
@@ -923,7 +923,7 @@ public class GameServer
 		User user = inSession.user;
 		for (int i = 1; i <= int.Parse(inParams[0]); i++)
 		{
-			Item item = user.items.Find(found => found.invId == int.Parse(inParams[i]));
+			ClothingItem item = user.items.Find(found => found.invId == int.Parse(inParams[i]));
 			Dictionary<string, string> row = item != null ? Charts.Row("AvatarAccessoryChart", item.defID) : null;
 			if (row != null && Charts.Int(row, "CantRecycle") == 0)
 			{

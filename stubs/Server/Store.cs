@@ -10,7 +10,7 @@ using LitJson;
 /// One clothing item of a user: its inventory id, def, four colours, and the inventory ids of the
 /// avatars that wear it on land and in the ocean.
 /// </summary>
-public class Item
+public class ClothingItem
 {
 	public int invId;
 	public string defID;
@@ -22,9 +22,9 @@ public class Item
 	/// An item of the data file: { "invId": 1, "defID": "5101", "colors": "3001&amp;3002&amp;3003&amp;3004", "worn": [1] },
 	/// worn on land by the avatars listed.
 	/// </summary>
-	public static Item Read(JsonData inEntry)
+	public static ClothingItem Read(JsonData inEntry)
 	{
-		Item item = new Item();
+		ClothingItem item = new ClothingItem();
 		item.invId = (int)inEntry["invId"];
 		item.defID = (string)inEntry["defID"];
 		if (inEntry.ContainsKey("colors"))
