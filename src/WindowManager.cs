@@ -75,6 +75,17 @@ public partial class WindowManager : SingletonManagerBase<WindowManager>
 	}
 
 	/// <summary>
+	/// Loads the window with inWindowID closed, without opening it, the first time.
+	/// </summary>
+	public static void LoadWindowClosed(string inWindowID)
+	{
+		if (GetWindow(inWindowID) == null)
+		{
+			instance.AddWindow(inWindowID, LoadWindowPrefab(inWindowID)).gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>
 	/// Opens the window with inWindowID, downloading its bundle the first time.
 	/// </summary>
 	public static IEnumerator OpenBundledWindow(string inWindowID, Action<UIWindow> inCallback = null)

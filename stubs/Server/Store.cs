@@ -1,46 +1,9 @@
-// Stands in for the game server's store data: the clothing items a user owns, and the content
-// charts (content/Dev/charts, found above the program) that the prices, recycle values and in-app
-// purchase packs are read from, as the client reads them.
+// Stands in for the game server's store data: the content charts (content/Dev/charts, found above
+// the program) that the prices, recycle values and in-app purchase packs are read from, as the
+// client reads them.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using LitJson;
-
-/// <summary>
-/// One clothing item of a user: its inventory id, def, four colours, and the inventory ids of the
-/// avatars that wear it on land and in the ocean.
-/// </summary>
-public class ClothingItem
-{
-	public int invId;
-	public string defID;
-	public string[] colors = { "-1", "-1", "-1", "-1" };
-	public readonly HashSet<int> wornOnLand = new HashSet<int>();
-	public readonly HashSet<int> wornInOcean = new HashSet<int>();
-
-	/// <summary>
-	/// An item of the data file: { "invId": 1, "defID": "5101", "colors": "3001&amp;3002&amp;3003&amp;3004", "worn": [1] },
-	/// worn on land by the avatars listed.
-	/// </summary>
-	public static ClothingItem Read(JsonData inEntry)
-	{
-		ClothingItem item = new ClothingItem();
-		item.invId = (int)inEntry["invId"];
-		item.defID = (string)inEntry["defID"];
-		if (inEntry.ContainsKey("colors"))
-		{
-			((string)inEntry["colors"]).Split('&').CopyTo(item.colors, 0);
-		}
-		if (inEntry.ContainsKey("worn"))
-		{
-			for (int i = 0; i < inEntry["worn"].Count; i++)
-			{
-				item.wornOnLand.Add((int)inEntry["worn"][i]);
-			}
-		}
-		return item;
-	}
-}
 
 /// <summary>
 /// The content charts, each a tab-separated table with a header row: rows by DefID, as column name
