@@ -308,3 +308,38 @@ public class StoreRuleTests
 		Assert.Equal("2957", avatar.eyeDefID);
 	}
 }
+
+public class DenStoreTests : IClassFixture<ServerFixture>
+{
+	static void StepUntilInDen()
+	{
+		DenXtHandler.RequestJoinDen("denalice", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "35000" && DenManager.instance != null && DenManager.instance.loaded);
+		Program.Run("click UI_HUD.BtnClicked_DenCustomize");
+	}
+
+	[Fact]
+	public void ADenItemIsBoughtAtTheJamMartAndRecycledFromTheDen()
+	{
+		Wardrobe.LogIn("alice");
+		StepUntilInDen();
+		int gems = UserInfo.Me.Gems;
+		Program.Run("click UI_DenCustomize.BtnClicked_GoShopping");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "1455" && StoreManager.instance.storeManager2D != null && StoreManager.instance.storeManager2D.accessories.Count > 0);
+		Program.Run("click StoreManager2D.BtnClicked_Open");
+		Program.Run("click UI_ShopItem[Wood Floor].BtnClicked_Item");
+		Program.Run("click UI_Popup_StoreItem.BtnClicked_Buy");
+		Func<DenAccessoryInfo> floor = () => UserInfo.Me.denAccessories.Find(item => item.def.defID == "35012");
+		ServerTests.StepUntil(() => floor() != null);
+		Assert.Equal(gems - 50, UserInfo.Me.Gems);
+
+		StepUntilInDen();
+		Program.Run("click UI_DenCustomize.BtnClicked_RecycleDenItem");
+		Program.Run("click UI_Btn_RecycleItem[Wood Floor].BtnClicked_Recycle");
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_RecycleBatch");
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_BatchRecycle_Confirm");
+		ServerTests.StepUntil(() => UserInfo.Me.Gems > gems - 50);
+		Assert.Equal(gems - 40, UserInfo.Me.Gems);
+		Assert.Null(floor());
+	}
+}
