@@ -381,7 +381,7 @@ public class GameServer
 		data["maxAvatars"] = 10;
 		data["maxDenRooms"] = 10;
 		data["maxDenItems"] = inUser.maxDenItems;
-		data["maxItems"] = 100;
+		data["maxClothingItems"] = 100;
 		JsonData vars = new JsonData();
 		vars.SetJsonType(JsonType.Object);
 		foreach (KeyValuePair<string, int> userVar in inUser.userVars)
