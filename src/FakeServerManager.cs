@@ -10,11 +10,11 @@ using LitJson;
 /// <remarks>
 /// Answered: the login, the avatar list and data ("al", "ad"), the user vars ("zg", "zs"), room
 /// joins ("rf", "rj") and the player's own den ("dj", with its items where "ds" placed them),
-/// painting and switching avatars ("ap", "as"), wearing items ("iu"), the buddy, jag and party
-/// lists ("bl", "el", "sl"), mini-game joins, gem serials and awards ("mj", "ml", "mg"), the den
-/// lock ("dl"), the player's own chat and emotes ("uc", "ue"), which come back to the player as
-/// to a room, and buying and recycling avatars ("ab", "ak"). Anything else gets no answer; no
-/// other player is there to hear what the player does.
+/// painting and switching avatars ("ap", "as"), wearing, buying and recycling items ("iu", "ib",
+/// "ir"), the buddy, jag and party lists ("bl", "el", "sl"), mini-game joins, gem serials and
+/// awards ("mj", "ml", "mg"), the den lock ("dl"), the player's own chat and emotes ("uc", "ue"),
+/// which come back to the player as to a room, and buying and recycling avatars ("ab", "ak").
+/// Anything else gets no answer; no other player is there to hear what the player does.
 /// </remarks>
 public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 {
@@ -207,6 +207,12 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 				inParams.CopyTo(changed, 2);
 				Reply("ilc", changed);
 				break;
+			case "ib":
+				AnswerBuy(ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(inParams[1], false));
+				break;
+			case "ir":
+				AnswerRecycle(string.Join("%", inParams, 1, inParams.Length - 1).Split('%'));
+				break;
 			case "bl":
 				Reply("bl", "0", "0", "0");
 				break;
@@ -314,6 +320,45 @@ public class FakeServerManager : SingletonManagerBase<FakeServerManager>
 			"1", (levelDef.levelType == ELevelType.MINIGAME) ? "1" : "0", "0", "0",
 			localizedName, string.Empty,
 			me.CurrentAvInfo.invId.ToString(), "1", "0", me.Shard.ToString());
+	}
+
+	/// <summary>
+	/// A buy is paid from the player's balance in the def's currency (the gems this server keeps):
+	/// the new balance and the new item's inventory id (the game adds the item itself); a def it
+	/// can't pay gets a refusal.
+	/// </summary>
+	private void AnswerBuy(PurchasableDef inDef)
+	{
+		bool sapphires = inDef != null && inDef.storeCurrencyType == CurrencyType.Sapphires;
+		int balance = sapphires ? UserInfo.Me.Sapphires : _gems;
+		if (inDef == null || balance < inDef.storeCost)
+		{
+			Reply("ib", "0");
+			return;
+		}
+		balance -= inDef.storeCost;
+		_gems = sapphires ? _gems : balance;
+		int invId = 0;
+		UserInfo.Me.avatarAccessories.ForEach(item => invId = Math.Max(invId, item.invId));
+		Reply("ib", "1", balance.ToString(), ((int)inDef.storeCurrencyType).ToString(), (invId + 1).ToString());
+	}
+
+	/// <summary>
+	/// The recycle values of the player's items with those inventory ids that may be recycled are
+	/// added to the gems (the game removes the items itself): the new gem balance.
+	/// </summary>
+	private void AnswerRecycle(string[] inInvIds)
+	{
+		foreach (string invId in inInvIds)
+		{
+			AvatarAccessoryInfo item = UserInfo.Me.GetAvatarAccessoryByInvId(int.Parse(invId));
+			PurchasableDef def = item != null ? item.def as PurchasableDef : null;
+			if (def != null && def.canRecycle)
+			{
+				_gems += def.storeRecycleValue;
+			}
+		}
+		Reply("ir", _gems.ToString());
 	}
 
 	/// <summary>

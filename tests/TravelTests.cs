@@ -21,7 +21,7 @@ public class TravelTests
 			Program.Run("click UIWindow[UI_Map].Close");
 			Program.Run("click UI_HUD.BtnClicked_Map");
 			string[] buttons = Object.FindObjectsOfType<UI_Btn_MapItem>().Select(button => button.name).ToArray();
-			Assert.Equal(new[] { "World", "Tutorial", "Coral_Canyons/World", "Bunny_Party", "PetStore" }, buttons);
+			Assert.Equal(new[] { "World", "Tutorial", "Coral_Canyons/World", "Bunny_Party", "PetStore", "Jamaa/Interior_Store", "Jamaa/Interior_Jam_Mart" }, buttons);
 		}
 		finally
 		{

@@ -47,7 +47,8 @@ public class AvatarPrice
 
 /// <summary>
 /// An item a user owns: its inventory id, def and four colour ids; a den item also keeps whether it
-/// is placed in the den and where (the packed x, y, z and rotation the client sends).
+/// is placed in the den and where (the packed x, y, z and rotation the client sends), a clothing
+/// item the inventory ids of the avatars that wear it on land and in the ocean.
 /// </summary>
 public class Item
 {
@@ -56,6 +57,8 @@ public class Item
 	public string[] colors = { "0", "0", "0", "0" };
 	public bool inUse;
 	public string[] place = { "0", "0", "0", "0" };
+	public readonly HashSet<int> wornOnLand = new HashSet<int>();
+	public readonly HashSet<int> wornInOcean = new HashSet<int>();
 }
 
 /// <summary>
@@ -119,6 +122,10 @@ public class User
 	public List<Item> denItems = new List<Item>();
 	public List<Item> avatarItems = new List<Item>();
 	public List<Gift> gifts = new List<Gift>();
+	/// <summary>
+	/// Trading and gifting are suspended for this user.
+	/// </summary>
+	public bool tradeSuspended;
 	/// <summary>
 	/// The token a saved login uses on the web API (game_auth_token); kept across logins.
 	/// </summary>
@@ -317,11 +324,13 @@ public class Accounts
 			gift.recycleValue = ReadInt(entry, "recycleValue", 0);
 			user.gifts.Add(gift);
 		}
+		user.tradeSuspended = ReadBool(inEntry, "tradeSuspended", false);
 		return user;
 	}
 
 	/// <summary>
-	/// The items listed under inKey: "invId", "defID" and "colors" (four colour def ids) each.
+	/// The items listed under inKey: "invId", "defID" and "colors" (four colour def ids) each, and
+	/// "worn": the avatars wearing a clothing item on land.
 	/// </summary>
 	private static List<Item> ReadItems(JsonData inData, string inKey)
 	{
@@ -332,6 +341,10 @@ public class Accounts
 			item.invId = ReadInt(entry, "invId", items.Count + 1);
 			item.defID = ReadString(entry, "defID", string.Empty);
 			item.colors = ReadColors(entry, item.colors);
+			foreach (JsonData worn in Items(entry, "worn"))
+			{
+				item.wornOnLand.Add((int)worn);
+			}
 			items.Add(item);
 		}
 		return items;
