@@ -356,6 +356,7 @@ public class GameServer
 		Write(inSession, reply.ToJson());
 		Log(user.name + " logged in as sfs user " + inSession.sfsUserId);
 		SendDenInventory(inSession);
+		SendAvatarItems(inSession);
 	}
 
 	private JsonData LoginParams(User inUser, Session inSession)
@@ -378,7 +379,7 @@ public class GameServer
 		data["avatarInvId"] = inUser.CurrentAvatar != null ? inUser.CurrentAvatar.invId : 0;
 		data["activeDenRoomInvId"] = inUser.activeDenRoomInvId;
 		data["denPrivate"] = inUser.denPrivate;
-		data["tradeAndGiftingSuspended"] = false;
+		data["tradeAndGiftingSuspended"] = inUser.tradeSuspended;
 		data["canTypeChat"] = inUser.canTypeChat;
 		data["maxAvatars"] = MAX_AVATARS;
 		data["maxDenRooms"] = 10;
@@ -439,12 +440,34 @@ public class GameServer
 				SwitchAvatar(inSession, int.Parse(inParams[0]));
 				break;
 			case "iu":
+				UseItems(user, inParams);
 				Send(inSession, "iu", "1");
 				string[] changed = new string[inParams.Length + 2];
 				changed[0] = user.CurrentAvatar != null ? user.CurrentAvatar.invId.ToString() : "0";
 				changed[1] = user.name;
 				inParams.CopyTo(changed, 2);
 				SendToRoom(inSession, false, "ilc", changed);
+				break;
+			case "ib":
+				Buy(inSession, inCmd, "AvatarAccessoryChart", inParams);
+				break;
+			case "dib":
+				Buy(inSession, inCmd, "DenAccessoryChart", inParams);
+				break;
+			case "drb":
+				Buy(inSession, inCmd, "DenChart", inParams);
+				break;
+			case "ir":
+				Recycle(inSession, inCmd, "AvatarAccessoryChart", user.avatarItems, inParams);
+				break;
+			case "dir":
+				Recycle(inSession, inCmd, "DenAccessoryChart", user.denItems, inParams);
+				break;
+			case "drr":
+				RecycleDen(inSession, int.Parse(inParams[0]));
+				break;
+			case "yiv":
+				VerifyReceipt(inSession, inParams);
 				break;
 			case "zg":
 				List<string> fields = new List<string>();
@@ -646,6 +669,7 @@ public class GameServer
 		avatar.pattern = inParams[4];
 		avatar.eye = inParams[5];
 		avatar.eyelashes = inParams[6] == "1";
+		Log(inSession.user.name + " painted avatar " + avatar.invId + ": " + string.Join(",", avatar.Look()));
 		Send(inSession, "ap", "1");
 	}
 
@@ -989,7 +1013,7 @@ public class GameServer
 
 	/// <summary>
 	/// "ii", the user's clothing: the count, then def id, inventory id, the four colours and the
-	/// avatars wearing it on land and in the ocean ('|'-separated inventory ids; none here) of each.
+	/// avatars wearing it on land and in the ocean ('|'-separated inventory ids) of each.
 	/// </summary>
 	private void SendAvatarItems(Session inSession)
 	{
@@ -999,8 +1023,8 @@ public class GameServer
 			fields.Add(item.defID);
 			fields.Add(item.invId.ToString());
 			fields.AddRange(item.colors);
-			fields.Add(string.Empty);
-			fields.Add(string.Empty);
+			fields.Add(string.Join("|", item.wornOnLand));
+			fields.Add(string.Join("|", item.wornInOcean));
 		}
 		Send(inSession, "ii", fields.ToArray());
 	}
@@ -1085,6 +1109,153 @@ public class GameServer
 		User user = _accounts.CreateGuest(inParams[2], inParams[3], inParams[4], inParams[5]);
 		Log("guest account " + user.name + " created");
 		Send(inSession, "lcg", "0", user.id.ToString(), user.name, user.webToken);
+	}
+
+	#endregion
+
+	#region Clothing and store
+
+	/// <summary>
+	/// "iu": the on count, the off count, then the items to put on and to take off the current
+	/// avatar (on land).
+	/// </summary>
+	private void UseItems(User inUser, string[] inParams)
+	{
+		int on = int.Parse(inParams[0]);
+		int off = int.Parse(inParams[1]);
+		int avatarInvId = inUser.CurrentAvatar != null ? inUser.CurrentAvatar.invId : 0;
+		for (int i = 0; i < on + off; i++)
+		{
+			Item item = inUser.avatarItems.Find(found => found.invId == int.Parse(inParams[2 + i]));
+			if (item != null && i < on)
+			{
+				item.wornOnLand.Add(avatarInvId);
+			}
+			else if (item != null)
+			{
+				item.wornOnLand.Remove(avatarInvId);
+			}
+		}
+		Log(inUser.name + "'s avatar " + avatarInvId + " wears items " + string.Join(",", inUser.avatarItems.FindAll(item => item.wornOnLand.Contains(avatarInvId)).ConvertAll(item => item.invId)));
+	}
+
+	/// <summary>
+	/// "ib", "dib" (store, def and colour index) and "drb" (store and def): the def's price, from
+	/// inChart, is charged in its currency, and the clothing item, den item (in the colours of that
+	/// index, the first when none) or den is the user's under a new inventory id: [1, balance,
+	/// currency type, inventory id]; a def not in inChart or a price the user can't pay gets [0].
+	/// </summary>
+	private void Buy(Session inSession, string inCmd, string inChart, string[] inParams)
+	{
+		User user = inSession.user;
+		Dictionary<string, string> row = Charts.Row(inChart, inParams[1]);
+		int cost = row != null ? Charts.Int(row, "StoreCost") : 0;
+		bool sapphires = row != null && Charts.Int(row, "StoreCurrencyType") == 1;
+		if (row == null || cost > (sapphires ? user.sapphires : user.gems))
+		{
+			Log(user.name + " can't buy " + inParams[1]);
+			Send(inSession, inCmd, "0");
+			return;
+		}
+		int balance = sapphires ? (user.sapphires -= cost) : (user.gems -= cost);
+		int invId = 1;
+		if (inCmd == "drb")
+		{
+			invId += user.denRooms.Count == 0 ? 0 : user.denRooms.Keys.Max();
+			user.denRooms[invId] = inParams[1];
+		}
+		else
+		{
+			List<Item> items = inCmd == "dib" ? user.denItems : user.avatarItems;
+			Item item = new Item();
+			item.defID = inParams[1];
+			item.invId = invId += items.Count == 0 ? 0 : items.Max(owned => owned.invId);
+			string[] groups = row.ContainsKey("ColorList") ? row["ColorList"].Split('|') : new string[0];
+			int colorIndex = Math.Max(0, int.Parse(inParams[2]));
+			if (colorIndex < groups.Length && groups[colorIndex].Length > 0)
+			{
+				groups[colorIndex].Split('&').CopyTo(item.colors, 0);
+			}
+			items.Add(item);
+		}
+		Log(user.name + " bought " + inParams[1] + " as " + invId + " for " + cost + (sapphires ? " sapphires, " : " gems, ") + balance + " left");
+		Send(inSession, inCmd, "1", balance.ToString(), sapphires ? "1" : "0", invId.ToString());
+	}
+
+	/// <summary>
+	/// "ir" and "dir": the count, then the inventory ids. Each item the user owns and may recycle
+	/// (by inChart) goes, and its recycle value is added to the gems: [gems] ("ir"), [1, gems]
+	/// ("dir").
+	/// </summary>
+	private void Recycle(Session inSession, string inCmd, string inChart, List<Item> inItems, string[] inParams)
+	{
+		User user = inSession.user;
+		for (int i = 1; i <= int.Parse(inParams[0]); i++)
+		{
+			Item item = inItems.Find(found => found.invId == int.Parse(inParams[i]));
+			Dictionary<string, string> row = item != null ? Charts.Row(inChart, item.defID) : null;
+			if (row != null && Charts.Int(row, "CantRecycle") == 0)
+			{
+				inItems.Remove(item);
+				user.gems += Charts.Int(row, "StoreRecycleValue");
+				Log(user.name + " recycled " + item.invId + " (" + item.defID + "), gems now " + user.gems);
+			}
+		}
+		if (inCmd == "ir")
+		{
+			Send(inSession, inCmd, user.gems.ToString());
+		}
+		else
+		{
+			Send(inSession, inCmd, "1", user.gems.ToString());
+		}
+	}
+
+	/// <summary>
+	/// "drr": a den of the user's, not the active one, goes for its recycle value in gems: [1, gems];
+	/// else [0].
+	/// </summary>
+	private void RecycleDen(Session inSession, int inInvId)
+	{
+		User user = inSession.user;
+		string denDefID;
+		if (inInvId == user.activeDenRoomInvId || !user.denRooms.TryGetValue(inInvId, out denDefID))
+		{
+			Send(inSession, "drr", "0");
+			return;
+		}
+		user.denRooms.Remove(inInvId);
+		Dictionary<string, string> row = Charts.Row("DenChart", denDefID);
+		user.gems += row != null ? Charts.Int(row, "StoreRecycleValue") : 0;
+		Log(user.name + " recycled den " + inInvId + " (" + denDefID + "), gems now " + user.gems);
+		Send(inSession, "drr", "1", user.gems.ToString());
+	}
+
+	/// <summary>
+	/// "yiv": product, price, currency, receipt, restore flag. A receipt for a product of the
+	/// IAP chart grants the gems and sapphires of its bundle packs: [1, product, IAP def, gems,
+	/// sapphires]; anything else gets [0, product, ""].
+	/// </summary>
+	private void VerifyReceipt(Session inSession, string[] inParams)
+	{
+		User user = inSession.user;
+		foreach (Dictionary<string, string> iap in Charts.Rows("IAPChart").Values)
+		{
+			if (iap["ProductID"] == inParams[0] && inParams[3].Length > 0)
+			{
+				foreach (string pack in iap["BundlePackRefArray"].Split('&'))
+				{
+					Dictionary<string, string> row = Charts.Row("BundlePackChart", pack);
+					user.gems += row != null ? Charts.Int(row, "Gems") : 0;
+					user.sapphires += row != null ? Charts.Int(row, "Sapphires") : 0;
+				}
+				Log(user.name + " bought " + inParams[0] + ": gems now " + user.gems + ", sapphires " + user.sapphires);
+				Send(inSession, "yiv", "1", inParams[0], iap["DefID"], user.gems.ToString(), user.sapphires.ToString());
+				return;
+			}
+		}
+		Log(user.name + " sent no valid receipt for " + inParams[0]);
+		Send(inSession, "yiv", "0", inParams[0], string.Empty);
 	}
 
 	#endregion
