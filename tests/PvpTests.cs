@@ -161,6 +161,20 @@ public class PvpTests
 		Assert.Equal(new[] { "GiveGems: 5, game=29519", "GiveGems: 10, game=29519" }, log);
 	}
 
+	[Fact]
+	public void BestDressed_Close_SendsPiLayout()
+	{
+		MiniGameTests.PlayOffline("Best Dressed", "21886");
+		MiniGameTests.Until(() => UI_AvatarCustomizer.instance != null && UI_AvatarViewer.instance.finishedSpawning);
+		Program.Run("click UI_AvatarCustomizer.BtnClicked_Close");
+		Assert.Contains("[UIPopup]\n  _message: Is this outfit your best?", Program.Screen());
+
+		AvatarInfo look = UserInfo.Me.CurrentAvInfo;
+		List<string> sent = Sent("mm", () => Program.Run("click UIPopup.BtnClicked_Yes"));
+		Assert.Equal(new[] { string.Join(",", "21903", "pi", look.colorBody1DefID, look.colorBody2DefID, look.colorPatternDefID, look.colorEyeDefID,
+			look.patternDefID, look.eyeDefID, look.hasEyelashes ? "1" : "0", "0") }, sent);
+	}
+
 	static void InTheWorld()
 	{
 		TestGame.Start();

@@ -20,7 +20,7 @@
 //   + Type                         add component Type on the asset
 //   + Type @ child/path            add component Type on the named child (made if missing)
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID,
-//                                  layer name, vector ("x y z")
+//                                  layer name
 //                                  (the last name may be a settable property, e.g. a label's text);
 //                                  "none" leaves an object field empty (None in the prefab: no blank fills it);
 //                                  another name gives an engine object field (a clip) a blank asset of that name
@@ -417,11 +417,6 @@ namespace UnityEngine
 					case "=":
 						if (type == typeof(string)) return value;
 						if (field == "layer" && !int.TryParse(value, out int number)) return LayerMask.NameToLayer(value);
-						if (type == typeof(Vector3))
-						{
-							float[] xyz = Array.ConvertAll(value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), n => float.Parse(n, CultureInfo.InvariantCulture));
-							return new Vector3(xyz[0], xyz[1], xyz[2]);
-						}
 						if (typeof(Object).IsAssignableFrom(type)) return Asset(value, type, null, _dataOf);
 						if (type.IsEnum) return Enum.Parse(type, value);
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
