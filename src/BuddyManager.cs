@@ -4,7 +4,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Keeps the names of the player's buddies from the buddy messages: the list reply replaces them,
-/// a confirmed add adds one, a removal removes one and a rename renames one.
+/// a confirmed add adds one (and shows the accepted popup), a removal removes one and a rename
+/// renames one. A buddy request that went out shows the send animation.
 /// </summary>
 public class BuddyManager : SingletonManagerBase<BuddyManager>
 {
@@ -13,6 +14,7 @@ public class BuddyManager : SingletonManagerBase<BuddyManager>
 	public override IEnumerator Init()
 	{
 		MessageDispatcher.AddListener("Network.OnBuddyList", OnBuddyList);
+		MessageDispatcher.AddListener("Network.OnBuddyAdd", OnBuddyAdd);
 		MessageDispatcher.AddListener("Network.OnBuddyAddConfirm", OnBuddyAddConfirm);
 		MessageDispatcher.AddListener("Network.OnBuddyRemove", OnBuddyRemove);
 		MessageDispatcher.AddListener("Network.OnBuddyRename", OnBuddyRename);
@@ -22,6 +24,7 @@ public class BuddyManager : SingletonManagerBase<BuddyManager>
 	public override void MOnDestroy()
 	{
 		MessageDispatcher.RemoveListener("Network.OnBuddyList", OnBuddyList);
+		MessageDispatcher.RemoveListener("Network.OnBuddyAdd", OnBuddyAdd);
 		MessageDispatcher.RemoveListener("Network.OnBuddyAddConfirm", OnBuddyAddConfirm);
 		MessageDispatcher.RemoveListener("Network.OnBuddyRemove", OnBuddyRemove);
 		MessageDispatcher.RemoveListener("Network.OnBuddyRename", OnBuddyRename);
@@ -48,9 +51,18 @@ public class BuddyManager : SingletonManagerBase<BuddyManager>
 		}
 	}
 
+	/// <summary>
+	/// The server has passed a buddy request on: the send animation shows it went.
+	/// </summary>
+	private void OnBuddyAdd(IMessage inMsg)
+	{
+		WindowManager.QueuePopupSendAnim(LocalizationChartData.GetString("2531"), null, null, null, "buddy");
+	}
+
 	private void OnBuddyAddConfirm(IMessage inMsg)
 	{
 		_buddyNames.Add((string)((DictionaryMessage)inMsg)["userName"]);
+		WindowManager.QueuePopup("UI_Popup_BuddyRequestAccepted");
 	}
 
 	private void OnBuddyRemove(IMessage inMsg)

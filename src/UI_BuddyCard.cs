@@ -3,7 +3,8 @@ using FENSANOR.NGUI;
 
 /// <summary>
 /// A player's card (window "UI_Window_BuddyCard"): their name, and where they are, asked of the
-/// server ("br") when the card is set; from it the player can join the room they are in.
+/// server ("br") when the card is set; from it the player can join the room they are in, ask them
+/// to be a buddy, end the buddyship, or block and unblock them.
 /// </summary>
 public partial class UI_BuddyCard : UIWindow
 {
@@ -22,6 +23,7 @@ public partial class UI_BuddyCard : UIWindow
 	public bool IsOnMyServer { get; private set; }
 
 	private string _roomName;
+	private string _userName;
 
 	public override void MAwake()
 	{
@@ -56,6 +58,7 @@ public partial class UI_BuddyCard : UIWindow
 	public void SetBuddyInfo(string inUserName)
 	{
 		_roomName = null;
+		_userName = inUserName;
 		IsOnMyServer = true;
 
 		UserInfo userInfo = UserInfo.GetByUserName(inUserName);
@@ -83,5 +86,25 @@ public partial class UI_BuddyCard : UIWindow
 		}
 		RoomXtHandler.RequestJoinBuddyRoom(_roomName);
 		Close();
+	}
+
+	public void BtnClicked_AddBuddy()
+	{
+		BuddyXtHandler.RequestBuddyAdd(_userName);
+	}
+
+	public void BtnClicked_RemoveBuddy()
+	{
+		BuddyXtHandler.RequestBuddyRemove(_userName);
+	}
+
+	public void BtnClicked_Block()
+	{
+		BuddyXtHandler.RequestBuddyBlock(_userName);
+	}
+
+	public void BtnClicked_Unblock()
+	{
+		BuddyXtHandler.RequestBuddyUnblock(_userName);
 	}
 }

@@ -232,12 +232,13 @@ public partial class WindowManager : SingletonManagerBase<WindowManager>
 
 	private UIWindow Show(PopupWindow inPopup)
 	{
-		UIWindow window = OpenWindow(inPopup.windowID);
-		UIPopup popup = window as UIPopup;
+		// The text goes in before the popup opens: its OnOpen may read it (the send animation).
+		UIPopup popup = (GetWindow(inPopup.windowID) ?? AddWindow(inPopup.windowID, LoadWindowPrefab(inPopup.windowID))) as UIPopup;
 		if (popup != null && inPopup.body != null)
 		{
 			popup.SetText(inPopup.body, inPopup.title, inPopup.yesText, inPopup.noText);
 		}
+		UIWindow window = OpenWindow(inPopup.windowID);
 		if (popup != null && inPopup.callback != null)
 		{
 			Action<string> callback = null;

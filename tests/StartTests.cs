@@ -20,6 +20,8 @@ public static class TestGame
 		ClearStatic(typeof(MessageDispatcher), "_listeners");
 		ClearStatic(typeof(AvatarManager), "_actorToBundleIDDefIDPrefabDict");
 		UserInfo.Clear();
+		JagXtHandler.HasRequestedJagList = false;
+		JagXtHandler.ResetMessagedPlayers();
 		if (!inKeepSaves)
 		{
 			PlayerPrefs.DeleteAll();

@@ -462,10 +462,35 @@ public class GameServer
 				SendToRoom(inSession, false, inCmd, inSession.sfsUserId.ToString(), inParams[0]);
 				break;
 			case "bl":
-				Send(inSession, "bl", "0", "0", "0");
+				AnswerBuddyList(inSession);
+				break;
+			case "ba":
+				BuddyAdd(inSession, inParams[0]);
+				break;
+			case "bd":
+				BuddyRemove(inSession, inParams[0]);
+				break;
+			case "bb":
+			case "bu":
+				BuddyBlock(inSession, inCmd, inParams[0]);
+				break;
+			case "br":
+				AnswerBuddyRoom(inSession, inParams[0]);
 				break;
 			case "el":
-				Send(inSession, "el", "0");
+				AnswerJagList(inSession);
+				break;
+			case "es":
+				SendJag(inSession, inParams);
+				break;
+			case "er":
+				ReadJag(inSession, int.Parse(inParams[0]));
+				break;
+			case "ed":
+				DeleteJag(inSession, int.Parse(inParams[0]));
+				break;
+			case "eb":
+				AnswerBuddyJag(inSession, int.Parse(inParams[0]), inParams[1] == "1");
 				break;
 			case "sl":
 				Send(inSession, "sl");
@@ -734,6 +759,264 @@ public class GameServer
 		if (room.members.Count == 0)
 		{
 			_rooms.Remove(room.name);
+		}
+	}
+
+	#endregion
+
+	#region Buddies and mail
+
+	/// <summary>
+	/// A mail card (jag) in its receiver's inbox; type 2 is a buddy request.
+	/// </summary>
+	private class Jag
+	{
+		public int id;
+		public User sender;
+		public string card;
+		public string stamp;
+		public bool read;
+		public string text;
+		public string type;
+	}
+
+	private const string JAG_TYPE_BUDDY = "2";
+
+	private readonly Dictionary<User, List<Jag>> _inboxes = new Dictionary<User, List<Jag>>();
+	private readonly Dictionary<User, HashSet<User>> _buddies = new Dictionary<User, HashSet<User>>();
+	private readonly Dictionary<User, HashSet<User>> _blocked = new Dictionary<User, HashSet<User>>();
+	private int _nextJagId = 1;
+
+	private static TValue Of<TValue>(Dictionary<User, TValue> inDictionary, User inUser) where TValue : new()
+	{
+		TValue value;
+		if (!inDictionary.TryGetValue(inUser, out value))
+		{
+			value = inDictionary[inUser] = new TValue();
+		}
+		return value;
+	}
+
+	/// <summary>
+	/// "bl": flag 0, the buddies online (name, name status, avatar name, avatar inventory id,
+	/// account type), then the ones offline (name, name status, days since the last login, account
+	/// type).
+	/// </summary>
+	private void AnswerBuddyList(Session inSession)
+	{
+		List<string> online = new List<string>();
+		List<string> offline = new List<string>();
+		foreach (User buddy in Of(_buddies, inSession.user))
+		{
+			Avatar avatar = buddy.CurrentAvatar;
+			if (buddy.session != null)
+			{
+				online.AddRange(new string[] { buddy.name, buddy.nameStatus.ToString(), avatar != null ? avatar.name : string.Empty, avatar != null ? avatar.invId.ToString() : "0", "0" });
+			}
+			else
+			{
+				offline.AddRange(new string[] { buddy.name, buddy.nameStatus.ToString(), "0", "0" });
+			}
+		}
+		List<string> fields = new List<string>() { "0", (online.Count / 5).ToString() };
+		fields.AddRange(online);
+		fields.Add((offline.Count / 4).ToString());
+		fields.AddRange(offline);
+		Send(inSession, "bl", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "ba": asks another user to be a buddy: the asker hears flag 0, the name and its name status;
+	/// the other gets a buddy request card, unless they are buddies already or the other blocks the
+	/// asker.
+	/// </summary>
+	private void BuddyAdd(Session inSession, string inUserName)
+	{
+		User other = _accounts.GetUser(inUserName);
+		if (other == null || other == inSession.user)
+		{
+			Log("ba: no user " + inUserName);
+			return;
+		}
+		if (!Of(_buddies, other).Contains(inSession.user))
+		{
+			Deliver(inSession.user, other, "-1", "-1", string.Empty, JAG_TYPE_BUDDY);
+		}
+		Send(inSession, "ba", "0", other.name, other.nameStatus.ToString());
+	}
+
+	/// <summary>
+	/// "bd": the two users are buddies no more; each that is online hears the other's name.
+	/// </summary>
+	private void BuddyRemove(Session inSession, string inUserName)
+	{
+		User other = _accounts.GetUser(inUserName);
+		if (other == null)
+		{
+			return;
+		}
+		Of(_buddies, inSession.user).Remove(other);
+		Of(_buddies, other).Remove(inSession.user);
+		Send(inSession, "bd", other.name);
+		if (other.session != null)
+		{
+			Send(other.session, "bd", inSession.user.name);
+		}
+	}
+
+	/// <summary>
+	/// "bb" blocks and "bu" unblocks a user: the name, then 1 (0 for an unknown user). A blocked
+	/// user's cards and buddy requests are dropped.
+	/// </summary>
+	private void BuddyBlock(Session inSession, string inCmd, string inUserName)
+	{
+		User other = _accounts.GetUser(inUserName);
+		if (other != null && inCmd == "bb")
+		{
+			Of(_blocked, inSession.user).Add(other);
+		}
+		else if (other != null)
+		{
+			Of(_blocked, inSession.user).Remove(other);
+		}
+		Send(inSession, inCmd, inUserName, other != null ? "1" : "0");
+	}
+
+	/// <summary>
+	/// "br": where a user is: the room's name twice (as its display name), no display name def and
+	/// no game; empty names while the user is in no room.
+	/// </summary>
+	private void AnswerBuddyRoom(Session inSession, string inUserName)
+	{
+		User other = _accounts.GetUser(inUserName);
+		string room = other != null && other.session != null && other.session.room != null ? other.session.room.name : string.Empty;
+		Send(inSession, "br", room, room, "0", "0");
+	}
+
+	/// <summary>
+	/// A card's fields, as "el" and "ep" carry them: id, sender, card and stamp image defs, read,
+	/// text, type, the sender's account type, buddy count, sender type (0, a user), name status and
+	/// language.
+	/// </summary>
+	private string[] JagFields(Jag inJag)
+	{
+		User sender = inJag.sender;
+		return new string[] { inJag.id.ToString(), sender.name, inJag.card, inJag.stamp, inJag.read ? "1" : "0", inJag.text, inJag.type,
+			"0", Of(_buddies, sender).Count.ToString(), "0", sender.nameStatus.ToString(), sender.language.ToString() };
+	}
+
+	/// <summary>
+	/// Puts a card in the receiver's inbox, and pushes it ("ep") when they are online; a card from
+	/// a user the receiver blocks is dropped.
+	/// </summary>
+	private void Deliver(User inSender, User inReceiver, string inCard, string inStamp, string inText, string inType)
+	{
+		if (Of(_blocked, inReceiver).Contains(inSender))
+		{
+			Log("card from " + inSender.name + " to " + inReceiver.name + " dropped: blocked");
+			return;
+		}
+		Jag jag = new Jag() { id = _nextJagId++, sender = inSender, card = inCard, stamp = inStamp, text = inText, type = inType };
+		Of(_inboxes, inReceiver).Add(jag);
+		if (inReceiver.session != null)
+		{
+			Send(inReceiver.session, "ep", JagFields(jag));
+		}
+	}
+
+	/// <summary>
+	/// "el": the count, then each card of the inbox.
+	/// </summary>
+	private void AnswerJagList(Session inSession)
+	{
+		List<Jag> inbox = Of(_inboxes, inSession.user);
+		List<string> fields = new List<string>() { inbox.Count.ToString() };
+		foreach (Jag jag in inbox)
+		{
+			fields.AddRange(JagFields(jag));
+		}
+		Send(inSession, "el", fields.ToArray());
+	}
+
+	/// <summary>
+	/// "es": receiver, card and stamp image defs, message type, text, card type and gift index; the
+	/// sender hears "es" once the card is delivered (or dropped).
+	/// </summary>
+	private void SendJag(Session inSession, string[] inParams)
+	{
+		User receiver = _accounts.GetUser(inParams[0]);
+		if (receiver == null)
+		{
+			Log("es: no user " + inParams[0]);
+			return;
+		}
+		Deliver(inSession.user, receiver, inParams[1], inParams[2], inParams[4], inParams[5]);
+		Send(inSession, "es", "1");
+	}
+
+	private Jag FindJag(Session inSession, int inId)
+	{
+		return Of(_inboxes, inSession.user).Find(jag => jag.id == inId);
+	}
+
+	/// <summary>
+	/// "er": the card's id, then 1 once it is marked read (0: no such card).
+	/// </summary>
+	private void ReadJag(Session inSession, int inId)
+	{
+		Jag jag = FindJag(inSession, inId);
+		if (jag != null)
+		{
+			jag.read = true;
+		}
+		Send(inSession, "er", inId.ToString(), jag != null ? "1" : "0");
+	}
+
+	/// <summary>
+	/// "ed": 1, the count and the ids deleted; 0 for a card not in the inbox.
+	/// </summary>
+	private void DeleteJag(Session inSession, int inId)
+	{
+		Jag jag = FindJag(inSession, inId);
+		if (jag == null)
+		{
+			Send(inSession, "ed", "0");
+			return;
+		}
+		Of(_inboxes, inSession.user).Remove(jag);
+		Send(inSession, "ed", "1", "1", inId.ToString());
+	}
+
+	/// <summary>
+	/// "eb": the answer to a buddy request card, which goes from the inbox: "eb" 1, or -1 for no
+	/// such request. An accepted one makes the two buddies, takes the other requests between them
+	/// from both inboxes, and each that is online hears the other ("bac": name, online, name
+	/// status).
+	/// </summary>
+	private void AnswerBuddyJag(Session inSession, int inId, bool inAccept)
+	{
+		Jag jag = FindJag(inSession, inId);
+		if (jag == null || jag.type != JAG_TYPE_BUDDY)
+		{
+			Send(inSession, "eb", "-1");
+			return;
+		}
+		Of(_inboxes, inSession.user).Remove(jag);
+		Send(inSession, "eb", "1");
+		if (!inAccept)
+		{
+			return;
+		}
+		User user = inSession.user;
+		User other = jag.sender;
+		Of(_buddies, user).Add(other);
+		Of(_buddies, other).Add(user);
+		Of(_inboxes, user).RemoveAll(request => request.sender == other && request.type == JAG_TYPE_BUDDY);
+		Of(_inboxes, other).RemoveAll(request => request.sender == user && request.type == JAG_TYPE_BUDDY);
+		Send(inSession, "bac", other.name, other.session != null ? "1" : "0", other.nameStatus.ToString());
+		if (other.session != null)
+		{
+			Send(other.session, "bac", user.name, "1", user.nameStatus.ToString());
 		}
 	}
 

@@ -1,0 +1,226 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using FENSANOR.NGUI;
+using LitJson;
+using Xunit;
+
+/// <summary>Another player: a raw client of the server stand-in's line protocol, logged in on the web and the game server.</summary>
+public sealed class RawPlayer : IDisposable
+{
+	readonly TcpClient _client;
+	readonly StreamReader _reader;
+	readonly StreamWriter _writer;
+	string _roomId = "-1";
+
+	public RawPlayer(string inName, string inPassword)
+	{
+		string login = new HttpClient().PostAsync(Program.ServerURL + "login", new StringContent("screen_name=" + inName + "&password=" + inPassword, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
+		JsonData web = JsonMapper.ToObject(login);
+		string[] address = ((string)web["game_server"]["smartfoxServer"]).Split(':');
+		_client = new TcpClient(address[0], int.Parse(address[1])) { ReceiveTimeout = 10000 };
+		_reader = new StreamReader(_client.GetStream());
+		_writer = new StreamWriter(_client.GetStream()) { AutoFlush = true, NewLine = "\n" };
+		ReadUntil("%sys%key%");
+		_writer.WriteLine("%sys%login%fensanorLogin%" + inName + "%" + (string)web["game_auth_token"] + "%");
+		ReadUntil("{");
+	}
+
+	/// <summary>Sends an extension request with its fields.</summary>
+	public void Send(string inCmd, params string[] inFields)
+	{
+		_writer.WriteLine("%xt%world%" + inCmd + "%" + _roomId + "%" + string.Join("", inFields.Select(field => field + "%")));
+	}
+
+	/// <summary>Joins the room; the game's players in it see this one appear.</summary>
+	public void Join(string inRoomName)
+	{
+		Send("rj", inRoomName, "0");
+		_roomId = ReadUntil("%xt%rj%").Split('%')[3];
+	}
+
+	/// <summary>Reads lines until one starts with inStart, and returns it.</summary>
+	public string ReadUntil(string inStart)
+	{
+		string line;
+		while (!(line = _reader.ReadLine()).StartsWith(inStart)) { }
+		return line;
+	}
+
+	public void Dispose()
+	{
+		_client.Dispose();
+	}
+}
+
+/// <summary>Buddies, mail cards, the settings kept and the smoke menu, against the server stand-in.</summary>
+public class SocialTests : IClassFixture<ServerFixture>
+{
+	static void LogIn(string inName, string inPassword)
+	{
+		TestGame.Start();
+		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inName);
+		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inPassword);
+		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.levelLoaded && Avatar_Local.instance != null);
+	}
+
+	/// <summary>Alice logs in; the other player joins her room, so that her game knows them.</summary>
+	static RawPlayer AliceMeets(string inName, string inPassword)
+	{
+		LogIn("alice", "alice123");
+		RawPlayer player = new RawPlayer(inName, inPassword);
+		player.Join("World#1");
+		ServerTests.StepUntil(() => UserInfo.GetByUserName(inName) != null);
+		return player;
+	}
+
+	static UIPopup PopupOK { get { return (UIPopup)WindowManager.GetWindow("UI_Popup_OK"); } }
+
+	static bool IsOpen(string inWindowID)
+	{
+		UIWindow window = WindowManager.GetWindow(inWindowID);
+		return window != null && window.IsOpen;
+	}
+
+	[Fact]
+	public void BuddyAccepted()
+	{
+		LogIn("alice", "alice123");
+		using RawPlayer bob = new RawPlayer("bob", "bob123");
+		bob.Send("ba", "alice");
+		Assert.Contains("%0%alice%", bob.ReadUntil("%xt%ba%"));
+		bob.Send("ba", "alice");
+		ServerTests.StepUntil(() => JagManager.instance.JagList.Count(jag => jag.Type == JagInfo.JagType.BUDDY) == 2);
+
+		Program.Run("click UI_HUD.BtnClicked_Mail");
+		Program.Run("click UI_Inbox.BtnClicked_Yes");
+		Assert.Contains("%alice%1%", bob.ReadUntil("%xt%bac%"));
+		ServerTests.StepUntil(() => IsOpen("UI_Popup_BuddyRequestAccepted"));
+		Assert.True(SingletonManagerBase<BuddyManager>.instance.IsBuddy("bob"));
+
+		// The accept took bob's other request away: Yes on it is refused.
+		Program.Run("click UI_Inbox.BtnClicked_Yes");
+		ServerTests.StepUntil(() => IsOpen("UI_Popup_OK"));
+		Assert.Equal(LocalizationChartData.GetString("22151"), PopupOK._message.text);
+
+		Program.Run("click UI_HUD.BtnClicked_Buddies");
+		ServerTests.StepUntil(() => Program.Screen().Contains("[UI_BuddyRow]\n  labelName: bob"));
+		Assert.Contains("[UI_BuddyList]\n[UI_BuddyRow]\n  labelName: bob", Program.Screen());
+	}
+
+	[Fact]
+	public void MailSentReadDeleted()
+	{
+		using RawPlayer bob = AliceMeets("bob", "bob123");
+
+		Program.Run("click UI_HUD.BtnClicked_NewMail");
+		Program.Run("click UI_Window_BuddySelect.BtnClicked_TabNearby");
+		Program.Run("click UI_BuddyRow.BtnClicked");
+		ServerTests.StepUntil(() => IsOpen("UI_Window_Mail_Compose"));
+		Program.Run("click UI_Window_Mail_Compose.BtnClicked_Send");
+		Assert.Contains("%alice%19001%19101%0%0,1%0%", bob.ReadUntil("%xt%ep%"));
+		ServerTests.StepUntil(() => IsOpen("UI_Popup_SendAnim"));
+		Assert.Equal(string.Format(LocalizationChartData.GetString("18669"), "bob"), ((UIPopup)WindowManager.GetWindow("UI_Popup_SendAnim"))._message.text);
+		Assert.False(IsOpen("UI_Window_Mail_Compose"));
+
+		bob.Send("es", "alice", "19001", "19101", "1", "0,1", "0", "-1");
+		ServerTests.StepUntil(() => JagManager.instance.JagList.Any(jag => jag.SenderUserName == "bob" && jag.Type == JagInfo.JagType.STANDARD));
+		Program.Run("click UI_HUD.BtnClicked_Mail");
+		JagInfo card = JagManager.instance.JagList.Single(jag => jag.SenderUserName == "bob" && jag.Type == JagInfo.JagType.STANDARD);
+		ServerTests.StepUntil(() => card.IsRead);
+		Assert.Contains("  labelMessagePreview: " + card.MessageText + "\n  userNameLabel: bob\n  messageTextLabel: " + card.MessageText, Program.Screen());
+
+		Program.Run("click UI_Inbox.BtnClicked_DeleteMessage");
+		ServerTests.StepUntil(() => JagManager.instance.GetJagByID(card.MessageID) == null);
+		Assert.DoesNotContain("labelMessageFrom: bob", Program.Screen());
+	}
+
+	[Fact]
+	public void JagCapSixth()
+	{
+		using RawPlayer newbie = AliceMeets("newbie", "newbie123");
+
+		UI_Window_Mail_Compose compose = null;
+		for (int i = 0; i < 6; i++)
+		{
+			GCR.instance.StartCoroutine(WindowManager.OpenBundledWindow("UI_Window_Mail_Compose", window => (compose = (UI_Window_Mail_Compose)window).SetMailComposeInfo("newbie")));
+			ServerTests.StepUntil(() => compose != null && compose.IsOpen);
+			Program.Run("click UI_Window_Mail_Compose.BtnClicked_Send");
+			ServerTests.StepUntil(() => !compose.IsOpen);
+		}
+
+		ServerTests.StepUntil(() => IsOpen("UI_Popup_OK"));
+		Assert.Equal(string.Format(LocalizationChartData.GetString("2526"), "newbie"), PopupOK._message.text);
+		newbie.Send("el");
+		Assert.Equal("5", newbie.ReadUntil("%xt%el%").Split('%')[4]);
+	}
+}
+
+/// <summary>The buddy and mail replies as the client reads them, and the send animation's two forms.</summary>
+public class SocialRuleTests
+{
+	static void Receive(params string[] inData)
+	{
+		SingletonManagerBase<NetworkManager>.instance.OnStrMessageReceived(inData);
+	}
+
+	[Fact]
+	public void BuddyListParse()
+	{
+		TestGame.Start();
+		DictionaryMessage list = null;
+		MessageDispatcher.AddListener("Network.OnBuddyList", message => list = (DictionaryMessage)message);
+		Receive("bl", "-1", "0", "2", "ann", "2", "Red Fox", "7", "0", "ben", "2", "Blue Wolf", "9", "0", "1", "cat", "2", "12", "0");
+
+		BuddyInfo[] online = (BuddyInfo[])list["online"], offline = (BuddyInfo[])list["offline"];
+		Assert.Equal(new[] { "ann", "ben" }, online.Select(buddy => buddy.userInfo.UserName));
+		Assert.Equal("Blue Wolf", online[1].currentAvatarName);
+		Assert.Equal(9, online[1].currentAvatarDbId);
+		Assert.Equal("cat", offline.Single().userInfo.UserName);
+		Assert.Equal(12, offline[0].numDaysSinceLastLogin);
+		Assert.True(SingletonManagerBase<BuddyManager>.instance.IsBuddy("ben") && SingletonManagerBase<BuddyManager>.instance.IsBuddy("cat"));
+	}
+
+	[Fact]
+	public void JagListPushParse()
+	{
+		TestGame.Start();
+		int unread = UserInfo.Me.NumUnreadJags;
+		Receive("el", "-1", "2",
+			"4", "ann", "19001", "19101", "1", "hello", "0", "0", "3", "0", "2", "0",
+			"5", "Jamaa", "19001", "19101", "0", "hola", "0", "0", "0", "2", "2", "1");
+		Receive("ep", "-1", "6", "ben", "-1", "-1", "0", "", "2", "0", "1", "0", "2", "0");
+
+		JagManager jags = JagManager.instance;
+		Assert.Equal(new[] { 4, 5, 6 }, jags.JagList.Select(jag => jag.MessageID).OrderBy(id => id));
+		Assert.True(jags.GetJagByID(4).IsRead);
+		Assert.Equal("hello", jags.GetJagByID(4).MessageText);
+		// A card in another language than the account's shows the default phrase; a redemption sender is no player.
+		Assert.Equal(BubbleChat.GetJagStringFromString(JagXtHandler.DEFAULT_BUBBLE_CHAT_ENTRY), jags.GetJagByID(5).MessageText);
+		Assert.Null(UserInfo.GetByUserName("Jamaa"));
+		Assert.Equal(JagInfo.JagType.BUDDY, jags.GetJagByID(6).Type);
+		Assert.NotNull(UserInfo.GetByUserName("ben"));
+		Assert.Equal(unread + 1, UserInfo.Me.NumUnreadJags);
+	}
+
+	[Fact]
+	public void SendAnimBuddyText()
+	{
+		TestGame.Start();
+		WindowManager.QueuePopupSendAnim(LocalizationChartData.GetString("2531"), null, null, null, "buddy");
+		Program.Step(1);
+		UI_Popup_SendAnim anim = (UI_Popup_SendAnim)WindowManager.GetWindow("UI_Popup_SendAnim");
+		Assert.Equal(UI_Popup_SendAnim.EType.BuddyRequest, anim.type);
+		Assert.True(anim.textureIcon.gameObject.activeSelf);
+
+		anim.BtnClicked_SkipToEnd();
+		WindowManager.QueuePopupSendAnim(string.Format(LocalizationChartData.GetString("18669"), "bob"), null, null, null, "jag");
+		Program.Step(2);
+		Assert.True(anim.IsOpen);
+		Assert.False(anim.textureIcon.gameObject.activeSelf);
+	}
+}
