@@ -224,3 +224,46 @@ public class SocialRuleTests
 		Assert.False(anim.textureIcon.gameObject.activeSelf);
 	}
 }
+
+/// <summary>The jam cam and album, and the achievement popup's queue, offline.</summary>
+public class OfflineSocialTests
+{
+	static void Skip()
+	{
+		TestGame.Start();
+		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
+		ServerTests.StepUntil(() => Avatar_Local.instance != null);
+	}
+
+	[Fact]
+	public void JamCamSaveAlbumDelete()
+	{
+		Skip();
+		Program.Run("click UI_HUD.BtnClicked_JamCam");
+		UI_Window_JamCam jamCam = UI_Window_JamCam.instance;
+		for (int i = 0; i < UI_Window_PhotoAlbum.photosPerPage; i++)
+		{
+			jamCam.BtnClicked_TakePic();
+			ServerTests.StepUntil(() => jamCam.windowPhotoConfirm.IsOpen);
+			jamCam.BtnClicked_SavePhoto();
+		}
+		jamCam.BtnClicked_TakePic();
+		Program.Step(1);
+		UIPopup full = (UIPopup)WindowManager.GetWindow("UI_Popup_OK");
+		Assert.True(full.IsOpen);
+		Assert.Equal(LocalizationChartData.GetString("17948"), full._message.text);
+		full.BtnClicked_OK();
+
+		Program.Run("click UI_Window_JamCam.BtnClicked_GotoAlbum");
+		Assert.Equal(6, UI_Window_PhotoAlbum.activePhotos);
+		UI_Btn_PhotoAlbum_Item first = UnityEngine.Object.FindObjectsOfType<UI_Btn_PhotoAlbum_Item>().Single(item => item.index == 0);
+		Assert.NotNull(first.texturePhoto.mainTexture);
+
+		Program.Run("click UI_Window_PhotoAlbum.BtnClicked_DeletePhotos");
+		Program.Run("click UI_Btn_PhotoAlbum_Item[Photo_0].BtnClicked");
+		Program.Run("click UI_Window_PhotoAlbum.BtnClicked_DeletePhotos");
+		Assert.Equal(5, UI_Window_PhotoAlbum.activePhotos);
+		Assert.Null(first.texturePhoto.mainTexture);
+		Assert.False(UI_Window_JamCam.picturesSaved[0]);
+	}
+}
