@@ -158,6 +158,31 @@ public class SocialTests : IClassFixture<ServerFixture>
 		newbie.Send("el");
 		Assert.Equal("5", newbie.ReadUntil("%xt%el%").Split('%')[4]);
 	}
+
+	[Fact]
+	public void SettingsKept()
+	{
+		LogIn("alice", "alice123");
+		Program.Run("click UI_HUD.BtnClicked_Settings");
+		Program.Run("click UI_Settings.BtnClicked_ToggleBuddyRequestsOff");
+		Program.Run("click UI_Settings.BtnClicked_ToggleUsernameOnChatBubblesOn");
+		Program.Run("click UI_Settings.BtnClicked_ToggleDenLockOn");
+		Program.Run("click UI_Settings.BtnClicked_Close");
+		ServerTests.StepUntil(() => UserInfo.Me.IsMyDenPrivate);
+
+		TestGame.Start(inKeepSaves: true);
+		Program.Run("click UI_Window_Account_Login.BtnClicked_PlayNow");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.levelLoaded && Avatar_Local.instance != null);
+		Program.Run("click UI_HUD.BtnClicked_Settings");
+		UI_Settings settings = (UI_Settings)WindowManager.GetWindow("UI_Settings");
+		Assert.True(settings.groupBuddyRequestsOff.activeSelf && !settings.groupBuddyRequestsOn.activeSelf);
+		Assert.True(settings.groupUsernameOnChatBubblesOn.activeSelf);
+		Assert.True(settings.groupDenLocked.activeSelf && !settings.groupDenUnlocked.activeSelf);
+
+		// The world's movie screen plays its movie from its address.
+		Program.Run("click UI_MoviePlayer.BtnClicked_MoviePlayer");
+		Assert.Equal(ChartDataObject<MovieDef, MovieChartData>.GetDefWithDefID("21301").url, UnityEngine.Application.lastOpenedURL);
+	}
 }
 
 /// <summary>The buddy and mail replies as the client reads them, and the send animation's two forms.</summary>
