@@ -183,6 +183,33 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_MoviePlayer.BtnClicked_MoviePlayer");
 		Assert.Equal(ChartDataObject<MovieDef, MovieChartData>.GetDefWithDefID("21301").url, UnityEngine.Application.lastOpenedURL);
 	}
+
+	[Fact]
+	public void SmokeDevLogin()
+	{
+		TestGame.Start();
+		UI_SmokeMenu smoke = UnityEngine.Object.FindObjectOfType<UI_SmokeMenu>();
+		bool? answered = null;
+		MessageDispatcher.AddListener("Network.OnDeveloperLogin", message => answered = (bool)((DictionaryMessage)message)["success"]);
+		foreach (string password in new[] { "wrong", "qa123" })
+		{
+			// A wrong digit clears the code typed so far.
+			foreach (char digit in "121342")
+			{
+				Assert.False(smoke.windowSmokeLogin.IsOpening || smoke.windowSmokeLogin.IsOpen);
+				Program.Run("click UI_SmokeMenu.BtnClicked_SmokeEnable" + digit);
+			}
+			Assert.True(smoke.windowSmokeLogin.IsOpen);
+			Program.Run("type UI_SmokeMenu.inputSmokeUsername qa");
+			Program.Run("type UI_SmokeMenu.inputSmokePassword " + password);
+			answered = null;
+			Program.Run("click UI_SmokeMenu.BtnClicked_SmokeLogin");
+			ServerTests.StepUntil(() => answered != null);
+			Assert.Equal(password == "qa123", smoke.windowSmoke.IsOpening || smoke.windowSmoke.IsOpen);
+		}
+		Assert.True(NetworkManager.instance.isDeveloperMode);
+		Assert.Equal(ServerDeployState.RC, NetworkManager.ServerDeployState);
+	}
 }
 
 /// <summary>The buddy and mail replies as the client reads them, and the send animation's two forms.</summary>
