@@ -318,4 +318,24 @@ public class OfflineSocialTests
 		Assert.Null(first.texturePhoto.mainTexture);
 		Assert.False(UI_Window_JamCam.picturesSaved[0]);
 	}
+
+	[Fact]
+	public void AchievementQueue()
+	{
+		TestGame.Start();
+		UI_Popup_Achievement_Notification popup = (UI_Popup_Achievement_Notification)WindowManager.OpenWindow("UI_Popup_Achievement_Notification");
+		popup.AddToDisplayQueue(new Achievement { text = "First Steps", progress = 1, progressTarget = 1 });
+		popup.AddToDisplayQueue(new Achievement { text = "Explorer", progress = 1, progressTarget = 4 });
+		Program.Step(1);
+		Assert.Equal("First Steps", popup.grid.transform.GetChild(0).name);
+		Assert.Single(popup.AchievementDisplayQueue);
+
+		// The first tweens out after its time, and the next waits until it has gone.
+		Program.Step(4 * 30);
+		Assert.Equal(1, popup.grid.transform.childCount);
+		popup.grid.GetComponentInChildren<FENSANOR.UI.UI_AchievementItem>().DestroyItem();
+		Program.Step(2);
+		Assert.Equal("Explorer", popup.grid.transform.GetChild(0).name);
+		Assert.Empty(popup.AchievementDisplayQueue);
+	}
 }
