@@ -4,7 +4,6 @@
 /// </summary>
 public enum TradeItemType
 {
-	Avatar = 0,
-	AvatarAccessory,
+	AvatarAccessory = 0,
 	DenAccessory
 }

@@ -133,7 +133,7 @@ public class UI_Trade_Item : ManagedBehaviour
 
 		if (assigned)
 		{
-			if (inTradeItem.type == TradeItemType.Avatar)
+			if (inTradeItem.type == TradeItemType.AvatarAccessory)
 			{
 				def = AvatarAccessoryChartData.GetDefWithDefID(inTradeItem.defId, true);
 			}
