@@ -1,80 +1,16 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Sockets;
-using System.Text;
 using FENSANOR.NGUI;
-using LitJson;
 using Xunit;
-
-/// <summary>Another player: a raw client of the server stand-in's line protocol, logged in on the web and the game server.</summary>
-public sealed class RawPlayer : IDisposable
-{
-	readonly TcpClient _client;
-	readonly StreamReader _reader;
-	readonly StreamWriter _writer;
-	string _roomId = "-1";
-
-	public RawPlayer(string inName, string inPassword)
-	{
-		string login = new HttpClient().PostAsync(Program.ServerURL + "login", new StringContent("screen_name=" + inName + "&password=" + inPassword, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-		JsonData web = JsonMapper.ToObject(login);
-		string[] address = ((string)web["game_server"]["smartfoxServer"]).Split(':');
-		_client = new TcpClient(address[0], int.Parse(address[1])) { ReceiveTimeout = 10000 };
-		_reader = new StreamReader(_client.GetStream());
-		_writer = new StreamWriter(_client.GetStream()) { AutoFlush = true, NewLine = "\n" };
-		ReadUntil("%sys%key%");
-		_writer.WriteLine("%sys%login%fensanorLogin%" + inName + "%" + (string)web["game_auth_token"] + "%");
-		ReadUntil("{");
-	}
-
-	/// <summary>Sends an extension request with its fields.</summary>
-	public void Send(string inCmd, params string[] inFields)
-	{
-		_writer.WriteLine("%xt%world%" + inCmd + "%" + _roomId + "%" + string.Join("", inFields.Select(field => field + "%")));
-	}
-
-	/// <summary>Joins the room; the game's players in it see this one appear.</summary>
-	public void Join(string inRoomName)
-	{
-		Send("rj", inRoomName, "0");
-		_roomId = ReadUntil("%xt%rj%").Split('%')[3];
-	}
-
-	/// <summary>Reads lines until one starts with inStart, and returns it.</summary>
-	public string ReadUntil(string inStart)
-	{
-		string line;
-		while (!(line = _reader.ReadLine()).StartsWith(inStart)) { }
-		return line;
-	}
-
-	public void Dispose()
-	{
-		_client.Dispose();
-	}
-}
 
 /// <summary>Buddies, mail cards, the settings kept and the smoke menu, against the server stand-in.</summary>
 public class SocialTests : IClassFixture<ServerFixture>
 {
-	static void LogIn(string inName, string inPassword)
-	{
-		TestGame.Start();
-		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inName);
-		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inPassword);
-		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
-		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.levelLoaded && Avatar_Local.instance != null);
-	}
-
 	/// <summary>Alice logs in; the other player joins her room, so that her game knows them.</summary>
-	static RawPlayer AliceMeets(string inName, string inPassword)
+	static RawPlayer AliceMeets(string inUser)
 	{
-		LogIn("alice", "alice123");
-		RawPlayer player = new RawPlayer(inName, inPassword);
-		player.Join("World#1");
-		ServerTests.StepUntil(() => UserInfo.GetByUserName(inName) != null);
+		World.LogIn("alice");
+		RawPlayer player = new RawPlayer(inUser);
+		ServerTests.StepUntil(() => UserInfo.GetByUserName(inUser) != null);
 		return player;
 	}
 
@@ -89,8 +25,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void BuddyAccepted()
 	{
-		LogIn("alice", "alice123");
-		using RawPlayer bob = new RawPlayer("bob", "bob123");
+		using RawPlayer bob = AliceMeets("bob");
 		bob.Send("ba", "alice");
 		Assert.Contains("%0%alice%", bob.ReadUntil("%xt%ba%"));
 		bob.Send("ba", "alice");
@@ -115,7 +50,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void MailSentReadDeleted()
 	{
-		using RawPlayer bob = AliceMeets("bob", "bob123");
+		using RawPlayer bob = AliceMeets("bob");
 
 		Program.Run("click UI_HUD.BtnClicked_NewMail");
 		Program.Run("click UI_Window_BuddySelect.BtnClicked_TabNearby");
@@ -142,7 +77,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void JagCapSixth()
 	{
-		using RawPlayer newbie = AliceMeets("newbie", "newbie123");
+		using RawPlayer newbie = AliceMeets("newbie");
 
 		UI_Window_Mail_Compose compose = null;
 		for (int i = 0; i < 6; i++)
@@ -162,7 +97,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void SettingsKept()
 	{
-		LogIn("alice", "alice123");
+		World.LogIn("alice");
 		Program.Run("click UI_HUD.BtnClicked_Settings");
 		Program.Run("click UI_Settings.BtnClicked_ToggleBuddyRequestsOff");
 		Program.Run("click UI_Settings.BtnClicked_ToggleUsernameOnChatBubblesOn");
@@ -215,18 +150,13 @@ public class SocialTests : IClassFixture<ServerFixture>
 /// <summary>The buddy and mail replies as the client reads them, and the send animation's two forms.</summary>
 public class SocialRuleTests
 {
-	static void Receive(params string[] inData)
-	{
-		SingletonManagerBase<NetworkManager>.instance.OnStrMessageReceived(inData);
-	}
-
 	[Fact]
 	public void BuddyListParse()
 	{
 		TestGame.Start();
 		DictionaryMessage list = null;
 		MessageDispatcher.AddListener("Network.OnBuddyList", message => list = (DictionaryMessage)message);
-		Receive("bl", "-1", "0", "2", "ann", "2", "Red Fox", "7", "0", "ben", "2", "Blue Wolf", "9", "0", "1", "cat", "2", "12", "0");
+		World.Receive("bl", "-1", "0", "2", "ann", "2", "Red Fox", "7", "0", "ben", "2", "Blue Wolf", "9", "0", "1", "cat", "2", "12", "0");
 
 		BuddyInfo[] online = (BuddyInfo[])list["online"], offline = (BuddyInfo[])list["offline"];
 		Assert.Equal(new[] { "ann", "ben" }, online.Select(buddy => buddy.userInfo.UserName));
@@ -242,10 +172,10 @@ public class SocialRuleTests
 	{
 		TestGame.Start();
 		int unread = UserInfo.Me.NumUnreadJags;
-		Receive("el", "-1", "2",
+		World.Receive("el", "-1", "2",
 			"4", "ann", "19001", "19101", "1", "hello", "0", "0", "3", "0", "2", "0",
 			"5", "Jamaa", "19001", "19101", "0", "hola", "0", "0", "0", "2", "2", "1");
-		Receive("ep", "-1", "6", "ben", "-1", "-1", "0", "", "2", "0", "1", "0", "2", "0");
+		World.Receive("ep", "-1", "6", "ben", "-1", "-1", "0", "", "2", "0", "1", "0", "2", "0");
 
 		JagManager jags = JagManager.instance;
 		Assert.Equal(new[] { 4, 5, 6 }, jags.JagList.Select(jag => jag.MessageID).OrderBy(id => id));
@@ -280,17 +210,10 @@ public class SocialRuleTests
 /// <summary>The jam cam and album, and the achievement popup's queue, offline.</summary>
 public class OfflineSocialTests
 {
-	static void Skip()
-	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		ServerTests.StepUntil(() => Avatar_Local.instance != null);
-	}
-
 	[Fact]
 	public void JamCamSaveAlbumDelete()
 	{
-		Skip();
+		World.SkipAs("1001");
 		Program.Run("click UI_HUD.BtnClicked_JamCam");
 		UI_Window_JamCam jamCam = UI_Window_JamCam.instance;
 		for (int i = 0; i < UI_Window_PhotoAlbum.photosPerPage; i++)

@@ -24,6 +24,12 @@ public static class TestGame
 		typeof(MinigameXtHandler).GetField("_serialGems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, -1);
 		MiniGames.MiniGameBase.launchedMiniGameDef = null;
 		MiniGames.MiniGameBase.returnLevelID = null;
+		// Nor a move of the avatar sent at a time of the last game, or queued.
+		foreach (string field in new[] { "_lastSendUpdateTime", "_updateQueued" })
+		{
+			System.Reflection.FieldInfo f = typeof(AvatarXtHandler).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			f.SetValue(null, field == "_updateQueued" ? System.Enum.ToObject(f.FieldType, 0) : -float.MaxValue);
+		}
 		UserInfo.Clear();
 		JagXtHandler.HasRequestedJagList = false;
 		JagXtHandler.ResetMessagedPlayers();

@@ -21,7 +21,8 @@
 //   + Type @ child/path            add component Type on the named child (made if missing)
 //   field = value                  a value: number, string (rest of the line), bool, enum name, content ID
 //                                  (the last name may be a settable property, e.g. a label's text);
-//                                  "none" leaves an object field empty (None in the prefab: no blank fills it)
+//                                  "none" leaves an object field empty (None in the prefab: no blank fills it);
+//                                  another name gives an engine object field (a clip) a blank asset of that name
 //   field[] = N                    list/array length N, each item a filled placeholder
 //   field[2].sub = value           an item's (or a nested serializable's / a component field's) field, or
 //                                  property on the way (a sub-window left open: sub.gameObject.active = true)
@@ -414,6 +415,7 @@ namespace UnityEngine
 				{
 					case "=":
 						if (type == typeof(string)) return value;
+						if (typeof(Object).IsAssignableFrom(type)) return Asset(value, type, null, _dataOf);
 						if (type.IsEnum) return Enum.Parse(type, value);
 						return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 					case ":": return Of(Child(owner.transform, name), TypeOf(value));
