@@ -226,7 +226,7 @@ namespace UnityEngine
 			readonly Func<string, List<string>> _dataOf;
 			readonly HashSet<Component> _filled = new HashSet<Component>();
 			readonly List<Type> _nesting = new List<Type>();
-			readonly List<KeyValuePair<object, FieldInfo>> _none = new List<KeyValuePair<object, FieldInfo>>();
+			readonly HashSet<(Component, string)> _none = new HashSet<(Component, string)>();
 			Component _main;
 			internal Object _dataAsset;
 
@@ -257,7 +257,7 @@ namespace UnityEngine
 				for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Declared))
 					{
-						if (!Serialized(f) || _none.Exists(n => n.Key == obj && n.Value == f)) continue;
+						if (!Serialized(f) || _none.Contains((owner, prefix + f.Name))) continue;
 						object value = f.GetValue(obj);
 						object filled = Value(value, f.FieldType, owner, prefix + f.Name, f.Name, false, depth);
 						if (filled != value || f.FieldType.IsValueType) f.SetValue(obj, filled);
@@ -373,7 +373,7 @@ namespace UnityEngine
 				if (last && bracket < 0 && op == "=" && value == "none" && typeof(Object).IsAssignableFrom(f.FieldType))
 				{
 					f.SetValue(obj, null);
-					_none.Add(new KeyValuePair<object, FieldInfo>(obj, f));
+					_none.Add((owner, prefix + name));
 					return;
 				}
 				if (bracket < 0)
