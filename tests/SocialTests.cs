@@ -145,6 +145,30 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Assert.True(NetworkManager.instance.isDeveloperMode);
 		Assert.Equal(ServerDeployState.RC, NetworkManager.ServerDeployState);
 	}
+
+	[Fact]
+	public void TradeListFillClear()
+	{
+		World.LogIn("alice");
+		Program.Run("click UI_HUD.BtnClicked_InventoryClothing");
+		Program.Run("click UI_AvatarCustomizer.BtnClicked_OpenTradeWindow");
+		ServerTests.StepUntil(() => IsOpen("UI_Window_Trade"));
+		UI_Window_Trade trade = (UI_Window_Trade)WindowManager.GetWindow("UI_Window_Trade");
+		Assert.Equal(new[] { "Blue Scarf", "Founder Pin", "Red Hat" }, trade.GetComponentsInChildren<FENSANOR.UI.UI_AvatarAccessoryItem>().Select(item => item.labelName.text).OrderBy(name => name));
+
+		Program.Run("drag UI_DragItem[Red Hat] onto UI_Trade_Item[tradeItems[0]]");
+		UI_Trade_Item slot = trade.tradeItems[0];
+		Assert.True(slot.assigned && slot.groupAssigned.activeSelf);
+		Assert.Equal("5101", slot.def.defID);
+		Program.Run("click UI_Trade_Item[Red Hat].BtnClicked_Item");
+		Assert.False(slot.assigned || slot.groupAssigned.activeSelf);
+
+		// An untradable item stays, with its refusal.
+		Program.Run("drag UI_DragItem[Founder Pin] onto UI_Trade_Item[tradeItems[1]]");
+		Program.Run("click UI_Trade_Item[Founder Pin].BtnClicked_Item");
+		Assert.Equal(LocalizationChartData.GetString("26657"), PopupOK._message.text);
+		Assert.True(trade.tradeItems[1].assigned);
+	}
 }
 
 /// <summary>The buddy and mail replies as the client reads them, and the send animation's two forms.</summary>
@@ -204,6 +228,35 @@ public class SocialRuleTests
 		Program.Step(2);
 		Assert.True(anim.IsOpen);
 		Assert.False(anim.textureIcon.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TradeItemAvatarChart()
+	{
+		World.SkipAs("1001");
+		UI_Trade_Item slot = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UI_Trade_Item>("UI_Trade_Item"));
+		slot.mode = UI_Trade_Item.Mode.Edit;
+		AvatarAccessoryDef hat = AvatarAccessoryChartData.GetDefWithDefID("5101");
+		TradeItem hatItem = TradeItem.CreateFromInfo(new AvatarAccessoryInfo { def = hat, invId = 1 });
+		slot.SetAssigned(hatItem);
+		Assert.Same(hat, slot.def);
+		DenAccessoryDef chair = DenAccessoryChartData.GetDefWithDefID("35011");
+		slot.SetAssigned(TradeItem.CreateFromInfo(new DenAccessoryInfo { def = chair, invId = 2 }));
+		Assert.Same(chair, slot.def);
+
+		// An item of an in-app purchase is refused first.
+		slot.SetAssigned(hatItem);
+		hat.isIAP = true;
+		try
+		{
+			slot.BtnClicked_Item();
+		}
+		finally
+		{
+			hat.isIAP = false;
+		}
+		Program.Step(1);
+		Assert.Equal(LocalizationChartData.GetString("26658"), ((UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
 	}
 }
 
