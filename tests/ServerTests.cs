@@ -88,7 +88,7 @@ public class ServerTests : IClassFixture<ServerFixture>
 		Program.Run("type UI_Window_Account_Login.UserNameInputAJ alice");
 		Program.Run("type UI_Window_Account_Login.PasswordInputAJ wrong");
 		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
-		StepUntil(() => WindowManager.GetWindow("UI_Popup_OK").IsOpen);
+		StepUntil(() => WindowManager.GetWindow("UI_Popup_OK") != null && WindowManager.GetWindow("UI_Popup_OK").IsOpen);
 		Assert.Equal(LocalizationChartData.GetString("28274"), ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
 
 		TestGame.Start();
