@@ -32,6 +32,8 @@ public static class TestGame
 			f.SetValue(null, field == "_updateQueued" ? System.Enum.ToObject(f.FieldType, 0) : -float.MaxValue);
 		}
 		UserInfo.Clear();
+		JagXtHandler.HasRequestedJagList = false;
+		JagXtHandler.ResetMessagedPlayers();
 		if (!inKeepSaves)
 		{
 			PlayerPrefs.DeleteAll();
