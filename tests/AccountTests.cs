@@ -12,24 +12,16 @@ public class AccountTests : IClassFixture<ServerFixture>
 		return SingletonManagerBase<LevelManager>.instance.currentLevelID == "1446" && Avatar_Local.instance != null;
 	}
 
-	static bool IsOpen(string inWindowID)
-	{
-		UIWindow window = WindowManager.GetWindow(inWindowID);
-		return window != null && window.IsOpen;
-	}
-
 	static string PopupMessage()
 	{
-		ServerTests.StepUntil(() => IsOpen("UI_Popup_OK"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_OK"));
 		return ((UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text;
 	}
 
 	static void LogIn(string inName, string inPassword)
 	{
 		TestGame.Start();
-		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inName);
-		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inPassword);
-		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		TestGame.EnterLogIn(inName, inPassword);
 	}
 
 	[Fact]
@@ -40,7 +32,7 @@ public class AccountTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_Window_AvatarCreate.BtnClicked_Choose");
 		Program.Run("click UI_Window_CreateAName.BtnClicked_Back");
 		Assert.True(UI_Window_AvatarCreate.instance.IsOpen);
-		Assert.False(IsOpen("UI_Window_CreateAName"));
+		Assert.False(TestGame.IsOpen("UI_Window_CreateAName"));
 		Assert.False(NetworkManager.IsConnected);
 
 		Program.Run("click UI_Window_AvatarCreate.BtnClicked_Next");
@@ -61,9 +53,9 @@ public class AccountTests : IClassFixture<ServerFixture>
 		SingletonManagerBase<AccountListManager>.instance.AddAccountToList("guest-9", string.Empty, "guest9token");
 		TestGame.Start(inKeepSaves: true);
 		Program.Run("click UI_Window_Account_Login.BtnClicked_PlayNow");
-		ServerTests.StepUntil(() => IsOpen("UI_Popup_RatePlayWild"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_RatePlayWild"));
 		Program.Run("click UI_Popup_RatePlayWild.BtnClicked_Close");
-		ServerTests.StepUntil(() => IsOpen("UI_Window_Upsell"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_Upsell"));
 		Program.Run("click UI_Window_Upsell.BtnClicked_Close");
 		Program.Run("click UI_HUD.BtnClicked_Settings");
 		Program.Run("click UI_Settings.BtnClicked_CreateAccount");
@@ -88,10 +80,10 @@ public class AccountTests : IClassFixture<ServerFixture>
 		Program.Run("type UI_Window_ParentEmail.ParentEmailInput mom@example.com");
 		Program.Run("type UI_Window_ParentEmail.ParentEmailConfirmInput mom@example.com");
 		Program.Run("click UI_Window_ParentEmail.BtnClicked_CreateAccount");
-		ServerTests.StepUntil(() => UserInfo.Me.UserName == "carol" && IsOpen("UI_Window_WebView"));
+		ServerTests.StepUntil(() => UserInfo.Me.UserName == "carol" && TestGame.IsOpen("UI_Window_WebView"));
 		Program.Run("click UI_Window_WebView.BtnClicked_Close");
-		ServerTests.StepUntil(() => IsOpen("UI_Window_Account_Register_Reward"));
-		Assert.True(IsOpen("UI_Window_Account_Register_Reward"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_Account_Register_Reward"));
+		Assert.True(TestGame.IsOpen("UI_Window_Account_Register_Reward"));
 		Assert.Equal(new[] { "carol" }, SingletonManagerBase<AccountListManager>.instance.AccountList.ConvertAll(account => account.Username));
 	}
 
@@ -99,7 +91,7 @@ public class AccountTests : IClassFixture<ServerFixture>
 	public void ExpiredLoginResendsOrChangesEmail()
 	{
 		LogIn("expired", "expired123");
-		ServerTests.StepUntil(() => IsOpen("UI_Window_ParentPermission"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_ParentPermission"));
 		Program.Run("click UI_Window_ParentPermission.BtnClicked_ResendEmail");
 		Assert.Equal(LocalizationChartData.GetString("21175"), PopupMessage());
 
@@ -109,30 +101,30 @@ public class AccountTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_Window_ParentPermission.BtnClicked_ResendEmail");
 		ServerTests.StepUntil(() => PopupMessage() != LocalizationChartData.GetString("21175"));
 		Assert.Equal(LocalizationChartData.GetString("21551"), PopupMessage());
-		Assert.True(IsOpen("UI_Window_ParentPermission"));
+		Assert.True(TestGame.IsOpen("UI_Window_ParentPermission"));
 
 		Program.Run("type UI_Window_ParentPermission.inputEmailAJ new@example.com");
 		Program.Run("type UI_Window_ParentPermission.inputEmail new@example.com");
 		Program.Run("click UI_Window_ParentPermission.BtnClicked_ResendEmail");
 		ServerTests.StepUntil(() => PopupMessage() != LocalizationChartData.GetString("21551"));
 		Program.Run("click UIPopup.BtnClicked_OK");
-		Assert.False(IsOpen("UI_Window_ParentPermission"));
+		Assert.False(TestGame.IsOpen("UI_Window_ParentPermission"));
 	}
 
 	[Fact]
 	public void LoginPopupsOneAtATime()
 	{
 		LogIn("bob", "bob123");
-		ServerTests.StepUntil(() => IsOpen("UI_Window_WebView"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_WebView"));
 		Program.Step(30);
-		Assert.False(IsOpen("UI_Popup_RatePlayWild"));
+		Assert.False(TestGame.IsOpen("UI_Popup_RatePlayWild"));
 		Program.Run("click UI_Window_WebView.BtnClicked_Close");
-		Assert.True(IsOpen("UI_Popup_RatePlayWild"));
+		Assert.True(TestGame.IsOpen("UI_Popup_RatePlayWild"));
 
 		Program.Run("click UI_Popup_RatePlayWild.BtnCicked_Main_Yes");
 		Program.Run("click UI_Popup_RatePlayWild.BtnClicked_Rate_GotoAppStore");
-		Assert.True(IsOpen("UI_Window_ParentChallenge"));
-		Assert.False(IsOpen("UI_Popup_RatePlayWild"));
+		Assert.True(TestGame.IsOpen("UI_Window_ParentChallenge"));
+		Assert.False(TestGame.IsOpen("UI_Popup_RatePlayWild"));
 	}
 
 	[Fact]
@@ -144,8 +136,8 @@ public class AccountTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_Settings.BtnClicked_RedeemCode");
 		Program.Run("type UI_Window_CodeRedemption.CodeInputAJ GEMS100");
 		Program.Run("click UI_Window_CodeRedemption.BtnClicked_SubmitCode");
-		ServerTests.StepUntil(() => !IsOpen("UI_Window_CodeRedemption"));
-		Assert.False(IsOpen("UI_Window_CodeRedemption"));
+		ServerTests.StepUntil(() => !TestGame.IsOpen("UI_Window_CodeRedemption"));
+		Assert.False(TestGame.IsOpen("UI_Window_CodeRedemption"));
 
 		Program.Run("click UI_Settings.BtnClicked_RedeemCode");
 		Program.Run("click UI_Window_CodeRedemption.BtnClicked_SubmitCode");
@@ -154,7 +146,7 @@ public class AccountTests : IClassFixture<ServerFixture>
 		Program.Run("type UI_Window_CodeRedemption.CodeInputAJ NOPE");
 		Program.Run("click UI_Window_CodeRedemption.BtnClicked_SubmitCode");
 		Assert.Equal(LocalizationChartData.GetString("29168"), PopupMessage());
-		Assert.True(IsOpen("UI_Window_CodeRedemption"));
+		Assert.True(TestGame.IsOpen("UI_Window_CodeRedemption"));
 	}
 }
 

@@ -11,9 +11,7 @@ public class DenTests : IClassFixture<ServerFixture>
 	static void LogIn(string inName)
 	{
 		TestGame.Start();
-		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inName);
-		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inName + "123");
-		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		TestGame.EnterLogIn(inName, inName + "123");
 		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
 	}
 

@@ -12,9 +12,7 @@ public class GiftTests : IClassFixture<ServerFixture>
 	static void LogInAndCloseTheJournal(string inName)
 	{
 		TestGame.Start();
-		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inName);
-		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inName + "123");
-		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		TestGame.EnterLogIn(inName, inName + "123");
 		ServerTests.StepUntil(() => WindowManager.GetWindow("UI_Window_WebView") != null && WindowManager.GetWindow("UI_Window_WebView").IsOpen);
 		Program.Run("click UI_Window_WebView.BtnClicked_Close");
 		ServerTests.StepUntil(() => Popup != null && Popup.IsOpen);

@@ -266,9 +266,7 @@ public class MiniGameServerTests : IClassFixture<ServerFixture>
 {
 	static void LogIn(string inUserName)
 	{
-		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inUserName);
-		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inUserName + "123");
-		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		TestGame.EnterLogIn(inUserName, inUserName + "123");
 		ServerTests.StepUntil(() => MiniGameTests.In("1446") && Avatar_Local.instance != null);
 	}
 

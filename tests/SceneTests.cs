@@ -5,12 +5,6 @@ using Xunit;
 
 public class SceneTests : IClassFixture<ServerFixture>
 {
-	static bool IsOpen(string inWindowID)
-	{
-		UIWindow window = WindowManager.GetWindow(inWindowID);
-		return window != null && window.IsOpen;
-	}
-
 	[Fact]
 	public void TheHudsButtonsOpenTheWindowsTheyNameAndTheInboxReadsTheScenesMail()
 	{
@@ -19,15 +13,15 @@ public class SceneTests : IClassFixture<ServerFixture>
 		for (int i = 0; i < 600 && Avatar_Local.instance == null; i++) Program.Step(1);
 
 		Program.Run("click UI_HUD.BtnClicked_Map");
-		Assert.True(IsOpen("UI_Map"));
+		Assert.True(TestGame.IsOpen("UI_Map"));
 		Program.Run("click UI_HUD.BtnClicked_Actions");
-		Assert.True(IsOpen("Window_Actions"));
+		Assert.True(TestGame.IsOpen("Window_Actions"));
 		Program.Run("click UI_HUD.BtnClicked_Actions");
-		Assert.False(IsOpen("Window_Actions"));
+		Assert.False(TestGame.IsOpen("Window_Actions"));
 		Program.Run("click UI_HUD.BtnClicked_NewMail");
-		Assert.True(IsOpen("UI_Window_BuddySelect"));
+		Assert.True(TestGame.IsOpen("UI_Window_BuddySelect"));
 		Program.Run("click UI_HUD.BtnClicked_Mail");
-		Assert.True(IsOpen("UI_Inbox"));
+		Assert.True(TestGame.IsOpen("UI_Inbox"));
 	}
 
 	[Fact]
@@ -38,23 +32,23 @@ public class SceneTests : IClassFixture<ServerFixture>
 		Program.Run("type UI_Window_Account_Login.PasswordInputAJ bob123");
 		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
 		Stopwatch clock = Stopwatch.StartNew();
-		while (!IsOpen("UI_Window_WebView") && clock.Elapsed.TotalSeconds < 20)
+		while (!TestGame.IsOpen("UI_Window_WebView") && clock.Elapsed.TotalSeconds < 20)
 		{
 			Program.Step(1);
 			Thread.Sleep(2);
 		}
-		Assert.True(IsOpen("UI_Window_WebView"));
+		Assert.True(TestGame.IsOpen("UI_Window_WebView"));
 
 		// A currency gift of 25 gems, pushed during play.
 		SingletonManagerBase<NetworkManager>.instance.OnStrMessageReceived(new[] { "gn", "-1", "4", "0", "77", "0", "0", "0", "25" });
 		Program.Step(Program.SettleFrames);
 		Assert.True(UserInfo.Me.gifts.ContainsKey(77));
-		Assert.False(IsOpen("UI_Popup_Gift"));
+		Assert.False(TestGame.IsOpen("UI_Popup_Gift"));
 
 		Program.Run("click UI_Window_WebView.BtnClicked_Close");
-		Assert.False(IsOpen("UI_Window_WebView"));
+		Assert.False(TestGame.IsOpen("UI_Window_WebView"));
 		// The first login's rate popup was queued before the gift.
 		Program.Run("click UI_Popup_RatePlayWild.BtnClicked_Close");
-		Assert.True(IsOpen("UI_Popup_Gift"));
+		Assert.True(TestGame.IsOpen("UI_Popup_Gift"));
 	}
 }

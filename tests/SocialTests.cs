@@ -16,12 +16,6 @@ public class SocialTests : IClassFixture<ServerFixture>
 
 	static UIPopup PopupOK { get { return (UIPopup)WindowManager.GetWindow("UI_Popup_OK"); } }
 
-	static bool IsOpen(string inWindowID)
-	{
-		UIWindow window = WindowManager.GetWindow(inWindowID);
-		return window != null && window.IsOpen;
-	}
-
 	[Fact]
 	public void BuddyAccepted()
 	{
@@ -34,12 +28,12 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_HUD.BtnClicked_Mail");
 		Program.Run("click UI_Inbox.BtnClicked_Yes");
 		Assert.Contains("%alice%1%", bob.ReadUntil("%xt%bac%"));
-		ServerTests.StepUntil(() => IsOpen("UI_Popup_BuddyRequestAccepted"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_BuddyRequestAccepted"));
 		Assert.True(SingletonManagerBase<BuddyManager>.instance.IsBuddy("bob"));
 
 		// The accept took bob's other request away: Yes on it is refused.
 		Program.Run("click UI_Inbox.BtnClicked_Yes");
-		ServerTests.StepUntil(() => IsOpen("UI_Popup_OK"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_OK"));
 		Assert.Equal(LocalizationChartData.GetString("22151"), PopupOK._message.text);
 
 		Program.Run("click UI_HUD.BtnClicked_Buddies");
@@ -55,12 +49,12 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_HUD.BtnClicked_NewMail");
 		Program.Run("click UI_Window_BuddySelect.BtnClicked_TabNearby");
 		Program.Run("click UI_BuddyRow.BtnClicked");
-		ServerTests.StepUntil(() => IsOpen("UI_Window_Mail_Compose"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_Mail_Compose"));
 		Program.Run("click UI_Window_Mail_Compose.BtnClicked_Send");
 		Assert.Contains("%alice%19001%19101%0%0,1%0%", bob.ReadUntil("%xt%ep%"));
-		ServerTests.StepUntil(() => IsOpen("UI_Popup_SendAnim"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_SendAnim"));
 		Assert.Equal(string.Format(LocalizationChartData.GetString("18669"), "bob"), ((UIPopup)WindowManager.GetWindow("UI_Popup_SendAnim"))._message.text);
-		Assert.False(IsOpen("UI_Window_Mail_Compose"));
+		Assert.False(TestGame.IsOpen("UI_Window_Mail_Compose"));
 
 		bob.Send("es", "alice", "19001", "19101", "1", "0,1", "0", "-1");
 		ServerTests.StepUntil(() => JagManager.instance.JagList.Any(jag => jag.SenderUserName == "bob" && jag.Type == JagInfo.JagType.STANDARD));
@@ -88,7 +82,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 			ServerTests.StepUntil(() => !compose.IsOpen);
 		}
 
-		ServerTests.StepUntil(() => IsOpen("UI_Popup_OK"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_OK"));
 		Assert.Equal(string.Format(LocalizationChartData.GetString("2526"), "newbie"), PopupOK._message.text);
 		newbie.Send("el");
 		Assert.Equal("5", newbie.ReadUntil("%xt%el%").Split('%')[4]);
@@ -152,7 +146,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 		World.LogIn("alice");
 		Program.Run("click UI_HUD.BtnClicked_InventoryClothing");
 		Program.Run("click UI_AvatarCustomizer.BtnClicked_OpenTradeWindow");
-		ServerTests.StepUntil(() => IsOpen("UI_Window_Trade"));
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_Trade"));
 		UI_Window_Trade trade = (UI_Window_Trade)WindowManager.GetWindow("UI_Window_Trade");
 		Assert.Equal(new[] { "Blue Scarf", "Founder Pin", "Red Hat" }, trade.GetComponentsInChildren<FENSANOR.UI.UI_AvatarAccessoryItem>().Select(item => item.labelName.text).OrderBy(name => name));
 

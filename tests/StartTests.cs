@@ -43,6 +43,21 @@ public static class TestGame
 		Program.Step(inFrames);
 	}
 
+	/// <summary>Types a name and password into the login window and clicks its login button.</summary>
+	public static void EnterLogIn(string inName, string inPassword)
+	{
+		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inName);
+		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inPassword);
+		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+	}
+
+	/// <summary>Whether the window with inWindowID is loaded and open.</summary>
+	public static bool IsOpen(string inWindowID)
+	{
+		FENSANOR.NGUI.UIWindow window = WindowManager.GetWindow(inWindowID);
+		return window != null && window.IsOpen;
+	}
+
 	static void ClearStatic(System.Type inType, string inField)
 	{
 		object collection = inType.GetField(inField, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);

@@ -15,9 +15,7 @@ static class Wardrobe
 		{
 			TestGame.Start();
 		}
-		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inUser);
-		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inUser + "123");
-		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		TestGame.EnterLogIn(inUser, inUser + "123");
 		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "1446" && Avatar_Local.instance != null && UserInfo.Me.avatarAccessories.Count > 0);
 	}
 

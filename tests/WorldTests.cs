@@ -27,9 +27,7 @@ static class World
 	internal static void LogIn(string inUser)
 	{
 		TestGame.Start();
-		Program.Run("type UI_Window_Account_Login.UserNameInputAJ " + inUser);
-		Program.Run("type UI_Window_Account_Login.PasswordInputAJ " + inUser + "123");
-		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
+		TestGame.EnterLogIn(inUser, inUser + "123");
 		ServerTests.StepUntil(() => Levels.levelLoaded && Avatar_Local.instance != null);
 	}
 
