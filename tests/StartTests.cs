@@ -9,7 +9,11 @@ public static class TestGame
 {
 	static TestGame()
 	{
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests");
+		// Each run is a new device: a chart or bundle cached by an earlier run would be kept, as
+		// the content's manifest timestamps stay the same when the content changes.
+		string path = Path.Combine(Path.GetTempPath(), "game-tests");
+		if (Directory.Exists(path)) Directory.Delete(path, true);
+		Application.persistentDataPath = path;
 	}
 
 	/// <summary>Starts the game; a new device unless inKeepSaves.</summary>
