@@ -7,11 +7,6 @@ using Xunit;
 /// <summary>Guest creation, registration, the parent gates, the login popups and redeeming, against the server stand-in.</summary>
 public class AccountTests : IClassFixture<ServerFixture>
 {
-	static bool InTheWorld()
-	{
-		return SingletonManagerBase<LevelManager>.instance.currentLevelID == "1446" && Avatar_Local.instance != null;
-	}
-
 	static string PopupMessage()
 	{
 		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_OK"));
@@ -131,7 +126,7 @@ public class AccountTests : IClassFixture<ServerFixture>
 	public void RedeemClosesRefusalsShowMessages()
 	{
 		LogIn("alice", "alice123");
-		ServerTests.StepUntil(InTheWorld);
+		ServerTests.StepUntil(ServerTests.InTheWorld);
 		Program.Run("click UI_HUD.BtnClicked_Settings");
 		Program.Run("click UI_Settings.BtnClicked_RedeemCode");
 		Program.Run("type UI_Window_CodeRedemption.CodeInputAJ GEMS100");

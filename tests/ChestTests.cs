@@ -4,16 +4,13 @@ using Xunit;
 /// <summary>Offline: the tutorial's chest and its reward, then a treasure chest in the world.</summary>
 public class ChestTests
 {
-	static LevelManager Levels { get { return SingletonManagerBase<LevelManager>.instance; } }
 
 	[Fact]
 	public void TheTutorialChestGivesItsGemsOnceAndItsPopupLeadsToTheWorldWhereATreasureChestOpens()
 	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
-		Levels.TeleportToLevel("18713");
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "18713");
+		World.SkipAs();
+		World.Levels.TeleportToLevel("18713");
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "18713");
 
 		Program.Run("touch TutorialChest");
 		Program.Run("touch TutorialChest");
@@ -24,8 +21,8 @@ public class ChestTests
 		Assert.False(UI_Popup_Gift.IsGiftQueued);
 
 		Program.Run("click UI_Popup_Gift.BtnClicked_OK");
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
-		Assert.Equal("1446", Levels.currentLevelID);
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1446");
+		Assert.Equal("1446", World.Levels.currentLevelID);
 		Assert.Equal(1, UserInfo.Me.GetUserVar("19813"));
 
 		Program.Run("touch UI_TreasureChest");

@@ -6,18 +6,16 @@ using Xunit;
 /// <summary>The den: alice furnishes hers on the server stand-in; the den messages and the placement's packing.</summary>
 public class DenTests : IClassFixture<ServerFixture>
 {
-	static LevelManager Levels { get { return SingletonManagerBase<LevelManager>.instance; } }
-
 	static void LogIn(string inName)
 	{
 		TestGame.Start();
 		TestGame.EnterLogIn(inName, inName + "123");
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1446");
 	}
 
 	static void StepUntilInDen()
 	{
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "35000" && DenManager.instance.loaded);
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "35000" && DenManager.instance.loaded);
 	}
 
 	[Fact]
@@ -47,8 +45,8 @@ public class DenTests : IClassFixture<ServerFixture>
 		WindowManager.CloseWindow("UI_Window_MiniGameSplash", true);
 
 		// Back in the world, then in the den again: the server sends the chair where it was left.
-		Levels.TeleportToLevel("1446");
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		World.Levels.TeleportToLevel("1446");
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1446");
 		DenXtHandler.RequestJoinDen("denalice", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
 		StepUntilInDen();
 		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count == 3 && DenItemManager.instance.denItems.All(item => item.touchable != null));
@@ -59,15 +57,13 @@ public class DenTests : IClassFixture<ServerFixture>
 		DenXtHandler.RequestJoinDen("dennobody", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
 		ServerTests.StepUntil(() => WindowManager.GetWindow("UI_Popup_OK") != null && WindowManager.GetWindow("UI_Popup_OK").IsOpen);
 		Assert.Equal("DJE", ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
-		Assert.Equal("35000", Levels.currentLevelID);
+		Assert.Equal("35000", World.Levels.currentLevelID);
 	}
 
 	[Fact]
 	public void TheDenMessagesFillTheInventoryAndPlaceAnotherPlayersItems()
 	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		World.SkipAs();
 		NetworkManager network = SingletonManagerBase<NetworkManager>.instance;
 		// Items whose def is not in the chart are left out.
 		network.OnStrMessageReceived(new[] { "di", "-1", "2", "35011", "7", "3001", "3002", "3003", "3004", "99999", "8", "0", "0", "0", "0", "1", "35001", "4" });
@@ -107,9 +103,7 @@ public class DenTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void TheLockIsAskedForOnlyWhenItChangesAndTheDensLockWindowsSetIt()
 	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446");
+		World.SkipAs();
 		List<string> sent = new List<string>();
 		System.Action<string, LogType> onLog = (text, type) => { if (text.Contains(" cmd=dl ")) sent.Add(text.Substring(text.IndexOf("params=") + 7)); };
 		SingletonManagerBase<NetworkManager>.instance.debugVerbose = true;

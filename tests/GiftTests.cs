@@ -48,9 +48,7 @@ public class GiftTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void EachGiftReadsItsOwnFieldsAndShowsItsGemTierOrItsRecycleChoice()
 	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		ServerTests.StepUntil(() => Avatar_Local.instance != null);
+		World.SkipAs();
 		string[] fields = { "2", "35011", "7", "0", "0", "0", "3001", "3002", "3003", "3004", "4", "0", "8", "1", "0", "0", "75", "2", "35011", "9", "0", "0", "5", "0", "0", "0", "0" };
 		int index = 0;
 		GiftInfo denItem = GiftInfo.Create(fields, ref index);

@@ -58,9 +58,7 @@ public class MiniGameTests
 	[Fact]
 	public void SplashPlayJoinsAndLoadsTheLevel()
 	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		Until(() => In("1446") && Avatar_Local.instance != null);
+		World.SkipAs();
 		bool joined = false;
 		MessageDispatcher.AddListener("Network.mj", message => joined = (bool)((DictionaryMessage)message)["success"]);
 

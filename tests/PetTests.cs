@@ -5,17 +5,10 @@ using Xunit;
 /// <summary>Offline: the pet shop, the test pet that follows its owner, the speed-test dummy, Peck and its tracker.</summary>
 public class PetTests
 {
-	static void Skip()
-	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		ServerTests.StepUntil(() => Avatar_Local.instance != null && SingletonManagerBase<LevelManager>.instance.levelLoaded);
-	}
-
 	[Fact]
 	public void ThePetShopGoesFromCustomizingToANameAndCloses()
 	{
-		Skip();
+		World.SkipAs();
 		Program.Run("click UI_HUD.BtnClicked_Map");
 		Program.Run("click UI_Btn_MapItem[PetStore].BtnClicked_Travel");
 		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "35500" && SingletonManagerBase<LevelManager>.instance.levelLoaded);
@@ -41,7 +34,7 @@ public class PetTests
 	[Fact]
 	public void TheTestPetFollowsItsOwnerWhileItRunsAndIdlesWhenItStops()
 	{
-		Skip();
+		World.SkipAs();
 		Actor_Pet pet = null;
 		ServerTests.StepUntil(() => (pet = Object.FindObjectOfType<Actor_Pet>()) != null);
 		Actor_Pet_StateMachine brain = pet.GetComponent<Actor_Pet_StateMachine>();
@@ -65,7 +58,7 @@ public class PetTests
 	[Fact]
 	public void ASpeedTestDummyAppearsNearThePlayerAndPeckAppearsFacingThePlayer()
 	{
-		Skip();
+		World.SkipAs();
 		AvatarManager.CreateSpeedTestDummy();
 		Actor_Dummy dummy = Object.FindObjectOfType<Actor_Dummy>();
 		Assert.Equal("Dummy", dummy.info.userInfo.UserName);
@@ -90,7 +83,7 @@ public class PetTests
 	[Fact]
 	public void ThePeckTrackerShowsWhenItsTargetLeavesTheViewAndHidesWhenItComesBack()
 	{
-		Skip();
+		World.SkipAs();
 		Transform camera = PlayerCamera.instance.cachedCamera.transform;
 		GameObject target = new GameObject("Peck");
 		target.AddComponent<BoxCollider>();

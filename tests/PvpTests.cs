@@ -175,17 +175,10 @@ public class PvpTests
 			look.patternDefID, look.eyeDefID, look.hasEyelashes ? "1" : "0", "0") }, sent);
 	}
 
-	static void InTheWorld()
-	{
-		TestGame.Start();
-		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
-		MiniGameTests.Until(() => MiniGameTests.In("1446") && Avatar_Local.instance != null);
-	}
-
 	[Fact]
 	public void PvpInvite_AcceptRepliesOnceAndCloses()
 	{
-		InTheWorld();
+		World.SkipAs();
 		Server("mp", "1", "29516", "0", "bob", "2");
 		Program.Step(5);
 		Assert.Contains("[UI_Popup_GameInvite]\n  labelNotification: bob wants to play Pop'n!", Program.Screen());
@@ -202,7 +195,7 @@ public class PvpTests
 	[Fact]
 	public void PvpInvite_PendingBlocksAnotherAndRegisteringDeclines()
 	{
-		InTheWorld();
+		World.SkipAs();
 		List<string> sent = Sent("mp", () =>
 		{
 			MinigameXtHandler.sendMinigamePvpInvite("29516", "bob");

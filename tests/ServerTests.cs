@@ -46,7 +46,7 @@ public class ServerTests : IClassFixture<ServerFixture>
 		}
 	}
 
-	static bool InTheWorld()
+	internal static bool InTheWorld()
 	{
 		return SingletonManagerBase<LevelManager>.instance.currentLevelID == "1446" && Avatar_Local.instance != null;
 	}

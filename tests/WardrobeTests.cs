@@ -16,7 +16,7 @@ static class Wardrobe
 			TestGame.Start();
 		}
 		TestGame.EnterLogIn(inUser, inUser + "123");
-		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "1446" && Avatar_Local.instance != null && UserInfo.Me.avatarAccessories.Count > 0);
+		ServerTests.StepUntil(() => ServerTests.InTheWorld() && UserInfo.Me.avatarAccessories.Count > 0);
 	}
 
 	/// <summary>Opens the customizer on the wardrobe, waiting for its items.</summary>

@@ -14,11 +14,11 @@ static class World
 {
 	internal static LevelManager Levels { get { return SingletonManagerBase<LevelManager>.instance; } }
 
-	/// <summary>Offline play on a new device whose last avatar was one of inDefID, in the world.</summary>
-	internal static void SkipAs(string inDefID)
+	/// <summary>Offline play on a new device, in the world; its last avatar one of inDefID when given.</summary>
+	internal static void SkipAs(string inDefID = null)
 	{
 		TestGame.Start();
-		LocalSaveManager.SetString("last-avatar", AvatarInfo.CreateDefault(inDefID).ToBase64String());
+		if (inDefID != null) LocalSaveManager.SetString("last-avatar", AvatarInfo.CreateDefault(inDefID).ToBase64String());
 		Program.Run("click UI_Window_Account_Login.BtnClicked_Skip");
 		ServerTests.StepUntil(() => Levels.levelLoaded && Levels.currentLevelID == "1446" && Avatar_Local.instance != null);
 	}
