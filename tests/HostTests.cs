@@ -21,6 +21,13 @@ public class HostTests
 		Program.Run("click UIWindow[UI_Map].Close true");
 		Assert.False(map.gameObject.activeSelf);
 
+		// Items of one kind, all "(Clone)", are told apart by the text of their labels.
+		WindowManager.OpenWindow("UI_Popup_WhatNext");
+		Program.Step(2);
+		Program.Run("click UI_Btn_WhatNext[Featured Dens].BtnClicked");
+		Assert.True(TestGame.IsOpen("UI_Popup_EpicDens"));
+		WindowManager.CloseWindow("UI_Popup_EpicDens");
+
 		WindowManager.OpenWindow("UI_Map");
 		Program.Step(2);
 		Program.Run("click UI_Btn_MapItem[Tutorial].BtnClicked_Travel");
