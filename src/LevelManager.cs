@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Loads the levels: a level is its def's bundle, brought in behind the loading screen, with the HUD
@@ -65,17 +66,40 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 			NetworkManager.SetServerMode(ServerMode.FakeServer);
 			NetworkManager.Connect();
 		}
-		RoomXtHandler.RequestJoinRoom(def);
+		// A den is its owner's room, joined through the den handler: the one the player was last in
+		// (back from a game played there), else the player's own.
+		if (def.levelType == ELevelType.DEN && !NetworkManager.IsFakeServerMode)
+		{
+			DenXtHandler.RequestJoinDen("den" + (DenUserName ?? UserInfo.Me.UserName), RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+		}
+		else
+		{
+			RoomXtHandler.RequestJoinRoom(def);
+		}
 		while (IsLoading)
 		{
 			yield return null;
 		}
 	}
 
+	/// <summary>
+	/// Builds the joined room's level. A den's owner, named after "den" in the room's name, is kept
+	/// as DenUserName until a level that is neither a den nor a mini-game is joined.
+	/// </summary>
 	private void OnJoinRoom(IMessage inMsg)
 	{
 		string defID = (string)((DictionaryMessage)inMsg)["defID"];
-		GCR.instance.StartCoroutine(BuildLevel(ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(defID, true)));
+		LevelDef def = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID(defID, true);
+		string roomName = ((RoomInfo)((DictionaryMessage)inMsg)["room"]).name;
+		if (def.levelType == ELevelType.DEN && roomName.StartsWith("den"))
+		{
+			DenUserName = roomName.Substring(3);
+		}
+		else if (def.levelType != ELevelType.MINIGAME)
+		{
+			DenUserName = null;
+		}
+		GCR.instance.StartCoroutine(BuildLevel(def));
 	}
 
 	/// <summary>
@@ -102,11 +126,13 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 		{
 			FadeToLoadScreen(null);
 		}
-		if (_level != null)
+		// The level that is left goes with what was made in it (a den's items): the scene's root
+		// objects, as a scene load keeps only what is kept across loads.
+		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
 		{
-			Destroy(_level);
-			_level = null;
+			Destroy(root);
 		}
+		_level = null;
 
 		GameObject prefab = null;
 		yield return GCR.instance.StartCoroutine(SingletonManagerBase<BundleManager>.instance.LoadBundledAssetAtPath<GameObject>(def.fullBundleID, loaded => prefab = loaded));

@@ -76,7 +76,8 @@ public partial class UI_BuddyCard : UIWindow
 	}
 
 	/// <summary>
-	/// Joins the room the player is in, once the server has said which.
+	/// Joins the room the player is in, once the server has said which: a den (a room name that
+	/// starts with "den") through the den handler, as RoomXtHandler does.
 	/// </summary>
 	public void BtnClicked_JoinRoom()
 	{
@@ -84,7 +85,14 @@ public partial class UI_BuddyCard : UIWindow
 		{
 			return;
 		}
-		RoomXtHandler.RequestJoinBuddyRoom(_roomName);
+		if (_roomName.StartsWith("den"))
+		{
+			DenXtHandler.RequestJoinDen(_roomName, -1, false, true);
+		}
+		else
+		{
+			RoomXtHandler.RequestJoinBuddyRoom(_roomName);
+		}
 		Close();
 	}
 

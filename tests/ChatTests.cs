@@ -101,8 +101,8 @@ public class ChatTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void PlayerHudHidesItsEmote()
 	{
-		// Nothing makes the player HUD: here one is made, and its emote goes once its time is up.
-		TestGame.Start(1);
+		// Nothing makes the player HUD: here one is made in the login level, and its emote goes once its time is up.
+		TestGame.Start();
 		UI_PlayerHUD hud = ((GameObject)Object.Instantiate(Resources.Load<GameObject>("UI_PlayerHUD"))).GetComponent<UI_PlayerHUD>();
 		hud.m_emoteTime = 0.1f;
 		hud.m_emoteTweenOut = hud.gameObject.AddComponent<TweenScale>();

@@ -56,7 +56,7 @@ public class DenTests : IClassFixture<ServerFixture>
 		// A den that nobody owns is refused, and the player stays.
 		DenXtHandler.RequestJoinDen("dennobody", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
 		ServerTests.StepUntil(() => WindowManager.GetWindow("UI_Popup_OK") != null && WindowManager.GetWindow("UI_Popup_OK").IsOpen);
-		Assert.Equal("DJE", ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
+		Assert.Equal("DJE: There is no such den.", ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
 		Assert.Equal("35000", World.Levels.currentLevelID);
 	}
 
@@ -153,5 +153,97 @@ public class DenTests : IClassFixture<ServerFixture>
 		Program.Step(1);
 		Assert.False(first.highlight.activeSelf);
 		Assert.Same(second, UI_DenMusic.instance.CurrentItemSelected);
+	}
+}
+
+/// <summary>Into dens from every way in, on a server stand-in of their own: the den map, a den's game, a buddy's card; a drag.</summary>
+public class DenVisitTests : IClassFixture<ServerFixture>
+{
+	static void InDen(string inOwner)
+	{
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "35000" && DenManager.instance.loaded && World.Levels.DenUserName == inOwner);
+		Assert.Equal(inOwner, World.Levels.DenUserName);
+	}
+
+	/// <summary>The customize window's lines: its den items listed (a few frames after the den is in), then inLines, then closed.</summary>
+	static void Customize(params string[] inLines)
+	{
+		ServerTests.StepUntil(() => UI_DenCustomize.instance != null && UI_DenCustomize.instance.cat.tableFurniture.transform.childCount > 0);
+		Program.Run("click UI_HUD.BtnClicked_DenCustomize");
+		Program.Run("click UI_DenCustomize.BtnClicked_Mode_Customize");
+		foreach (string line in inLines) Program.Run(line);
+		Program.Run("click UI_DenCustomize.BtnClicked_Mode_CustomizeClose");
+	}
+
+	[Fact]
+	public void TheDenMapTakesThePlayerToHerDenAndHerDensGameBackThere()
+	{
+		World.LogIn("alice");
+		Program.Run("click UI_HUD.BtnClicked_DenMap");
+		Program.Run("click UI_Btn_MapItem[Den].BtnClicked_Travel");
+		InDen("alice");
+		Customize("click UI_DenItem[Claw Machine].BtnClicked_Select");
+
+		Program.Run("click UI_MiniGame.BtnClicked_MiniGame");
+		Program.Run("click UI_MiniGameSplash.BtnClicked_Play");
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "29501");
+		Program.Run("click ClawGameManager.MenuNo");
+		InDen("alice");
+
+		// The den's game button goes with the den: the world has its own six.
+		World.Levels.TeleportToLevel("1446");
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1446");
+		Assert.Null(World.Levels.DenUserName);
+		Assert.Equal(6, Object.FindObjectsOfType<UI_MiniGame>().Length);
+	}
+
+	[Fact]
+	public void ABuddysCardJoinsHerDenOnlyWhileItIsUnlocked()
+	{
+		using RawPlayer alice = new RawPlayer("alice");
+		alice.Send("dj", "denalice", "-1", "0", "0");
+		alice.Send("dl", "1", "0");
+		alice.ReadUntil("%xt%dl%");
+		World.LogIn("bob");
+		UI_BuddyCard card = (UI_BuddyCard)WindowManager.OpenWindow("UI_Window_BuddyCard");
+		card.SetBuddyInfo("alice");
+		ServerTests.StepUntil(() => !card.IsOnMyServer || Program.Screen().Contains("labelUserName: alice"));
+		Program.Step(30);
+		Program.Run("click UI_BuddyCard.BtnClicked_JoinRoom");
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_OK"));
+		Assert.Equal("DJE: This den is locked.", ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
+		Assert.Equal("1446", World.Levels.currentLevelID);
+
+		alice.Send("dl", "0", "0");
+		alice.ReadUntil("%xt%dl%");
+		card = (UI_BuddyCard)WindowManager.OpenWindow("UI_Window_BuddyCard");
+		card.SetBuddyInfo("alice");
+		Program.Step(30);
+		Program.Run("click UI_BuddyCard.BtnClicked_JoinRoom");
+		InDen("alice");
+		Assert.Contains("%bob%", alice.ReadUntil("%xt%ac%"));
+	}
+
+	[Fact]
+	public void AHeldFingerDragsAnItemOverTheFloorAndItStaysThere()
+	{
+		World.LogIn("alice");
+		DenXtHandler.RequestJoinDen("denalice", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+		InDen("alice");
+		Customize("click UI_DenItem[Cozy Chair].BtnClicked_Select", "wait 30", "hold Chair/ on Floor", "move 600 250", "wait 5", "release");
+		DenItem chair = DenItemManager.instance.denItems.Single(item => item.denAccessoryInfo.def.defID == "35011");
+		Vector3 first = chair.transform.position;
+		Customize("touch Chair/", "hold Chair/ on Floor", "move 800 200", "wait 5", "release");
+		Vector3 second = chair.transform.position;
+		Assert.Equal(0f, second.y, 2);
+		Assert.True((second - first).magnitude > 1f, first + " to " + second);
+
+		World.Levels.TeleportToLevel("1446");
+		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1446");
+		DenXtHandler.RequestJoinDen("denalice", RoomXtHandler.RT_PARAM_GET_SHARD_FROM_DEN, false, false);
+		InDen("alice");
+		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count == 1 && DenItemManager.instance.denItems[0].touchable != null);
+		Assert.Equal(second.x, DenItemManager.instance.denItems[0].transform.position.x, 1);
+		Assert.Equal(second.z, DenItemManager.instance.denItems[0].transform.position.z, 1);
 	}
 }

@@ -1150,7 +1150,8 @@ public class GameServer
 	/// <summary>
 	/// "dj": joins the den of the user named after "den": the room "den" + owner, of the level of
 	/// the owner's active den, shown under the owner's name; then the items placed in it ("ds").
-	/// No such user or den: "rj" refused with "DJE".
+	/// No such user or den, or a den locked ("dl") to all but its owner: "rj" refused with "DJE"
+	/// and the reason.
 	/// </summary>
 	private void JoinDen(Session inSession, string inDenName)
 	{
@@ -1159,7 +1160,13 @@ public class GameServer
 		string levelDefID = null;
 		if (owner == null || !owner.denRooms.TryGetValue(owner.activeDenRoomInvId, out denDefID) || !_accounts.dens.TryGetValue(denDefID, out levelDefID))
 		{
-			Send(inSession, "rj", "0", "DJE");
+			Send(inSession, "rj", "0", "DJE: There is no such den.");
+			return;
+		}
+		if (owner.denPrivate && owner != inSession.user)
+		{
+			Log(inSession.user.name + " refused: " + owner.name + "'s den is locked");
+			Send(inSession, "rj", "0", "DJE: This den is locked.");
 			return;
 		}
 		if (EnterRoom(inSession, "den" + owner.name, owner.name, levelDefID))

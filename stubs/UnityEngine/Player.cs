@@ -83,7 +83,7 @@ namespace UnityEngine
 			_destroys.Clear();
 			Time.Reset();
 			Input.ResetInputAxes();
-			Physics.touched = null;
+			Physics.touched.Clear();
 		}
 
 		static List<MonoBehaviour> Behaviours()
