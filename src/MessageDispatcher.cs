@@ -87,6 +87,12 @@ public static class MessageDispatcher
 		{
 			foreach (MessageHandler handler in handlers.ToArray())
 			{
+				// A listener of a destroyed object (a manager that a core reset tore down) is dropped.
+				if (handler.Target is UnityEngine.Object && (UnityEngine.Object)handler.Target == null)
+				{
+					handlers.Remove(handler);
+					continue;
+				}
 				handler(inMessage);
 			}
 		}

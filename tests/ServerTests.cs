@@ -78,6 +78,30 @@ public class ServerTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void ASecondLoginInOneRunShowsItsLoginPopupsOnce()
+	{
+		TestGame.Start();
+		TestGame.EnterLogIn("bob", "bob123");
+		StepUntil(() => TestGame.IsOpen("UI_Window_WebView"));
+		WindowManager.OpenWindow("UI_Settings");
+		Program.Run("click UI_Settings.BtnClicked_LogOut");
+		Program.Run("click UIPopup.BtnClicked_Yes");
+		StepUntil(() => TestGame.IsOpen("UI_Window_Account_Login"));
+		Program.Run("click UI_Window_Account_Login.BtnClicked_NotMe");
+		Program.Run("click UI_Window_Account_Login.AddAccountSelected");
+		Program.Run("click UI_Window_Account_Login.BtnClicked_FirstPlay_LogIn");
+		TestGame.EnterLogIn("gifty", "gifty123");
+		foreach (string gift in new[] { "50 Gems", "Cozy Chair" })
+		{
+			StepUntil(() => Program.Screen().Contains("labelItemName: " + gift));
+			Assert.Contains("labelItemName: " + gift, Program.Screen());
+			Program.Run("click UI_Popup_Gift.BtnClicked_OK");
+		}
+		StepUntil(() => TestGame.IsOpen("UI_Popup_RatePlayWild"));
+		Assert.False(TestGame.IsOpen("UI_Popup_Gift"));
+	}
+
+	[Fact]
 	public void TheLoginWindowRefusesAnEmptyNameAndShowsTheServersRefusals()
 	{
 		TestGame.Start();
