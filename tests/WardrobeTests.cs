@@ -174,21 +174,17 @@ public class IAPTests : IClassFixture<ServerFixture>
 	const string Product = "com.example.game.gems.gems1000";
 
 	[Fact]
-	public void CompletedPurchaseIsVerifiedAndCredited()
+	public void AReceiptSentAgainAtLoginIsRefused()
 	{
-		// A purchase of an earlier session that the server never answered is sent again at login.
+		// A purchase of an earlier session that the server never answered is sent again at login;
+		// the server refuses every receipt, and the game forgets it.
 		TestGame.Start();
 		PlayerPrefsX.SetStringArray("alice", new[] { Product, "0", "USD" });
-		PlayerPrefs.SetString("alicereceipt", "earlier-receipt");
+		PlayerPrefs.SetString("alicereceipt", "forged-receipt");
 		Wardrobe.LogIn("alice", true);
 		ServerTests.StepUntil(() => !PlayerPrefs.HasKey("alice"));
-		int gems = UserInfo.Me.Gems;
-		Assert.Equal(1500, gems);
-		Assert.Contains("27747", UserInfo.Me.PurchasedIAPDefIds);
-
-		Unibiller.TestCompletePurchase(Unibiller.GetPurchasableItemById(Product), "receipt-2");
-		ServerTests.StepUntil(() => UserInfo.Me.Gems > gems);
-		Assert.Equal(gems + 1000, UserInfo.Me.Gems);
+		Assert.Equal(500, UserInfo.Me.Gems);
+		Assert.DoesNotContain("27747", UserInfo.Me.PurchasedIAPDefIds);
 		Assert.False(PlayerPrefs.HasKey("alicereceipt"));
 	}
 

@@ -1515,29 +1515,12 @@ public class GameServer
 	}
 
 	/// <summary>
-	/// "yiv": product, price, currency, receipt, restore flag. A receipt for a product of the
-	/// IAP chart grants the gems and sapphires of its bundle packs: [1, product, IAP def, gems,
-	/// sapphires]; anything else gets [0, product, ""].
+	/// "yiv": product, price, currency, receipt, restore flag. No store checks a receipt here, so
+	/// every receipt is refused, as the billing stand-in answers unpaid: [0, product, ""].
 	/// </summary>
 	private void VerifyReceipt(Session inSession, string[] inParams)
 	{
-		User user = inSession.user;
-		foreach (Dictionary<string, string> iap in Charts.Rows("IAPChart").Values)
-		{
-			if (iap["ProductID"] == inParams[0] && inParams[3].Length > 0)
-			{
-				foreach (string pack in iap["BundlePackRefArray"].Split('&'))
-				{
-					Dictionary<string, string> row = Charts.Row("BundlePackChart", pack);
-					user.gems += row != null ? Charts.Int(row, "Gems") : 0;
-					user.sapphires += row != null ? Charts.Int(row, "Sapphires") : 0;
-				}
-				Log(user.name + " bought " + inParams[0] + ": gems now " + user.gems + ", sapphires " + user.sapphires);
-				Send(inSession, "yiv", "1", inParams[0], iap["DefID"], user.gems.ToString(), user.sapphires.ToString());
-				return;
-			}
-		}
-		Log(user.name + " sent no valid receipt for " + inParams[0]);
+		Log(inSession.user.name + " sent a receipt for " + inParams[0] + ": refused");
 		Send(inSession, "yiv", "0", inParams[0], string.Empty);
 	}
 

@@ -1,6 +1,5 @@
 // Stands in for the game server's store data: the content charts (content/Dev/charts, found above
-// the program) that the prices, recycle values and in-app purchase packs are read from, as the
-// client reads them.
+// the program) that the prices and recycle values are read from, as the client reads them.
 using System;
 using System.Collections.Generic;
 using System.IO;
