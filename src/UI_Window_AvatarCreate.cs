@@ -142,6 +142,12 @@ public partial class UI_Window_AvatarCreate : UIWindow
 		{
 			return;
 		}
+		// An avatar the player cannot afford gets the store's popup of the gems it needs.
+		if (selectionMode.mode == SelectionMode.Mode.Purchase && !UserInfo.Me.CanAfford(_avatarDefs[_avatarIndex]))
+		{
+			StoreManager.PurchaseItem(_avatarDefs[_avatarIndex]);
+			return;
+		}
 		TweenLogInOut(false);
 		UI_Window_CreateAName nameWindow = WindowManager.OpenWindow("UI_Window_CreateAName") as UI_Window_CreateAName;
 		if (nameWindow != null)
@@ -200,7 +206,8 @@ public partial class UI_Window_AvatarCreate : UIWindow
 
 	/// <summary>
 	/// The server's answer to the buy ("ab"): the picker goes, back to the avatar switch window when
-	/// it came from there, which lists the new avatar; a refused buy is told.
+	/// it came from there, which lists the new avatar; a bought one is paid from the gems, a refused
+	/// one is told.
 	/// </summary>
 	private void OnAvatarBought(IMessage inMsg)
 	{
@@ -208,6 +215,11 @@ public partial class UI_Window_AvatarCreate : UIWindow
 		if (!(bool)((DictionaryMessage)inMsg)["success"])
 		{
 			WindowManager.QueuePopupOK(LocalizationChartData.GetString("17093"), string.Empty);
+		}
+		else
+		{
+			// The answer carries no balance: the avatar cost its def's price.
+			MessageDispatcher.SendDictionaryMessage("Network.cu", "currencyBalance", UserInfo.Me.Gems - _avatarDefs[_avatarIndex].storeCost, "currencyType", CurrencyType.Gems);
 		}
 		BtnClicked_Back();
 	}

@@ -56,21 +56,43 @@ public class AvatarTests : IClassFixture<ServerFixture>
 
 		Assert.False(World.Answer("Network.aa", () => AvatarXtHandler.RequestAvatarAdd("1001", "31", "32", "33")));
 		Assert.Equal(2, Me.AvatarList.Count);
+
+		// The Puppy costs 300 of his 200 gems: the picker shows the need-gems popup, the server refuses.
+		Program.Run("click UI_HUD.BtnClicked_AvatarSwitch");
+		Program.Run("click UI_Window_AvatarSwitch.BtnClicked_AddAvatar");
+		ServerTests.StepUntil(() => World.IsOpen("UI_Window_AvatarCreate"));
+		Program.Run("click UI_Window_AvatarCreate.BtnClicked_Choose");
+		Assert.NotNull(World.Popup("UI_Popup_NeedGems"));
+		Assert.False(World.Answer("Network.aa", () => AvatarXtHandler.RequestAvatarAdd("35401", "31", "32", "33")));
+		Assert.Equal(200, UserInfo.Me.Gems);
 	}
 }
 
-/// <summary>J11: recycling an avatar, on a server of its own, as it takes one of alice's.</summary>
+/// <summary>J11: buying and recycling an avatar at its chart prices, on a server of its own, as it changes alice's.</summary>
 public class AvatarRecycleTests : IClassFixture<ServerFixture>
 {
-	[Fact]
-	public void AkRemoves()
-	{
-		// Alice recycles Brave Wolf, not the avatar she is using.
-		World.LogIn("alice");
-		Assert.True(World.Answer("Network.ak", () => AvatarXtHandler.RequestAvatarRecycle(2)));
-		Assert.Null(UserInfo.Me.User.GetAvatarByInvId(2));
+	static UserInfo Me { get { return UserInfo.Me.User; } }
 
-		Assert.False(World.Answer("Network.ak", () => AvatarXtHandler.RequestAvatarRecycle(UserInfo.Me.User.CurrentAvInfo.invId)));
-		Assert.Single(UserInfo.Me.User.AvatarList);
+	[Fact]
+	public void AnAvatarIsBoughtAndRecycledAtItsChartPrices()
+	{
+		// Alice buys the Puppy the purchase list offers (StoreCost 300 of her 500 gems), then
+		// recycles it for its StoreRecycleValue (75); not the avatar she is using.
+		World.LogIn("alice");
+		Program.Run("click UI_HUD.BtnClicked_AvatarSwitch");
+		Program.Run("click UI_Window_AvatarSwitch.BtnClicked_AddAvatar");
+		ServerTests.StepUntil(() => World.IsOpen("UI_Window_AvatarCreate"));
+		Assert.Contains("labelAvatarName: Puppy", Program.Screen());
+		Program.Run("click UI_Window_AvatarCreate.BtnClicked_Choose");
+		ServerTests.StepUntil(() => World.IsOpen("UI_Window_CreateAName"));
+		Program.Run("click UI_Window_CreateAName.BtnClicked_OK");
+		ServerTests.StepUntil(() => Me.AvatarList.Count == 3);
+		Assert.Equal(200, UserInfo.Me.Gems);
+
+		int puppy = Me.AvatarList.Single(avatar => avatar.defID == "35401").invId;
+		Assert.True(World.Answer("Network.ak", () => AvatarXtHandler.RequestAvatarRecycle(puppy)));
+		Assert.Equal(275, UserInfo.Me.Gems);
+		Assert.False(World.Answer("Network.ak", () => AvatarXtHandler.RequestAvatarRecycle(Me.CurrentAvInfo.invId)));
+		Assert.Equal(2, Me.AvatarList.Count);
 	}
 }

@@ -37,15 +37,6 @@ public class Avatar
 }
 
 /// <summary>
-/// What an avatar on sale costs, and the gems its recycling gives back.
-/// </summary>
-public class AvatarPrice
-{
-	public int cost;
-	public int recycleValue;
-}
-
-/// <summary>
 /// An item a user owns: its inventory id, def and four colour ids; a den item also keeps whether it
 /// is placed in the den and where (the packed x, y, z and rotation the client sends), a clothing
 /// item the inventory ids of the avatars that wear it on land and in the ocean.
@@ -63,8 +54,7 @@ public class Item
 
 /// <summary>
 /// A gift waiting for a user: its id, the inventory type of what it gives (as the client numbers
-/// it), the def and colours of an item or the amount of gems, where it came from, and the gems that
-/// declining it gives.
+/// it), the def and colours of an item or the amount of gems, and where it came from.
 /// </summary>
 public class Gift
 {
@@ -74,7 +64,6 @@ public class Gift
 	public string[] colors = { "0", "0", "0", "0" };
 	public int amount;
 	public int fromType;
-	public int recycleValue;
 }
 
 /// <summary>
@@ -208,16 +197,6 @@ public class Accounts
 	/// listed takes any value.
 	/// </summary>
 	public readonly Dictionary<string, int> userVarTypes = new Dictionary<string, int>();
-	/// <summary>
-	/// The default look of each avatar def, by def id: a new avatar's look, and what an avatar of
-	/// the data file leaves out.
-	/// </summary>
-	public readonly Dictionary<string, Avatar> avatarDefs = new Dictionary<string, Avatar>();
-	/// <summary>
-	/// The avatars on sale, the defs of avatarDefs: their store cost and recycle value in gems
-	/// ("cost", "recycleValue"; 0 when left out).
-	/// </summary>
-	public readonly Dictionary<string, AvatarPrice> avatarPrices = new Dictionary<string, AvatarPrice>();
 
 	private readonly Dictionary<string, User> _usersByName = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
 	private readonly Dictionary<string, Code> _codes = new Dictionary<string, Code>(StringComparer.OrdinalIgnoreCase);
@@ -246,14 +225,6 @@ public class Accounts
 		foreach (string key in Keys(data, "userVarTypes"))
 		{
 			accounts.userVarTypes[key] = (int)data["userVarTypes"][key];
-		}
-		foreach (string key in Keys(data, "avatarDefs"))
-		{
-			accounts.avatarDefs[key] = ReadAvatar(data["avatarDefs"][key], new Avatar() { defID = key });
-			AvatarPrice price = new AvatarPrice();
-			price.cost = ReadInt(data["avatarDefs"][key], "cost", 0);
-			price.recycleValue = ReadInt(data["avatarDefs"][key], "recycleValue", 0);
-			accounts.avatarPrices[key] = price;
 		}
 		foreach (JsonData entry in Items(data, "users"))
 		{
@@ -321,7 +292,6 @@ public class Accounts
 			gift.colors = ReadColors(entry, gift.colors);
 			gift.amount = ReadInt(entry, "amount", 0);
 			gift.fromType = ReadInt(entry, "fromType", 0);
-			gift.recycleValue = ReadInt(entry, "recycleValue", 0);
 			user.gifts.Add(gift);
 		}
 		user.tradeSuspended = ReadBool(inEntry, "tradeSuspended", false);
@@ -382,12 +352,28 @@ public class Accounts
 	}
 
 	/// <summary>
-	/// A new avatar of the def, in the def's default look (an unknown def: an empty look).
+	/// A new avatar of the def, in the def's default look of the avatar chart: its four default
+	/// colours, pattern, eyes and eyelashes (an unknown def: an empty look).
 	/// </summary>
-	private Avatar DefaultAvatar(string inDefID)
+	private static Avatar DefaultAvatar(string inDefID)
 	{
-		Avatar look;
-		return avatarDefs.TryGetValue(inDefID, out look) ? ReadAvatar(JsonMapper.ToObject("{}"), look) : new Avatar() { defID = inDefID };
+		Avatar avatar = new Avatar() { defID = inDefID };
+		Dictionary<string, string> row = Charts.Row("AvatarChart", inDefID);
+		if (row != null)
+		{
+			string[] colors = row["DefaultColor"].Split('&');
+			if (colors.Length == 4)
+			{
+				avatar.colorBody1 = colors[0];
+				avatar.colorBody2 = colors[1];
+				avatar.colorPattern = colors[2];
+				avatar.colorEye = colors[3];
+			}
+			avatar.pattern = row["DefaultPatternRef"];
+			avatar.eye = row["DefaultEyeRef"];
+			avatar.eyelashes = Charts.Int(row, "DefaultEyeLashes") == 1;
+		}
+		return avatar;
 	}
 
 	private static IEnumerable<string> Keys(JsonData inData, string inKey)

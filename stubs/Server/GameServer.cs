@@ -1251,7 +1251,7 @@ public class GameServer
 	}
 
 	/// <summary>
-	/// "gr": the gift id and "1" to take it or "0" to decline it for its recycle value in gems.
+	/// "gr": the gift id and "1" to take it or "0" to decline it for its item's StoreRecycleValue.
 	/// Taken gems add to the balance, a taken item joins the inventory, which is sent again ("di"
 	/// or "ii"). The answer: success, the gift id and the gem balance; an unknown gift fails.
 	/// </summary>
@@ -1268,7 +1268,8 @@ public class GameServer
 		List<Item> items = gift.type == GIFT_DEN_ITEM ? user.denItems : gift.type == GIFT_AVATAR_ITEM ? user.avatarItems : null;
 		if (!inAccept)
 		{
-			user.gems += gift.recycleValue;
+			Dictionary<string, string> row = Charts.Row(gift.type == GIFT_DEN_ITEM ? "DenAccessoryChart" : "AvatarAccessoryChart", gift.defID);
+			user.gems += row != null ? Charts.Int(row, "StoreRecycleValue") : 0;
 		}
 		else if (gift.type == GIFT_CURRENCY)
 		{
@@ -1529,30 +1530,31 @@ public class GameServer
 	#region Avatars bought and recycled
 
 	/// <summary>
-	/// "ab" [name part 1, 2, 3, avatar def id]: the user buys an avatar of a def on sale that it
-	/// owns none of, with room for one more and the gems for it; the avatar has the def's default
-	/// look and is named as a guest's first one is. The answer: 1, its inventory id, def id and name; else 0.
+	/// "ab" [name part 1, 2, 3, avatar def id]: the user buys an avatar of an unlocked def of the
+	/// avatar chart that it owns none of, with room for one more and the gems for its StoreCost; the
+	/// avatar has the def's default look and is named as a guest's first one is. The answer: 1, its
+	/// inventory id, def id and name; else 0.
 	/// </summary>
 	private void BuyAvatar(Session inSession, string[] inParams)
 	{
 		User user = inSession.user;
 		string defID = inParams[3];
-		AvatarPrice price;
-		if (!_accounts.avatarPrices.TryGetValue(defID, out price) || user.avatars.Exists(owned => owned.defID == defID)
-			|| user.avatars.Count >= MAX_AVATARS || user.gems < price.cost)
+		Dictionary<string, string> row = Charts.Row("AvatarChart", defID);
+		if (row == null || Charts.Int(row, "IsUnlocked") == 0 || user.avatars.Exists(owned => owned.defID == defID)
+			|| user.avatars.Count >= MAX_AVATARS || user.gems < Charts.Int(row, "StoreCost"))
 		{
 			Send(inSession, "ab", "0");
 			return;
 		}
-		user.gems -= price.cost;
+		user.gems -= Charts.Int(row, "StoreCost");
 		Avatar avatar = _accounts.AddAvatar(user, defID, inParams[0], inParams[1], inParams[2]);
-		Log(user.name + " bought avatar " + avatar.invId + " (" + defID + ")");
+		Log(user.name + " bought avatar " + avatar.invId + " (" + defID + "), gems now " + user.gems);
 		Send(inSession, "ab", "1", avatar.invId.ToString(), defID, avatar.name);
 	}
 
 	/// <summary>
 	/// "ak" [inventory id]: the user recycles one of its avatars, not the current one, for the
-	/// def's recycle value. The answer: 1, the user's gems after it and the inventory id; else 0.
+	/// StoreRecycleValue of its def in the avatar chart. The answer: 1, the user's gems after it and the inventory id; else 0.
 	/// </summary>
 	private void RecycleAvatar(Session inSession, int inInvId)
 	{
@@ -1563,13 +1565,10 @@ public class GameServer
 			Send(inSession, "ak", "0");
 			return;
 		}
-		AvatarPrice price;
-		if (_accounts.avatarPrices.TryGetValue(avatar.defID, out price))
-		{
-			user.gems += price.recycleValue;
-		}
+		Dictionary<string, string> row = Charts.Row("AvatarChart", avatar.defID);
+		user.gems += row != null ? Charts.Int(row, "StoreRecycleValue") : 0;
 		user.avatars.Remove(avatar);
-		Log(user.name + " recycled avatar " + inInvId);
+		Log(user.name + " recycled avatar " + inInvId + ", gems now " + user.gems);
 		Send(inSession, "ak", "1", user.gems.ToString(), inInvId.ToString());
 	}
 
