@@ -20,7 +20,7 @@ public class AccountTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void GuestCreationLogsTheGuestIn()
+	public void GuestCreationLogsTheGuestInAndTheTutorialChestPaysItsGemsOnce()
 	{
 		TestGame.Start();
 		Program.Run("click UI_Window_Account_Login.BtnClicked_FirstPlay_StartNew");
@@ -39,6 +39,27 @@ public class AccountTests : IClassFixture<ServerFixture>
 		Assert.Equal(guest, UserInfo.Me.UserName);
 		Assert.Equal("1002", UserInfo.Me.User.CurrentAvInfo.defID);
 		Assert.Equal(UI_Window_CreateAName.instance.generatedName, UserInfo.Me.User.CurrentAvInfo.LocalizedName);
+
+		// The chest's 100 gems are the guest's as the tutorial ends; its chest opened again pays nothing.
+		OpenTheTutorialChest();
+		Assert.Equal(100, UserInfo.Me.Gems);
+		SingletonManagerBase<LevelManager>.instance.TeleportToLevel("18713");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "18713" && SingletonManagerBase<LevelManager>.instance.levelLoaded);
+		OpenTheTutorialChest();
+		Assert.Equal(100, UserInfo.Me.Gems);
+		TestGame.Start(inKeepSaves: true);
+		Program.Run("click UI_Window_Account_Login.BtnClicked_PlayNow");
+		ServerTests.StepUntil(ServerTests.InTheWorld);
+		Assert.Equal(100, UserInfo.Me.Gems);
+	}
+
+	static void OpenTheTutorialChest()
+	{
+		Program.Run("touch TutorialChest");
+		Program.Run("touch TutorialChest");
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_Gift"));
+		Program.Run("click UI_Popup_Gift.BtnClicked_OK");
+		ServerTests.StepUntil(ServerTests.InTheWorld);
 	}
 
 	[Fact]

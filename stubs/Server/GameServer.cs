@@ -43,6 +43,10 @@ public class GameServer
 	private const int GIFT_DEN_ITEM = 2;
 	private const int GIFT_CURRENCY = 4;
 
+	// The user var that marks the tutorial done, and the bundle pack of its chest's gems.
+	private const string TUTORIAL_DONE_VAR = "19813";
+	private const string TUTORIAL_CHEST_PACK = "17717";
+
 	/// <summary>
 	/// One client connection: its hash key, zone, logged-in user, room, and where its avatar stands.
 	/// </summary>
@@ -483,6 +487,12 @@ public class GameServer
 				int current;
 				user.userVars.TryGetValue(inParams[0], out current);
 				user.userVars[inParams[0]] = _accounts.ApplyUserVar(inParams[0], current, int.Parse(inParams[1]));
+				if (inParams[0] == TUTORIAL_DONE_VAR && current == 0 && user.userVars[inParams[0]] != 0)
+				{
+					// The tutorial's end pays its chest's gems, once.
+					user.gems += Charts.Int(Charts.Row("BundlePackChart", TUTORIAL_CHEST_PACK), "Gems");
+					Log(user.name + " ended the tutorial, gems now " + user.gems);
+				}
 				Send(inSession, "zs", inParams[0], user.userVars[inParams[0]].ToString());
 				break;
 			case "rf":
