@@ -104,6 +104,8 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 		}
 		if (_level != null)
 		{
+			// The level's windows go with it: a shop, its item popup.
+			WindowManager.CloseAll();
 			Destroy(_level);
 			_level = null;
 		}

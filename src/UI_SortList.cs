@@ -36,9 +36,9 @@ public class UI_SortList : ManagedBehaviour
     
     public void Setup(ESortType inSortType, bool isRecycle = false, List<PurchasedItemInfo> inInfos = null)
     {
-        // This runs only once until Reset clears _setup. Later calls with another sort type are
-        // ignored.
-        if (_setup == false)
+        // This runs once until Reset clears _setup, and again for another sort type (a shop or
+        // recycle window set up for another kind of item).
+        if (_setup == false || inSortType != _sortType)
         {
             ClearList();
 

@@ -166,13 +166,13 @@ public partial class WindowManager : SingletonManagerBase<WindowManager>
 
 	/// <summary>
 	/// Closes every open window but the HUD, which the level shows or hides (its callers go on to
-	/// use the HUD's loading sign).
+	/// use the HUD's loading sign), and the loading screen, which a level change closes itself.
 	/// </summary>
 	public static void CloseAll()
 	{
 		foreach (UIWindow window in new List<UIWindow>(instance._windows.Values))
 		{
-			if (window != null && window.name != "UI_HUD" && (window.IsOpen || window.IsOpening))
+			if (window != null && window.name != "UI_HUD" && window.name != "UI_Window_Loading" && (window.IsOpen || window.IsOpening))
 			{
 				window.Close();
 			}

@@ -32,14 +32,17 @@ public class AvatarTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void DisallowedRefused()
 	{
-		// The switch window lists a bunny and a wolf in the world; in the bunny party the wolf is refused.
+		// In the bunny party the switch window offers the bunny only, and a switch to the wolf is refused.
 		World.SkipAs("1001");
 		AvatarXtHandler.RequestAvatarAdd("1002", "1", "2", "3");
 		Program.Step(5);
-		Program.Run("click UI_HUD.BtnClicked_AvatarSwitch");
 		World.Levels.TeleportToLevel("1448");
 		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1448");
-		int switches = World.Count("Network.as", () => Program.Run("click UI_Btn_AvatarSelect[1|2|3].BtnClicked"));
+		Program.Run("click UI_HUD.BtnClicked_AvatarSwitch");
+		ServerTests.StepUntil(() => Program.Screen().Contains("labelName: Bunny"));
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(Program.Screen(), "UI_Btn_AvatarSelect"));
+		int switches = World.Count("Network.as", () => UI_Window_AvatarSwitch.instance.Switch(Me.GetAvatarByInvId(2)));
+		Program.Step(1);
 
 		Assert.Equal(0, switches);
 		Assert.Equal(LocalizationChartData.GetString("18824"), World.Popup()._message.text);

@@ -336,4 +336,34 @@ public class DenStoreTests : IClassFixture<ServerFixture>
 		Assert.Equal(gems - 40, UserInfo.Me.Gems);
 		Assert.Null(floor());
 	}
+
+	[Fact]
+	public void EachStoreAndEachRecycleKindShowsItsOwnTabsAndItems()
+	{
+		// The Jam Mart's shop and item popup are left open as alice goes on to the clothing store.
+		Wardrobe.LogIn("alice");
+		StepUntilInDen();
+		Program.Run("click UI_DenCustomize.BtnClicked_GoShopping");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "1455" && StoreManager.instance.storeManager2D != null && StoreManager.instance.storeManager2D.accessories.Count > 0);
+		Program.Run("click StoreManager2D.BtnClicked_Open");
+		Program.Run("click UI_ShopItem[Wood Floor].BtnClicked_Item");
+		Wardrobe.OpenWardrobe();
+		Program.Run("click UI_Window_AvatarClothing.BtnClicked_GoShopping");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "1445" && StoreManager.instance.storeManager2D != null && StoreManager.instance.storeManager2D.accessories.Count > 0);
+		Program.Run("click StoreManager2D.BtnClicked_Open");
+		Program.Step(1);
+		Assert.Equal(new[] { "All", "Backs", "Hats", "Necks" }, UI_Shop.instance.sortList.sortList);
+		Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(Program.Screen(), "UI_ShopItem").Count);
+		Assert.False(TestGame.IsOpen("UI_Popup_StoreItem"));
+
+		// The recycle window, for den items, then for clothes.
+		StepUntilInDen();
+		Program.Run("click UI_DenCustomize.BtnClicked_RecycleDenItem");
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_RecycleItem"));
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_CloseRecycle");
+		Wardrobe.OpenWardrobe();
+		Program.Run("click UI_Window_AvatarClothing.BtnClicked_RecycleItem");
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_RecycleItem"));
+		Assert.Equal(new[] { "All", "Hats", "Necks" }, UI_Window_RecycleItem.instance.sortList.sortList);
+	}
 }
