@@ -126,6 +126,11 @@ public partial class LevelManager : SingletonManagerBase<LevelManager>
 		{
 			FadeToLoadScreen(null);
 		}
+		if (_level != null)
+		{
+			// The level's windows go with it: a shop, its item popup.
+			WindowManager.CloseAll();
+		}
 		// The level that is left goes with what was made in it (a den's items): the scene's root
 		// objects, as a scene load keeps only what is kept across loads.
 		foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())

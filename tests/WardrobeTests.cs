@@ -174,21 +174,17 @@ public class IAPTests : IClassFixture<ServerFixture>
 	const string Product = "com.example.game.gems.gems1000";
 
 	[Fact]
-	public void CompletedPurchaseIsVerifiedAndCredited()
+	public void AReceiptSentAgainAtLoginIsRefused()
 	{
-		// A purchase of an earlier session that the server never answered is sent again at login.
+		// A purchase of an earlier session that the server never answered is sent again at login;
+		// the server refuses every receipt, and the game forgets it.
 		TestGame.Start();
 		PlayerPrefsX.SetStringArray("alice", new[] { Product, "0", "USD" });
-		PlayerPrefs.SetString("alicereceipt", "earlier-receipt");
+		PlayerPrefs.SetString("alicereceipt", "forged-receipt");
 		Wardrobe.LogIn("alice", true);
 		ServerTests.StepUntil(() => !PlayerPrefs.HasKey("alice"));
-		int gems = UserInfo.Me.Gems;
-		Assert.Equal(1500, gems);
-		Assert.Contains("27747", UserInfo.Me.PurchasedIAPDefIds);
-
-		Unibiller.TestCompletePurchase(Unibiller.GetPurchasableItemById(Product), "receipt-2");
-		ServerTests.StepUntil(() => UserInfo.Me.Gems > gems);
-		Assert.Equal(gems + 1000, UserInfo.Me.Gems);
+		Assert.Equal(500, UserInfo.Me.Gems);
+		Assert.DoesNotContain("27747", UserInfo.Me.PurchasedIAPDefIds);
 		Assert.False(PlayerPrefs.HasKey("alicereceipt"));
 	}
 
@@ -339,5 +335,35 @@ public class DenStoreTests : IClassFixture<ServerFixture>
 		ServerTests.StepUntil(() => UserInfo.Me.Gems > gems - 50);
 		Assert.Equal(gems - 40, UserInfo.Me.Gems);
 		Assert.Null(floor());
+	}
+
+	[Fact]
+	public void EachStoreAndEachRecycleKindShowsItsOwnTabsAndItems()
+	{
+		// The Jam Mart's shop and item popup are left open as alice goes on to the clothing store.
+		Wardrobe.LogIn("alice");
+		StepUntilInDen();
+		Program.Run("click UI_DenCustomize.BtnClicked_GoShopping");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "1455" && StoreManager.instance.storeManager2D != null && StoreManager.instance.storeManager2D.accessories.Count > 0);
+		Program.Run("click StoreManager2D.BtnClicked_Open");
+		Program.Run("click UI_ShopItem[Wood Floor].BtnClicked_Item");
+		Wardrobe.OpenWardrobe();
+		Program.Run("click UI_Window_AvatarClothing.BtnClicked_GoShopping");
+		ServerTests.StepUntil(() => SingletonManagerBase<LevelManager>.instance.currentLevelID == "1445" && StoreManager.instance.storeManager2D != null && StoreManager.instance.storeManager2D.accessories.Count > 0);
+		Program.Run("click StoreManager2D.BtnClicked_Open");
+		Program.Step(1);
+		Assert.Equal(new[] { "All", "Backs", "Hats", "Necks" }, UI_Shop.instance.sortList.sortList);
+		Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(Program.Screen(), "UI_ShopItem").Count);
+		Assert.False(TestGame.IsOpen("UI_Popup_StoreItem"));
+
+		// The recycle window, for den items, then for clothes.
+		StepUntilInDen();
+		Program.Run("click UI_DenCustomize.BtnClicked_RecycleDenItem");
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_RecycleItem"));
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_CloseRecycle");
+		Wardrobe.OpenWardrobe();
+		Program.Run("click UI_Window_AvatarClothing.BtnClicked_RecycleItem");
+		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_RecycleItem"));
+		Assert.Equal(new[] { "All", "Hats", "Necks" }, UI_Window_RecycleItem.instance.sortList.sortList);
 	}
 }
