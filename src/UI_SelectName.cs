@@ -146,6 +146,10 @@ public class UI_SelectName : ManagedBehaviour
 			UI_SelectNameLabel uilab = _spawnedStrings[i].GetComponent<UI_SelectNameLabel>();
 			uilab.UpdateLabel(inFemale);
 		}
+		if (_selected != null)
+		{
+			selectedName = _selected.Text;
+		}
 	}
 	
 	public void SelectRandomName()

@@ -86,6 +86,7 @@ public class UI_Window_CreateAName : FENSANOR.NGUI.UIWindow
     public void UpdateThirdBarrelLabelsWithGender(bool inFemale)
     {
         nameGenerator.nameSelector03.UpdateLabelsWithGender(inFemale);
+        UpdateName();
     }
 
     public void UpdateName()

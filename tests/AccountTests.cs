@@ -221,12 +221,12 @@ public class AccountRuleTests
 		UI_Window_CreateAName.NameGeneratorSelectors wheels = UI_Window_CreateAName.instance.nameGenerator;
 		Assert.Equal(new[] { "Brave", "Swift" }, wheels.nameSelector01._spawnedStrings.ConvertAll(label => label.name));
 
+		// The shown name follows a gender switch of the second wheel at once.
 		wheels.nameSelector01.SelectName("31001");
+		wheels.nameSelector03.SelectName("31022");
 		foreach (var (second, name) in new[] { ("31012", "Brave Moongirl"), ("31011", "Brave Starboy") })
 		{
 			wheels.nameSelector02.SelectName(second);
-			wheels.nameSelector03.SelectName("31021");
-			wheels.nameSelector03.SelectName("31022");
 			Assert.Equal(name, UI_Window_CreateAName.instance.labelGeneratedName.text);
 		}
 	}
