@@ -162,6 +162,11 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_Trade_Item[Founder Pin].BtnClicked_Item");
 		Assert.Equal(LocalizationChartData.GetString("26657"), PopupOK._message.text);
 		Assert.True(trade.tradeItems[1].assigned);
+
+		// An accessory stands in one slot only.
+		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[2]]");
+		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[3]]");
+		Assert.True(trade.tradeItems[2].assigned && !trade.tradeItems[3].assigned);
 	}
 }
 
