@@ -312,7 +312,8 @@ public class RealServerManager : SingletonManagerBase<RealServerManager>
 
 	/// <summary>
 	/// The login reply. In the account zone it is posted as "Network.OnSfsLogin"; in the game zone
-	/// a success hands the login params to NetworkManager, and a failure is posted as "OnLogin".
+	/// a success hands the login params to NetworkManager and fetches the mail card list (the inbox
+	/// shows the cards fetched then), and a failure is posted as "OnLogin".
 	/// </summary>
 	public void ProcessLoginEvent(JsonData inJsonData)
 	{
@@ -327,6 +328,7 @@ public class RealServerManager : SingletonManagerBase<RealServerManager>
 			IsLoggedIn = true;
 			UserID = (int)loginParams["dbUserId"];
 			NetworkManager.instance.OnLoginParamsReceived(loginParams);
+			JagXtHandler.RequestJagList();
 		}
 		else
 		{

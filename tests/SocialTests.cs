@@ -58,9 +58,13 @@ public class SocialTests : IClassFixture<ServerFixture>
 
 		bob.Send("es", "alice", "19001", "19101", "1", "0,1", "0", "-1");
 		ServerTests.StepUntil(() => JagManager.instance.JagList.Any(jag => jag.SenderUserName == "bob" && jag.Type == JagInfo.JagType.STANDARD));
+		int refills = 0;
+		MessageDispatcher.AddListener("OnJagList", message => refills++);
 		Program.Run("click UI_HUD.BtnClicked_Mail");
 		JagInfo card = JagManager.instance.JagList.Single(jag => jag.SenderUserName == "bob" && jag.Type == JagInfo.JagType.STANDARD);
 		ServerTests.StepUntil(() => card.IsRead);
+		// The list was fetched at login: the open inbox is not refilled while its rows' icons load.
+		Assert.Equal(0, refills);
 		Assert.Contains("  labelMessagePreview: " + card.MessageText + "\n  userNameLabel: bob\n  messageTextLabel: " + card.MessageText, Program.Screen());
 
 		Program.Run("click UI_Inbox.BtnClicked_DeleteMessage");
