@@ -4,7 +4,8 @@ using FENSANOR.NGUI;
 
 /// <summary>
 /// Writes a mail card (jag) to one player: a card picture and a stamp picked from the card and
-/// stamp lists, and a preset chat phrase as the message; sending goes out as "es" through
+/// stamp lists, and a preset chat phrase, picked on the window's UI_BubbleChat, as the message
+/// (each option is named after its image def id); sending goes out as "es" through
 /// JagXtHandler, which holds the per-session caps. The send animation popup closes the window on
 /// success; a refused send closes it at once.
 /// </summary>
@@ -46,6 +47,7 @@ public partial class UI_Window_Mail_Compose : UIWindow
 
 		Loading(false);
 		SetMessage(JagXtHandler.DEFAULT_BUBBLE_CHAT_ENTRY);
+		GetComponent<UI_BubbleChat>().SetCategory(0);
 
 		ClearOptions();
 		currentBackground = null;
@@ -74,6 +76,7 @@ public partial class UI_Window_Mail_Compose : UIWindow
 		MessageDispatcher.RemoveListener("Network.es", OnJagSent);
 
 		ClearOptions();
+		GetComponent<UI_BubbleChat>().ClearCategory();
 		textureBackground.mainTexture = null;
 		textureStamp.mainTexture = null;
 	}
@@ -92,6 +95,7 @@ public partial class UI_Window_Mail_Compose : UIWindow
 			UI_Btn_JagOption option = (UI_Btn_JagOption)SharedUtils.Instance(inPrefab);
 			option.transform.SetParent(inGrid.transform, false);
 			option.gameObject.layer = inGrid.gameObject.layer;
+			option.name = list.refs[i];
 			option.Setup(this, list.refs[i], i);
 			_options.Add(option);
 		}

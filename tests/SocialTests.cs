@@ -50,8 +50,13 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_Window_BuddySelect.BtnClicked_TabNearby");
 		Program.Run("click UI_BuddyRow.BtnClicked");
 		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_Mail_Compose"));
+		// The card, stamp and phrase picked are what bob gets.
+		Program.Run("click UI_Btn_ChatBubble[Games].BtnClicked");
+		Program.Run("click UI_Btn_ChatBubble[Let's play a game!].BtnClicked");
+		Program.Run("click UI_Btn_JagImage[19002].BtnClicked_JagImage");
+		Program.Run("click UI_Btn_JagStamp[19102].BtnClicked_JagStamp");
 		Program.Run("click UI_Window_Mail_Compose.BtnClicked_Send");
-		Assert.Contains("%alice%19001%19101%0%0,1%0%", bob.ReadUntil("%xt%ep%"));
+		Assert.Contains("%alice%19002%19102%0%1,0%0%", bob.ReadUntil("%xt%ep%"));
 		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_SendAnim"));
 		Assert.Equal(string.Format(LocalizationChartData.GetString("18669"), "bob"), ((UIPopup)WindowManager.GetWindow("UI_Popup_SendAnim"))._message.text);
 		Assert.False(TestGame.IsOpen("UI_Window_Mail_Compose"));
