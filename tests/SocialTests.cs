@@ -50,17 +50,26 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_Window_BuddySelect.BtnClicked_TabNearby");
 		Program.Run("click UI_BuddyRow.BtnClicked");
 		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Window_Mail_Compose"));
+		// The card, stamp and phrase picked are what bob gets.
+		Program.Run("click UI_Btn_ChatBubble[Games].BtnClicked");
+		Program.Run("click UI_Btn_ChatBubble[Let's play a game!].BtnClicked");
+		Program.Run("click UI_Btn_JagImage[19002].BtnClicked_JagImage");
+		Program.Run("click UI_Btn_JagStamp[19102].BtnClicked_JagStamp");
 		Program.Run("click UI_Window_Mail_Compose.BtnClicked_Send");
-		Assert.Contains("%alice%19001%19101%0%0,1%0%", bob.ReadUntil("%xt%ep%"));
+		Assert.Contains("%alice%19002%19102%0%1,0%0%", bob.ReadUntil("%xt%ep%"));
 		ServerTests.StepUntil(() => TestGame.IsOpen("UI_Popup_SendAnim"));
 		Assert.Equal(string.Format(LocalizationChartData.GetString("18669"), "bob"), ((UIPopup)WindowManager.GetWindow("UI_Popup_SendAnim"))._message.text);
 		Assert.False(TestGame.IsOpen("UI_Window_Mail_Compose"));
 
 		bob.Send("es", "alice", "19001", "19101", "1", "0,1", "0", "-1");
 		ServerTests.StepUntil(() => JagManager.instance.JagList.Any(jag => jag.SenderUserName == "bob" && jag.Type == JagInfo.JagType.STANDARD));
+		int refills = 0;
+		MessageDispatcher.AddListener("OnJagList", message => refills++);
 		Program.Run("click UI_HUD.BtnClicked_Mail");
 		JagInfo card = JagManager.instance.JagList.Single(jag => jag.SenderUserName == "bob" && jag.Type == JagInfo.JagType.STANDARD);
 		ServerTests.StepUntil(() => card.IsRead);
+		// The list was fetched at login: the open inbox is not refilled while its rows' icons load.
+		Assert.Equal(0, refills);
 		Assert.Contains("  labelMessagePreview: " + card.MessageText + "\n  userNameLabel: bob\n  messageTextLabel: " + card.MessageText, Program.Screen());
 
 		Program.Run("click UI_Inbox.BtnClicked_DeleteMessage");
@@ -162,6 +171,11 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("click UI_Trade_Item[Founder Pin].BtnClicked_Item");
 		Assert.Equal(LocalizationChartData.GetString("26657"), PopupOK._message.text);
 		Assert.True(trade.tradeItems[1].assigned);
+
+		// An accessory stands in one slot only.
+		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[2]]");
+		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[3]]");
+		Assert.True(trade.tradeItems[2].assigned && !trade.tradeItems[3].assigned);
 	}
 }
 
