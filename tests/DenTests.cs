@@ -221,6 +221,7 @@ public class DenVisitTests : IClassFixture<ServerFixture>
 		Program.Step(30);
 		Program.Run("click UI_BuddyCard.BtnClicked_JoinRoom");
 		InDen("alice");
+		Assert.Contains("labelRoomName: alice's Den", Program.Screen());
 		Assert.Contains("%bob%", alice.ReadUntil("%xt%ac%"));
 	}
 
