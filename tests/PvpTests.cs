@@ -71,21 +71,51 @@ public class PvpTests
 		Assert.Equal(new[] { "MiniGame 29516: game over, TIE", "GiveGems: 25, game=29516", "PostPVPManager: PVP 29516 against bob: won" }, log);
 	}
 
-	[Fact]
-	public void Scooped_OpponentDoneFirst_Loses27300()
+	/// <summary>Scooped offline, the test as its server: the match's seats (the host's first: id, avatar, name) and seed 1234, the race started.</summary>
+	static ScoopedGameManager ScoopedStarted(string inHostID, string inHostName, string inJoinerID, string inJoinerName)
 	{
 		TestGame.Start();
 		Program.Run("click UI_Window_Account_Login.BtnClicked_OfflineMode");
 		Program.Run("click UI_Window_OfflineMode.BtnClicked_Games");
 		// The match's players and seed come while the level loads.
 		Array.Find(UnityEngine.Object.FindObjectsOfType<UI_Btn_OfflineModeItem>(), item => item.name == "Scooped").BtnClicked();
-		Server("ms", "1", "29517", "1", "2", "1", "Offline", "1", "bob", "1234");
+		Server("ms", "1", "29517", inHostID, inJoinerID, "1", inHostName, "1", inJoinerName, "1234");
 		MiniGameTests.Until(() => MiniGameTests.In("29508"));
 		Program.Step(5);
 		Program.Run("click ScoopedUIManager.BtnClicked_CloseHowToPlay");
 		Server("mm", "1", "start");
 		Program.Step(60);
-		ScoopedGameManager game = ScoopedGameManager.instance;
+		return ScoopedGameManager.instance;
+	}
+
+	[Fact]
+	public void Scooped_KeyConeShown_CopyingItFirstWins27301()
+	{
+		List<ScoopedSelectionType>[] cones = Cones(ScoopedStarted("1", "Offline", "2", "bob"));
+		List<string> log = null;
+		List<string> sent = Sent("mm", () => log = Results(() =>
+		{
+			foreach (List<ScoopedSelectionType> cone in cones)
+			{
+				Assert.Contains("  keyCone: " + string.Join(", ", cone) + "\n", Program.Screen());
+				foreach (ScoopedSelectionType selection in cone)
+				{
+					Program.Run("touch " + selection);
+				}
+			}
+			Program.Step(90);
+		}));
+
+		Assert.Contains("29517,sc_done", sent);
+		Assert.Equal(new[] { "MiniGame 29517: game over, SUCCESS", "GiveGems: 30, game=29517" }, log);
+		Assert.Contains("infoTextFront: You win!", Program.Screen());
+		Assert.Contains("  player1.finishedCones[4]/cone: " + string.Join(", ", cones[4]) + "\n", Program.Screen());
+	}
+
+	[Fact]
+	public void Scooped_OpponentDoneFirst_Loses27300()
+	{
+		ScoopedGameManager game = ScoopedStarted("1", "Offline", "2", "bob");
 		List<ScoopedSelectionType>[] cones = Cones(game);
 
 		// A wrong first tap of a cone is not sent; the others are.
