@@ -115,7 +115,8 @@ public class PvpTests
 	[Fact]
 	public void Scooped_OpponentDoneFirst_Loses27300()
 	{
-		ScoopedGameManager game = ScoopedStarted("1", "Offline", "2", "bob");
+		// The player joined bob's match: the seats swap, and the player's id with them.
+		ScoopedGameManager game = ScoopedStarted("2", "bob", "1", "Offline");
 		List<ScoopedSelectionType>[] cones = Cones(game);
 
 		// A wrong first tap of a cone is not sent; the others are.

@@ -151,12 +151,16 @@ namespace MiniGames.Scooped
             
             // The message lists players in a server order; if the first id is not the local user,
             // the seats are swapped so player1 is always the opponent's seat slot and player2 the
-            // local one. _me and _opponent keep the objects they were given before the swap.
+            // local one. _me and _opponent keep the objects they were given before the swap; the
+            // ids go with the seats, so _me holds the local user's.
             if(player1.playerId != UserInfo.Me.User.sfsUserId)
             {
                 Player swap = player1;
                 player1 = player2;
                 player2 = swap;
+                int swapId = player1.playerId;
+                player1.playerId = player2.playerId;
+                player2.playerId = swapId;
                 meInfoIndex = 1;
                 oppInfoIndex = 0;
             }
