@@ -289,6 +289,25 @@ public class MiniGameServerTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void WorldSpotSortingJoinsAndItsGemsAreCredited()
+	{
+		TestGame.Start();
+		LogIn("alice");
+		int gems = UserInfo.Me.Gems;
+		Program.Run("click UI_MiniGame[Sorting].BtnClicked_MiniGame");
+		Program.Run("click UI_MiniGameSplash.BtnClicked_Play");
+		ServerTests.StepUntil(() => MiniGameTests.In("29509"));
+		Program.Step(5);
+		Program.Run("click SortingUIManager.BtnClicked_HowToPlayClose");
+		List<string> log = MiniGameTests.Logged("GiveGems", "wait 90", "contact ItemA BinA", "wait 90", "contact ItemA BinA", "wait 90", "contact ItemA BinA", "wait 90");
+		Assert.Equal(new[] { "GiveGems: 17, game=29518" }, log);
+
+		TestGame.Start();
+		LogIn("alice");
+		Assert.Equal(gems + 17, UserInfo.Me.Gems);
+	}
+
+	[Fact]
 	public void HorseRaceRunsSetupToResults()
 	{
 		TestGame.Start();
