@@ -235,7 +235,7 @@ public class MiniGameTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PhantomBlastReplayGhost>());
 		Assert.Contains("levelNameText: Graveyard", Program.Screen());
 
-		Program.Run("click PhantomBlastGameManager.OnLevelFinished");
+		Program.Run("contact playerBall Finish");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<PhantomBlastReplayGhost>());
 		Assert.Contains("levelNameText: Crypt", Program.Screen());
 	}
