@@ -175,9 +175,12 @@ public class MiniGameTests
 	public void CupColourCocoaEndsRound()
 	{
 		PlayOffline("Hot Cocoa", "29504");
-		List<string> log = Logged("", "click HCMCocoaSelector.Selected White", "click HCMCupSelector.Selected 1 0", "click HCMCupSelector.Selected 1 0", "click HCMCocoaSelector.Selected White");
+		List<string> log = Logged("", "click HCMCocoaSelector.Selected White", "click HCMCupSelector.Selected 1 0", "click HCMCupSelector.OnSwapColorClicked",
+			"click HCMCupSelector.OnSelectColorClicked", "click HCMCocoaSelector.Selected White",
+			"click HCMCupSelector.Selected 0 0", "click HCMCupSelector.OnSelectColorClicked", "click HCMCocoaSelector.Selected Brown");
 
-		Assert.Equal(new[] { "HCM: cup 1 colour 0 with White", "MiniGame 29513: game over, SUCCESS" }, log.FindAll(line => line.StartsWith("HCM") || line.StartsWith("MiniGame")));
+		Assert.Equal(new[] { "HCM: cup 1 colour 1 with White", "MiniGame 29513: game over, SUCCESS", "HCM: cup 0 colour 0 with Brown", "MiniGame 29513: game over, SUCCESS" },
+			log.FindAll(line => line.StartsWith("HCM") || line.StartsWith("MiniGame")));
 	}
 
 	[Fact]

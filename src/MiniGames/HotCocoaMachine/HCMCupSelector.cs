@@ -156,6 +156,7 @@ namespace MiniGames.HotCocoaMachine
 				}
 			}
 			
+			_selectedCupColorIndex = 0;
 			ChangeSelectMode(SelectMode.SelectCup);
 		}
 		

@@ -39,13 +39,15 @@ namespace MiniGames.HotCocoaMachine
 		}
 
 		/// <summary>
-		/// The last choice: the drink is made, which ends the round.
+		/// The last choice: the drink is made, which ends the round; the next drink starts from the
+		/// cup.
 		/// </summary>
 		public void CocoaSelected(HCMCocoaSelector.CocoaType inCocoaType)
 		{
 			_cocoaType = inCocoaType;
 			Dbg.Log("HCM: cup " + _cupIndex + " colour " + _cupColorIndex + " with " + _cocoaType);
 			GameOver(EWinCondition.SUCCESS);
+			StartGame();
 		}
 
 		public void BtnClicked_Close()
