@@ -190,11 +190,11 @@ public class DenVisitTests : IClassFixture<ServerFixture>
 		Program.Run("click ClawGameManager.MenuNo");
 		InDen("alice");
 
-		// The den's game button goes with the den: the world has its own six.
+		// The den's game button goes with the den: the world's are its own.
 		World.Levels.TeleportToLevel("1446");
 		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1446");
 		Assert.Null(World.Levels.DenUserName);
-		Assert.Equal(6, Object.FindObjectsOfType<UI_MiniGame>().Length);
+		Assert.All(Object.FindObjectsOfType<UI_MiniGame>(), button => Assert.Equal("World", button.transform.root.name));
 	}
 
 	[Fact]

@@ -175,9 +175,12 @@ public class MiniGameTests
 	public void CupColourCocoaEndsRound()
 	{
 		PlayOffline("Hot Cocoa", "29504");
-		List<string> log = Logged("", "click HCMCocoaSelector.Selected White", "click HCMCupSelector.Selected 1 0", "click HCMCupSelector.Selected 1 0", "click HCMCocoaSelector.Selected White");
+		List<string> log = Logged("", "click HCMCocoaSelector.Selected White", "click HCMCupSelector.Selected 1 0", "click HCMCupSelector.OnSwapColorClicked",
+			"click HCMCupSelector.OnSelectColorClicked", "click HCMCocoaSelector.Selected White",
+			"click HCMCupSelector.Selected 0 0", "click HCMCupSelector.OnSelectColorClicked", "click HCMCocoaSelector.Selected Brown");
 
-		Assert.Equal(new[] { "HCM: cup 1 colour 0 with White", "MiniGame 29513: game over, SUCCESS" }, log.FindAll(line => line.StartsWith("HCM") || line.StartsWith("MiniGame")));
+		Assert.Equal(new[] { "HCM: cup 1 colour 1 with White", "MiniGame 29513: game over, SUCCESS", "HCM: cup 0 colour 0 with Brown", "MiniGame 29513: game over, SUCCESS" },
+			log.FindAll(line => line.StartsWith("HCM") || line.StartsWith("MiniGame")));
 	}
 
 	[Fact]
@@ -235,7 +238,7 @@ public class MiniGameTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PhantomBlastReplayGhost>());
 		Assert.Contains("levelNameText: Graveyard", Program.Screen());
 
-		Program.Run("click PhantomBlastGameManager.OnLevelFinished");
+		Program.Run("contact playerBall Finish");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<PhantomBlastReplayGhost>());
 		Assert.Contains("levelNameText: Crypt", Program.Screen());
 	}
@@ -286,6 +289,25 @@ public class MiniGameServerTests : IClassFixture<ServerFixture>
 		TestGame.Start();
 		LogIn("bob");
 		Assert.Equal(gems + 12, UserInfo.Me.Gems);
+	}
+
+	[Fact]
+	public void WorldSpotSortingJoinsAndItsGemsAreCredited()
+	{
+		TestGame.Start();
+		LogIn("alice");
+		int gems = UserInfo.Me.Gems;
+		Program.Run("click UI_MiniGame[Sorting].BtnClicked_MiniGame");
+		Program.Run("click UI_MiniGameSplash.BtnClicked_Play");
+		ServerTests.StepUntil(() => MiniGameTests.In("29509"));
+		Program.Step(5);
+		Program.Run("click SortingUIManager.BtnClicked_HowToPlayClose");
+		List<string> log = MiniGameTests.Logged("GiveGems", "wait 90", "contact ItemA BinA", "wait 90", "contact ItemA BinA", "wait 90", "contact ItemA BinA", "wait 90");
+		Assert.Equal(new[] { "GiveGems: 17, game=29518" }, log);
+
+		TestGame.Start();
+		LogIn("alice");
+		Assert.Equal(gems + 17, UserInfo.Me.Gems);
 	}
 
 	[Fact]
