@@ -13,7 +13,7 @@ public class DenTests : IClassFixture<ServerFixture>
 		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "1446");
 	}
 
-	static void StepUntilInDen()
+	internal static void StepUntilInDen()
 	{
 		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "35000" && DenManager.instance.loaded);
 	}
@@ -161,7 +161,7 @@ public class DenVisitTests : IClassFixture<ServerFixture>
 {
 	static void InDen(string inOwner)
 	{
-		ServerTests.StepUntil(() => World.Levels.levelLoaded && World.Levels.currentLevelID == "35000" && DenManager.instance.loaded && World.Levels.DenUserName == inOwner);
+		DenTests.StepUntilInDen();
 		Assert.Equal(inOwner, World.Levels.DenUserName);
 	}
 
