@@ -161,7 +161,7 @@ public class ActorBase : ManagedBehaviour
 
 	public void SetLoadingSpiralActive(bool inBool)
 	{
-		if (this.usesLoadingSpiral)
+		if (this.usesLoadingSpiral && this.actorUILoadingSpiral != null)
 		{
 			this.actorUILoadingSpiral.SetLoadingSpiralActive(inBool);
 		}
@@ -454,6 +454,10 @@ public class ActorBase : ManagedBehaviour
 				audioManager.PlaySound(soundID, position, null, 0f, true, null, null, true);
 			}
 			this._slideKickOff = true;
+			if (this._currentSlideItem.disableCameraCollision)
+			{
+				PlayerCamera.instance.Mode = PlayerCameraMode.TargetLocalPlayer;
+			}
 			this._currentSlideItem = null;
 			this.DetachFromAnimatedTransform();
 			if (this == Avatar_Local.instance)
@@ -734,6 +738,18 @@ public class ActorBase : ManagedBehaviour
 		if (adef == null)
 		{
 			Dbg.LogError("Error: could not find AvatarDef for defID=" + this.info.defID);
+			if (inSwitch && this.fxSwitchPrefab != null)
+			{
+				yield return StartCoroutine(this.WaitForSwitchFX());
+			}
+			if (this.Mover != null)
+			{
+				this.Mover.State = ActorMoverState.MoveInWorld;
+			}
+			if (this.isLocal && inSwitch && inputBlockerWindow != null)
+			{
+				inputBlockerWindow.Close(true, false);
+			}
 			yield break;
 		}
 		ActorCheck_Log();
