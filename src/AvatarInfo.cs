@@ -280,7 +280,7 @@ public class AvatarInfo : ActorInfo
 			wtr.Write(int.Parse(accessories[i].color3DefID));	// Int32
 			wtr.Write(int.Parse(accessories[i].color4DefID));	// Int32
 		}
-		return Convert.ToBase64String(ms.GetBuffer());
+		return Convert.ToBase64String(ms.ToArray());
 	}
 	
 	
