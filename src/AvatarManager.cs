@@ -192,6 +192,8 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
 
     private int _creatingAvatarCount = 0;
 
+    private int _clearGeneration = 0;
+
     private class AvatarCreateQueueItem {
         public Avatar_Network avatarObject;
 
@@ -222,6 +224,7 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
 
     IEnumerator OnAvatarCreateRoutine(ActorInfo inInfo, Vector3 inPos, Quaternion inRot, string inActionDefID) {
         _creatingAvatarCount++;
+        int generation = _clearGeneration;
 
         //create users who enter within a delay so they don't all enter at once.
         yield return new WaitForSeconds(UnityEngine.Random.value * 2);
@@ -240,6 +243,9 @@ public class AvatarManager : SingletonManagerBase<AvatarManager> {
 
         // The count goes up before the random delay and down only after creation finishes, so
         // overlapping creates keep the remove queue waiting until the last one completes.
+        if (generation != _clearGeneration) {
+            yield break;
+        }
         _creatingAvatarCount--;
         if (_creatingAvatarCount == 0) {
             ProcessRemoveQueue();
@@ -384,7 +390,7 @@ void ProcessRemoveQueue() {
                     // Ids of -1 are not tracked, so such avatars cannot be reached by the id-based
                     // message handlers below. A duplicate id overwrites the earlier entry and logs
                     // an error instead of throwing.
-                    if (inAvInfo.userInfo != null && inAvInfo.userInfo.sfsUserId != -1) {
+                    if (newAvatar != null && inAvInfo.userInfo != null && inAvInfo.userInfo.sfsUserId != -1) {
                         if (SingletonManagerBase<AvatarManager>.instance.debugVerbose) {
                             Dbg.Log(" - add new avatar by sfsUserId: sfsUserId=" + inAvInfo.userInfo.sfsUserId);
                         }
@@ -475,10 +481,10 @@ void ProcessRemoveQueue() {
 
                 Avatar_Local.instance = tCreatedAvatar; 
 
-                if (avInfo.userInfo.sfsUserId != -1) {
-                    // Unlike the networked path, this uses Add, which throws if the id is already
-                    // a key.
-                    SingletonManagerBase<AvatarManager>.instance._avatarsBySfsUserId.Add(avInfo.userInfo.sfsUserId, tCreatedAvatar);
+                if (tCreatedAvatar != null && avInfo.userInfo.sfsUserId != -1) {
+                    // As in the networked path, an existing entry for this id is
+                    // overwritten.
+                    SingletonManagerBase<AvatarManager>.instance._avatarsBySfsUserId[avInfo.userInfo.sfsUserId] = tCreatedAvatar;
                 }
 
                 if (avatarBaseCallback != null) {
@@ -664,6 +670,7 @@ void ProcessRemoveQueue() {
     /// </summary>
     public static void Clear() {
         instance._creatingAvatarCount = 0;
+        instance._clearGeneration++;
         foreach (var actor in instance._avatarsBySfsUserId.Values) {
             if (actor != null && actor.gameObject != null) {
                 Destroy(actor.gameObject);
