@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Sends Ext messages to manipulate avatars
@@ -30,6 +31,7 @@ public class AvatarXtHandler : XtHandlerBase
 	
 	private static Vector3 _queuedPos;
 	private static int _queuedRotation;
+	private static bool _queuedTeleport;
 	private static QueuedUpdate _updateQueued;
 
 	/// <summary>
@@ -55,7 +57,7 @@ public class AvatarXtHandler : XtHandlerBase
 		{
 			if (_updateQueued == QueuedUpdate.PositionAndRotation)
 			{
-				SendAvatarUpdateNow (_queuedPos, _queuedRotation);
+				SendAvatarUpdateNow (_queuedPos, _queuedRotation, _queuedTeleport);
 			}
 			else if (_updateQueued == QueuedUpdate.RotationOnly)
 			{
@@ -156,6 +158,9 @@ public class AvatarXtHandler : XtHandlerBase
 			// Only the yaw is sent, truncated toward zero to a whole degree, so 359.7 becomes 359.
 			_queuedRotation = (int)inRotation.eulerAngles.y;
 			
+			// A queued teleport stays a teleport even if a later move overwrites its position.
+			_queuedTeleport = teleport || (_updateQueued == QueuedUpdate.PositionAndRotation && _queuedTeleport);
+			
 			// A position update supersedes a queued rotation-only update, because the position
 			// message also carries the rotation.
 			_updateQueued = QueuedUpdate.PositionAndRotation;
@@ -197,7 +202,7 @@ public class AvatarXtHandler : XtHandlerBase
 	{
 		// Coordinates are sent with at most two decimals, so 1.234 goes out as "1.23" and 2.0 as
 		// "2". The order of the values must match the server's 'au' layout.
-		NetworkManager.MakeRequest("au", new string[]{"1", inDestinationPos.x.ToString("0.##"), inDestinationPos.y.ToString("0.##"), inDestinationPos.z.ToString("0.##"), inRotation.ToString (), (teleport ? "1" : "0")});
+		NetworkManager.MakeRequest("au", new string[]{"1", inDestinationPos.x.ToString("0.##", CultureInfo.InvariantCulture), inDestinationPos.y.ToString("0.##", CultureInfo.InvariantCulture), inDestinationPos.z.ToString("0.##", CultureInfo.InvariantCulture), inRotation.ToString (), (teleport ? "1" : "0")});
 		_updateQueued = QueuedUpdate.None;
 		_lastSendUpdateTime = Time.time;
 	}
@@ -321,9 +326,9 @@ public class AvatarXtHandler : XtHandlerBase
 			
 			for (i=0; i < numNodes; i++)
 			{
-				nodeVec.x = float.Parse(inData[fieldPos++]);
-				nodeVec.y = float.Parse (inData[fieldPos++]);
-				nodeVec.z = float.Parse (inData[fieldPos++]);
+				nodeVec.x = float.Parse(inData[fieldPos++], CultureInfo.InvariantCulture);
+				nodeVec.y = float.Parse (inData[fieldPos++], CultureInfo.InvariantCulture);
+				nodeVec.z = float.Parse (inData[fieldPos++], CultureInfo.InvariantCulture);
 				
 				// Vector3 is a struct, so Add stores a copy and nodeVec can be reused for every
 				// node.
@@ -440,7 +445,7 @@ public class AvatarXtHandler : XtHandlerBase
 		int fieldPos = 2;
 		
 		int sfsUserId = int.Parse (inData [fieldPos++]);
-		Vector3 pos = new Vector3 (float.Parse (inData [fieldPos++]), float.Parse (inData [fieldPos++]), float.Parse (inData [fieldPos++]));
+		Vector3 pos = new Vector3 (float.Parse (inData [fieldPos++], CultureInfo.InvariantCulture), float.Parse (inData [fieldPos++], CultureInfo.InvariantCulture), float.Parse (inData [fieldPos++], CultureInfo.InvariantCulture));
 		Quaternion rot = Quaternion.Euler (0, int.Parse (inData [fieldPos++]), 0);
 		string actionDefId = inData [fieldPos++];
 		string userName = inData [fieldPos++];
