@@ -522,13 +522,13 @@ public class DenItem : DenItemBase
         _interactiveActors.Clear();
     }
     /// <summary>
-    /// Enter may add the same actor twice; one Exit removes only one copy, and a leftover copy is
-    /// counted twice by UpdateInteractive.
+    /// Enter adds each actor once, even when it enters both triggers; OnTriggerStay adds it back if
+    /// one Exit removed it while it is still inside the other.
     /// </summary>
     void OnTriggerEnter(Collider inCollider)
     {
         ActorMesh actorMesh = inCollider.gameObject.GetComponent<ActorMesh>();
-        if (actorMesh != null)
+        if (actorMesh != null && !_interactiveActors.Contains(actorMesh))
         {
             _interactiveActors.Add(actorMesh);
         }
