@@ -101,8 +101,8 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 					DenItem denItem = _denItems[ii];
 					if (denItem.denAccessoryInfo.invId == invItem.invId)
 					{
-						// The item is destroyed but stays in _denItems until the next null sweep
-						// in OnDenState.
+						// The item is removed from _denItems and then destroyed.
+						_denItems.RemoveAt(ii);
 						UnityEngine.Object.Destroy(denItem.gameObject);
 						break;
 					}
@@ -397,7 +397,8 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 			if (!UserInfo.Me.User.denAccessories.Contains(denItem.denAccessoryInfo))
 			{
 				RemoveFromStateChange(denItem.denAccessoryInfo);
-				// The destroyed item stays in _denItems until the next null sweep.
+				_denItems.RemoveAt(ii);
+				ii--;
 				UnityEngine.Object.Destroy(denItem.gameObject);
 			}
 		}
@@ -1256,6 +1257,8 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 
 				_denItemStub.transform.rotation = _denItem.transform.rotation;
 				_denItemStub.transform.position = _denItem.transform.position;
+				_lastGoodGroundPosition = _denItem.transform.position;
+				_lastGoodGroundRotation = _denItem.transform.rotation;
 				if (_denItemStub.denAccessoryInfo == null)
 				{
 					Dbg.LogError("NULL _denItemStub.denAccessoryInfo for: " + gameObject.name);
@@ -1281,8 +1284,8 @@ public class DenItemManager : SingletonManagerBase<DenItemManager>
 				{
 					_activeColor = _colorValid;
 					// Only when a stub existed was the item dragged; _lastGoodGroundPosition and
-					// _lastGoodGroundRotation are only set by DragDenItem, so releasing an item
-					// that was never dragged keeps its current pose.
+					// _lastGoodGroundRotation are seeded from the item when the stub is made and
+					// then updated by DragDenItem, so an item with no valid drag frame keeps its pose.
 					_denItem.transform.position = _lastGoodGroundPosition;
 					_denItem.transform.rotation = _lastGoodGroundRotation;
 				}
