@@ -494,8 +494,8 @@ public class AvatarAccessoryChartData : ChartDataObject<AvatarAccessoryDef, Avat
         ReinitDefIDDict(true);
         ReinitDefNameDict(true);
 
-        // Pets are kept in a separate list, but GetPetDefWithDefID still looks them up through
-        // defIDDict, which was rebuilt from avatar entries only just above.
+        // Pets are kept in a separate list, which GetPetDefWithDefID searches before defIDDict,
+        // since defIDDict was rebuilt from avatar entries only just above.
         petDefList = tempPetDefList;
     }
 
@@ -512,6 +512,14 @@ public class AvatarAccessoryChartData : ChartDataObject<AvatarAccessoryDef, Avat
         // The argument false is passed here, while Init passes true when it rebuilds the
         // dictionaries after the split.
         instance.ReinitDefIDDict(false);
+        if (instance.petDefList != null)
+        {
+            for (int i = 0; i < instance.petDefList.Count; i++)
+            {
+                if (instance.petDefList[i].defID == inDefID)
+                    return instance.petDefList[i];
+            }
+        }
         if (instance.defIDDict.ContainsKey(inDefID))
         {
             return instance.defIDDict[inDefID];
@@ -592,6 +600,8 @@ public class AvatarAccessorySetChartData : ChartDataObject<AvatarAccessorySetDef
                 continue;
 
             AvatarAccessorySetDef cSetDef = GetDefWithDefID(cAccDef.belongsToSet, true);
+            if (cSetDef == null)
+                continue;
             // accessoryIDs is not loaded from the sheet, so it stays null until the first
             // accessory of a set is found. A set with no accessories keeps a null list.
             if (cSetDef.accessoryIDs == null)
