@@ -88,6 +88,7 @@ namespace MiniGames.HorseRace
 				}
 				_avatar = player._avatar;
 				_avatar.avatar.transform.parent = _trackLayer.transform;
+				SharedUtils.SetActive(_avatar.avatar.gameObject, true);
 			}
 			_laneMarkerIndex = player._laneMarkerIndex;
 			_jumpingTimer = player._jumpingTimer;
@@ -128,6 +129,7 @@ namespace MiniGames.HorseRace
 				_avatar = _replacedAvatar;
 				_replacedAvatar = null;
 				_avatar.avatar.transform.parent = _trackLayer.transform;
+				SharedUtils.SetActive(_avatar.avatar.gameObject, true);
 			}
 			if (_trackLayer) {
 				SharedUtils.SetActive(_trackLayer, true);
@@ -482,6 +484,7 @@ namespace MiniGames.HorseRace
 		public bool jump() {
 			if (_avatar != null) {
 				if (_avatar.x >= _startX && _raceCompleteState == 0 && _jumpingTimer <= 0 && !_avatar._bInSplashVolume) {
+					_jumpingTimer = JUMP_TIMER;
 					_avatar.avatar.Mesh.PlayAnim("Jump", false, false);
 					return true;
 				}
