@@ -68,6 +68,7 @@ namespace MiniGames.HorseRace
 			g = _inactive[0];
 			_inactive.Remove(g);
 			_active.Add(g);
+			SharedUtils.SetActive(g, true);
 			g.transform.localPosition = new Vector3(_currentX, g.transform.localPosition.y, g.transform.localPosition.z);
 			g.transform.parent = textureLayer.transform;
 			if (_fixedWidth > 0) {
