@@ -186,6 +186,7 @@ namespace MiniGames.PhantomBlast
 				// The tilt only moves tiltAdjustmentSpeed degrees per second toward maxTiltAngle
 				// scaled by the input.
 				float clampedTiltY = Mathf.MoveTowards(lastY,_targetAngles.y,tiltAdjustmentSpeed*Time.deltaTime);
+				_targetAngles.y = clampedTiltY;
 				
 				followCam.transform.RotateAround(ballPos, rollCross, clampedTiltY);
 				
@@ -194,6 +195,7 @@ namespace MiniGames.PhantomBlast
 				_targetAngles.x = maxTiltAngle*axis.x;
 				
 				float clampedTiltX = Mathf.MoveTowards(lastX,_targetAngles.x, tiltAdjustmentSpeed*Time.deltaTime);
+				_targetAngles.x = clampedTiltX;
 				
 				followCam.transform.Rotate(0f, 0f, clampedTiltX);
 			}
