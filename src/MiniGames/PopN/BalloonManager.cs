@@ -200,20 +200,24 @@ namespace MiniGames.PopN {
                 int     balloonID1      = _balloonID_Good++;
                 int     balloonID2      = _balloonID_Good++;
 
-                // A balloon already popped elsewhere is not created, and none of its random draws
-                // are made for it.
+                // A balloon already popped elsewhere is not created, but its random draws are
+                // still made.
+                GameObject  balloonsY   = yellowBalloons[(int)(GetNextBalloonRandomValue(BalloonRandomType.Good) * yellowBalloons.Length)];
+                Vector3     spawnPosY   = GetNextSpawnPoint ();
+                float       randomY     = GetNextBalloonRandomValue(BalloonRandomType.Good);
                 if (game.NetworkPopped(balloonID1) == false) {
-                    GameObject  balloonsY   = yellowBalloons[(int)(GetNextBalloonRandomValue(BalloonRandomType.Good) * yellowBalloons.Length)];
-                    GameObject balloonMoverY = SharedUtils.Instance(balloonsY, GetNextSpawnPoint (), spawnRotation) as GameObject;
+                    GameObject balloonMoverY = SharedUtils.Instance(balloonsY, spawnPosY, spawnRotation) as GameObject;
                     BalloonMover        bY  = balloonMoverY.GetComponent<BalloonMover> ();
-                    bY.Setup(balloonInfo, balloonID1, GetNextBalloonRandomValue(BalloonRandomType.Good));
+                    bY.Setup(balloonInfo, balloonID1, randomY);
                 }
 
+                GameObject  balloonsP   = purpleBalloons[(int)(GetNextBalloonRandomValue(BalloonRandomType.Good) * purpleBalloons.Length)];
+                Vector3     spawnPosP   = GetNextSpawnPoint ();
+                float       randomP     = GetNextBalloonRandomValue(BalloonRandomType.Good);
                 if (game.NetworkPopped(balloonID2) == false) {
-                    GameObject  balloonsP   = purpleBalloons[(int)(GetNextBalloonRandomValue(BalloonRandomType.Good) * purpleBalloons.Length)];
-                    GameObject balloonMoverP = SharedUtils.Instance(balloonsP, GetNextSpawnPoint (), spawnRotation) as GameObject;
+                    GameObject balloonMoverP = SharedUtils.Instance(balloonsP, spawnPosP, spawnRotation) as GameObject;
                     BalloonMover        bP  = balloonMoverP.GetComponent<BalloonMover> ();
-                    bP.Setup (balloonInfo, balloonID2, GetNextBalloonRandomValue(BalloonRandomType.Good));
+                    bP.Setup (balloonInfo, balloonID2, randomP);
                 }
 
                 // The wait falls between spawnMin and spawnMax; with the defaults and a value of
