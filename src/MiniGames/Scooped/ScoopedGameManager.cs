@@ -490,7 +490,7 @@ namespace MiniGames.Scooped
         {
             // Pending taps still in their delay are counted, so a player cannot queue more taps
             // than the cone has left.
-            if(inPlayer.currentConeSelection + inPlayer.stackCount >= _cones[inPlayer.currentCone].Count)
+            if(inPlayer.currentCone >= _cones.Length || inPlayer.currentConeSelection + inPlayer.stackCount >= _cones[inPlayer.currentCone].Count)
             {
                 // Can't select more, ignore it
                 yield break;
