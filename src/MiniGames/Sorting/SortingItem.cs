@@ -159,6 +159,8 @@ namespace MiniGames.Sorting
 			{
 				_inSortingReceptacles[0].OnItemReleasedInReceptacle(this);
 			}
+			pickedUp = false;
+			_inSortingReceptacles.Clear();
 		}
 	}
 }
