@@ -525,7 +525,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
                 }
 
 				JsonData userProfile = (response.Contains("user")) ? response["user"] : null;
-                if (userProfile != null)
+                if (userProfile != null && userProfile["email"] != null)
                 {
                     UserInfo.Me.ParentEmail = (string)userProfile["email"];
                 }
@@ -636,7 +636,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 					RealServerManager.instance.SetServerConfig(ServerEnvironment);
 					
 					JsonData userProfile = (response.Contains("user")) ? response["user"] : null;
-                    // Unlike the password path, this checks that email is present before casting
+                    // Like the password path, this checks that email is present before casting
                     // it.
                     if (userProfile != null && userProfile["email"] != null)
                     {
