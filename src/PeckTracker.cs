@@ -50,7 +50,7 @@ public class PeckTracker : ManagedBehaviour {
             {
                 hideTracker();
             }
-            // Updated only while tracking, so the shown or hidden state survives toggling.
+            // Updated only while tracking; stopping tracking resets it to the hidden state.
             visibleLastFrame = visibleNow;
         }
     }
@@ -131,6 +131,7 @@ public class PeckTracker : ManagedBehaviour {
         if (tracking == false && visibleLastFrame == false)
         {
             hideTracker();
+            visibleLastFrame = true;
         }
     }
 }
