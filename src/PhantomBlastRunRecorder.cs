@@ -96,6 +96,7 @@ public class PhantomBlastRunRecorder : ManagedBehaviour
 		_runTimer = 0f;
 		// A new list is made for each run, so a ghost built earlier keeps its own keys.
 		_positionLog = new List<PositionAtTime>();
+		_recordingCanceled = false;
 		_runStarted = true;
 	}
 	
