@@ -652,14 +652,25 @@ public class PlayerCamera : ManagedBehaviour
 		if(!snapNextUpdate)
 		{
 			// Moving through the CharacterController lets the camera collide, which the snap
-			// branch skips by writing the position directly.
+			// branch skips outside pan-zoom by writing the position directly.
 			_cachedCharacterController.Move(_destinationPos - _destinationTransform.position);
 		}
 		else
 		{
 			_isTransitioning = false;
 			//
-			_cachedCharacterController.transform.position = _destinationPos;
+			if(_mode == PlayerCameraMode.PanZoom)
+			{
+				Vector3 abovePos = _destinationPos;
+				abovePos.y = (target != null ? target.position.y : _destinationTransform.position.y) + 100.0f;
+				_cachedCharacterController.transform.position = abovePos;
+				_cachedCharacterController.Move(_destinationPos - abovePos);
+				_destinationPos = _destinationTransform.position;
+			}
+			else
+			{
+				_cachedCharacterController.transform.position = _destinationPos;
+			}
 			_cachedParentTrans.position = _destinationPos;
 			_currentRotation = _destinationRot;
 			transform.eulerAngles = _destinationRot;
