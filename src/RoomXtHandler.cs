@@ -183,6 +183,8 @@ public class RoomXtHandler : XtHandlerBase
             {
                 Dbg.LogError("Error loading level def for room join! levelDefID=" + levelDefID);
                 MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.rj.error", new object[] { "message", string.Empty, "defID", "17102" }));
+                _joinRoomName = string.Empty;
+                _denJoinPending = false;
                 return;
             }
 
@@ -252,6 +254,8 @@ public class RoomXtHandler : XtHandlerBase
 
                 if (newServer == "null")
                 {
+                    _joinRoomName = string.Empty;
+                    _denJoinPending = false;
                     return;
                 }
 
@@ -390,12 +394,13 @@ public class RoomXtHandler : XtHandlerBase
                     {
                         var def = ChartDataObject<LevelDef, LevelChartData>.GetDefWithDefID("1446", true);
 
-                        // The target is cleared only after the new request is made, since the
-                        // request itself sets _joinRoomName again. The return skips the error
-                        // message and the cleanup at the end.
-                        RequestJoinRoom(def);
+                        // The target is cleared before the new request is made, since a request
+                        // is ignored while one is pending; the request then sets _joinRoomName to
+                        // the fallback room. The return skips the error message and the cleanup
+                        // at the end.
                         _joinRoomName = string.Empty;
                         _denJoinPending = false;
+                        RequestJoinRoom(def);
 
                         return;
                     }
