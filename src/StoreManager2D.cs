@@ -89,9 +89,10 @@ public class StoreManager2D : ManagedBehaviour
 
 		if( _storeType == StoreManager.EStoreType.PET )
 		{
-			// The pet window gets the first entry as its initial selection, so an empty list
-			// throws here.
-			UI_Window_PetShop.Open( _infos, storeChartDefID, _infos[0] );	
+			// The pet window gets the first entry as its initial selection, so it opens only
+			// when the list has entries.
+			if( _infos.Count > 0 )
+				UI_Window_PetShop.Open( _infos, storeChartDefID, _infos[0] );	
 		}
 		else
 		{
@@ -184,27 +185,27 @@ public class StoreManager2D : ManagedBehaviour
 										
 						AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID( defID );
 						
-						// Unlike the den accessory branch, an empty color list is not checked and
-						// throws here.
-						if( def.colorDefIDs[0][0] == null )
+						// An empty color list is logged as missing colors, like the den accessory
+						// branch.
+						if( def.colorDefIDs.Count == 0 || def.colorDefIDs[0][0] == null )
 						{
 							Dbg.LogError( "Missing Color 0 on: " + def.defName);
 						}
 						else info.color1DefID = def.colorDefIDs[0][0];
 
-						if( def.colorDefIDs[0][1] == null )
+						if( def.colorDefIDs.Count == 0 || def.colorDefIDs[0][1] == null )
 						{
 							Dbg.LogError( "Missing Color 1 on: " + def.defName);
 						}
 						else info.color2DefID = def.colorDefIDs[0][1];
 
-						if( def.colorDefIDs[0][2] == null )
+						if( def.colorDefIDs.Count == 0 || def.colorDefIDs[0][2] == null )
 						{
 							Dbg.LogError( "Missing Color 2 on: " + def.defName);
 						}
 						else info.color3DefID = def.colorDefIDs[0][2];
 
-						if( def.colorDefIDs[0][3] == null )
+						if( def.colorDefIDs.Count == 0 || def.colorDefIDs[0][3] == null )
 						{
 							Dbg.LogError( "Missing Color 3 on: " + def.defName);
 						}
