@@ -407,7 +407,8 @@ public class UI_AvatarCustomizer : UIWindow {
 		base.OnClose();
 		Dbg.Log( "OnWindowClosed" );
 		// This undoes OnOpenComplete, which turns the player camera off while the viewer renders.
-		PlayerCamera.instance.cachedCamera.enabled = true;
+		if(PlayerCamera.instance != null)
+			PlayerCamera.instance.cachedCamera.enabled = true;
 		UI_HUD.instance.SetVisibility( true );
 		if(UI_HUD.instance) UI_HUD.instance.ToggleInputBlocker(false);
 		if(UI_DenCustomize.instance) UI_DenCustomize.instance.isVisible = true;
