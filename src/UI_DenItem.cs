@@ -14,6 +14,7 @@ public class UI_DenItem : ManagedBehaviour
     private bool _uiSpawned = false;
     private bool _spawned = false;
     private bool _loading = false;
+    private bool _showRunning = false;
 
     private Vector2 _pressPosition;
     private bool _canDragOut = false;
@@ -140,6 +141,10 @@ public class UI_DenItem : ManagedBehaviour
     //---------------------------------------------------
     private IEnumerator Show()
     {
+        while (_showRunning)
+            yield return null;
+        _showRunning = true;
+
         SpawnAttachPoint();
         SharedUtils.SetActive(_attachGameObject, true);
 
@@ -151,6 +156,7 @@ public class UI_DenItem : ManagedBehaviour
             {
                 Dbg.LogError("NULL denAccessoryInfo - UI_DenItem");
                 Loading(false);
+                _showRunning = false;
                 yield break;
             }
 
@@ -186,7 +192,7 @@ public class UI_DenItem : ManagedBehaviour
                 true
                 ));
 
-            if (!_isVisible)
+            if (!_isVisible || _attachGameObject == null)
             {
                 Destroy(_attachGameObject);
             }
@@ -196,6 +202,7 @@ public class UI_DenItem : ManagedBehaviour
             }
             Loading(false);
         }
+        _showRunning = false;
         
     }
 
@@ -264,6 +271,14 @@ public class UI_DenItem : ManagedBehaviour
                     DenItemManager.instance.RevertWallpaper();
             }
         }
+    }
+
+    //---------------------------------------------------
+    public override void MOnDisable()
+    {
+        base.MOnDisable();
+        // Deactivation stops a running Show, so the next Show must not wait for it.
+        _showRunning = false;
     }
 
     //---------------------------------------------------
