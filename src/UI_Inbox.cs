@@ -175,7 +175,7 @@ public class UI_Inbox : UIWindow {
 		// Names the row so that ascending name order puts higher IDs first, e.g. ID 42 gives
 		// "9958-42" and ID 43 gives "9957-43". IDs of 10000 or more give a negative prefix, and
 		// the order is then no longer numeric.
-		string temp = (10000 - jagInfo.MessageID).ToString("000") + "-" + jagInfo.MessageID.ToString();
+		string temp = (10000 - jagInfo.MessageID).ToString("0000") + "-" + jagInfo.MessageID.ToString();
 		newObj.name = temp;
 		
 		if (jagInfo.IsRead) {
@@ -188,8 +188,8 @@ public class UI_Inbox : UIWindow {
 		_inboxItemList.Add(newObj);
 		newObj.SetJagInfo(jagInfo);
 		
-		// Both loads target the shared background and stamp textures, not the row, so the last
-		// coroutine to finish wins; the callbacks only refresh the window for the currently
+		// Both loads target the shared background and stamp textures, not the row; each is written
+		// only for the selected row, and the callbacks only refresh the window for the currently
 		// selected row.
 		GCR.instance.StartCoroutine(GetJagImage(newObj, BGCallback));
 		GCR.instance.StartCoroutine(GetJagStamp(newObj, StampCallback));
@@ -208,7 +208,9 @@ public class UI_Inbox : UIWindow {
 			// need to wait for our prefs to load
 			yield return new WaitForEndOfFrame();
 			
-			SharedUtils.SetIconUsingImageDef(reqImageDef, backgroundTexture, SharedUtils.EImageQuality.HQ, null, false);
+			if (selectedInboxItem == inInboxItem) {
+				SharedUtils.SetIconUsingImageDef(reqImageDef, backgroundTexture, SharedUtils.EImageQuality.HQ, null, false);
+			}
 			if (callback != null) {
 				callback(inInboxItem);
 			}
@@ -230,7 +232,9 @@ public class UI_Inbox : UIWindow {
 			// need to wait for our prefs to load
 			yield return new WaitForEndOfFrame();
 
-			SharedUtils.SetIconUsingImageDef(reqImageDef, stampTexture, SharedUtils.EImageQuality.HQ, null, false);
+			if (selectedInboxItem == inInboxItem) {
+				SharedUtils.SetIconUsingImageDef(reqImageDef, stampTexture, SharedUtils.EImageQuality.HQ, null, false);
+			}
 		}
 
 		// Unlike GetJagImage, the callback runs even when the stamp def is missing.
@@ -352,10 +356,9 @@ public class UI_Inbox : UIWindow {
 		backgroundTexture.mainTexture = null;
 		stampTexture.mainTexture = null;
 		
-		// Expects the sender to resolve; a null result fails on the next line, before
-		// OnBuddyRequestJagSelected's null check can run.
+		// Falls back to the display name when the sender is not cached, as CreateRow does.
 		userInfo = UserInfo.GetByUserName(inJag.jagInfo.SenderUserName);
-		userNameLabel.text 		= userInfo.GetUserName();
+		userNameLabel.text 		= (userInfo != null) ? userInfo.GetUserName() : SharedUtils.GetDisplayUserName(inJag.jagInfo.SenderUserName, inJag.jagInfo.UserNameStatus);
 		messageTextLabel.text 	= BubbleChat.GetJagStringFromString(inJag.jagInfo.MessageText);
 		
 		// A comma marks a message built with arguments; the report button is shown only for
@@ -378,7 +381,7 @@ public class UI_Inbox : UIWindow {
 			LoadingMessage(false);
 			
 			labelBuddyRequest.text = LocalizationChartData.GetString("22090");
-			labelBuddyRequestFrom.text = userInfo.GetUserName();
+			labelBuddyRequestFrom.text = (userInfo != null) ? userInfo.GetUserName() : userNameLabel.text;
 		}
 		else {
 			// OnTextureDownloaded hides the message spinner once the card image arrives.
