@@ -70,6 +70,9 @@ public class UI_Inbox_Item : ManagedBehaviour {
 			}));
 		}
 
+		if (textureIcon == null) {
+			yield break;
+		}
 		textureIcon.mainTexture = myTex;
 		textureIcon.MakePixelPerfect();
 	}
