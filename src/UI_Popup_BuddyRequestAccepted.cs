@@ -54,7 +54,10 @@ public class UI_Popup_BuddyRequestAccepted : UIPopup
 		
 		// Started on GCR rather than this object, so the sequence keeps running if this object is
 		// deactivated.
-		GCR.instance.StartCoroutine(PlayAnimation());
+		if (_currentCoroutine != null)
+			GCR.instance.StopCoroutine(_currentCoroutine);
+		_currentCoroutine = PlayAnimation();
+		GCR.instance.StartCoroutine(_currentCoroutine);
 	}
 	
 	public IEnumerator PlayAnimation()
