@@ -286,10 +286,12 @@ public class UI_Popup_StoreItem : ManagedBehaviour
         if (avatardef != null && avatardef.isIAP && !UserInfo.Me.UnlockedAvatarDefIds.Contains(def.defID))
         {
             UI_Window_IAP.Open(def.iapRefArray, null);
+            Processing(false);
         }
         else if (dendef != null && dendef.isIAP && !UserInfo.Me.UnlockedDenRoomDefIds.Contains(def.defID))
         {
             UI_Window_IAP.Open(def.iapRefArray, null);
+            Processing(false);
         }
         else
         {
