@@ -82,13 +82,13 @@ public class UI_Trade_Item : ManagedBehaviour
 	/// </summary>
 	public void BtnClicked_Item()
 	{
-		if(def.isIAP)
+		if(def != null && def.isIAP)
 		{
 			WindowManager.QueuePopupOK(LocalizationChartData.GetString("26658"), LocalizationChartData.GetString("17640"), null, null);	
 			return;
 		}
 
-		if(!def.canTrade)
+		if(def != null && !def.canTrade)
 		{
 			WindowManager.QueuePopupOK(LocalizationChartData.GetString("26657"), LocalizationChartData.GetString("17640"), null, null);	
 			return;
@@ -125,11 +125,17 @@ public class UI_Trade_Item : ManagedBehaviour
 	}
 
 	/// <summary>
-	/// Null clears the item, but def and _invItem keep their previous values.
+	/// Null clears the item and removes _invItem, but def keeps its previous value.
 	/// </summary>
 	public void SetAssigned(TradeItem inTradeItem)
 	{
 		item = inTradeItem;
+
+		if (_invItem != null)
+		{
+			Destroy(_invItem.gameObject);
+			_invItem = null;
+		}
 
 		if (assigned)
 		{
@@ -149,8 +155,8 @@ public class UI_Trade_Item : ManagedBehaviour
 		// The unassigned placeholder is shown only in Request mode.
 		SharedUtils.SetActiveUI(groupUnasssigned, !assigned && mode == Mode.Request);
 
-		// Edit mode needs _invItem to exist from this assignment or an earlier one.
-		if (mode == Mode.Edit)
+		// Edit mode tints _invItem only when this assignment created one.
+		if (mode == Mode.Edit && _invItem != null)
 			_invItem.spriteBG.color = SharedUtils.SetColor(255f, 246f, 115f);
 	}
 }
