@@ -40,7 +40,10 @@ public class UI_TreasureChest : ManagedBehaviour
 
 	IEnumerator OpenChest(float inOpenAnimTime)
 	{
-		_animation.Play("Open");
+		if(_animation)
+		{
+			_animation.Play("Open");
+		}
 		SharedUtils.SetActiveUI(FXGems, true);
 		// The button stays clickable until the open clip's length has elapsed.
 		yield return new WaitForSeconds(inOpenAnimTime);
@@ -48,7 +51,10 @@ public class UI_TreasureChest : ManagedBehaviour
 		{
 			_button.isEnabled = false;
 		}
-		_animation.Play("OpenIdle");
+		if(_animation)
+		{
+			_animation.Play("OpenIdle");
+		}
 
 	}
 
