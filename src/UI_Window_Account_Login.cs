@@ -679,6 +679,8 @@ public class UI_Window_Account_Login : UIWindow
                 {
                     if (UserName.Length == 0 || Password.Length == 0)
                     {
+                        MessageDispatcher.RemoveListener("OnLogin", OnNetworkLogin);
+                        StopWaiting();
                         WindowManager.QueuePopupOK(LocalizationChartData.GetString("2667"), string.Empty, OnPopupClosed_NoInput);
                         return ;
                     }
