@@ -37,8 +37,8 @@ public class UI_Window_Actions : UIWindow {
 
             // Give the desired orientation of the menu
             grid.arrangement = UIGrid.Arrangement.Vertical;
-            // One item per line with a vertical arrangement gives a single column.
-            grid.maxPerLine = 1;
+            // No wrap limit with a vertical arrangement gives a single column.
+            grid.maxPerLine = 0;
             grid.Reposition();
         } else {
             // The parent GameObject that is going to be the parent of the menu
