@@ -444,10 +444,20 @@ public class UI_Window_AvatarClothing : UIWindow {
                         outfit.Add(info);
                     }
                 }
-                // An outfit with no owned items left has its key deleted and the same index is
-                // read again; the count itself is not lowered here.
+                // An outfit with no owned items left has its key deleted, later outfits move down
+                // one slot, the count is lowered, and the same index is read again.
                 if (outfit.Count == 0) {
                     LocalSaveManager.DeleteKey(savedOutfitKey, true);
+                    for (int k = i; k < savedOutfitCount - 1; k++) {
+                        string nextKey = "savedOutfit." + (k + 1).ToString("000");
+                        if (LocalSaveManager.HasKey(nextKey, true)) {
+                            LocalSaveManager.SetString("savedOutfit." + k.ToString("000"), LocalSaveManager.GetString(nextKey, string.Empty, true), true, true);
+                        } else {
+                            LocalSaveManager.DeleteKey("savedOutfit." + k.ToString("000"), true);
+                        }
+                    }
+                    LocalSaveManager.DeleteKey("savedOutfit." + (savedOutfitCount - 1).ToString("000"), true);
+                    LocalSaveManager.SetInt("savedOutfitCount", --savedOutfitCount, true, true);
                     i--;
                 } else {
                     UI_Btn_Outfit btn = SharedUtils.Instantiate(outfits.outfitButtonPrefab);
