@@ -269,8 +269,8 @@ public class UI_Window_JamCam : UIWindow
             newCameraRot.x = Mathf.Clamp(newCameraRot.x, -rotationRange, rotationRange);
             newCameraRot.y = Mathf.Clamp(newCameraRot.y, -rotationRange, rotationRange);
 
-            cameraRot += _thisCamera.transform.right * newCameraRot.x;
-            cameraRot += _thisCamera.transform.up * newCameraRot.y;
+            cameraRot.x += newCameraRot.x;
+            cameraRot.y += newCameraRot.y;
 
             float DROTSPEED = 3.0f * Time.deltaTime;
             Quaternion q = Quaternion.Euler(cameraRot);
