@@ -269,10 +269,10 @@ public class UI_Window_Loading : FENSANOR.NGUI.UIWindow
         Loading(false);
 
         // The next appearance uses the next model, wrapping back to 0 after the last entry in
-        // modelRefs.
+        // modelInfo.
         _loadIdx++;
 
-        if(_loadIdx > modelRefs.Length - 1)
+        if(_loadIdx > modelInfo.Count - 1)
         {
             _loadIdx = 0;
         }
