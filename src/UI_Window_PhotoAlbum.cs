@@ -178,6 +178,7 @@ public class UI_Window_PhotoAlbum : UIWindow
             UIGrid pageGrid = page.gameObject.GetComponent<UIGrid>();
             
             pageGrid.repositionNow = true;
+            page.pageNumber = _albumPages.Count;
             
             _albumPages.Add(pageGrid);
         }
@@ -385,6 +386,8 @@ public class UI_Window_PhotoAlbum : UIWindow
     private void SpawnPageDots()
     {
         ClearPageDots();
+        
+        pageCount = _albumPages.Count - 1;
         
         if (pageCount > 0)
         {
