@@ -59,6 +59,7 @@ public class UI_Popup_SendAnim : UIPopup
     #region Fields
 
     private RuntimeAudioObject _currentSound;
+    private IEnumerator _currentCoroutine;
 
     // we keep track of these in case we want to shut them off during the animation.
     private float _fx_trailRate1 = 20.0f;
@@ -83,7 +84,10 @@ public class UI_Popup_SendAnim : UIPopup
         // Type must be set before the animation starts, because the sound and icon depend on it.
         SetType();
         Reset();
-        GCR.instance.StartCoroutine(PlaySendAnimation());
+        if (_currentCoroutine != null)
+            GCR.instance.StopCoroutine(_currentCoroutine);
+        _currentCoroutine = PlaySendAnimation();
+        GCR.instance.StartCoroutine(_currentCoroutine);
         if (UI_HUD.instance != null)
         {
             UI_HUD.instance.Loading(false);
