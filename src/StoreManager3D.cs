@@ -187,16 +187,23 @@ public class StoreManager3D : ManagedBehaviour
 	}
 	
 	/// <summary>
-	/// Takes the first color set without a null check, so a def with no colors throws.
+	/// Takes the first color set; a def with no colors is logged and keeps no colors.
 	/// </summary>
 	AvatarAccessoryInfo GetInfo( AvatarAccessoryDef inDef )
 	{
 		AvatarAccessoryInfo info = new AvatarAccessoryInfo();
 		info.def = inDef;
-		info.color1DefID = inDef.colorDefIDs[0][0];
-		info.color2DefID = inDef.colorDefIDs[0][1];
-		info.color3DefID = inDef.colorDefIDs[0][2];
-		info.color4DefID = inDef.colorDefIDs[0][3];
+		if( inDef.colorDefIDs.Count > 0 )
+		{
+			info.color1DefID = inDef.colorDefIDs[0][0];
+			info.color2DefID = inDef.colorDefIDs[0][1];
+			info.color3DefID = inDef.colorDefIDs[0][2];
+			info.color4DefID = inDef.colorDefIDs[0][3];
+		}
+		else
+		{
+			Dbg.LogError( inDef.defName + " has no colors!");
+		}
 		info.currency = inDef.storeCurrencyType;
 		info.cost = inDef.storeCost;
 		
@@ -207,10 +214,17 @@ public class StoreManager3D : ManagedBehaviour
 	{
 		DenAccessoryInfo info = new DenAccessoryInfo();
 		info.def = inDef;
-		info.color1DefID = inDef.colorDefIDs[0][0];
-		info.color2DefID = inDef.colorDefIDs[0][1];
-		info.color3DefID = inDef.colorDefIDs[0][2];
-		info.color4DefID = inDef.colorDefIDs[0][3];
+		if( inDef.colorDefIDs.Count > 0 )
+		{
+			info.color1DefID = inDef.colorDefIDs[0][0];
+			info.color2DefID = inDef.colorDefIDs[0][1];
+			info.color3DefID = inDef.colorDefIDs[0][2];
+			info.color4DefID = inDef.colorDefIDs[0][3];
+		}
+		else
+		{
+			Dbg.LogError( inDef.defName + " has no colors!");
+		}
 		info.currency = inDef.storeCurrencyType;
 		info.cost = inDef.storeCost;
 		
