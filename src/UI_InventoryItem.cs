@@ -98,6 +98,8 @@ public class UI_InventoryItem : ManagedBehaviour
 	{
 		base.OnDisable();
 		MessageDispatcher.RemoveListener("OnCurrencyUpdate", OnCurrencyUpdate);
+		// A coroutine run on this object stops when it is disabled, so its load is no longer running.
+		_loading = false;
 	}
 	
 	public static UI_InventoryItem Create(PurchasableDef inDef, Mode inMode, 
@@ -238,6 +240,10 @@ public class UI_InventoryItem : ManagedBehaviour
 	
 	IEnumerator Show()
 	{
+		// A load still running keeps its model if the tile is visible when it ends, so a second
+		// load into the same attach point is not started.
+		if (_loading)
+			yield break;
 		SpawnAttachPoint();
 		
 		if (!_3dObjectSpawned)
