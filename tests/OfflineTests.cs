@@ -64,6 +64,7 @@ public class OfflineTests
 		Assert.Equal(avatar.eyeDefID, copy.eyeDefID);
 		Assert.Equal(avatar.hasEyelashes, copy.hasEyelashes);
 		Assert.Empty(accessories);
+		Assert.Equal(1 + 10 + 7 * 4 + 1 + 1, System.Convert.FromBase64String(avatar.ToBase64String()).Length);
 	}
 
 	[Fact]
