@@ -167,6 +167,21 @@ public class WorldTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void ARemoveQueuedAfterAClearMidCreateIsCarriedOut()
+	{
+		// A create still running at a room's Clear no longer keeps later queued removes waiting.
+		World.SkipAs("1001");
+		World.Receive("ac", "1", "7", "0", "0", "0", "0", "0", "bob", "1", "bob", "1002", "3001", "3002", "3003", "3004", "1990", "2956", "0", "", "2", "0");
+		AvatarManager.Clear();
+		ServerTests.StepUntil(() => AvatarManager.GetByUserName("bob") != null);
+
+		World.Receive("ac", "1", "8", "0", "0", "0", "0", "0", "carl", "1", "carl", "1002", "3001", "3002", "3003", "3004", "1990", "2956", "0", "", "2", "0");
+		World.Receive("ar", "1", "8");
+		Program.Step(150);
+		Assert.Null(AvatarManager.GetByUserName("carl"));
+	}
+
+	[Fact]
 	public void SecretGateRule()
 	{
 		// The world's gate lets bunnies through: a wolf that owns no bunny is told which avatar it takes.
