@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -24,6 +25,32 @@ public class RoomTests : IClassFixture<ServerFixture>
 		bob.Send("au", "1", "4", "0", "6", "90", "1");
 		ServerTests.StepUntil(() => bobsAvatar().transform.position == new Vector3(4, 0, 6));
 		Assert.Equal(new Vector3(4, 0, 6), bobsAvatar().transform.position);
+	}
+
+	[Fact]
+	public void MovesKeepTheirPointUnderACommaDecimalCulture()
+	{
+		// Under a ',' decimal culture an "au" is still written and read with '.'.
+		World.LogIn("alice");
+		using RawPlayer bob = new RawPlayer("bob");
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			Program.Run("press 900 600");
+			Program.Step(60);
+			Program.Run("release");
+			Assert.DoesNotContain(",", bob.ReadUntil("%xt%au%"));
+
+			ServerTests.StepUntil(() => AvatarManager.GetByUserName("bob") != null);
+			bob.Send("au", "1", "4.5", "0", "6", "90", "1");
+			ServerTests.StepUntil(() => AvatarManager.GetByUserName("bob").transform.position.x == 4.5f);
+			Assert.Equal(4.5f, AvatarManager.GetByUserName("bob").transform.position.x);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 }
 
