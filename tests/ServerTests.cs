@@ -107,6 +107,7 @@ public class ServerTests : IClassFixture<ServerFixture>
 		TestGame.Start();
 		Program.Run("click UI_Window_Account_Login.BtnClicked_LogIn");
 		Assert.Equal(LocalizationChartData.GetString("2667"), ((FENSANOR.NGUI.UIPopup)WindowManager.GetWindow("UI_Popup_OK"))._message.text);
+		Assert.True(((UI_Window_Account_Login)WindowManager.GetWindow("UI_Window_Account_Login")).groupNotLoading.activeSelf);
 
 		TestGame.Start();
 		Program.Run("type UI_Window_Account_Login.UserNameInputAJ alice");
