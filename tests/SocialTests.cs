@@ -165,6 +165,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Assert.Equal("5101", slot.def.defID);
 		Program.Run("click UI_Trade_Item[Red Hat].BtnClicked_Item");
 		Assert.False(slot.assigned || slot.groupAssigned.activeSelf);
+		Assert.Null(slot.GetComponentInChildren<UI_InventoryItem>(true));
 
 		// An untradable item stays, with its refusal.
 		Program.Run("drag UI_DragItem[Founder Pin] onto UI_Trade_Item[tradeItems[1]]");
@@ -176,6 +177,8 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[2]]");
 		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[3]]");
 		Assert.True(trade.tradeItems[2].assigned && !trade.tradeItems[3].assigned);
+		// A slot that never held an item takes a click.
+		Program.Run("click UI_Trade_Item[tradeItems[3]].BtnClicked_Item");
 	}
 }
 
