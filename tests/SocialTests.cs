@@ -225,6 +225,18 @@ public class SocialRuleTests
 	}
 
 	[Fact]
+	public void InboxNewestFirstFromNoPlayer()
+	{
+		World.SkipAs("1001");
+		World.Receive("el", "-1", "2",
+			"8500", "Jamaa", "19001", "19101", "0", "hola", "0", "0", "0", "2", "2", "0",
+			"9500", "Jamaa", "19001", "19101", "0", "hola", "0", "0", "0", "2", "2", "0");
+		Program.Run("click UI_HUD.BtnClicked_Mail");
+		Assert.Equal(9500, UI_Inbox.selectedInboxItem.jagInfo.MessageID);
+		Assert.Equal("Jamaa", UI_Inbox.instance.userNameLabel.text);
+	}
+
+	[Fact]
 	public void SendAnimBuddyText()
 	{
 		TestGame.Start();
