@@ -129,6 +129,22 @@ public class WardrobeTests : IClassFixture<ServerFixture>
 		Assert.Equal(LocalizationChartData.GetString("19637"), Wardrobe.PopupText("UI_Popup_OK"));
 		Assert.Equal(2, LocalSaveManager.GetInt("savedOutfitCount", 0, true));
 	}
+
+	[Fact]
+	public void AnOutfitOfItemsNoLongerOwnedGivesItsSlotToTheNext()
+	{
+		// An outfit of items no longer owned is dropped: the next moves down a slot and can be picked.
+		Wardrobe.LogIn("alice");
+		LocalSaveManager.SetInt("savedOutfitCount", 2, true);
+		LocalSaveManager.SetString("savedOutfit.000", "99", true);
+		LocalSaveManager.SetString("savedOutfit.001", "3", true);
+		UI_Window_AvatarClothing wardrobe = Wardrobe.OpenWardrobe();
+		Program.Run("click UI_Window_AvatarClothing.OpenOutfitMenu");
+		Assert.Equal(1, LocalSaveManager.GetInt("savedOutfitCount", 0, true));
+		Assert.Equal("3", LocalSaveManager.GetString("savedOutfit.000", true));
+		Program.Run("click UI_Btn_Outfit[Outfit 0].BtnClicked_Outfit");
+		Assert.Same(wardrobe.outfits._outfitButtonList[0], wardrobe.outfits.currentSelectedOutfit);
+	}
 }
 
 public class StoreTests : IClassFixture<ServerFixture>
