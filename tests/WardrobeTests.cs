@@ -354,6 +354,25 @@ public class DenStoreTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void APlacedDenItemRecycledFromTheDenLeavesTheDensItems()
+	{
+		// A placed chair, recycled, no longer counts among the den's items.
+		Wardrobe.LogIn("alice");
+		StepUntilInDen();
+		ServerTests.StepUntil(() => UI_DenCustomize.instance.cat.tableFurniture.transform.childCount > 0);
+		Program.Run("click UI_Btn_SortItem[Furniture].OnClick");
+		Program.Run("click UI_DenCustomize.BtnClicked_Mode_Customize");
+		Program.Run("click UI_DenItem[Cozy Chair].BtnClicked_Select");
+		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count == 1);
+		Program.Run("click UI_DenCustomize.BtnClicked_RecycleDenItem");
+		Program.Run("click UI_Btn_RecycleItem[Cozy Chair].BtnClicked_Recycle");
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_RecycleBatch");
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_BatchRecycle_Confirm");
+		ServerTests.StepUntil(() => !UserInfo.Me.denAccessories.Exists(item => item.def.defID == "35011"));
+		Assert.Empty(DenItemManager.instance.denItems);
+	}
+
+	[Fact]
 	public void EachStoreAndEachRecycleKindShowsItsOwnTabsAndItems()
 	{
 		// The Jam Mart's shop and item popup are left open as alice goes on to the clothing store.
