@@ -71,6 +71,24 @@ public class PvpTests
 		Assert.Equal(new[] { "MiniGame 29516: game over, TIE", "GiveGems: 25, game=29516", "PostPVPManager: PVP 29516 against bob: won" }, log);
 	}
 
+	[Fact]
+	public void PopN_BalloonPoppedBeforeItSpawns_LaterBalloonsTurnTheSame()
+	{
+		// A good balloon popped over the network before it spawns still takes its draws: the balloons after it are those of a run without the pop.
+		List<HashSet<float>> yaws = new List<HashSet<float>>();
+		foreach (string popped in new[] { "-1", "0" })
+		{
+			MiniGameTests.PlayOffline("Pop'n", "29507");
+			Server("mm", "1", "init", "1", "Offline", "1", "2", "bob", "1");
+			Server("mm", "1", "start", "42");
+			Server("mm", "1", "score", "2", "1", "0", "0", popped);
+			MiniGameTests.Until(() => PopNGameManager.instance.IsRoundActive());
+			Program.Step(90);
+			yaws.Add(new HashSet<float>(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<BalloonMover>(), balloon => balloon.transform.eulerAngles.y)));
+		}
+		Assert.Equal(yaws[0], yaws[1]);
+	}
+
 	/// <summary>Scooped offline, the test as its server: the match's seats (the host's first: id, avatar, name) and seed 1234, the race started.</summary>
 	static ScoopedGameManager ScoopedStarted(string inHostID, string inHostName, string inJoinerID, string inJoinerName)
 	{
