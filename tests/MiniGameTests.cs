@@ -172,6 +172,21 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void JumpRefusedUntilItsTimerRunsOut()
+	{
+		HorseRaceGameManager race = RaceWithAnOutOfRangeRider();
+		Server("mm", "1", "ri", "7", "1", "0");
+		Until(() => race._gameState == HorseRaceGameManager.GameState.WAITING_FOR_INTRO_COMPLETE);
+		Server("mm", "1", "rs");
+		Program.Step(5);
+
+		Assert.True(race._myPlayer.jump());
+		Assert.False(race._myPlayer.jump());
+		Program.Step(60);
+		Assert.True(race._myPlayer.jump());
+	}
+
+	[Fact]
 	public void CupColourCocoaEndsRound()
 	{
 		PlayOffline("Hot Cocoa", "29504");
