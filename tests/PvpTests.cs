@@ -131,6 +131,22 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void Scooped_TapAfterTheLastCone_IsIgnored()
+	{
+		// A tap in the end sequence after the fifth cone (short taps, as a touch line waits past the end) is ignored.
+		foreach (List<ScoopedSelectionType> cone in Cones(ScoopedStarted("1", "Offline", "2", "bob")))
+		{
+			foreach (ScoopedSelectionType selection in cone)
+			{
+				Program.Run("hold " + selection);
+				Program.Run("release");
+				Program.Run("wait 20");
+			}
+		}
+		Assert.Empty(MiniGameTests.Logged("System.IndexOutOfRangeException", "hold Vanilla", "release", "wait 30"));
+	}
+
+	[Fact]
 	public void Scooped_OpponentDoneFirst_Loses27300()
 	{
 		// The player joined bob's match: the seats swap, and the player's id with them.
