@@ -71,6 +71,24 @@ public class PvpTests
 		Assert.Equal(new[] { "MiniGame 29516: game over, TIE", "GiveGems: 25, game=29516", "PostPVPManager: PVP 29516 against bob: won" }, log);
 	}
 
+	[Fact]
+	public void PopN_BalloonPoppedBeforeItSpawns_LaterBalloonsTurnTheSame()
+	{
+		// A good balloon popped over the network before it spawns still takes its draws: the balloons after it are those of a run without the pop.
+		List<HashSet<float>> yaws = new List<HashSet<float>>();
+		foreach (string popped in new[] { "-1", "0" })
+		{
+			MiniGameTests.PlayOffline("Pop'n", "29507");
+			Server("mm", "1", "init", "1", "Offline", "1", "2", "bob", "1");
+			Server("mm", "1", "start", "42");
+			Server("mm", "1", "score", "2", "1", "0", "0", popped);
+			MiniGameTests.Until(() => PopNGameManager.instance.IsRoundActive());
+			Program.Step(90);
+			yaws.Add(new HashSet<float>(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<BalloonMover>(), balloon => balloon.transform.eulerAngles.y)));
+		}
+		Assert.Equal(yaws[0], yaws[1]);
+	}
+
 	/// <summary>Scooped offline, the test as its server: the match's seats (the host's first: id, avatar, name) and seed 1234, the race started.</summary>
 	static ScoopedGameManager ScoopedStarted(string inHostID, string inHostName, string inJoinerID, string inJoinerName)
 	{
@@ -110,6 +128,22 @@ public class PvpTests
 		Assert.Equal(new[] { "MiniGame 29517: game over, SUCCESS", "GiveGems: 30, game=29517" }, log);
 		Assert.Contains("infoTextFront: You win!", Program.Screen());
 		Assert.Contains("  player1.finishedCones[4]/cone: " + string.Join(", ", cones[4]) + "\n", Program.Screen());
+	}
+
+	[Fact]
+	public void Scooped_TapAfterTheLastCone_IsIgnored()
+	{
+		// A tap in the end sequence after the fifth cone (short taps, as a touch line waits past the end) is ignored.
+		foreach (List<ScoopedSelectionType> cone in Cones(ScoopedStarted("1", "Offline", "2", "bob")))
+		{
+			foreach (ScoopedSelectionType selection in cone)
+			{
+				Program.Run("hold " + selection);
+				Program.Run("release");
+				Program.Run("wait 20");
+			}
+		}
+		Assert.Empty(MiniGameTests.Logged("System.IndexOutOfRangeException", "hold Vanilla", "release", "wait 30"));
 	}
 
 	[Fact]

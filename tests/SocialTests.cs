@@ -165,6 +165,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Assert.Equal("5101", slot.def.defID);
 		Program.Run("click UI_Trade_Item[Red Hat].BtnClicked_Item");
 		Assert.False(slot.assigned || slot.groupAssigned.activeSelf);
+		Assert.Null(slot.GetComponentInChildren<UI_InventoryItem>(true));
 
 		// An untradable item stays, with its refusal.
 		Program.Run("drag UI_DragItem[Founder Pin] onto UI_Trade_Item[tradeItems[1]]");
@@ -176,6 +177,8 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[2]]");
 		Program.Run("drag UI_DragItem[Blue Scarf] onto UI_Trade_Item[tradeItems[3]]");
 		Assert.True(trade.tradeItems[2].assigned && !trade.tradeItems[3].assigned);
+		// A slot that never held an item takes a click.
+		Program.Run("click UI_Trade_Item[tradeItems[3]].BtnClicked_Item");
 	}
 }
 
@@ -219,6 +222,18 @@ public class SocialRuleTests
 		Assert.Equal(JagInfo.JagType.BUDDY, jags.GetJagByID(6).Type);
 		Assert.NotNull(UserInfo.GetByUserName("ben"));
 		Assert.Equal(unread + 1, UserInfo.Me.NumUnreadJags);
+	}
+
+	[Fact]
+	public void InboxNewestFirstFromNoPlayer()
+	{
+		World.SkipAs("1001");
+		World.Receive("el", "-1", "2",
+			"8500", "Jamaa", "19001", "19101", "0", "hola", "0", "0", "0", "2", "2", "0",
+			"9500", "Jamaa", "19001", "19101", "0", "hola", "0", "0", "0", "2", "2", "0");
+		Program.Run("click UI_HUD.BtnClicked_Mail");
+		Assert.Equal(9500, UI_Inbox.selectedInboxItem.jagInfo.MessageID);
+		Assert.Equal("Jamaa", UI_Inbox.instance.userNameLabel.text);
 	}
 
 	[Fact]

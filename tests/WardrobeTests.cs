@@ -129,6 +129,22 @@ public class WardrobeTests : IClassFixture<ServerFixture>
 		Assert.Equal(LocalizationChartData.GetString("19637"), Wardrobe.PopupText("UI_Popup_OK"));
 		Assert.Equal(2, LocalSaveManager.GetInt("savedOutfitCount", 0, true));
 	}
+
+	[Fact]
+	public void AnOutfitOfItemsNoLongerOwnedGivesItsSlotToTheNext()
+	{
+		// An outfit of items no longer owned is dropped: the next moves down a slot and can be picked.
+		Wardrobe.LogIn("alice");
+		LocalSaveManager.SetInt("savedOutfitCount", 2, true);
+		LocalSaveManager.SetString("savedOutfit.000", "99", true);
+		LocalSaveManager.SetString("savedOutfit.001", "3", true);
+		UI_Window_AvatarClothing wardrobe = Wardrobe.OpenWardrobe();
+		Program.Run("click UI_Window_AvatarClothing.OpenOutfitMenu");
+		Assert.Equal(1, LocalSaveManager.GetInt("savedOutfitCount", 0, true));
+		Assert.Equal("3", LocalSaveManager.GetString("savedOutfit.000", true));
+		Program.Run("click UI_Btn_Outfit[Outfit 0].BtnClicked_Outfit");
+		Assert.Same(wardrobe.outfits._outfitButtonList[0], wardrobe.outfits.currentSelectedOutfit);
+	}
 }
 
 public class StoreTests : IClassFixture<ServerFixture>
@@ -335,6 +351,25 @@ public class DenStoreTests : IClassFixture<ServerFixture>
 		ServerTests.StepUntil(() => UserInfo.Me.Gems > gems - 50);
 		Assert.Equal(gems - 40, UserInfo.Me.Gems);
 		Assert.Null(floor());
+	}
+
+	[Fact]
+	public void APlacedDenItemRecycledFromTheDenLeavesTheDensItems()
+	{
+		// A placed chair, recycled, no longer counts among the den's items.
+		Wardrobe.LogIn("alice");
+		StepUntilInDen();
+		ServerTests.StepUntil(() => UI_DenCustomize.instance.cat.tableFurniture.transform.childCount > 0);
+		Program.Run("click UI_Btn_SortItem[Furniture].OnClick");
+		Program.Run("click UI_DenCustomize.BtnClicked_Mode_Customize");
+		Program.Run("click UI_DenItem[Cozy Chair].BtnClicked_Select");
+		ServerTests.StepUntil(() => DenItemManager.instance.denItems.Count == 1);
+		Program.Run("click UI_DenCustomize.BtnClicked_RecycleDenItem");
+		Program.Run("click UI_Btn_RecycleItem[Cozy Chair].BtnClicked_Recycle");
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_RecycleBatch");
+		Program.Run("click UI_Window_RecycleItem.BtnClicked_BatchRecycle_Confirm");
+		ServerTests.StepUntil(() => !UserInfo.Me.denAccessories.Exists(item => item.def.defID == "35011"));
+		Assert.Empty(DenItemManager.instance.denItems);
 	}
 
 	[Fact]
