@@ -22,10 +22,10 @@ public class ClothingXtHandler : XtHandlerBase
 	{
 		DictionaryMessage dictionaryMessage = (DictionaryMessage)inMsg;
 		AvatarInfo avatarInfo = (AvatarInfo)dictionaryMessage["avInfo"];
-		string[] array;
-		if (avatarInfo != null && this._ilQueue.TryGetValue(avatarInfo.invId, out array))
+		string[] queuedData;
+		if (avatarInfo != null && this._ilQueue.TryGetValue(avatarInfo.invId, out queuedData))
 		{
-			this.HandleItemsInUseList(array);
+			this.HandleItemsInUseList(queuedData);
 		}
 	}
 
@@ -35,18 +35,18 @@ public class ClothingXtHandler : XtHandlerBase
 	/// </summary>
 	public static void RequestUseItems(List<int> inItemInvIdsOn, List<int> inItemInvIdsOff)
 	{
-		List<string> list = new List<string>();
-		list.Add(inItemInvIdsOn.Count.ToString());
-		list.Add(inItemInvIdsOff.Count.ToString());
+		List<string> fields = new List<string>();
+		fields.Add(inItemInvIdsOn.Count.ToString());
+		fields.Add(inItemInvIdsOff.Count.ToString());
 		for (int i = 0; i < inItemInvIdsOn.Count; i++)
 		{
-			list.Add(inItemInvIdsOn[i].ToString());
+			fields.Add(inItemInvIdsOn[i].ToString());
 		}
 		for (int j = 0; j < inItemInvIdsOff.Count; j++)
 		{
-			list.Add(inItemInvIdsOff[j].ToString());
+			fields.Add(inItemInvIdsOff[j].ToString());
 		}
-		NetworkManager.MakeRequest("iu", list.ToArray(), true, false, true);
+		NetworkManager.MakeRequest("iu", fields.ToArray(), true, false, true);
 	}
 
 	public static void BuyItem(string inShopDefID, string inDefID, int inColorIndex)
@@ -74,11 +74,11 @@ public class ClothingXtHandler : XtHandlerBase
 	/// </summary>
 	public static void RecycleItems(int[] inInvIdArray)
 	{
-		string arg = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, (int i) => i.ToString()));
+		string joinedInvIds = string.Join("%", Array.ConvertAll<int, string>(inInvIdArray, (int i) => i.ToString()));
 		NetworkManager.MakeRequest("ir", new string[]
 		{
 			inInvIdArray.Length.ToString(),
-			arg
+			joinedInvIds
 		}, true, false, true);
 	}
 
@@ -89,8 +89,7 @@ public class ClothingXtHandler : XtHandlerBase
 
 	public override void HandleMessage(string[] inData)
 	{
-		string text = inData[0];
-		switch (text)
+		switch (inData[0])
 		{
 		case "ii":
 			this.HandleInventory(inData);
@@ -117,14 +116,14 @@ public class ClothingXtHandler : XtHandlerBase
 	}
 
 	/// <summary>
-	/// Index 2 is skipped and index 3 holds the item count. Items for the local user carry two
+	/// Layout from index 2: the item count, then the items. Items for the local user carry two
 	/// extra set fields each.
 	/// </summary>
 	private void HandleInventory(string[] inData)
 	{
-		int num = 2;
-		int num2 = int.Parse(inData[num++]);
-		UserInfo.Me.User.avatarAccessories = this.CreateItemsFromData(inData, num2, num, true, -1);
+		int index = 2;
+		int itemCount = int.Parse(inData[index++]);
+		UserInfo.Me.User.avatarAccessories = this.CreateItemsFromData(inData, itemCount, index, true, -1);
 		MessageDispatcher.SendMessage("Network.ii");
 	}
 
@@ -133,25 +132,25 @@ public class ClothingXtHandler : XtHandlerBase
 	/// </summary>
 	private void HandleItemsInUseList(string[] inData)
 	{
-		int num = 2;
-		string text = inData[num++];
-		int num2 = int.Parse(inData[num++]);
-		int num3 = int.Parse(inData[num++]);
-		AvatarInfo byUserNameAndId = AvatarInfo.GetByUserNameAndId(text, num2);
-		if (byUserNameAndId != null)
+		int index = 2;
+		string userName = inData[index++];
+		int avatarInvId = int.Parse(inData[index++]);
+		int itemCount = int.Parse(inData[index++]);
+		AvatarInfo avatarInfo = AvatarInfo.GetByUserNameAndId(userName, avatarInvId);
+		if (avatarInfo != null)
 		{
-			byUserNameAndId.userInfo.avatarAccessories = this.CreateItemsFromData(inData, num3, num, false, num2);
+			avatarInfo.userInfo.avatarAccessories = this.CreateItemsFromData(inData, itemCount, index, false, avatarInvId);
 			MessageDispatcher.SendDictionaryMessage("Network.ilu", new object[]
 			{
 				"avInfo",
-				byUserNameAndId
+				avatarInfo
 			});
 		}
 		else
 		{
 			// Only the latest list per avatar id is kept, so a later unmatched list replaces an
 			// earlier one.
-			this._ilQueue[num2] = inData;
+			this._ilQueue[avatarInvId] = inData;
 		}
 	}
 
@@ -160,71 +159,71 @@ public class ClothingXtHandler : XtHandlerBase
 	/// </summary>
 	private void HandleItemsChangedList(string[] inData)
 	{
-		int num = 2;
-		int id = int.Parse(inData[num++]);
-		string text = inData[num++];
-		AvatarInfo byUserNameAndId = AvatarInfo.GetByUserNameAndId(text, id);
-		if (byUserNameAndId != null)
+		int index = 2;
+		int avatarInvId = int.Parse(inData[index++]);
+		string userName = inData[index++];
+		AvatarInfo avatarInfo = AvatarInfo.GetByUserNameAndId(userName, avatarInvId);
+		if (avatarInfo != null)
 		{
 			// The counts are read only once the avatar is found. Messages for unknown avatars are
 			// dropped, not queued.
-			int num2 = int.Parse(inData[num++]);
-			int num3 = int.Parse(inData[num++]);
-			List<int> list = new List<int>();
-			List<int> list2 = new List<int>();
-			for (int i = 0; i < num2; i++)
+			int onCount = int.Parse(inData[index++]);
+			int offCount = int.Parse(inData[index++]);
+			List<int> invIdsOn = new List<int>();
+			List<int> invIdsOff = new List<int>();
+			for (int i = 0; i < onCount; i++)
 			{
-				list.Add(int.Parse(inData[num++]));
+				invIdsOn.Add(int.Parse(inData[index++]));
 			}
-			for (int j = 0; j < num3; j++)
+			for (int j = 0; j < offCount; j++)
 			{
-				list2.Add(int.Parse(inData[num++]));
+				invIdsOff.Add(int.Parse(inData[index++]));
 			}
-			for (int k = 0; k < list.Count; k++)
+			for (int k = 0; k < invIdsOn.Count; k++)
 			{
-				AvatarAccessoryInfo avatarAccessoryByInvId = byUserNameAndId.userInfo.GetAvatarAccessoryByInvId(list[k]);
-				if (avatarAccessoryByInvId != null)
+				AvatarAccessoryInfo accessoryOn = avatarInfo.userInfo.GetAvatarAccessoryByInvId(invIdsOn[k]);
+				if (accessoryOn != null)
 				{
-					avatarAccessoryByInvId.SetEquipped(byUserNameAndId.invId, byUserNameAndId.currEnviroType, true);
+					accessoryOn.SetEquipped(avatarInfo.invId, avatarInfo.currEnviroType, true);
 				}
 				else
 				{
 					Dbg.LogError(new object[]
 					{
-						"*** item turning on CANT FIND invId=" + list[k]
+						"*** item turning on CANT FIND invId=" + invIdsOn[k]
 					});
 				}
 			}
-			for (int l = 0; l < list2.Count; l++)
+			for (int l = 0; l < invIdsOff.Count; l++)
 			{
-				AvatarAccessoryInfo avatarAccessoryByInvId2 = byUserNameAndId.userInfo.GetAvatarAccessoryByInvId(list2[l]);
-				if (avatarAccessoryByInvId2 != null)
+				AvatarAccessoryInfo accessoryOff = avatarInfo.userInfo.GetAvatarAccessoryByInvId(invIdsOff[l]);
+				if (accessoryOff != null)
 				{
-					avatarAccessoryByInvId2.SetEquipped(byUserNameAndId.invId, byUserNameAndId.currEnviroType, false);
+					accessoryOff.SetEquipped(avatarInfo.invId, avatarInfo.currEnviroType, false);
 				}
 				else
 				{
 					Dbg.LogError(new object[]
 					{
-						"*** item turning off CANT FIND invId=" + list2[l]
+						"*** item turning off CANT FIND invId=" + invIdsOff[l]
 					});
 				}
 			}
 			// Only the current local avatar is saved locally and in the account list, and only
 			// when it encodes to a non-empty string.
-			if (byUserNameAndId == UserInfo.Me.User.CurrentAvInfo)
+			if (avatarInfo == UserInfo.Me.User.CurrentAvInfo)
 			{
-				string text2 = byUserNameAndId.ToBase64String(null);
-				if (!string.IsNullOrEmpty(text2))
+				string avatarString = avatarInfo.ToBase64String(null);
+				if (!string.IsNullOrEmpty(avatarString))
 				{
-					LocalSaveManager.SetString("last-avatar", (ObscuredString)text2, false, true);
-					SingletonManagerBase<AccountListManager>.instance.SaveAvatarInfo(byUserNameAndId);
+					LocalSaveManager.SetString("last-avatar", (ObscuredString)avatarString, false, true);
+					SingletonManagerBase<AccountListManager>.instance.SaveAvatarInfo(avatarInfo);
 				}
 			}
 			MessageDispatcher.SendDictionaryMessage("Network.ilc", new object[]
 			{
 				"avInfo",
-				byUserNameAndId
+				avatarInfo
 			});
 		}
 	}
@@ -236,13 +235,13 @@ public class ClothingXtHandler : XtHandlerBase
 	/// </summary>
 	internal static void HandleClothingBuy(string[] inData)
 	{
-		bool flag = inData[2] == "1";
-		if (flag)
+		bool success = inData[2] == "1";
+		if (success)
 		{
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network." + inData[0], new object[]
 			{
 				"success",
-				flag,
+				success,
 				"invId",
 				int.Parse(inData[5])
 			}));
@@ -259,7 +258,7 @@ public class ClothingXtHandler : XtHandlerBase
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network." + inData[0], new object[]
 			{
 				"success",
-				flag
+				success
 			}));
 		}
 	}
@@ -289,8 +288,8 @@ public class ClothingXtHandler : XtHandlerBase
 	/// </summary>
 	private void HandleClothingRecycleAll(string[] inData)
 	{
-		bool flag = inData[2] == "1";
-		if (flag)
+		bool success = inData[2] == "1";
+		if (success)
 		{
 			int inBalance = int.Parse(inData[3]);
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.cu", new object[]
@@ -318,7 +317,7 @@ public class ClothingXtHandler : XtHandlerBase
 	/// </summary>
 	private List<AvatarAccessoryInfo> CreateItemsFromData(string[] inData, int inNumItems, int inOffset, bool inIsMine, int avatarInvId = -1)
 	{
-		List<AvatarAccessoryInfo> list = new List<AvatarAccessoryInfo>();
+		List<AvatarAccessoryInfo> items = new List<AvatarAccessoryInfo>();
 		for (int i = 0; i < inNumItems; i++)
 		{
 			string inDefID = inData[inOffset++];
@@ -327,45 +326,45 @@ public class ClothingXtHandler : XtHandlerBase
 			string inColor2DefID = inData[inOffset++];
 			string inColor3DefID = inData[inOffset++];
 			string inColor4DefID = inData[inOffset++];
-			HashSet<int> set;
-			HashSet<int> set2;
+			HashSet<int> landAvatarIds;
+			HashSet<int> oceanAvatarIds;
 			if (inIsMine)
 			{
-				set = SharedUtils.StringToIntSet(inData[inOffset++], '|');
-				set2 = SharedUtils.StringToIntSet(inData[inOffset++], '|');
+				landAvatarIds = SharedUtils.StringToIntSet(inData[inOffset++], '|');
+				oceanAvatarIds = SharedUtils.StringToIntSet(inData[inOffset++], '|');
 			}
 			else
 			{
-				set = new HashSet<int>();
-				set2 = new HashSet<int>();
+				landAvatarIds = new HashSet<int>();
+				oceanAvatarIds = new HashSet<int>();
 				// Other players' items count as equipped on both sets for their avatar, and on
 				// none when the id is not positive.
 				if (avatarInvId > 0)
 				{
-					set.Add(avatarInvId);
-					set2.Add(avatarInvId);
+					landAvatarIds.Add(avatarInvId);
+					oceanAvatarIds.Add(avatarInvId);
 				}
 			}
-			AvatarAccessoryDef defWithDefID = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(inDefID, true);
+			AvatarAccessoryDef def = ChartDataObject<AvatarAccessoryDef, AvatarAccessoryChartData>.GetDefWithDefID(inDefID, true);
 			// Items whose def id isn't in the chart are skipped, but their fields are still
 			// consumed, so the list can be shorter than inNumItems.
-			if (defWithDefID != null)
+			if (def != null)
 			{
 				AvatarAccessoryInfo avatarAccessoryInfo = new AvatarAccessoryInfo();
-				avatarAccessoryInfo.def = defWithDefID;
+				avatarAccessoryInfo.def = def;
 				avatarAccessoryInfo.invId = invId;
 				avatarAccessoryInfo.color1DefID = inColor1DefID;
 				avatarAccessoryInfo.color2DefID = inColor2DefID;
 				avatarAccessoryInfo.color3DefID = inColor3DefID;
 				avatarAccessoryInfo.color4DefID = inColor4DefID;
-				avatarAccessoryInfo.SetEquippedOnSets(set, set2);
-				list.Add(avatarAccessoryInfo);
+				avatarAccessoryInfo.SetEquippedOnSets(landAvatarIds, oceanAvatarIds);
+				items.Add(avatarAccessoryInfo);
 			}
 		}
 		// Only the local inventory is sorted by inv id.
 		if (inIsMine)
 		{
-			list.Sort((AvatarAccessoryInfo l, AvatarAccessoryInfo r) => l.invId.CompareTo(r.invId));
+			items.Sort((AvatarAccessoryInfo l, AvatarAccessoryInfo r) => l.invId.CompareTo(r.invId));
 		}
 		if (SingletonManagerBase<NetworkManager>.instance.debugVerbose)
 		{
@@ -374,7 +373,7 @@ public class ClothingXtHandler : XtHandlerBase
 				"==========================================================================="
 			});
 		}
-		return list;
+		return items;
 	}
 
 	private Dictionary<int, string[]> _ilQueue = new Dictionary<int, string[]>();
