@@ -78,8 +78,7 @@ public class BuddyXtHandler : XtHandlerBase
 	/// </summary>
 	public override void HandleMessage(string[] inData)
 	{
-		string text = inData[0];
-		switch (text)
+		switch (inData[0])
 		{
 		case "bl":
 			BuddyXtHandler.HandleBuddyList(inData);
@@ -119,59 +118,59 @@ public class BuddyXtHandler : XtHandlerBase
 	{
 		// A single cursor walks both lists, so every field read must match the server layout
 		// exactly or all later fields shift.
-		int num = 2;
-		string text = inData[num++];
-		if (text == "0")
+		int index = 2;
+		string listType = inData[index++];
+		if (listType == "0")
 		{
-			int num2 = int.Parse(inData[num++]);
-			BuddyInfo[] array = new BuddyInfo[num2];
-			for (int i = 0; i < num2; i++)
+			int onlineCount = int.Parse(inData[index++]);
+			BuddyInfo[] online = new BuddyInfo[onlineCount];
+			for (int i = 0; i < onlineCount; i++)
 			{
 				// Online records take five fields each: name, name status, avatar name, avatar db
 				// id and account type. Two online entries use ten fields after the count.
-				string text2 = inData[num++];
-				UserNameStatus userNameStatus = (UserNameStatus)int.Parse(inData[num++]);
-				UserInfo userInfo = UserInfo.Create(text2, userNameStatus, -1);
+				string userName = inData[index++];
+				UserNameStatus userNameStatus = (UserNameStatus)int.Parse(inData[index++]);
+				UserInfo userInfo = UserInfo.Create(userName, userNameStatus, -1);
 				userInfo.userNameStatus = userNameStatus;
-				array[i] = new BuddyInfo(userInfo, OnlineStatus.ONLINE);
-				array[i].currentAvatarName = inData[num++];
-				array[i].currentAvatarDbId = long.Parse(inData[num++]);
-				userInfo.accountType = (AccountType)int.Parse(inData[num++]);
+				online[i] = new BuddyInfo(userInfo, OnlineStatus.ONLINE);
+				online[i].currentAvatarName = inData[index++];
+				online[i].currentAvatarDbId = long.Parse(inData[index++]);
+				userInfo.accountType = (AccountType)int.Parse(inData[index++]);
 			}
-			int num3 = int.Parse(inData[num++]);
-			BuddyInfo[] array2 = new BuddyInfo[num3];
-			for (int j = 0; j < num3; j++)
+			int offlineCount = int.Parse(inData[index++]);
+			BuddyInfo[] offline = new BuddyInfo[offlineCount];
+			for (int j = 0; j < offlineCount; j++)
 			{
 				// Offline records take four fields: name, name status, days since last login and
 				// account type.
-				string text3 = inData[num++];
-				UserNameStatus userNameStatus2 = (UserNameStatus)int.Parse(inData[num++]);
-				UserInfo userInfo2 = UserInfo.Create(text3, userNameStatus2, -1);
-				userInfo2.userNameStatus = userNameStatus2;
-				array2[j] = new BuddyInfo(userInfo2, OnlineStatus.OFFLINE_ACTIVE);
-				array2[j].numDaysSinceLastLogin = int.Parse(inData[num++]);
-				userInfo2.accountType = (AccountType)int.Parse(inData[num++]);
+				string offlineUserName = inData[index++];
+				UserNameStatus offlineUserNameStatus = (UserNameStatus)int.Parse(inData[index++]);
+				UserInfo offlineUserInfo = UserInfo.Create(offlineUserName, offlineUserNameStatus, -1);
+				offlineUserInfo.userNameStatus = offlineUserNameStatus;
+				offline[j] = new BuddyInfo(offlineUserInfo, OnlineStatus.OFFLINE_ACTIVE);
+				offline[j].numDaysSinceLastLogin = int.Parse(inData[index++]);
+				offlineUserInfo.accountType = (AccountType)int.Parse(inData[index++]);
 			}
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.OnBuddyList", new object[]
 			{
 				"online",
-				array,
+				online,
 				"offline",
-				array2
+				offline
 			}));
 		}
-		else if (text == "1")
+		else if (listType == "1")
 		{
-			int num4 = int.Parse(inData[num++]);
-			string[] array3 = new string[num4];
-			for (int k = 0; k < num4; k++)
+			int blockCount = int.Parse(inData[index++]);
+			string[] blockList = new string[blockCount];
+			for (int k = 0; k < blockCount; k++)
 			{
-				array3[k] = inData[num++];
+				blockList[k] = inData[index++];
 			}
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.OnBlocklist", new object[]
 			{
 				"blockList",
-				array3
+				blockList
 			}));
 		}
 	}
@@ -182,7 +181,7 @@ public class BuddyXtHandler : XtHandlerBase
 	private static void HandleBuddyAdd(string[] inData)
 	{
 		BuddyAddFlag buddyRequestFlag = (BuddyAddFlag)int.Parse(inData[2]);
-		string text = inData[3];
+		string userName = inData[3];
 		UserNameStatus userNameStatus = UserNameStatus.NewJammer;
 		if (inData.Length > 4)
 		{
@@ -191,7 +190,7 @@ public class BuddyXtHandler : XtHandlerBase
 		MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.OnBuddyAdd", new object[]
 		{
 			"userName",
-			text,
+			userName,
 			"buddyRequestFlag",
 			buddyRequestFlag,
 			"userNameStatus",
@@ -201,7 +200,7 @@ public class BuddyXtHandler : XtHandlerBase
 
 	private static void HandleBuddyAddRequest(string[] inData)
 	{
-		string text = inData[2];
+		string userName = inData[2];
 		UserNameStatus userNameStatus = UserNameStatus.NewJammer;
 		if (inData.Length > 3)
 		{
@@ -210,7 +209,7 @@ public class BuddyXtHandler : XtHandlerBase
 		MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.OnBuddyAddRequest", new object[]
 		{
 			"userName",
-			text,
+			userName,
 			"userNameStatus",
 			userNameStatus
 		}));
@@ -242,19 +241,19 @@ public class BuddyXtHandler : XtHandlerBase
 	/// </summary>
 	private static void HandleBuddyStatus(string[] inData)
 	{
-		string text = inData[2];
+		string userName = inData[2];
 		UserNameStatus userNameStatus = (UserNameStatus)int.Parse(inData[3]);
-		bool flag = inData[4] == "1";
+		bool isOnline = inData[4] == "1";
 		BuddyStatusFlag buddyStatusFlag = (BuddyStatusFlag)int.Parse(inData[5]);
-		string text2 = inData[6];
+		string newUserName = inData[6];
 		if (buddyStatusFlag == BuddyStatusFlag.LOGIN)
 		{
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.OnBuddyStatus", new object[]
 			{
 				"userName",
-				text,
+				userName,
 				"IsOnline",
-				flag,
+				isOnline,
 				"userNameStatus",
 				userNameStatus
 			}));
@@ -264,9 +263,9 @@ public class BuddyXtHandler : XtHandlerBase
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.OnBuddyRename", new object[]
 			{
 				"userName",
-				text,
+				userName,
 				"newUserName",
-				text2,
+				newUserName,
 				"userNameStatus",
 				userNameStatus
 			}));
@@ -285,10 +284,10 @@ public class BuddyXtHandler : XtHandlerBase
 	private static void HandleBuddyRoom(string[] inData)
 	{
 		string roomName = inData[2];
-		string text = inData[3];
+		string roomDisplayName = inData[3];
 		string roomDisplayNameDefID = inData[4];
 		// Any value except "0" counts as true.
-		bool flag = inData[5] != "0";
+		bool roomGameID = inData[5] != "0";
 		// The language is optional, and the enum default is used when index 6 is absent.
 		LanguageId language = (inData.Length <= 6) ? default(LanguageId) : ((LanguageId)int.Parse(inData[6]));
 		MessageDispatcher.SendDictionaryMessage("Network.br", new object[]
@@ -296,11 +295,11 @@ public class BuddyXtHandler : XtHandlerBase
 			"roomName",
 			roomName,
 			"roomDisplayName",
-			text,
+			roomDisplayName,
 			"roomDisplayNameDefID",
 			roomDisplayNameDefID,
 			"roomGameID",
-			flag,
+			roomGameID,
 			"language",
 			language
 		});
