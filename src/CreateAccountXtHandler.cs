@@ -9,45 +9,45 @@ public class CreateAccountXtHandler : XtHandlerBase
 {
 	public static void RequestCreateGuestAccount(CreateAccountInfo inInfo)
 	{
-		List<string> list = new List<string>();
+		List<string> fields = new List<string>();
 		// The leading "0", the version and the numeric platform value are sent before the avatar
 		// fields.
-		list.Add("0");
-		list.Add(SingletonManagerBase<GlobalSettingsManager>.instance.version);
-		list.Add(inInfo.avDefID);
-		list.Add(inInfo.avNameDefID1.ToString());
-		list.Add(inInfo.avNameDefID2.ToString());
-		list.Add(inInfo.avNameDefID3.ToString());
-		list.Add(((int)Application.platform).ToString());
-		NetworkManager.MakeRequest("lcg", list.ToArray(), false, false, false);
+		fields.Add("0");
+		fields.Add(SingletonManagerBase<GlobalSettingsManager>.instance.version);
+		fields.Add(inInfo.avDefID);
+		fields.Add(inInfo.avNameDefID1.ToString());
+		fields.Add(inInfo.avNameDefID2.ToString());
+		fields.Add(inInfo.avNameDefID3.ToString());
+		fields.Add(((int)Application.platform).ToString());
+		NetworkManager.MakeRequest("lcg", fields.ToArray(), false, false, false);
 	}
 
 	public static void RequestRegisterAccount(RegisterAccountInfo inRegisterInfo)
 	{
-		string text = NetworkManager.EncryptPassword(inRegisterInfo.password, true);
-		List<string> list = new List<string>();
-		list.Add(inRegisterInfo.userName);
-		list.Add(inRegisterInfo.email);
-		list.Add(text);
+		string encryptedPassword = NetworkManager.EncryptPassword(inRegisterInfo.password, true);
+		List<string> fields = new List<string>();
+		fields.Add(inRegisterInfo.userName);
+		fields.Add(inRegisterInfo.email);
+		fields.Add(encryptedPassword);
 		// A negative month means no birthday, and an empty field is sent. Otherwise it goes as
 		// month/day/year, for example "3/14/2010".
 		if (inRegisterInfo.birthdayMonth < 0)
 		{
-			list.Add(string.Empty);
+			fields.Add(string.Empty);
 		}
 		else
 		{
-			list.Add(string.Format("{0}/{1}/{2}", inRegisterInfo.birthdayMonth, inRegisterInfo.birthdayDay, inRegisterInfo.birthdayYear));
+			fields.Add(string.Format("{0}/{1}/{2}", inRegisterInfo.birthdayMonth, inRegisterInfo.birthdayDay, inRegisterInfo.birthdayYear));
 		}
 		if (inRegisterInfo.gender == RegisterAccountInfo.Gender.None)
 		{
-			list.Add(string.Empty);
+			fields.Add(string.Empty);
 		}
 		else
 		{
-			list.Add(((int)inRegisterInfo.gender).ToString());
+			fields.Add(((int)inRegisterInfo.gender).ToString());
 		}
-		NetworkManager.MakeRequest("uar", list.ToArray(), true, false, false);
+		NetworkManager.MakeRequest("uar", fields.ToArray(), true, false, false);
 	}
 
 	public static void RequestUserNameAvailableToRegister(string inUserName)
@@ -61,8 +61,7 @@ public class CreateAccountXtHandler : XtHandlerBase
 
 	public override void HandleMessage(string[] inData)
 	{
-		string text = inData[0];
-		switch (text)
+		switch (inData[0])
 		{
 		case "lcg":
 			CreateAccountXtHandler.HandleCreateGuestAccount(inData);
@@ -81,16 +80,16 @@ public class CreateAccountXtHandler : XtHandlerBase
 		CreateGuestAccountStatus createGuestAccountStatus = (CreateGuestAccountStatus)int.Parse(inData[2]);
 		// The user name at 4 and the token at 5 are read only on Success, so failure replies can
 		// be shorter.
-		string arg = (createGuestAccountStatus != CreateGuestAccountStatus.Success) ? string.Empty : inData[4];
-		string arg2 = (createGuestAccountStatus != CreateGuestAccountStatus.Success) ? string.Empty : inData[5];
+		string userName = (createGuestAccountStatus != CreateGuestAccountStatus.Success) ? string.Empty : inData[4];
+		string token = (createGuestAccountStatus != CreateGuestAccountStatus.Success) ? string.Empty : inData[5];
 		MessageDispatcher.SendDictionaryMessage("Network.lcg", new object[]
 		{
 			"status",
 			createGuestAccountStatus,
 			"userName",
-			arg,
+			userName,
 			"token",
-			arg2
+			token
 		});
 	}
 
@@ -122,9 +121,9 @@ public class CreateAccountXtHandler : XtHandlerBase
 
 	private static void HandleUserNameAvailable(string[] inData)
 	{
-		int num = 2;
-		int num2 = int.Parse(inData[num++]);
-		if (num2 == 1)
+		int index = 2;
+		int status = int.Parse(inData[index++]);
+		if (status == 1)
 		{
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.uua", new object[]
 			{
@@ -134,24 +133,24 @@ public class CreateAccountXtHandler : XtHandlerBase
 		}
 		else
 		{
-			List<string> list = new List<string>();
+			List<string> suggestions = new List<string>();
 			// Every remaining field is a suggestion, and empty fields are dropped.
-			while (num < inData.Length)
+			while (index < inData.Length)
 			{
-				if (inData[num].Length > 0)
+				if (inData[index].Length > 0)
 				{
-					list.Add(inData[num]);
+					suggestions.Add(inData[index]);
 				}
-				num++;
+				index++;
 			}
 			MessageDispatcher.SendMessage(DictionaryMessage.Create("Network.uua", new object[]
 			{
 				"isUserNameAvailable",
 				false,
 				"status",
-				num2,
+				status,
 				"userNameSuggestions",
-				list.ToArray()
+				suggestions.ToArray()
 			}));
 		}
 	}
