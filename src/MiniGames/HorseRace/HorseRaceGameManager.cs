@@ -467,9 +467,9 @@ namespace MiniGames.HorseRace
                                     continue;
                                 _aiplayers[pid]._finishPlace = aiPlace;
                                 // A place outside 1 to 6 is clamped to 6 (last).
-                                if (_aiplayers[pid]._finishPlace < 1 || _aiplayers[pid]._finishPlace > 6)
+                                if (_aiplayers[pid]._finishPlace < 1 || _aiplayers[pid]._finishPlace > MAX_PLAYERS)
                                 {
-                                    _aiplayers[pid]._finishPlace = 6;
+                                    _aiplayers[pid]._finishPlace = MAX_PLAYERS;
                                 }
                             }
                             for (i = 0; i < numScores; i++)
@@ -479,9 +479,9 @@ namespace MiniGames.HorseRace
                                 if (pid >= 0 && pid < MAX_PLAYERS && _players[pid] != null)
                                 {
                                     _players[pid]._finishPlace = placing;
-                                    if (_players[pid]._finishPlace < 1 || _players[pid]._finishPlace > 6)
+                                    if (_players[pid]._finishPlace < 1 || _players[pid]._finishPlace > MAX_PLAYERS)
                                     {
-                                        _players[pid]._finishPlace = 6;
+                                        _players[pid]._finishPlace = MAX_PLAYERS;
                                     }
                                 }
                             }
@@ -569,14 +569,14 @@ namespace MiniGames.HorseRace
             // follows it.
             int finishLine = 1000;
 			GameObject theHurdle = (GameObject)SharedUtils.Instance(HorseRace_Obstacle1) as GameObject; 
-            int[][] list;
+            int[][] tracks;
             if (_proMode == 1)
             {
-                list = _horseRaceData.proTracks;
+                tracks = _horseRaceData.proTracks;
             }
             else
             {
-                list = _horseRaceData.beginnerTracks;
+                tracks = _horseRaceData.beginnerTracks;
             }
 
             // Before the first race intro ("ri") there is no seed: the track is drawn then.
@@ -586,11 +586,11 @@ namespace MiniGames.HorseRace
             }
             // The draw count must match on every client; adding or removing a Next call here or in
             // the loop changes every later draw from _raceRandomizer.
-            int trackIndex = _raceRandomizer.Next(list.Length);
+            int trackIndex = _raceRandomizer.Next(tracks.Length);
 
-            for (int tracks = 0; tracks < list[trackIndex].Length; tracks++)
+            for (int tileIndex = 0; tileIndex < tracks[trackIndex].Length; tileIndex++)
             {
-                int[] tile = _horseRaceData.tiles[list[trackIndex][tracks]];
+                int[] tile = _horseRaceData.tiles[tracks[trackIndex][tileIndex]];
                 for (int i = 0; i < tile.Length; i++)
                 {
                     // Tile values up to 5 count as obstacles; larger values add to the track
@@ -651,7 +651,7 @@ namespace MiniGames.HorseRace
             _layerPlayer.transform.localPosition = p;
 
 			
-			GameObject euro;
+			GameObject hurdle;
             while (_nextHurdleIndex < _theHurdles.Count)
             {
                 // Spawns queued hurdles while they fall within 1000 units ahead; the list is in
@@ -662,19 +662,19 @@ namespace MiniGames.HorseRace
                     // pool is empty.
                     if (_hurdleClones.Count > 0)
                     {
-                        euro = _hurdleClones[0];
+                        hurdle = _hurdleClones[0];
                         _hurdleClones.RemoveAt(0);
-                        SharedUtils.SetActive(euro, true);
+                        SharedUtils.SetActive(hurdle, true);
                     }
                     else
                     {
-					    euro = (GameObject)SharedUtils.Instance(HorseRace_Obstacle1) as GameObject; 
+					    hurdle = (GameObject)SharedUtils.Instance(HorseRace_Obstacle1) as GameObject; 
                     }
 
-					p = euro.transform.localPosition;
+					p = hurdle.transform.localPosition;
 					p.x = _theHurdles[_nextHurdleIndex].transform.localPosition.x;
-                    euro.transform.localPosition = p;
-					euro.transform.parent = _layerHurdles.transform;
+                    hurdle.transform.localPosition = p;
+					hurdle.transform.parent = _layerHurdles.transform;
                     _nextHurdleIndex++;
                 }
                 else
