@@ -105,8 +105,6 @@ public class UI_Window_Chat : FENSANOR.NGUI.UIWindow
     public override void MUpdate()
 	{
 		base.MUpdate();
-		bool hmm = false;
-		hmm = TouchScreenKeyboard.visible;
 
 		// Shows the tap-to-type prompt only while the input is empty and unfocused, and sets it
 		// only when it differs.
