@@ -262,12 +262,12 @@ public class ActorBase : ManagedBehaviour
 				this._resetMusicOnFinishAction = true;
 				SingletonManagerBase<AudioManager>.instance.PlayMusic(this.Mesh.ActiveAccessorySetDef.musicTrackID, null, null);
 			}
-			string[] array = this.Mesh.ActiveAccessorySetDef.specialPropertyRef.Split(new char[]
+			string[] specialPropertyParts = this.Mesh.ActiveAccessorySetDef.specialPropertyRef.Split(new char[]
 			{
 				'&'
 			});
 
-			inAction = ChartDataObject<AvatarActionDef, AvatarActionChartData>.GetDefWithDefID(array[1]);
+			inAction = ChartDataObject<AvatarActionDef, AvatarActionChartData>.GetDefWithDefID(specialPropertyParts[1]);
 		}
 		this.PlayerAnimation(inAction.animationName, false, false);
 		if (inAction.rotateTowardCamera)
@@ -580,14 +580,14 @@ public class ActorBase : ManagedBehaviour
 		if (this._idleTimer >= 2f)
 		{
 			this._idleTimer = 0f;
-			int[] array =
+			int[] weightedIdleTypes =
 			{
 				0,0,0,0,0,1,1,1,1,2,2,3,3,4,4
 			};
 			// Picks one of 15 weighted entries and scales by 0.25, so the target is 0, 0.25, 0.5,
 			// 0.75 or 1.0 with odds 5/15, 4/15, 2/15, 2/15 and 2/15. Lower idle types come up most
 			// often.
-			this._destIdleType = (float)array[UnityEngine.Random.Range(0, array.Length)] * 0.25f;
+			this._destIdleType = (float)weightedIdleTypes[UnityEngine.Random.Range(0, weightedIdleTypes.Length)] * 0.25f;
 		}
 		if (this._currentIdleType < this._destIdleType)
 		{
@@ -626,16 +626,16 @@ public class ActorBase : ManagedBehaviour
 
 	public virtual void UpdateColorsFromInfo()
 	{
-		ColorDef defWithDefID = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorBody1DefID);
-		ColorDef defWithDefID2 = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorBody2DefID);
-		ColorDef defWithDefID3 = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorEyeDefID);
-		ColorDef defWithDefID4 = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorPatternDefID);
-		this.Mesh.SetBodyColor(0, defWithDefID);
-		this.Mesh.SetBodyColor(1, defWithDefID2);
+		ColorDef body1Color = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorBody1DefID);
+		ColorDef body2Color = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorBody2DefID);
+		ColorDef eyeColor = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorEyeDefID);
+		ColorDef patternColor = ChartDataObject<ColorDef, ColorChartData>.GetDefWithDefID(this.info.colorPatternDefID);
+		this.Mesh.SetBodyColor(0, body1Color);
+		this.Mesh.SetBodyColor(1, body2Color);
 		// Slot 2 takes the pattern colour and slot 3 the eye colour, which is not the order the
 		// ids are read in.
-		this.Mesh.SetBodyColor(2, defWithDefID4);
-		this.Mesh.SetBodyColor(3, defWithDefID3);
+		this.Mesh.SetBodyColor(2, patternColor);
+		this.Mesh.SetBodyColor(3, eyeColor);
 	}
 
 	public virtual void UpdateEyesFromInfo()
@@ -680,7 +680,7 @@ public class ActorBase : ManagedBehaviour
 		// Whether to play the switch effect is worked out before info is replaced. It is true when
 		// the inventory id changes between two non-null infos, and always true when usesSpawnFX is
 		// set.
-		bool flag = this.info != null && inInfo != null && this.info.invId != inInfo.invId;
+		bool playSwitchFx = this.info != null && inInfo != null && this.info.invId != inInfo.invId;
 		if (this.info != null)
 		{
 			this.info.UnregisterActor(this);
@@ -688,7 +688,7 @@ public class ActorBase : ManagedBehaviour
 
 		if (this.usesSpawnFX)
 		{
-			flag = true;
+			playSwitchFx = true;
 		}
 		this.info = inInfo;
 		if (this.info == null)
@@ -701,7 +701,7 @@ public class ActorBase : ManagedBehaviour
 			Dbg.LogWarning("UpdateAvatarInfo: no data");
 			return;
 		}
-		GCR.instance.StartCoroutine(this.UpdateAvatarInfoCoroutine(inTextureQuality, inShaderQuality, flag, callback));
+		GCR.instance.StartCoroutine(this.UpdateAvatarInfoCoroutine(inTextureQuality, inShaderQuality, playSwitchFx, callback));
 	}
 
 	protected IEnumerator UpdateAvatarInfoCoroutine(QualityLevel inTextureQuality = QualityLevel.Invalid, QualityLevel inShaderQuality = QualityLevel.Invalid, bool inSwitch = false, Action<ActorInfo> callback = null)
