@@ -327,8 +327,8 @@ public class UI_AvatarCustomizer : UIWindow {
 
 		if ( SingletonManagerBase<AnalyticsManager>.instance != null )
 		{
-			AnalyticsDef def16 = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(def16, "accessories");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(analyticsDef, "accessories");
 		}
 	}
 
@@ -342,8 +342,8 @@ public class UI_AvatarCustomizer : UIWindow {
 
 		if ( SingletonManagerBase<AnalyticsManager>.instance != null )
 		{
-			AnalyticsDef def16 = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(def16, "customize");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(analyticsDef, "customize");
 		}
 	}
 
@@ -366,8 +366,8 @@ public class UI_AvatarCustomizer : UIWindow {
 
 		if ( SingletonManagerBase<AnalyticsManager>.instance != null )
 		{
-			AnalyticsDef def16 = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(def16, "colors");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(analyticsDef, "colors");
 		}
 	}
 
@@ -380,8 +380,8 @@ public class UI_AvatarCustomizer : UIWindow {
 
 		if ( SingletonManagerBase<AnalyticsManager>.instance != null )
 		{
-			AnalyticsDef def16 = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(def16, "eyes");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(analyticsDef, "eyes");
 		}
 	}
 
@@ -394,8 +394,8 @@ public class UI_AvatarCustomizer : UIWindow {
 
 		if ( SingletonManagerBase<AnalyticsManager>.instance != null )
 		{
-			AnalyticsDef def16 = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(def16, "patterns");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(analyticsDef, "patterns");
 		}
 	}
 
@@ -475,8 +475,8 @@ public class UI_AvatarCustomizer : UIWindow {
 
 		if ( SingletonManagerBase<AnalyticsManager>.instance != null )
 		{
-			AnalyticsDef def16 = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
-			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(def16, "open");
+			AnalyticsDef analyticsDef = ChartDataObject<AnalyticsDef, AnalyticsChartData>.GetDefWithDefID("17461");
+			SingletonManagerBase<AnalyticsManager>.instance.AJEvent(analyticsDef, "open");
 		}
 
 		// In the best-dressed level these objects are destroyed rather than hidden. In every other
