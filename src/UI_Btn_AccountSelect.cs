@@ -184,7 +184,7 @@ public class UI_Btn_AccountSelect : ManagedBehaviour
 
                 // The button is disabled while loading; the callback checks the avatar again
                 // because Hide may have destroyed it before loading finished.
-                _spawnedAvatar = AvatarManager.CreateAvatarNow("26494", avatarInfo, Vector3.zero, Quaternion.identity, delegate (ActorInfo avatarBase)
+                _spawnedAvatar = AvatarManager.CreateAvatarNow("26494", avatarInfo, Vector3.zero, Quaternion.identity, delegate (ActorInfo createdInfo)
                 {
                     Loading(false);
 

@@ -136,7 +136,7 @@ public class UI_Btn_Outfit : ManagedBehaviour
 	{
 		// The preview is built from a Clone of the current avatar info, not from the live object.
 		ActorInfo info = UserInfo.Me.User.CurrentAvInfo.Clone();
-		_spawnedAvatar = AvatarManager.CreateAvatarNow("22087", info, Vector3.zero, Quaternion.identity, delegate(ActorInfo avatarBase) {
+		_spawnedAvatar = AvatarManager.CreateAvatarNow("22087", info, Vector3.zero, Quaternion.identity, delegate(ActorInfo createdInfo) {
 			// Once the avatar is created, its FX are switched off.
 			_spawnedAvatar.transform.SetActiveFXRecursively(false);
 		});

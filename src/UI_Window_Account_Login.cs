@@ -361,7 +361,7 @@ public class UI_Window_Account_Login : UIWindow
             Destroy(_spawnedAvatar.gameObject);
         }
 
-        _spawnedAvatar = AvatarManager.CreateAvatarNow("22087", inAvInfo, Vector3.zero, Quaternion.identity, (ActorInfo ActorBase) =>
+        _spawnedAvatar = AvatarManager.CreateAvatarNow("22087", inAvInfo, Vector3.zero, Quaternion.identity, (ActorInfo createdInfo) =>
         {
             if (buttonPlay != null)
             {
