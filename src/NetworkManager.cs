@@ -1618,10 +1618,7 @@ public class NetworkManager : SingletonManagerBase<NetworkManager>
 
 	public int GetCurrentJamaaTimeDay()
 	{
-		// Must match _epoch, which GetJamaaTime uses, or the day count drifts from the server's
-		// day numbering.
-		var epoch = new DateTime(2015, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		var jamaaSeconds = (GetCurrentJamaaTime() - epoch).TotalSeconds;
+		var jamaaSeconds = (GetCurrentJamaaTime() - _epoch).TotalSeconds;
 		var secondsToMinutes = 60;
 		var minutesToHours = 60;
 		var hoursToDays = 24;
