@@ -19,7 +19,7 @@ public class JagInfo
 		/// <summary>
 		/// The value 1 is skipped so it never collides with JagMessageType.BUBBLE.
 		/// </summary>
-		BUDDY		= 2		// 1 is reserved for JAGMessageType.Bubble
+		BUDDY		= 2		// 1 is reserved for JagMessageType.BUBBLE
 	}
 	
 	public enum JagSenderType

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// This class is a replacement for Xml.TextXmlReader.  It is simpler and less buggy.  
+/// This class is a replacement for System.Xml.XmlTextReader.  It is simpler and less buggy.  
 /// To use:
 /// 	- reference this class
 /// 	- Create an instance of this class and send to constructor the xml string to parse
