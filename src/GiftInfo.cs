@@ -9,8 +9,8 @@ public class GiftInfo
 	
 	/// <summary>
 	/// Reads one gift from a flat field array and leaves inStartIndex just past it, so the caller
-	/// can read the next gift. A clothing gift uses 1 + 5 + 4 = 10 fields, currency uses 7, and
-	/// other types use 6.
+	/// can read the next gift. A clothing or den item gift uses 1 + 5 + 4 = 10 fields, currency uses 7,
+	/// and other types use 6.
 	/// </summary>
 	public static GiftInfo Create( string[] inData, ref int inStartIndex )
 	{
