@@ -123,7 +123,7 @@ public class StoreManager : SingletonManagerBase<StoreManager>
 
         if (storeDef.storeAccessoryRef.Count > 0)
         {
-            StoreAccessoriesDef storeAccessoriesDef = StoreAccessoriesChartData.GetDefWithDefID(storeDef.storeAccessoryRef[0], true) as StoreAccessoriesDef;
+            StoreAccessoriesDef storeAccessoriesDef = StoreAccessoriesChartData.GetDefWithDefID(storeDef.storeAccessoryRef[0], true);
             if (storeAccessoriesDef == null)
             {
                 Dbg.LogError("StoreAccessoriesDef is NULL for StoreDef " + storeDef.defName);
@@ -143,10 +143,10 @@ public class StoreManager : SingletonManagerBase<StoreManager>
                 // All four charts are queried with the same ID and the first hit wins in the order
                 // avatar accessory, den accessory, den, pet, so an ID present in more than one
                 // chart is typed by that order.
-                avatarAccessoryDef = AvatarAccessoryChartData.GetDefWithDefID(accID, false) as AvatarAccessoryDef;
-                denAccessoryDef = DenAccessoryChartData.GetDefWithDefID(accID, false) as DenAccessoryDef;
-                denDef = DenChartData.GetDefWithDefID(accID, false) as DenDef;
-                petDef = AvatarChartData.GetDefWithDefID(accID, false) as AvatarDef;
+                avatarAccessoryDef = AvatarAccessoryChartData.GetDefWithDefID(accID, false);
+                denAccessoryDef = DenAccessoryChartData.GetDefWithDefID(accID, false);
+                denDef = DenChartData.GetDefWithDefID(accID, false);
+                petDef = AvatarChartData.GetDefWithDefID(accID, false);
 
                 if (avatarAccessoryDef != null)
                 {
@@ -198,9 +198,9 @@ public class StoreManager : SingletonManagerBase<StoreManager>
         for (int storeIndex = 0; storeIndex < def.storeAccessoryRef.Count; storeIndex++)
         {
             string storeAccessoriesID = def.storeAccessoryRef[storeIndex];
-            StoreAccessoriesDef storeAccessoriesDef = (StoreAccessoriesDef)StoreAccessoriesChartData.GetDefWithDefID(storeAccessoriesID);
+            StoreAccessoriesDef storeAccessoriesDef = StoreAccessoriesChartData.GetDefWithDefID(storeAccessoriesID);
 
-            CalendarDef calendarDef = (CalendarDef)CalendarChartData.GetDefWithDefID(storeAccessoriesDef.calendarRef);
+            CalendarDef calendarDef = CalendarChartData.GetDefWithDefID(storeAccessoriesDef.calendarRef);
 
             // A calendar entry wins only if it is available and its date kind is RANGE; the first
             // such entry found stops the scan, so its items replace all non-range sets.
@@ -258,9 +258,9 @@ public class StoreManager : SingletonManagerBase<StoreManager>
             for (int storeIndex = 0; storeIndex < def.storeAccessoryRef.Count; storeIndex++)
             {
                 string storeAccessoriesID = def.storeAccessoryRef[storeIndex];
-                StoreAccessoriesDef storeAccessoriesDef = (StoreAccessoriesDef)StoreAccessoriesChartData.GetDefWithDefID(storeAccessoriesID);
+                StoreAccessoriesDef storeAccessoriesDef = StoreAccessoriesChartData.GetDefWithDefID(storeAccessoriesID);
 
-                CalendarDef calendarDef = (CalendarDef)CalendarChartData.GetDefWithDefID(storeAccessoriesDef.calendarRef);
+                CalendarDef calendarDef = CalendarChartData.GetDefWithDefID(storeAccessoriesDef.calendarRef);
                 if (inForceShow || (calendarDef != null && calendarDef.isAvailable && calendarDef.date != CalendarDef.EDate.RANGE))
                 {
                     for (int accIndex = 0; accIndex < storeAccessoriesDef.accessories.Count; accIndex++)
@@ -965,7 +965,7 @@ public class StoreManager : SingletonManagerBase<StoreManager>
             inPurchasableDef.calendarRef != "-1" &&
             inPurchasableDef.calendarRef != "Missing")
         {
-            CalendarDef calDef = (CalendarDef)CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
+            CalendarDef calDef = CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
 
             return GetStoreDaysRemainingTillStart(calDef);
         }
@@ -987,7 +987,7 @@ public class StoreManager : SingletonManagerBase<StoreManager>
             inPurchasableDef.calendarRef != "-1" &&
             inPurchasableDef.calendarRef != "Missing")
         {
-            CalendarDef calDef = (CalendarDef)CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
+            CalendarDef calDef = CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
 
             return GetStoreDaysRemainingTillEnd(calDef);
         }
@@ -1019,7 +1019,7 @@ public class StoreManager : SingletonManagerBase<StoreManager>
             inPurchasableDef.calendarRef != "-1" && 
             inPurchasableDef.calendarRef != "Missing")
         {
-            calDef = (CalendarDef)CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
+            calDef = CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
         }
 
         daysRemainingTillStart = GetStoreDaysRemainingTillStart(inPurchasableDef);
@@ -1115,7 +1115,7 @@ public class StoreManager : SingletonManagerBase<StoreManager>
 
         if (useCalRef)
         {
-            CalendarDef calDef = (CalendarDef)CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
+            CalendarDef calDef = CalendarChartData.GetDefWithDefID(inPurchasableDef.calendarRef);
 
             daysRemainingTillStartServerTime = calDef.rangeStart;
             daysRemainingTillEndServerTime = calDef.rangeEnd;
