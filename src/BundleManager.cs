@@ -752,11 +752,11 @@ public class BundleManager : SingletonManagerBase<BundleManager>
 		}
 		bundleID = bundleID.Replace( ".unity3d", string.Empty );
 		bundleID = bundleID.Replace( '_', '/' );
+		bundleID = RepairBundleIDString( bundleID );
 		// Undoes the slash replacement for quality suffixes so that "_lq" and "_hq" stay attached
 		// to the name.
 		bundleID = bundleID.Replace( "/lq", "_lq" );
 		bundleID = bundleID.Replace( "/hq", "_hq" );
-		bundleID = RepairBundleIDString( bundleID );
 		return bundleID;
 	}
 
@@ -778,6 +778,7 @@ public class BundleManager : SingletonManagerBase<BundleManager>
 		// path written with different separators is stored twice.
 		if (Application.isPlaying && _getBundleFileNameCache.ContainsKey( inBundlePath ))
 			return _getBundleFileNameCache[inBundlePath];
+		string cacheKey = inBundlePath;
 
 		inBundlePath = inBundlePath.Replace( "\\", "/" );
 		inBundlePath = inBundlePath.Replace( "//", "/" );
@@ -793,7 +794,7 @@ public class BundleManager : SingletonManagerBase<BundleManager>
 		result = result.ToLower();
 
 		if( Application.isPlaying )
-			_getBundleFileNameCache.Add( inBundlePath, result );
+			_getBundleFileNameCache.Add( cacheKey, result );
 
 		return result;
 	}

@@ -60,6 +60,12 @@ public class WindowTests
 		Program.Step(2);
 		Assert.Equal("Login", again.name);
 		Assert.Single(bundles.activeBundles, bundle => bundle.manifestDef.defID == "android_levels_login");
+		Assert.Equal("/ui/icons_hq/", BundleManager.GetBundleIDFromFileName("android_ui_icons_hq.unity3d"));
+		// The same path with a backslash is found too.
+		again = null;
+		GCR.instance.StartCoroutine(bundles.LoadBundledAssetAtPath<GameObject>("Levels\\Login", loaded => again = loaded));
+		Program.Step(2);
+		Assert.Equal("Login", again.name);
 
 		Assert.True(StartUntilTheLoginLevel().isCached);
 	}
