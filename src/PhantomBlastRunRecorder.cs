@@ -29,8 +29,9 @@ public class PhantomBlastRunRecorder : ManagedBehaviour
 
 
 	/// <summary>
-	/// Hides every playing ghost, then turns the finished run's log into a new ghost. Once more
-	/// than maxReplaysPerLevel are kept, the oldest is dropped from the list.
+	/// Hides every playing ghost, then turns the finished run's log into a new ghost, when it holds
+	/// the two samples that a ghost needs. Once more than maxReplaysPerLevel are kept, the oldest is
+	/// dropped from the list.
 	/// </summary>
 	public void OnLevelRestarted()
 	{
@@ -43,7 +44,7 @@ public class PhantomBlastRunRecorder : ManagedBehaviour
 			}
 		}
 
-		if (_positionLog != null)
+		if (_positionLog != null && _positionLog.Count >= 2)
 		{
 			PhantomBlastReplayGhost replayGhost = Instantiate(ghostPrefab) as PhantomBlastReplayGhost;
 			if (compressRecording)

@@ -259,6 +259,18 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void ARestartBeforeTheFirstSampleMakesNoGhost()
+	{
+		PlayOffline("Phantom Blast", "29506");
+		PhantomBlastGameManager game = PhantomBlastGameManager.instance;
+		Until(() => !game.readyText.gameObject.activeSelf);
+
+		Program.Run("click PhantomBlastGameManager.OnLevelFailed");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<PhantomBlastReplayGhost>());
+		Assert.Contains("levelNameText: Graveyard", Program.Screen());
+	}
+
+	[Fact]
 	public void CompressRecordingKeepsStops()
 	{
 		PlayOffline("Phantom Blast", "29506");
