@@ -52,6 +52,23 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void PopN_InSlot1_AWinLightsTheLocalPlayersEffect()
+	{
+		MiniGameTests.PlayOffline("Pop'n", "29507");
+		Server("mm", "1", "init", "2", "bob", "1", "1", "Offline", "1");
+		Server("mm", "1", "start", "42");
+		Program.Step(60);
+		PopNGameManager game = PopNGameManager.instance;
+		// The prefab's effects start hidden; the blank placeholders start shown.
+		game.player1.winnerFX.SetActive(false);
+		game.player2.winnerFX.SetActive(false);
+
+		Server("mm", "1", "gameover", "1");
+		Assert.True(game.player1.winnerFX.activeSelf);
+		Assert.False(game.player2.winnerFX.activeSelf);
+	}
+
+	[Fact]
 	public void PopN_ScoresSwapByScorerAndATiePays25()
 	{
 		MiniGameTests.PlayOffline("Pop'n", "29507");

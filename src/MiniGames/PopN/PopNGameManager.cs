@@ -458,8 +458,8 @@ namespace MiniGames.PopN
 				_myWinCondition = EWinCondition.FAILURE;
 				if (inPlayerThatWon == 2)
 				{
-					// winnerFX is indexed by server slot here, while the avatar animations below
-					// use local slots with 0 as the local player.
+					// winnerFX, like the avatar animations, goes by local slot: player1 is the
+					// local player.
 					player1.winnerFX.SetActive(true);
 					player2.winnerFX.SetActive(true);
 					SetAvatarAnimation(0, "PVP_Celebrate", false, false);
@@ -471,7 +471,7 @@ namespace MiniGames.PopN
 				}
 				else
 				{
-					if (inPlayerThatWon == 0)
+					if (inPlayerThatWon == _myPlayerIndex)
 					{
 						player1.winnerFX.SetActive(true);						
 					}
