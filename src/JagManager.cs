@@ -136,10 +136,15 @@ public class JagManager : SingletonManagerBase<JagManager>
 		JagInfo lJagInfo = null;
 		_jagsByID.TryGetValue(lMessageID, out lJagInfo);
 		
-		// Updates for cards not in the cache are ignored.
+		// Updates for cards not in the cache are ignored. The new text is checked and converted as
+		// the card's own text was when it came.
 		if(lJagInfo != null)
 		{
-			lJagInfo.MessageText = lMessageText;
+			if (lJagInfo.Language != UserInfo.Me.AccountLanguageId)
+			{
+				lMessageText = JagXtHandler.DEFAULT_BUBBLE_CHAT_ENTRY;
+			}
+			lJagInfo.MessageText = BubbleChat.GetJagStringFromString(lMessageText);
 		}
 	}
 }

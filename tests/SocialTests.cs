@@ -222,6 +222,10 @@ public class SocialRuleTests
 		Assert.Equal(JagInfo.JagType.BUDDY, jags.GetJagByID(6).Type);
 		Assert.NotNull(UserInfo.GetByUserName("ben"));
 		Assert.Equal(unread + 1, UserInfo.Me.NumUnreadJags);
+
+		// An update's text is converted as a card's own is.
+		World.Receive("eu", "-1", "4", JagXtHandler.DEFAULT_BUBBLE_CHAT_ENTRY);
+		Assert.Equal(jags.GetJagByID(5).MessageText, jags.GetJagByID(4).MessageText);
 	}
 
 	[Fact]
